@@ -1,0 +1,83 @@
+using System.ComponentModel;
+using System.Threading;
+using System.Windows.Markup;
+using System.Xaml;
+namespace MultiLanguageMarkup
+{
+	/// <summary>
+	/// GetOption always returns HideOption.node, and SetOption discards its value.
+	/// </summary>
+	public static class Hide
+	{
+		public static HideOption GetOption(object obj)
+		{
+			return HideOption.node;
+		}
+		public static void SetOption(object obj, HideOption value) { }
+	}
+}
+
+namespace MultiLang
+{
+	using System.Resources;
+	using System.Reflection;
+	using System.Globalization;
+
+	internal static class TR
+	{
+		static private string RootNamespace = "Alnotor.Infrastructure.CertManager";
+
+		public static string[] SupportedCultures = new string[] { "ru", "en" };
+
+		static readonly ResourceManager _resMgr = (RootNamespace.Length > 0) ?
+				new ResourceManager(RootNamespace + ".MultiLang", Assembly.GetExecutingAssembly())
+			:
+				new ResourceManager("MultiLang", Assembly.GetExecutingAssembly());
+		/// <summary>
+		/// Only the calling thread's UI culture changes.
+		/// </summary>
+		public static void UseCulture(CultureInfo ci)
+		{
+			Thread.CurrentThread.CurrentUICulture = ci;
+		}
+		public static string Translate(object StringID)
+		{
+			// Resource keys carry a leading underscore. A missing key yields null, and a null
+			// StringID throws.
+			return _resMgr.GetString("_" + StringID.ToString());
+		}
+		public static string Translate(object StringID, string Text)
+		{
+			// Falls back to Text when the key is missing, empty, or the lookup throws.
+			try
+			{
+				string s = Translate(StringID);
+				if (string.IsNullOrEmpty(s)) return Text;
+				return s;
+			}
+			catch { return Text;  }
+		}
+		/// <summary>
+		/// Text is ignored, so a missing key returns null rather than Text.
+		/// </summary>
+		public static string Translate(this string Text, string StringId)
+		{
+			return Translate((object)StringId);
+		}
+	}
+
+	internal class ml_CategoryAttribute : System.ComponentModel.CategoryAttribute
+	{
+		public ml_CategoryAttribute(string StringID, string Text) : base(TR.Translate(StringID, Text))
+		{
+		}
+
+	}
+
+	internal class ml_Description : System.ComponentModel.CategoryAttribute
+	{
+		public ml_Description(string StringID, string Text) : base(TR.Translate(StringID, Text))
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Alnotor.ExtensionServer
+{
+	public interface ILogger
+	{
+		void Write(string text);
+	}
+}

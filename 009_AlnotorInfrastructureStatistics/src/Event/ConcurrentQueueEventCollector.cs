@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Collections.Concurrent;
+
+namespace Alnotor.Infrastructure.Statistics.Event
+{
+    public class ConcurrentQueueEventCollector : IEventCollector
+    {
+        int _maxCapacity;
+        volatile int _realcount;
+        volatile int _rejected;
+
+        readonly ConcurrentQueue<IEvent> _queue = new ConcurrentQueue<IEvent>();
+
+        public ConcurrentQueueEventCollector()
+        {
+            _maxCapacity = int.MaxValue;
+        }
+
+        public ConcurrentQueueEventCollector(int maxCapacity)
+        {
+            _maxCapacity = maxCapacity;
+        }
+
+        public int MaxCapacity
+        {
+            get { return _maxCapacity; }
+            set
+            {
+                _maxCapacity = value;
+                CheckCapacity();
+            }
+        }
+
+        volatile bool canAdd = true;
+        public bool AddEvent(IEvent evnt)
+        {
+            if (evnt == null) return false;
+            CheckCapacity();
+
+            if (!canAdd)
+            {
+                _rejected++;
+                if (_rejected == int.MaxValue)
+                {
+                    _rejected = 0;
+                }
+                return false;
+            }
+
+            _queue.Enqueue(evnt);
+            _realcount++;
+            return true;
+        }
+
+        public IEnumerable<IEvent> GetDataToStore(int maxCount)
+        {
+            int count = 0;
+            while (true)
+            {
+                if (_queue.IsEmpty)
+                {
+                    break;
+                }
+                if (maxCount != 0 && count >= maxCount)
+                {
+                    break;
+                }
+
+                IEvent evnt;
+                if (_queue.TryDequeue(out evnt))
+                {
+                    _realcount--;
+                    CheckCapacity();
+                    yield return evnt;
+                    count++;
+                }
+            }
+        }
+
+        public int GetRejectedCount()
+        {
+            return _rejected;
+        }
+
+        void CheckCapacity()
+        {
+            if (_realcount >= MaxCapacity)
+            {
+                canAdd = false;
+            }
+            else
+            {
+                canAdd = true;
+            }
+        }
+    }
+}

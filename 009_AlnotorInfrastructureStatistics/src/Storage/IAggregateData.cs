@@ -1,0 +1,7 @@
+namespace Alnotor.Infrastructure.Statistics.Storage
+{
+    public interface IAggregateData : IData
+    {
+        IData Aggregate(IData lastData);
+    }
+}

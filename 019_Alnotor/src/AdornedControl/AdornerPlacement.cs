@@ -1,0 +1,8 @@
+namespace AdornedControl
+{
+	public enum AdornerPlacement
+	{
+		Inside,
+		Outside,
+	}
+}

@@ -1,0 +1,381 @@
+namespace Alnotor.Data
+{
+	using System.Collections;
+	using System.Globalization;
+	using System.Text.RegularExpressions;
+    using System;
+
+	/// <summary>
+	/// Holds one process-wide set of named values, reached through ActiveSession.
+	/// </summary>
+	public class Session
+	{
+		private Session()
+		{
+		}
+		
+		/// <summary>
+		/// Keys ignore case under the invariant culture. The synchronized wrapper makes each single
+		/// table call thread-safe.
+		/// </summary>
+		private Hashtable sessionObjects = Hashtable.Synchronized(new Hashtable (StringComparer.InvariantCultureIgnoreCase));
+		
+		private static Session activeSession;
+		
+		public static Session ActiveSession
+		{
+			get
+			{
+                if (activeSession == null)
+                    activeSession = new Session();
+				return activeSession;
+			}
+		}
+		
+		public object this[string name]
+		{
+			get
+			{
+				return sessionObjects[name];
+			}
+			set
+			{
+				object oldval = sessionObjects[name];
+				// This is a reference comparison. Assigning the same instance raises no event,
+				// while an equal boxed number or a separate equal string does.
+				if (oldval != value)
+				{
+					sessionObjects[name] = value;
+					if (ValueChanged != null)
+						ValueChanged(this, EventArgs.Empty);
+				}
+			}
+		}
+		/// <summary>
+		/// This stores the value without raising ValueChanged.
+		/// </summary>
+		internal void SetWithoutEvent(string name, object value)
+		{
+			sessionObjects[name] = value;
+		}
+		
+		public bool Contains(string name)
+		{
+			return sessionObjects.ContainsKey(name);
+		}
+		
+		public event EventHandler ValueChanged;
+		
+		public void ClearSession()
+		{
+			sessionObjects.Clear();
+			if (ValueChanged != null)
+				ValueChanged(this, EventArgs.Empty);
+		}
+		
+		/// <summary>
+		/// ValueChanged is raised even when the name was not present.
+		/// </summary>
+		public void Remove(string name)
+		{		
+			sessionObjects.Remove(name);
+			if (ValueChanged != null)
+				ValueChanged(this, EventArgs.Empty);
+		}
+		
+		#region Process Template support
+		
+		/// <summary>
+		/// This matches identifiers and dotted paths, e.g. "Order.Total" in "Order.Total*2".
+		/// </summary>
+		private static Regex regex = new Regex(@"(\w+\.)*\w+", RegexOptions.Singleline);
+		
+		public string ProcessTemplate(string template)
+		{
+			try
+			{
+				// A null template throws on Length below and returns the error text.
+				if (template == "")
+					return "";
+				int lastpos = 0;
+				string results = template;
+				while(lastpos < template.Length)
+				{
+					int start = template.IndexOf('{', lastpos);
+					if (start == -1)
+						break;
+					// The first '}' after '{' closes the placeholder, so "{a{b}" is one
+					// placeholder.
+					int end = template.IndexOf('}', start);
+					if (end == -1)
+						break;
+
+					int tlen = end - start + 1;
+					if (tlen <= 0)
+					{
+						lastpos = start;
+						continue;
+					}
+					string strpattern = template.Substring(start, tlen);
+					object objvalue = FindTemplateValue(strpattern);
+					string value;
+					if (objvalue != null)
+					{
+						// Dates are always rendered as dd/MM/yyyy, independent of the UI culture.
+						// A null value becomes "".
+						if (objvalue is DateTime)
+							value = ((DateTime)objvalue).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+						else
+							value = objvalue.ToString();
+					}
+					else
+						value = "";
+					// Replacement happens in the result while scanning stays on the original
+					// template. Every copy of the placeholder is filled at once, and inserted
+					// values are never re-scanned.
+					results = results.Replace(strpattern, value);
+					lastpos = end + 1;
+				}
+				return results;
+			}
+			catch (Exception)
+			{
+				return LR.Get("ошибка обработки шаблона");
+			}
+		}
+		
+		public object CalcValue(string s)
+		{
+			string valuename;
+			string format;
+			// Text after the first colon is the format, e.g. "Qty*Price:(0:N2)".
+			int fmtpos = s.IndexOf(":");
+			if (fmtpos == -1)
+			{
+				valuename = s;
+				format = "";
+			}
+			else
+			{
+				format = s.Substring(fmtpos+1);
+				valuename = s.Substring(0, fmtpos);
+			}
+			
+			valuename = valuename.Replace(" ", "");
+			string pattern = valuename.Clone() as string;
+			bool somefound = false;
+			
+			for(Match m = regex.Match(valuename); m.Success; m = m.NextMatch())
+			{
+				// The scan stops at the first token not starting with a letter. In "Qty*2+Tax",
+				// "Tax" is left unreplaced.
+				if (m.Value.Length <= 0 || !Char.IsLetter(m.Value[0]))
+					break;
+				
+				object value = FindTemplateValue("{"+m.Value+"}");
+				// Missing or empty values count as 0. If every operand was missing, empty or
+				// DateTime.MinValue, the result is "".
+				if (value != null && value != (object)"")
+				{
+					if (value is DateTime)
+					{
+						if ((DateTime)value != DateTime.MinValue)
+							somefound = true;
+					}
+					else
+						somefound = true;
+				}
+				else
+				{
+					 value = 0;
+				}
+				
+				string repstr;
+				// Invariant culture keeps "." as the decimal point for the parser.
+				if (value is double)
+					repstr = ((double)value).ToString(CultureInfo.InvariantCulture);
+				else if (value is DateTime)
+					repstr = ((DateTime)value).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+				else
+					repstr = value.ToString();
+				pattern = pattern.Replace(m.Value, repstr);
+			}
+			if (!somefound)
+				return "";// nothing found
+			
+			double result = 0;
+			try
+			{
+				MathParser.Parser parser = new MathParser.Parser(MathParser.Mode.DEG);
+				if (parser.Evaluate(pattern))
+				{
+					result = parser.Result;
+				}
+				else
+				{
+					// An expression the parser rejects is returned as the substituted text.
+					return pattern;
+				}
+				if (format != string.Empty && format != null)
+				{
+					return Format(result, format);
+				}
+				else
+					return result;
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+		
+		public static string Format(object obj, string format)
+		{
+			if (obj == null)
+				return "";
+
+			// Parentheses stand in for braces, so "(0:N2)" becomes "{0:N2}". With en-US culture,
+			// 1234.5 formats as "1,234.50".
+			format = format.Replace("(", "{");
+			format = format.Replace(")", "}");
+			try
+			{
+				return String.Format(format, obj);
+			}
+			catch
+			{
+				return LR.Get("ошибка форматирования");
+			}
+		}
+		
+		public object FindTemplateValue(string name)
+		{      
+			if (name == null || name == String.Empty)
+				return null;
+			try
+			{
+				name = name.Trim();
+				object result = null;
+					
+				// Text without a leading '{' is returned as a literal value.
+				if (!name.StartsWith("{"))
+					return name;
+				
+				if (name == "{null}")
+					return null;
+				if (name == "{empty}")
+					return "";
+
+				if (name[0] == '{' && name[name.Length - 1] == '}')
+				{
+					name = name.Substring(1, name.Length - 2);
+				}
+				
+				string format = "";
+				int fmtpos = name.IndexOf(":");
+				string valuename = name;
+
+
+				// A colon at position 0 is not treated as a format separator.
+				if (fmtpos > 0)
+				{
+					format = name.Substring(fmtpos+1);
+					valuename = name.Substring(0, fmtpos);
+				}
+				
+				
+				if (valuename.IndexOfAny(new char[] {'+', '-', '/', '*', '^'}) >= 0)
+				{
+					result = CalcValue(name);
+					// A null result, or one equal to the input text, means the expression could
+					// not be computed. The name is then resolved as a path.
+					if (result != null && result.ToString() != name)
+					{
+						if (result is Decimal)
+							result = Convert.ToDouble(result);
+						return result;
+					}
+
+					result = null;// не смогли вычислить, считаем это объектом/свойством
+				}
+				
+				name = valuename;
+				
+				string[] names = name.Split(new char[] {'.'});
+				
+				if (names.Length == 0)
+					return null;
+					
+				// "CurrentDate" is reserved, so a session value stored under that name is never
+				// read here.
+				if (names[0] == "CurrentDate")
+				{
+					result = DateTime.Now;
+				}
+				else
+				{
+					result = sessionObjects[names[0]];
+				}
+				
+				if (names.Length == 1)
+				{
+					if (format != string.Empty && format != null)
+						return Format(result, format);
+					else
+						return result;
+				}
+				
+				if (result == null)
+					return null;
+				// Each later segment ending in "()" calls a public parameterless method. Otherwise
+				// it reads a public property, then falls back to IExpandable.GetField. Any missing
+				// member or exception yields null.
+				for(int i = 1; i < names.Length; i++)
+				{
+					try
+					{
+						System.Reflection.MethodInfo minfo;
+						if (names[i].EndsWith("()"))
+						{
+							minfo = result.GetType().GetMethod(names[i].Substring(0, names[i].Length-2), new Type[] {});
+							if (minfo != null)
+							{
+								result = minfo.Invoke(result, null);
+								continue;
+							}
+							return null;
+						}
+						System.Reflection.PropertyInfo pinfo = result.GetType().GetProperty(names[i]);
+						if (pinfo != null)
+						{
+							result = pinfo.GetValue(result, null);
+						}
+						else
+						{
+							if (result is Warehouse.IExpandable)
+							{
+								result = (result as Warehouse.IExpandable).GetField(names[i]);
+								continue;
+							}
+							return null;
+						}
+					}
+					catch (Exception)
+					{
+						return null;
+					}
+				}
+				if (format != string.Empty && format != null)
+					return Format(result, format);
+				else
+					return result;
+			}
+			catch (Exception)
+			{
+				// Unexpected errors return the localized prefix followed by the name.
+				return LR.Get("ошибка - ") + name;
+			}
+		}
+		#endregion
+	}
+}

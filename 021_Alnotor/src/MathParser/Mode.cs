@@ -1,0 +1,9 @@
+namespace MathParser
+{
+    public enum Mode
+    { 
+        RAD,
+        DEG,
+        GRAD
+    }
+}

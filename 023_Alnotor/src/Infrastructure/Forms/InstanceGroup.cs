@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+
+namespace Alnotor.Infrastructure.Forms
+{
+    public class InstanceGroup
+    {
+        public InstanceGroup()
+        {
+            AppInstances = new List<InstanceDisplay>();
+        }
+
+        public string Name
+        {
+            get;
+            set;
+        }
+
+        public List<InstanceDisplay> AppInstances
+        {
+            get;
+            set;
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MultiLanguageMarkup
+{
+    public enum HideOption
+    {
+        node, tree, none
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Alnotor.Requirements.Problems
+{
+    internal interface ILoggable
+    {
+        void SetLogAppender(Action<string> logAppender);
+    }
+}

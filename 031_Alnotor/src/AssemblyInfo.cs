@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("Alnotor.Updating")]
+[assembly: AssemblyVersion("1.0.0.0")]
