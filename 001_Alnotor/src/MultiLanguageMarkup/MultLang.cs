@@ -64,6 +64,22 @@ namespace MultiLang
 		{
 			return Translate((object)StringId);
 		}
+		/// <summary>
+		/// Text in the form "StringID/ Text".
+		/// </summary>
+		public static string TKTranslate(string IdAndText)
+		{
+			int i = IdAndText.IndexOf("/ ");
+			if (i < 0) return IdAndText;
+			return Translate(IdAndText.Substring(0, i), IdAndText.Substring(i + 2));
+		}
+
+		internal class ml_DescriptionAttribute : System.ComponentModel.DescriptionAttribute
+		{
+			public ml_DescriptionAttribute(string StringID, string Text)
+				: base(TR.Translate(StringID, Text))
+			{ }
+		}
 	}
 
 	internal class ml_CategoryAttribute : System.ComponentModel.CategoryAttribute
@@ -74,10 +90,4 @@ namespace MultiLang
 
 	}
 
-	internal class ml_Description : System.ComponentModel.CategoryAttribute
-	{
-		public ml_Description(string StringID, string Text) : base(TR.Translate(StringID, Text))
-		{
-		}
-	}
 }

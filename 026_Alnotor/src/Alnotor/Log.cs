@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Reflection;
 using System.Threading;
@@ -37,6 +37,59 @@ namespace Alnotor
         public static string LastError
         {
             get { return Log.lastError; }
+        }
+
+        public static bool IsEnabled
+        {
+            get { return Log.isInitialized; }
+        }
+
+        /// <summary>
+        /// Инициализация с уровнем логирования ("All", "Debug" или пусто)
+        /// </summary>
+        public static void Initialize(string filePath, bool logDebug, string logLevel = null, bool showLogExceptions = false, bool debuggerLog = false, bool showLogFormAtStart = false)
+        {
+            Initialize(filePath);
+            Log.logDebug = logDebug || string.Equals(logLevel, "All", StringComparison.OrdinalIgnoreCase) || string.Equals(logLevel, "Debug", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static void Initialize(string filePath, string logLevel = null, bool showLogExceptions = false, bool debuggerLog = false, bool showLogFormAtStart = false)
+        {
+            Initialize(filePath, false, logLevel, showLogExceptions, debuggerLog, showLogFormAtStart);
+        }
+
+        /// <summary>
+        /// Завершение логирования
+        /// </summary>
+        public static void Shutdown()
+        {
+            lock (lockObj)
+            {
+                Log.isInitialized = false;
+            }
+        }
+
+        /// <summary>
+        /// Записать сообщение в лог с указанным типом
+        /// </summary>
+        public static void Write(string text, LogType type)
+        {
+            Write(text, null, type);
+        }
+
+        /// <summary>
+        /// Текст исключения для показа пользователю (с вложенными)
+        /// </summary>
+        public static string GetUIExceptionMessage(Exception exp)
+        {
+            string message = string.Empty;
+            for (Exception e = exp; e != null; e = e.InnerException)
+            {
+                if (message.Length > 0)
+                    message += " ";
+                message += e.Message;
+            }
+            return message;
         }
 
         public static void Initialize(string filePath)
@@ -253,8 +306,17 @@ namespace Alnotor
             string strMessage = "";
             int iCallDepth = 0;
 
+            if ((logType == LogType.Debug && !Log.logDebug) || (logType == LogType.LogOnce && !Log.writtenOnce.Add(additionText)))
+                return;
+
             switch (logType)
             {
+                case LogType.Fatal:
+                    strMessage = "FATAL";
+                    break;
+                case LogType.Debug:
+                    strMessage = "DEBUG";
+                    break;
                 case LogType.Error:
                     strMessage = "ERROR";
                     break;
@@ -329,7 +391,11 @@ namespace Alnotor
 
         public enum LogType
         {
-            Error = 0, Err = 0, Warning = 1, Warn = 1, Information = 2, Info = 2
+            Error = 0, Err = 0, Warning = 1, Warn = 1, Information = 2, Info = 2,
+            ERROR = 0, error = 0, ErrorLR = 0, warn = 1, tlWarning = 1, info = 2,
+            Debug = 3, DEBUG = 3, Fatal = 4, LogOnce = 5
         }
+        private static bool logDebug = false;
+        private static System.Collections.Generic.HashSet<string> writtenOnce = new System.Collections.Generic.HashSet<string>();
     }
 }

@@ -45,6 +45,8 @@ namespace Updater
                         Alnotor.Log.Write("Wait for process terminate: " + pid.ToString());
                         Console.WriteLine("Ждем завершения процесса {0}...", pid.ToString());
                         proc.WaitForExit();
+                        while (!proc.HasExited) // Mono returns from WaitForExit at once for a process it did not start
+                            System.Threading.Thread.Sleep(100);
                     }
                 }
                 catch (Exception ex)

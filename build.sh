@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Builds everything, puts the stand-ins where the programs look for them, and runs every test under Mono.
+# Extra arguments go to the xunit console runner (e.g. -method '*Updater*').
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Alnotor.sln -nologo -v q -clp:ErrorsOnly
+# regasm stand-in: 005 runs regasm.exe from the runtime's directory.
+cp stubs/regasm/bin/Debug/regasm.exe /usr/lib/mono/4.5/regasm.exe
+RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
+RESULTS=$(mktemp)
+set +e
+xvfb-run -a mono "$RUNNER" tests/Alnotor.Tests/bin/Debug/Alnotor.Tests.dll -parallel none -xml "$RESULTS" "$@"
+CODE=$?
+set -e
+python3 - "$RESULTS" <<'PY'
+import sys, xml.etree.ElementTree as ET
+try:
+    a = ET.parse(sys.argv[1]).getroot().find("assembly")
+    print("%s passed, %s failed, %s skipped" % (a.get("passed"), int(a.get("failed")) + int(a.get("errors")), a.get("skipped")))
+except Exception as e:
+    print("no test results:", e)
+PY
+exit $CODE
