@@ -129,7 +129,7 @@ namespace Alnotor.ExtensionServer.v1
 				catch (MarkirovkaException ex)
 				{
 					Log.Write(ex);
-					task.SetError(ApiError.CertificateNoFound, ex.Message);
+					task.SetError((int)ApiError.CertificateNoFound, ex.Message);
 				}
 				catch (Exception ex)
 				{
