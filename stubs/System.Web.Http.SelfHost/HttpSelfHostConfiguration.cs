@@ -46,7 +46,6 @@ namespace System.Web.Http.SelfHost
         protected internal virtual BindingParameterCollection OnConfigureBinding(HttpBinding httpBinding)
         {
             httpBinding.MaxReceivedMessageSize = MaxReceivedMessageSize;
-            httpBinding.MaxBufferSize = MaxBufferSize;
             return null;
         }
     }

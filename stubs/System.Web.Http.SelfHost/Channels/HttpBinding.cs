@@ -1,5 +1,5 @@
 // Stand-in for System.Web.Http.SelfHost.Channels.HttpBinding of ASP.NET Web API's self-host (not served by NuGet):
-// what the server listens with: its security mode (Transport = https) and its message size limits.
+// what the server listens with: its security mode (Transport = https) and its message size limit.
 namespace System.Web.Http.SelfHost.Channels
 {
     public class HttpBinding
@@ -12,8 +12,6 @@ namespace System.Web.Http.SelfHost.Channels
         public HttpBindingSecurity Security { get; private set; }
 
         public long MaxReceivedMessageSize { get; set; }
-
-        public int MaxBufferSize { get; set; }
     }
 
     public class HttpBindingSecurity
