@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Alnotor.DataCollection.Xml;
+
+namespace Alnotor.Infrastructure
+{
+    /// <summary>
+    /// Описание приложения базы: файл AppDescription.xml в папке базы.
+    /// </summary>
+    public class AppDescription
+    {
+        public const string FILE_NAME = "AppDescription.xml";
+
+        public AppDescription()
+        {
+            BatchModeSupported = true;
+            ServerModeSupported = true;
+        }
+
+        public string AppId { get; set; }
+        public string AppName { get; set; }
+        public Version AppVersion { get; set; }
+        public string UpdateId { get; set; }
+        public string MainModule { get; set; }
+        public bool BatchModeSupported { get; set; }
+        public bool ServerModeSupported { get; set; }
+        public int DefaultServerPort { get; set; }
+        public Version MinPlatformVersion { get; set; }
+        public string AppSupportLink { get; set; }
+        public string AppVersionsLink { get; set; }
+        public string ApkUpdateLink { get; set; }
+        public bool OnlineCallsSupported { get; set; }
+        public bool DesktopReqPayment { get; set; }
+
+        public string GetDisplayString()
+        {
+            return AppVersion == null ? AppName : AppName + " " + AppVersion;
+        }
+
+        public static AppDescription LoadFromFolder(string folder)
+        {
+            if (string.IsNullOrEmpty(folder))
+                return null;
+            string path = Path.Combine(folder, FILE_NAME);
+            if (!File.Exists(path))
+                return null;
+            return new XmlSerializer().DeserializeFile(path) as AppDescription;
+        }
+
+        public void SaveToFolder(string folder)
+        {
+            new XmlSerializer().Serialize(this, Path.Combine(folder, FILE_NAME));
+        }
+    }
+}

@@ -1,0 +1,248 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Alnotor.DataCollection.Xml;
+
+namespace Alnotor.Infrastructure
+{
+    /// <summary>
+    /// База (экземпляр приложения): запись списка баз платформы. Настройки базы лежат в settings.xml её папки.
+    /// </summary>
+    public class AppInstance
+    {
+        AppInstanceSettings _cacheSettings;
+        AppInstanceFolders _folders;
+
+        public AppInstance()
+        {
+            Id = Guid.NewGuid().ToString();
+        }
+
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Folder { get; set; }
+        public string AppId { get; set; }
+        public string AppName { get; set; }
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// Строка подключения к базе (для StorageConnector).
+        /// </summary>
+        [XmlIgnore]
+        public string ConnectionString
+        {
+            get { return "Id=" + Id + ";Folder=" + Folder; }
+        }
+
+        [XmlIgnore]
+        public App App
+        {
+            get { return Apps.FindById(AppId) ?? new App(AppId, AppName); }
+        }
+
+        [XmlIgnore]
+        public AppInstanceFolders Folders
+        {
+            get
+            {
+                if (_folders == null || _folders.Instance != this)
+                    _folders = new AppInstanceFolders(this);
+                return _folders;
+            }
+        }
+
+        /// <summary>
+        /// Настройки базы, прочитанные один раз (null, если их нет или они не читаются).
+        /// </summary>
+        [XmlIgnore]
+        public AppInstanceSettings CacheSettings
+        {
+            get
+            {
+                if (_cacheSettings == null)
+                {
+                    try
+                    {
+                        _cacheSettings = GetSettings();
+                    }
+                    catch (Exception err)
+                    {
+                        Log.Write("Ошибка чтения настроек базы " + Name, err);
+                    }
+                }
+                return _cacheSettings;
+            }
+        }
+
+        public string GetSettingsPath()
+        {
+            return Path.Combine(Folder, AppInstanceSettings.SETTINGS_FILE_NAME);
+        }
+
+        /// <summary>
+        /// Читает настройки базы из файла.
+        /// </summary>
+        public AppInstanceSettings GetSettings()
+        {
+            return AppInstanceSettings.LoadSettings(GetSettingsPath());
+        }
+
+        public void SaveSettings(AppInstanceSettings settings)
+        {
+            if (!Directory.Exists(Folder))
+                Directory.CreateDirectory(Folder);
+            settings.SaveSettings(GetSettingsPath());
+            _cacheSettings = settings;
+        }
+
+        public void SaveCustomSettings()
+        {
+            if (_cacheSettings != null)
+                SaveSettings(_cacheSettings);
+        }
+
+        public AppDescription GetAppDescription()
+        {
+            return AppDescription.LoadFromFolder(Folder);
+        }
+
+        public AppInstance Clone()
+        {
+            AppInstance copy = (AppInstance)MemberwiseClone();
+            copy._folders = null;
+            return copy;
+        }
+
+        public string Serialize()
+        {
+            return AppsManager.SaveObjectToString(this);
+        }
+
+        /// <summary>
+        /// Сведения о базе для клиентов.
+        /// </summary>
+        /// <param name="localAddresses">адреса серверов строить для localhost, иначе для имени этого компьютера</param>
+        /// <param name="withDescription">добавить описание приложения</param>
+        public AppInstanceInfo CreateAppInstanceInfo(bool localAddresses, bool withDescription)
+        {
+            AppInstanceInfo info = new AppInstanceInfo();
+            info.AppInstance = this;
+            info.Id = Id;
+            info.Name = Name;
+            info.Comment = Comment;
+            info.AppId = AppId;
+            info.AppName = AppName;
+            info.AppComment = "";
+
+            AppInstanceSettings s = CacheSettings;
+            string host = localAddresses ? "localhost" : System.Environment.MachineName;
+            info.MSServerIp = host;
+            if (s != null)
+            {
+                info.AppMode = s.Mode;
+                info.HasServerAuth = s.HasServerAuth;
+                info.MSServerAddress = s.MSServerAddress;
+                if (s.RemoteServerMode)
+                {
+                    info.DataServerUrl = s.MSServerAddress;
+                    if (!string.IsNullOrEmpty(s.MSServerAddress))
+                    {
+                        Uri uri;
+                        if (Uri.TryCreate(s.MSServerAddress, UriKind.Absolute, out uri))
+                            info.MSServerIp = uri.DnsSafeHost;
+                    }
+                }
+                else if (s.HasServerSettings)
+                {
+                    if (s.ServerSettings.DataService.Enabled)
+                    {
+                        info.IsDataServerEnabled = true;
+                        info.DataServerPort = s.ServerSettings.DataService.Port;
+                        info.DataServerUseHttps = s.ServerSettings.DataService.UseHttps;
+                        info.DataServerUrl = new UriBuilder(info.DataServerUseHttps ? "https" : "http", host, info.DataServerPort, "/ZalvaVik/DataStorage.asmx").ToString();
+                    }
+                    if (s.ServerSettings.PrintService.Enabled)
+                    {
+                        info.IsPrintServerEnabled = true;
+                        info.PrintServerPort = s.ServerSettings.PrintService.Port;
+                        info.PrintServerUseHttps = s.ServerSettings.PrintService.UseHttps;
+                        info.PrintServerUrl = new UriBuilder(info.PrintServerUseHttps ? "https" : "http", host, info.PrintServerPort, "/ZalvaVik/PrintingService.asmx").ToString();
+                    }
+                }
+            }
+            if (withDescription)
+                info.AppDescription = GetAppDescription();
+            return info;
+        }
+
+        /// <summary>
+        /// Копирует сервер данных платформы в папку базы: база получает свою копию службы.
+        /// </summary>
+        public void BindDataServiceToDBFolder()
+        {
+            CopyDirectory(FolderInfo.GetPlatformDataServiceDir(), Folders.DbDataServicePath);
+        }
+
+        public void UnbindDataServiceFromDBFolder()
+        {
+            if (Directory.Exists(Folders.DbDataServicePath))
+                Directory.Delete(Folders.DbDataServicePath, true);
+        }
+
+        public void BindPrintServiceToDBFolder()
+        {
+            CopyDirectory(FolderInfo.GetPlatformPrintServiceDir(), Folders.DbPrintServicePath);
+        }
+
+        public void UnbindPrintServiceFromDBFolder()
+        {
+            if (Directory.Exists(Folders.DbPrintServicePath))
+                Directory.Delete(Folders.DbPrintServicePath, true);
+        }
+
+        static void CopyDirectory(string source, string target)
+        {
+            if (!Directory.Exists(source))
+                throw new DirectoryNotFoundException(source);
+            Directory.CreateDirectory(target);
+            foreach (string file in Directory.GetFiles(source))
+                File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
+            foreach (string dir in Directory.GetDirectories(source))
+                CopyDirectory(dir, Path.Combine(target, Path.GetFileName(dir)));
+        }
+
+        /// <summary>
+        /// Новая база - подключение к базе удалённого сервера. Папка базы создаётся в папке баз платформы.
+        /// </summary>
+        public static AppInstance CreateRemoteConnection(AppsManager manager, Uri serverUri, out AppInstanceSettings settings, bool createFolder, bool save)
+        {
+            AppInstance inst = new AppInstance();
+            inst.Name = manager.GenerateUniqueAppInstanceName(serverUri.Host);
+            inst.Folder = Path.Combine(FolderInfo.GetPlatformDefaultBasesDir(), inst.Id);
+            settings = AppInstanceSettings.CreateNewForRemoteConnection();
+            settings.MSServerAddress = serverUri.GetLeftPart(UriPartial.Authority);
+            if (createFolder)
+                Directory.CreateDirectory(inst.Folder);
+            if (save)
+                inst.SaveSettings(settings);
+            return inst;
+        }
+
+        /// <summary>
+        /// Проверяет, что платформа не старее, чем требует приложение.
+        /// </summary>
+        public static void CheckRequirements(AppDescription descr)
+        {
+            if (descr == null || descr.MinPlatformVersion == null)
+                return;
+            Version platform = typeof(AppInstance).Assembly.GetName().Version;
+            if (platform < descr.MinPlatformVersion)
+                throw new NotSupportedException(string.Format("The application requires platform version {0} or later (installed: {1}).", descr.MinPlatformVersion, platform));
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
