@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Alnotor.Warehouse.Resources;
 
 namespace Alnotor.RFID
 {

@@ -3,7 +3,7 @@ using Alnotor.Parsing;
 using Alnotor.Parsing.Parsers;
 using Alnotor.RFID.ANSI;
 using Alnotor.RFID.GS1;
-using Alnotor.RFID.GS1.Epc;
+using static Alnotor.RFID.GS1.Epc;
 using Alnotor.RFID.ISO;
 
 namespace Alnotor.RFID

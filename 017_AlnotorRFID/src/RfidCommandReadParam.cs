@@ -1,4 +1,4 @@
-using Alnotor.RFID.GS1.Epc;
+using static Alnotor.RFID.GS1.Epc;
 
 namespace Alnotor.RFID
 {

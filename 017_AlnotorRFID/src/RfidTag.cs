@@ -7,6 +7,7 @@ using System.Text;
 using Alnotor.RFID.BinaryCoding;
 using Alnotor.RFID.GS1;
 using Alnotor.RFID.ISO;
+using DSFID = Alnotor.RFID.ISO.DSFID;
 
 namespace Alnotor.RFID
 {
@@ -116,6 +117,13 @@ namespace Alnotor.RFID
             this.SeenCount = 1;
         }
 
+
+        /// <summary>
+        /// Constructor of an empty tag with an empty EPC/UII bank, whose fields are set one by one.
+        /// </summary>
+        public RfidTag()
+            : this(null, 0, 0, string.Empty, (ObjectIdentity)null)
+        { }
 
         #endregion
 
@@ -1485,7 +1493,7 @@ namespace Alnotor.RFID
 
             public USER_BANK( RootOid standard )
             {
-                if (standard == RootOid.NotParsed)
+                if (standard == RootOid.Undefined)
                 {
                     memoryBank = new Alnotor.RFID.ISO.MemoryBank(
                         new Alnotor.RFID.ISO.MemoryBank.BinaryCoding.DSFID()

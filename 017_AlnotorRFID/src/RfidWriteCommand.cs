@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -9,6 +10,22 @@ namespace Alnotor.RFID {
 
 		private RfidCommandParamCollection<RfidCommandWriteParam> writeParams =
 			new RfidCommandParamCollection<RfidCommandWriteParam>();
+
+		public override void Validate() {
+			var whereList = new Dictionary<RfidField, KeyValuePair<RfidCommandParam, RfidCommandWhereParam>>();
+			foreach (var where in this.WhereParams) {
+				Validate_CheckContradictingWhereConditions(whereList, where, where);
+			}
+
+			foreach (var write in this.WriteParams) {
+				var k = write.Field as KnownRfidField;
+				if (k != null) {
+					foreach (var knownWhere in k.Where) {
+						Validate_CheckContradictingWhereConditions(whereList, write, knownWhere);
+					}
+				}
+			}
+		}
 
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder("WRITE");

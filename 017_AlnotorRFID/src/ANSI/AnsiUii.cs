@@ -5,6 +5,7 @@ using System.Text;
 using Alnotor.Barcoding;
 using Alnotor.RFID.ISO;
 using Alnotor.RFID.BinaryCoding;
+using DSFID = Alnotor.RFID.ISO.DSFID;
 
 namespace Alnotor.RFID.ANSI
 {

@@ -58,5 +58,22 @@ namespace Alnotor.RFID.BinaryCoding
         {
             return (i / 8);
         }
+    
+
+        /// <summary>
+        /// Number of significant bits of the value (position of its highest set bit, counted from 1).
+        /// </summary>
+        /// <param name="i">Value.</param>
+        /// <returns>Bit count; 0 for 0.</returns>
+        public static int GetMostSignificantBitPosition(this uint i)
+        {
+            int position = 0;
+            while (i != 0)
+            {
+                position++;
+                i >>= 1;
+            }
+            return position;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alnotor.RFID.ISO;
-using com.alnotor.Alnotor.Barcoding;
 
 namespace Alnotor.RFID.ISO
 {

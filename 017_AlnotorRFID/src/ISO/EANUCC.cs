@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Alnotor.RFID.PackedObjects;
 using Alnotor.Barcoding;
-using MemoryBank.BinaryCoding;
 using Alnotor.DataCollection;
 
 namespace Alnotor.RFID.ISO
@@ -524,9 +523,9 @@ namespace Alnotor.RFID.ISO
                     EncNode eNode,
                     PackedObjectIDTableRowConstarint.ConstraintNode cNode) =>
                 {
-                    if (cNode.MaxLen == cNode.MinLen || cNode.Charset == PackedObjectIDTableRowConstarint.ConstraintCharset.N)
+                    if (cNode.MaxLen == cNode.MinLen || cNode.Charset == PackedObjectIDTableRowConstarint.ConstraintCharset.Numeric)
                     {
-                        if (cNode.Charset != PackedObjectIDTableRowConstarint.ConstraintCharset.N)
+                        if (cNode.Charset != PackedObjectIDTableRowConstarint.ConstraintCharset.Numeric)
                             throw new InvalidOperationException(LR.Get("A/N encoding of fixed-length data is not implemented"));
                         visitDelegate(localIdx, node, eNode, cNode);
                         localIdx++;

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using com.alnotor.Alnotor.Barcoding;
-using Alnotor.RFID.MemoryBank.BinaryCoding;
 
 namespace Alnotor.RFID.ISO
 {
@@ -16,6 +14,9 @@ namespace Alnotor.RFID.ISO
         /// Creates new instance of LibraryUii
         /// </summary>
         /// <param name="itemIdentifier">Primary item identifier</param>
+        public LibraryUii()
+            : this(null) { }
+
         public LibraryUii(string itemIdentifier)
             : this(itemIdentifier, null, null, Afi.LibraryItem) { }
 

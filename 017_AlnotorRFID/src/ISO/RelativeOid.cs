@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using com.alnotor.Alnotor.Barcoding;
 using Alnotor.RFID.ISO;
 using System.Runtime.CompilerServices;
 

@@ -1,5 +1,4 @@
 using System;
-using Alnotor.RFID.MemoryBank.BinaryCoding;
 
 namespace Alnotor.RFID.ISO
 {

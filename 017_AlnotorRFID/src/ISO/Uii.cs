@@ -1,6 +1,5 @@
 using System;
 using Alnotor.RFID.ISO;
-using Alnotor.RFID.MemoryBank.Modelling;
 
 namespace Alnotor.RFID.ISO
 {
@@ -24,12 +23,12 @@ namespace Alnotor.RFID.ISO
         /// <summary>
         /// Application family identifier
         /// </summary>
-        [RfidField(RfidBankId.EPC, bitAddress: 24, length: 8)]
+        [RfidField(RfidBankId.EPC, offset: 24, length: 8)]
         public Afi AFI { get; set; }
 
         public static Uii Decode(byte[] bytes)
         {
-            return Decode(bytes, Afi.Default, false);
+            return Decode(bytes, Afi.Unknown, false);
         }
 
         public static Uii Decode(string hexUII)
@@ -39,7 +38,7 @@ namespace Alnotor.RFID.ISO
 
         public static Uii Decode(string hexUII, bool throwException)
         {
-            return Decode(hexUII, Afi.Default, throwException);
+            return Decode(hexUII, Afi.Unknown, throwException);
         }
 
         public static Uii Decode(string hexUII, Afi afi, bool throwException)
@@ -58,7 +57,7 @@ namespace Alnotor.RFID.ISO
             {
                 if (afi == Afi.LibraryItem)
                 {
-                    var memBank = MemoryBank.Decode(stream, DSFID.AccessMethod.NonDirectory, DSFID.DataFormat.UTF8);
+                    var memBank = MemoryBank.Decode(stream, DSFID.AccessMethod.NonDirectory, DSFID.DataFormat.Iso28560);
 
                     // get the possible Uii from the EPC and return it
                     if (!memBank.IsValid)

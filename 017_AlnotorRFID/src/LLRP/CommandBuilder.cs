@@ -523,7 +523,7 @@ namespace Alnotor.RFID.LLRP
 
 		public Int32 OffsetInBits;
 
-		public Byte[] Data { get; set; }
+		public byte[] Data { get; set; }
 
 		#endregion
 	}
