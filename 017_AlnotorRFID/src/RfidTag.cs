@@ -810,12 +810,13 @@ namespace Alnotor.RFID
 
                     bank.pc.Encode(pc, 16);
 
-                    ushort crc = Alnotor.RFID.BinaryCoding.CRC.CRC16_CCITT(pc.ToBytesArray(), 2);
-                    pc[0, 16] = crc;
-
                     byte[] bytes = new byte[EpcUiiOffset / 8 + epcuiiBytes.Length];
                     pc.ToBytesArray().CopyTo(bytes, 0);
                     epcuiiBytes.CopyTo(bytes, EpcUiiOffset / 8);
+
+                    ushort crc = Alnotor.RFID.BinaryCoding.CRC.CRC16_CCITT(bytes, 2);
+                    pc[0, 16] = crc;
+                    pc.ToBytesArray().CopyTo(bytes, 0);
 
                     return bytes;
                 }
@@ -1051,11 +1052,12 @@ namespace Alnotor.RFID
                     return new RESERVED_BANK("[RESERVED bank bytes are null]");
                 }
 
-                uint kp = BitConverter.ToUInt32(data.Data, 0);
-                uint ap = BitConverter.ToUInt32(data.Data, 4);
+                BitStream bits = new BitStream(data.Data);
+                uint kp = (uint)bits[0, 32];
+                uint ap = (uint)bits[32, 32];
                 byte[] ext = new byte[data.Data.Length - 8];
 
-                return new RESERVED_BANK(kp, ap, ext) { originalData = data };
+                return new RESERVED_BANK(ap, kp, ext) { originalData = data };
             }
 
             /// <summary>Encodes the bank.</summary>
@@ -1066,14 +1068,14 @@ namespace Alnotor.RFID
                 Array.Reverse(bpw);
                 byte[] bkp = BitConverter.GetBytes(KillPassword);
                 Array.Reverse(bkp);
-                byte[] data = new byte[8 * 8 + (ExtededBytes == null ? 0 : ExtededBytes.Length)];
-                bpw.CopyTo(data, 0);
-                bkp.CopyTo(data, bpw.Length);
+                byte[] data = new byte[8 + (ExtededBytes == null ? 0 : ExtededBytes.Length)];
+                bkp.CopyTo(data, 0);
+                bpw.CopyTo(data, bkp.Length);
 
                 if (ExtededBytes != null)
                     ExtededBytes.CopyTo(data, bpw.Length + bkp.Length);
 
-                return data;
+                return BitStream.RotateBytes(data);
             }
 
             #endregion
@@ -1391,7 +1393,7 @@ namespace Alnotor.RFID
                 return new BitStream(new byte[] { 0xe2, 0x00, 0x00, 0x00 })
                 {
                     [8, 12] = MDID,
-                    [19, 12] = TMN,
+                    [20, 12] = TMN,
                 }.ToBytesArray();
             }
 

@@ -73,7 +73,7 @@ namespace Alnotor.RFID
         internal class EpcSchemeRfidField : KnownRfidField
         {
             public EpcSchemeRfidField()
-                : base("epc.scheme", RfidBankId.EPC, 240, 2, new RfidCommandWhereParam("epc.toggle", true))
+                : base("epc.scheme", RfidBankId.EPC, 240, 2, new RfidCommandWhereParam("pc.toggle", true))
             {
             }
 

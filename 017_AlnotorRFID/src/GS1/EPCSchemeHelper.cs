@@ -15,7 +15,6 @@ namespace Alnotor.RFID.GS1
             switch (scheme)
             {
                 case EpcScheme.SSCC:
-                case EpcScheme.GRAI:
                 case EpcScheme.GIAI:
                     return false;
             }

@@ -89,7 +89,7 @@ namespace Alnotor.RFID.GS1
 					new CodingScheme.PartitionCoding(5, 24, 58),
 					new CodingScheme.PartitionCoding(6, 20, 62));
 
-				grai96 = new CodingScheme(HeaderValue.GRAI96, 0,
+				grai96 = new CodingScheme(HeaderValue.GRAI96, 38,
 					new CodingScheme.PartitionCoding(0, 40, 4),
 					new CodingScheme.PartitionCoding(1, 37, 7),
 					new CodingScheme.PartitionCoding(2, 34, 10),
