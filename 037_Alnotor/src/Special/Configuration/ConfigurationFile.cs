@@ -58,11 +58,11 @@ namespace Special.Configuration
       }
       this.fileName = fileName;
     }
-    public IEnumerable<ConfigurationSettingsSection> Sections
+    public Dictionary<string, ConfigurationSettingsSection> Sections
     {
       get
       {
-        return sections.Values;
+        return sections;
       }
     }
     /// <summary>
@@ -86,7 +86,9 @@ namespace Special.Configuration
     {
       get
       {
-        // Throws KeyNotFoundException when a loaded file had no appSettings element.
+        // A loaded file without an appSettings element gets an empty section; SaveDocument creates the element.
+        if (!sections.ContainsKey("appSettings"))
+          sections.Add("appSettings", new AppSettingsSection());
         return (sections["appSettings"] as AppSettingsSection);
       }
     }
@@ -141,7 +143,7 @@ namespace Special.Configuration
     {
       XmlNode xmlRootNode = xmlDocument["configuration"];
 
-      foreach (ConfigurationSettingsSection section in this.Sections)
+      foreach (ConfigurationSettingsSection section in this.Sections.Values)
       {
         XmlNode settingsNode = xmlRootNode[section.Name];
         if (settingsNode == null)
@@ -162,7 +164,7 @@ namespace Special.Configuration
 
     public class ConfigurationSettingsSection : Dictionary<string, string>
     {
-      internal ConfigurationSettingsSection(string name) :
+      public ConfigurationSettingsSection(string name) :
         base(StringComparer.InvariantCultureIgnoreCase)
       {
         this.Name = name;

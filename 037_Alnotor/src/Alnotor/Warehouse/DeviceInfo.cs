@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace Alnotor.Warehouse
+{
+    /// <summary>
+    /// Устройство (терминал), известное базе.
+    /// </summary>
+    public class DeviceInfo
+    {
+        public DeviceInfo()
+        {
+            Fields = new List<DeviceField>();
+        }
+
+        public string DeviceId { get; set; }
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Устройство имеет проверенную действующую лицензию для базы.
+        /// </summary>
+        public bool Licensed { get; set; }
+
+        public List<DeviceField> Fields { get; set; }
+
+        public object GetField(string name)
+        {
+            DeviceField f = Fields.Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+            return f == null ? null : f.Value;
+        }
+
+        public void SetField(string name, string value)
+        {
+            DeviceField f = Fields.Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (f == null)
+                Fields.Add(new DeviceField { Name = name, Value = value });
+            else
+                f.Value = value;
+        }
+    }
+
+    public class DeviceField
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class DeviceInfoCollection : List<DeviceInfo>
+    {
+        public DeviceInfo FindByDeviceId(string deviceId)
+        {
+            return Find(d => string.Equals(d.DeviceId, deviceId, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}
