@@ -10,7 +10,7 @@ cp stubs/regasm/bin/Debug/regasm.exe /usr/lib/mono/4.5/regasm.exe
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
 set +e
-xvfb-run -a mono "$RUNNER" tests/Alnotor.Tests/bin/Debug/Alnotor.Tests.dll -parallel none -xml "$RESULTS" "$@"
+xvfb-run -a mono "$RUNNER" tests/Alnotor.Tests/bin/Debug/Alnotor.Tests.dll -parallel none -noshadow -xml "$RESULTS" "$@"
 CODE=$?
 set -e
 python3 - "$RESULTS" <<'PY'

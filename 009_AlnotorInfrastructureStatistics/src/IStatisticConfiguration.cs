@@ -29,6 +29,7 @@ namespace Alnotor.Infrastructure.Statistics
         Server,
         Wizard,
         WH15Wizard,
-        Retail15Wizard
+        Retail15Wizard,
+        All
     }
 }
