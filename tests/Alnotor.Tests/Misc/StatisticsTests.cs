@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Alnotor.Infrastructure.Statistics;
 using Alnotor.Infrastructure.Statistics.Event;
 using Alnotor.Infrastructure.Statistics.Processor;
@@ -82,14 +79,10 @@ namespace Alnotor.Tests.Misc
         [Fact]
         public void TheStoreIsUploadedGzippedToTheStatisticsServer()
         {
-            int port;
-            var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
             string uploads = Path.Combine(_dir, "uploads");
-            string exe = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../stubs/StatisticsServer/bin/Debug/StatisticsServer.exe"));
-            var server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + uploads + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            try
+            using (var server = new StubServer("StatisticsServer", "\"" + uploads + "\""))
             {
-                Assert.Equal("listening", server.StandardOutput.ReadLine());
+                int port = server.Port;
                 var sender = new PeriodicSender("http://127.0.0.1:" + port + "/statistics", TimeSpan.FromDays(7));
                 var (file, cfg) = Configure(sender);
                 Statistic.Instance.Init(cfg);
@@ -108,7 +101,6 @@ namespace Alnotor.Tests.Misc
                 Assert.Equal(TimeSpan.Zero, sender.GetNextPeriod(sender.GetLastSendDate(cfg.Storage)));
                 Assert.False(new PeriodicSender("http://127.0.0.1:1/statistics", TimeSpan.FromDays(7)).Send(cfg.Storage));
             }
-            finally { server.Kill(); }
         }
 
         [Fact]

@@ -252,6 +252,7 @@ namespace Alnotor.LK.Authorization
             var userToken = match.Groups[5].Value;
 
             UserEMail = Uri.UnescapeDataString(userMail);
+            UserName = null;
             if (!string.IsNullOrEmpty(firstName))
             {
                 UserName = Uri.UnescapeDataString(Uri.UnescapeDataString(firstName));

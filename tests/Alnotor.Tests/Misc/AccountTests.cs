@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Alnotor.Common.AppSettings;
+using Alnotor.Connectivity.CloudLite;
+using Alnotor.LK;
+using Alnotor.LK.Authorization;
+using Alnotor.LK.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Alnotor.Tests.Misc
+{
+    /// <summary>022: the account REST client against the account stand-in, lk.json, addresses, marking; 012: sign-in parsing, sign-out, auth URL.</summary>
+    public class AccountTests : IDisposable
+    {
+        readonly string _saved;
+
+        public AccountTests()
+        {
+            // lk.json lives in the common data folder, which the installer creates
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LKConnectionSettings.AuthorizationFilePath)));
+            _saved = File.Exists(LKConnectionSettings.AuthorizationFilePath) ? File.ReadAllText(LKConnectionSettings.AuthorizationFilePath) : null;
+        }
+
+        public void Dispose()
+        {
+            LKConnectionSettings.DeleteAuthorizationFile();
+            if (_saved != null) File.WriteAllText(LKConnectionSettings.AuthorizationFilePath, _saved);
+        }
+
+        static CommonConfig Config(string appSettings)
+        {
+            string path = Path.Combine(ProgramRunner.TempDir(), "common.config");
+            File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><appSettings>" + appSettings + "</appSettings></configuration>");
+            return new CommonConfig(path);
+        }
+
+        // AuthorizationOptions shows a WPF MessageBox on a bad address, so Mono cannot run its constructor
+        static AuthorizationService SignInService() =>
+            (AuthorizationService)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AuthorizationService));
+
+        static JArray Records(int port, string token)
+        {
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                return JArray.Parse(client.GetStringAsync("http://127.0.0.1:" + port + "/api/LocalBases/info/").Result);
+            }
+        }
+
+        [Fact]
+        public void DatabaseRecordsAreCreatedReplacedAndDeletedInTheAccount()
+        {
+            using (var api = new StubServer("AccountApi"))
+            {
+                var service = new DatabasesManagementService(new LKApiOptions(Config("<add key=\"LKAddress\" value=\"http://127.0.0.1:" + api.Port + "/api/LocalBases/\"/>")));
+                var db = new DatabaseDTO { ServerId = "srv", DatabaseId = "db1", DatabaseName = "Store", ProductId = "49134246-DC95-4206-9E91-E9FBA1E925CB" };
+                db.SetMarking(null);
+
+                LKConnectionSettings.SaveAlnotorUserInfoFile(new AlnotorUserInfo { UserCode = "7", UserToken = "tok" });
+                Assert.Empty(Records(api.Port, "tok"));
+
+                service.CreateOrChangeDatabase(db).Wait();
+                var stored = Assert.Single(Records(api.Port, "tok"));
+                Assert.Equal("Store", (string)stored["databaseName"]);
+                Assert.Equal("MS-1C-DRIVER", (string)stored["marking"]);
+
+                var renewed = new DatabaseDTO { ServerId = "srv", DatabaseId = "db2", DatabaseName = "Store" };
+                service.ChangeDatabaseIfIdIsNew(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db1" }, renewed).Wait();
+                Assert.Equal("db2", (string)Assert.Single(Records(api.Port, "tok"))["databaseId"]);
+
+                service.DeleteDatabase(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db2" }).Wait();
+                Assert.Empty(Records(api.Port, "tok"));
+            }
+        }
+
+        [Fact]
+        public void UserFileIsSavedReadTouchedAndDeletedBySignOut()
+        {
+            LKConnectionSettings.SaveAlnotorUserInfoFile(new AlnotorUserInfo { UserCode = "7", UserMail = "a@b.c", UserToken = "tok", UserName = "Ann" });
+            Assert.Equal("tok", LKConnectionSettings.GetUserToken());
+            Assert.Equal("7", LKConnectionSettings.GetUserId());
+            Assert.Equal("Ann", LKConnectionSettings.GetUserObject().UserName);
+            File.SetLastWriteTime(LKConnectionSettings.AuthorizationFilePath, DateTime.Now.AddDays(-1));
+            LKConnectionSettings.RefreshAuthorizationFile();
+            Assert.True(File.GetLastWriteTime(LKConnectionSettings.AuthorizationFilePath) > DateTime.Now.AddMinutes(-1));
+
+            SignInService().SignOut();
+            Assert.False(LKConnectionSettings.AuthorizationFileExists());
+            Assert.Equal("", LKConnectionSettings.GetUserToken());
+        }
+
+        [Fact]
+        public void ApiAddressComesFromCommonConfigOrDefault()
+        {
+            Assert.Equal("https://account.example/api/LocalBases/", new LKApiOptions(Config("")).LKAddress.ToString());
+            Assert.Equal("http://127.0.0.1:5/api/", new LKApiOptions(Config("<add key=\"LKAddress\" value=\"http://127.0.0.1:5/api/\"/>")).LKAddress.ToString());
+        }
+
+        [Fact]
+        public void SignInRedirectIsParsedIntoUserInfo()
+        {
+            var service = SignInService();
+            var info = service.GetUserInformation("GET /?user_id=42&mail=ann%40shop.example&firstName=%25D0%2590%25D0%25BD%25D0%25BD%25D0%25B0&lastName=Lee&token=abc.def HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n").Result;
+            Assert.Equal("42", info.UserCode);
+            Assert.Equal("ann@shop.example", info.UserMail);
+            Assert.Equal("Анна Lee", info.UserName);
+            Assert.Equal("abc.def", info.UserToken);
+
+            var anonymous = service.GetUserInformation("GET /?user_id=9&mail=&firstName=&lastName=&token=t HTTP/1.1\r\n").Result;
+            Assert.Equal("User 9", anonymous.UserName);
+        }
+    }
+}
