@@ -35,6 +35,11 @@ namespace Alnotor.DataCollection
             return System.Convert.ToDecimal(value, CultureInfo.InvariantCulture);
         }
 
+        public static bool ToBoolean(string value)
+        {
+            return bool.Parse(value.Trim());
+        }
+
         /// <summary>
         /// Приводит значение к типу; строки разбираются без зависимости от языка системы (десятичная запятая допускается).
         /// </summary>
