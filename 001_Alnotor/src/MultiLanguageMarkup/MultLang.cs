@@ -58,13 +58,6 @@ namespace MultiLang
 			catch { return Text;  }
 		}
 		/// <summary>
-		/// Text is ignored, so a missing key returns null rather than Text.
-		/// </summary>
-		public static string Translate(this string Text, string StringId)
-		{
-			return Translate((object)StringId);
-		}
-		/// <summary>
 		/// Text in the form "StringID/ Text".
 		/// </summary>
 		public static string TKTranslate(string IdAndText)
