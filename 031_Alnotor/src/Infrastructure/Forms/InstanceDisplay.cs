@@ -42,6 +42,10 @@ namespace Alnotor.Infrastructure.Forms
         /// A non-empty error marks the instance as failed, which turns on IsError and suppresses
         /// the QR code.
         /// </summary>
+        public InstanceDisplay(AppInstance inst) : this(inst, null)
+        {
+        }
+
         public InstanceDisplay(AppInstance inst, string error)
         {
             this._inst = inst;
