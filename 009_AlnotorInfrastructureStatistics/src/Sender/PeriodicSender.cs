@@ -165,6 +165,11 @@ namespace Alnotor.Infrastructure.Statistics.Sender
                                 storage.StoreLocalVar(LAST_DATE_VAR, DateTime.Now.ToString(), false);
                             }
                         }
+                        else
+                        {
+                            // first run: the period starts now
+                            storage.StoreLocalVar(LAST_DATE_VAR, DateTime.Now.ToString(), false);
+                        }
                     }
                 }
                 finally

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using Alnotor.Common.AppSettings;
 using Alnotor.Connectivity.CloudLite;
 using Alnotor.LK;
@@ -51,7 +52,7 @@ namespace Alnotor.Tests.Misc
         }
 
         [Fact]
-        public void DatabaseRecordsAreCreatedReplacedAndDeletedInTheAccount()
+        public async Task DatabaseRecordsAreCreatedReplacedAndDeletedInTheAccount()
         {
             using (var api = new StubServer("AccountApi"))
             {
@@ -62,16 +63,16 @@ namespace Alnotor.Tests.Misc
                 LKConnectionSettings.SaveAlnotorUserInfoFile(new AlnotorUserInfo { UserCode = "7", UserToken = "tok" });
                 Assert.Empty(Records(api.Port, "tok"));
 
-                service.CreateOrChangeDatabase(db).Wait();
+                await service.CreateOrChangeDatabase(db);
                 var stored = Assert.Single(Records(api.Port, "tok"));
                 Assert.Equal("Store", (string)stored["databaseName"]);
                 Assert.Equal("MS-1C-DRIVER", (string)stored["marking"]);
 
                 var renewed = new DatabaseDTO { ServerId = "srv", DatabaseId = "db2", DatabaseName = "Store" };
-                service.ChangeDatabaseIfIdIsNew(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db1" }, renewed).Wait();
+                await service.ChangeDatabaseIfIdIsNew(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db1" }, renewed);
                 Assert.Equal("db2", (string)Assert.Single(Records(api.Port, "tok"))["databaseId"]);
 
-                service.DeleteDatabase(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db2" }).Wait();
+                await service.DeleteDatabase(new DatabaseForDeletionDTO { ServerId = "srv", DatabaseId = "db2" });
                 Assert.Empty(Records(api.Port, "tok"));
             }
         }
@@ -100,16 +101,16 @@ namespace Alnotor.Tests.Misc
         }
 
         [Fact]
-        public void SignInRedirectIsParsedIntoUserInfo()
+        public async Task SignInRedirectIsParsedIntoUserInfo()
         {
             var service = SignInService();
-            var info = service.GetUserInformation("GET /?user_id=42&mail=ann%40shop.example&firstName=%25D0%2590%25D0%25BD%25D0%25BD%25D0%25B0&lastName=Lee&token=abc.def HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n").Result;
+            var info = await service.GetUserInformation("GET /?user_id=42&mail=ann%40shop.example&firstName=%25D0%2590%25D0%25BD%25D0%25BD%25D0%25B0&lastName=Lee&token=abc.def HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
             Assert.Equal("42", info.UserCode);
             Assert.Equal("ann@shop.example", info.UserMail);
             Assert.Equal("Анна Lee", info.UserName);
             Assert.Equal("abc.def", info.UserToken);
 
-            var anonymous = service.GetUserInformation("GET /?user_id=9&mail=&firstName=&lastName=&token=t HTTP/1.1\r\n").Result;
+            var anonymous = await service.GetUserInformation("GET /?user_id=9&mail=&firstName=&lastName=&token=t HTTP/1.1\r\n");
             Assert.Equal("User 9", anonymous.UserName);
         }
     }

@@ -96,9 +96,13 @@ namespace Alnotor.Tests.Misc
                 var copy = new SQLiteFile(upload, null);
                 Assert.True(ProgramRunner.WaitFor(() => { try { return copy.GetByField(copy.GetTable("LocalVars"), "Name", "Probe").Any(); } catch { return false; } finally { copy.Close(); } }));
 
-                // the last send date lives in the store; a week later the next send is due
+                // the period starts with the store; once it has passed, the timer uploads by itself and starts a new one
+                DateTime started = sender.GetLastSendDate(cfg.Storage);
+                Assert.Equal(started.ToString(), cfg.Storage.GetLoacalVar(PeriodicSender.LAST_DATE_VAR));
+                Assert.True(sender.GetNextPeriod(started) > TimeSpan.FromDays(6));
                 sender.StoreLastSendDate(cfg.Storage, DateTime.Now.AddDays(-8));
-                Assert.Equal(TimeSpan.Zero, sender.GetNextPeriod(sender.GetLastSendDate(cfg.Storage)));
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(uploads, "upload-2.stat"))));
+                Assert.True(sender.GetNextPeriod(sender.GetLastSendDate(cfg.Storage)) > TimeSpan.FromDays(6));
                 Assert.False(new PeriodicSender("http://127.0.0.1:1/statistics", TimeSpan.FromDays(7)).Send(cfg.Storage));
             }
         }
