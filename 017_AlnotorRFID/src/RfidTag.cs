@@ -759,7 +759,7 @@ namespace Alnotor.RFID
 
                     PC_FIELD pcField = PC_FIELD.Decode(bits, 16 - data.MemoryRange.Offset);
 
-                    bits.ReadOffset = 4.InBits();
+                    bits = new BitStream(bits.ToBytesArray(4.InBits() - data.MemoryRange.Offset, bits.Length - 4.InBits() + data.MemoryRange.Offset));
                     ObjectIdentity EPCUII;
                     if (!pcField.Toggle)
                     {
@@ -1390,7 +1390,7 @@ namespace Alnotor.RFID
                 {
                     return new byte[4];
                 }
-                return new BitStream(new byte[] { 0xe2, 0x00, 0x00, 0x00 })
+                return new BitStream(BitStream.RotateBytes(new byte[] { 0xe2, 0x00, 0x00, 0x00 }))
                 {
                     [8, 12] = MDID,
                     [20, 12] = TMN,

@@ -1,0 +1,41 @@
+using System.Linq;
+using Alnotor.Parsing;
+using Alnotor.RFID;
+using Alnotor.RFID.LLRP;
+using Xunit;
+
+namespace Alnotor.Tests.Rfid
+{
+    /// <summary>017 jobs 9-12: command text to commands and reader access specs.</summary>
+    public class CommandTests
+    {
+        [Fact]
+        public void ReadCommand_ParsesIntoReadsAndPrefilters()
+        {
+            var cmd = (RfidReadCommand)RfidCommand.Parse("READ epc, x = tid(0, 4) WHERE tid(0,1) == \"E2\"");
+            Assert.Equal("READ epc, x = (hex)TID(0,32) WHERE TID(0,8) == \"E2\"", cmd.ToString());
+            var spec = new Command(cmd);
+            Assert.Equal(new[] { RfidBankId.EPC, RfidBankId.TID }, spec.Reads.Select(r => r.BankId).ToArray());
+            PreFilter tid = spec.Prefilters.Single(p => p.BankId == RfidBankId.TID);
+            Assert.Equal(8, tid.LengthInBits);
+            Assert.Equal("E2", HexString.GetBinaryString(tid.GetRightBitOrderData()));
+        }
+
+        [Fact]
+        public void WriteCommand_ParsesIntoWrites()
+        {
+            var cmd = (RfidWriteCommand)RfidCommand.Parse("WRITE user(2,4) = (uint) 0x12345678 WHERE chipModel == monza4qt");
+            var spec = new Command(cmd);
+            AccessWrite write = spec.Writes.Single(w => w.DataLength > 0);
+            Assert.Equal(RfidBankId.USER, write.BankId);
+            Assert.Equal(1, write.OffsetInWords);
+            Assert.Equal("12345678", HexString.GetBinaryString(write.Data));
+        }
+
+        [Fact]
+        public void MalformedCommand_IsRefused()
+        {
+            Assert.Throws<ParsingException>(() => RfidCommand.Parse("READ epc WHERE"));
+        }
+    }
+}
