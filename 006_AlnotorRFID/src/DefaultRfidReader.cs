@@ -170,7 +170,7 @@ namespace Alnotor.RFID
             catch
             {
                 if (isGlobalVarAssigned)
-                    GlobalVars.GetOne().SetField("rfid.password", Convert.ToBase64String(System.Text.Encoding.Unicode.GetBytes(strPassword)));
+                    GlobalVars.GetOne().SetField("RfidPassword", Convert.ToBase64String(System.Text.Encoding.Unicode.GetBytes(strPassword)));
                 else
                     MainApp.Configuration["rfid"]["password"] = Convert.ToBase64String(System.Text.Encoding.Unicode.GetBytes(strPassword));
             }
@@ -187,7 +187,7 @@ namespace Alnotor.RFID
 
             if (_cmdRead != null)
             {
-                bool fStart = _state == RfidReaderState.Waiting;
+                bool fStart = _state == RfidReaderState.Connected;
                 ProcessStartStopByTrigger(fStart, fKeyUp);
             }
         }
@@ -196,7 +196,7 @@ namespace Alnotor.RFID
         {
             TriggerPressed = true;
 
-            if (_state == RfidReaderState.Waiting && _cmdRead != null)
+            if (_state == RfidReaderState.Connected && _cmdRead != null)
             {
                 ProcessStartStopByTrigger(true, false);
             }
@@ -206,7 +206,7 @@ namespace Alnotor.RFID
         {
             TriggerPressed = false;
 
-            if (_state == RfidReaderState.Reading)
+            if (_state == RfidReaderState.ReadingTags)
             {
                 ProcessStartStopByTrigger(false, false);
             }
@@ -274,7 +274,7 @@ namespace Alnotor.RFID
                 {
                     if (start)
                     {
-                        if (_state == RfidReaderState.Waiting)
+                        if (_state == RfidReaderState.Connected)
                             this.StartReading();
                     }
                     else
@@ -296,6 +296,9 @@ namespace Alnotor.RFID
         public override void TurnOn(Control control)
         {
             ConnectToReader(false);
+            ConnectReaderEvents();
+            Alnotor.CompactForms.FormControl.GlobalKeyDown += new KeyEventHandler(FormControl_GlobalKeyDown);
+            Alnotor.CompactForms.FormControl.GlobalKeyUp += new KeyEventHandler(FormControl_GlobalKeyUp);
             _fIsTurnedOn = true;
         }
 
@@ -303,7 +306,7 @@ namespace Alnotor.RFID
         {
             try
             {
-                if (_state != RfidReaderState.Waiting)
+                if (_state != RfidReaderState.Connected)
                     return;
 
                 bool includeEPCBank = false;
@@ -317,10 +320,10 @@ namespace Alnotor.RFID
                 {
                     switch (read.BankId)
                     {
-                        case RfidBankId.Epc:
+                        case RfidBankId.EPC:
                             includeEPCBank = true;
                             break;
-                        case RfidBankId.User:
+                        case RfidBankId.USER:
                             includeUserBank = true;
                             userBankLength = (uint)read.LengthInWords;
                             break;
@@ -340,13 +343,13 @@ namespace Alnotor.RFID
                         _reader.LookupTagsBegin(int.MaxValue, (int)(command.AccessPassword), includeUserBank, includeTIDBank, includeEPCBank, int.MaxValue, (int)_cmdRead.Session, userBankLength, tidBankLength);
                 }
 
-                SetState(RfidReaderState.Reading);
+                SetState(RfidReaderState.ReadingTags);
 
             }
             catch (Exception ex)
             {
                 OnFailedRead(_cmdRead, ex, new RfidTag[] { });
-                SetState(RfidReaderState.Waiting);
+                SetState(RfidReaderState.Connected);
             }
         }
 
@@ -355,7 +358,7 @@ namespace Alnotor.RFID
             TriggerPressed = false;
             try
             {
-                if (_state != RfidReaderState.Reading)
+                if (_state != RfidReaderState.ReadingTags)
                     return;
 
                 if (_reader != null)
@@ -369,15 +372,15 @@ namespace Alnotor.RFID
             }
             finally
             {
-                SetState(RfidReaderState.Waiting);
+                SetState(RfidReaderState.Connected);
             }
         }
 
         public void StopWriting()
         {
-            if (_state != RfidReaderState.Writing)
+            if (_state != RfidReaderState.WritingTags)
                 return;
-            SetState(RfidReaderState.Waiting);
+            SetState(RfidReaderState.Connected);
         }
 
         public override void ReadTags(RfidReadCommand command)
@@ -419,7 +422,7 @@ namespace Alnotor.RFID
                 _reader.Disconnect();
                 _reader = null;
             }
-            this.SetState(RfidReaderState.Offline);
+            this.SetState(RfidReaderState.Disconnected);
         }
 
         public override void Dispose()

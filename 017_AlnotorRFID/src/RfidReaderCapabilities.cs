@@ -26,5 +26,9 @@ namespace Alnotor.RFID {
 		/// gets the antennas info.
 		/// </summary>
 		public RfidAntennaInfoCollection Antennas { get { return antennas; } }
+
+		private System.Collections.Generic.List<RfidGPOInfo> gpo = new System.Collections.Generic.List<RfidGPOInfo>();
+
+		public System.Collections.Generic.List<RfidGPOInfo> GPO { get { return gpo; } }
 	}
 }
