@@ -149,8 +149,8 @@ namespace Alnotor.RFID
 			CodeItem from = field.FindFirstShallow("from");
 			if (from == null)
 			{
-				commandField.OffsetInBits = (int)mbba.any;
-				commandField.LengthInBits = (int)mbba.any;
+				commandField.OffsetInBits = mbba.any.Offset;
+				commandField.LengthInBits = mbba.any.Offset;
 			}
 			else
 			{
@@ -164,11 +164,11 @@ namespace Alnotor.RFID
 					});
 				}
 				else
-				    commandField.OffsetInBits = (int)ParseMbba(from.GetCode());
+				    commandField.OffsetInBits = ParseMbba(from.GetCode()).Offset;
 
 				CodeItem length = field.FindFirstShallow("length");
 				if (length == null)
-					commandField.LengthInBits = (int)mbba.any;
+					commandField.LengthInBits = mbba.any.Offset;
 				else
 				{
 					CodeItem lengthExpression = length.FindFirstShallow("expr");
@@ -181,7 +181,7 @@ namespace Alnotor.RFID
 						});
 					}
 					else
-					    commandField.LengthInBits = (int)ParseMbba(length.GetCode());
+					    commandField.LengthInBits = ParseMbba(length.GetCode()).Offset;
 				}
 			}
 		}

@@ -818,7 +818,7 @@ namespace Alnotor.RFID.ISO
 
         private static string GetAiStrToFind(int ai)
         {
-            return ai.ToString();
+            return ai.ToString("00");
         }
 
         private static string GetAiStrToFindForAiName(string aiName)

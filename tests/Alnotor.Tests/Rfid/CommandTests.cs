@@ -33,6 +33,16 @@ namespace Alnotor.Tests.Rfid
         }
 
         [Fact]
+        public void FirstSyntax_IsParsedWhenTheSecondRefusesIt()
+        {
+            var cmd = (RfidReadCommand)RfidCommand.Parse("READ (ansi) tid AS t");
+            var field = (CustomRfidField)Assert.Single(cmd.ReadParams).Field;
+            Assert.Equal(RfidBankId.TID, field.BankId);
+            Assert.Equal(CustomRfidFieldConvertion.ANSI, field.Convertion);
+            Assert.True(field.ReadFullBank);
+        }
+
+        [Fact]
         public void MalformedCommand_IsRefused()
         {
             Assert.Throws<ParsingException>(() => RfidCommand.Parse("READ epc WHERE"));
