@@ -43,6 +43,27 @@ namespace Alnotor.Tests.Rfid
         }
 
         [Fact]
+        public void ReadResult_IsDecodedIntoTheTag()
+        {
+            var cmd = (RfidReadCommand)RfidCommand.Parse("READ x = user(0,4)");
+            var tag = new RfidTag();
+            cmd.DecodeResult(new RfidBankData(RfidBankId.USER, "12345678"), tag);
+            Assert.Equal("12345678", tag.ExtendedFields["x"]);
+        }
+
+        [Fact]
+        public void WhereOnKnownFields_PostFiltersTagsAndRefusesContradictions()
+        {
+            var api = new Api();
+            var cmd = (RfidReadCommand)RfidCommand.Parse("READ epc WHERE epc.serial == \"1234\"");
+            Assert.True(cmd.ApplyPostFilters(api.CreateTag(api.EPCfromSGTIN(4601234, 567890, 1, "1234"))));
+            Assert.False(cmd.ApplyPostFilters(api.CreateTag(api.EPCfromSGTIN(4601234, 567890, 1, "1"))));
+
+            var contradicting = RfidCommand.Parse("READ epc WHERE epc.serial == \"1\" and epc.serial == \"2\"");
+            Assert.Throws<System.ArgumentException>(() => contradicting.Validate());
+        }
+
+        [Fact]
         public void MalformedCommand_IsRefused()
         {
             Assert.Throws<ParsingException>(() => RfidCommand.Parse("READ epc WHERE"));

@@ -49,6 +49,14 @@ namespace Alnotor.Tests.Rfid
         }
 
         [Fact]
+        public void CompanyPrefixLength_ComesFromTheGcpList()
+        {
+            GCPStorage.Instance.AddPrefix("469000123", 9);
+            Assert.Equal(9, GCPStorage.Instance.GetGCPLengthByGTIN("04690001234564"));
+            Assert.Equal("urn:epc:id:sgtin:469000123.0456.7", new Api().EPCfromBarcode("04690001234564", 1, "7").URI);
+        }
+
+        [Fact]
         public void Ean13_BecomesSgtinWithCheckDigitKept()
         {
             Epc.Sgtin epc = (Epc.Sgtin)new Api().EPCfromBarcode("4601234567893", 1, "5");
