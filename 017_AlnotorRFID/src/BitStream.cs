@@ -188,12 +188,13 @@ namespace Alnotor.RFID
 			return ToBytesArray(0, bits.Count);
 		}
 
+		/// <summary>Bytes of a range; bits past the end count as 0.</summary>
 		public byte[] ToBytesArray(int offset, int length)
 		{
 			byte[] result = new byte[(length + 7) / 8];
 			for (int i = 0; i < length; i++)
 			{
-				if (bits[offset + i])
+				if (offset + i < bits.Count && bits[offset + i])
 					result[i / 8] |= (byte)(1 << (i % 8));
 			}
 			return result;
