@@ -61,12 +61,6 @@ namespace Alnotor.RFID
         protected abstract void WriteTagsInt(RfidWriteCommand command, bool immediately);
         public abstract void SetGPO(Int32 gpoNumber, bool status);
 
-        /// <summary>Arms a write command; with immediately it is written at once.</summary>
-        public void WriteTags(RfidWriteCommand command, bool immediately)
-        {
-            WriteTagsInt(command, immediately);
-        }
-
         public event EventHandler StateChanged;
         public event EventHandler TxPowerChanged;
 

@@ -34,10 +34,5 @@ namespace Alnotor.RFID
 				sb.Append(value);
 			}
 		}
-
-		public override string ToString()
-		{
-			return Path + " = {" + Expression + "}";
-		}
 	}
 }

@@ -12,9 +12,6 @@ namespace Alnotor.RFID
 		{
 			if (hex == null)
 				throw new ArgumentNullException("hex");
-			hex = hex.Replace(" ", "").Replace("-", "");
-			if (hex.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-				hex = hex.Substring(2);
 			if (hex.Length % 2 != 0)
 				hex += "0";
 			byte[] result = new byte[hex.Length / 2];

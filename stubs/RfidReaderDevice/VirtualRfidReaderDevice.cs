@@ -20,9 +20,6 @@ namespace RfidReaderDevice
         private readonly List<RfidGPOInfo> gpo = new List<RfidGPOInfo> { new RfidGPOInfo(1, false), new RfidGPOInfo(2, false) };
         private int power = 30;
 
-        public bool IsInventoryRunning { get; private set; }
-        public bool IsConnected { get; private set; } = true;
-
         public event EventHandler<RfidReadEventArgs> TagRead;
         public event EventHandler<RfidTagChangedEventArgs> TagChanged;
 
@@ -65,7 +62,6 @@ namespace RfidReaderDevice
 
         public void LookupTagsBegin(int maxTags, int accessPassword, bool includeUserBank, bool includeTidBank, bool includeEpcBank, int timeout, int session, uint userBankLength, uint tidBankLength)
         {
-            IsInventoryRunning = true;
             var tags = new List<RfidTag>();
             foreach (FieldTag fieldTag in field)
             {
@@ -85,9 +81,9 @@ namespace RfidReaderDevice
             TagRead?.Invoke(this, new RfidReadEventArgs(tags.ToArray()));
         }
 
+        /// <summary>The inventory answered at once; nothing keeps running.</summary>
         public void LookupTagsEnd()
         {
-            IsInventoryRunning = false;
         }
 
         public RfidTag[] Execute(Command command)
@@ -123,8 +119,6 @@ namespace RfidReaderDevice
 
         public void Disconnect()
         {
-            IsInventoryRunning = false;
-            IsConnected = false;
         }
 
         /// <summary>Every prefilter's bits (bit stream bytes, as the command builder makes them) stand in the tag's bank.</summary>

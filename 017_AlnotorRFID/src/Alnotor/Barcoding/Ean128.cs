@@ -74,12 +74,6 @@ namespace Alnotor.Barcoding
 
         private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-        /// <summary>Data of each AI found, by AI code.</summary>
-        public IDictionary<string, string> Values
-        {
-            get { return values; }
-        }
-
         /// <summary>AI 00: serial shipping container code.</summary>
         public string SSCC18
         {

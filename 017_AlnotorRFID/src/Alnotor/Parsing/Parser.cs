@@ -76,16 +76,12 @@ namespace Alnotor.Parsing
 	/// </summary>
 	public class Code
 	{
-		internal Code(CodeItem body, IList<ParsingProblem> problems)
+		internal Code(CodeItem body)
 		{
 			Body = body;
-			Problems = problems;
 		}
 
 		public CodeItem Body { get; private set; }
-
-		/// <summary>Warnings left by the grammar's rules.</summary>
-		public IList<ParsingProblem> Problems { get; private set; }
 	}
 
 	/// <summary>
@@ -221,7 +217,7 @@ namespace Alnotor.Parsing
 			if (errors.Count > 0)
 				throw new ParsingException(errors.ToArray());
 
-			return new Code(items[0], session.Problems);
+			return new Code(items[0]);
 		}
 
 		private class Run
