@@ -60,7 +60,7 @@ namespace Alnotor.Tests.Rfid
             Assert.False(cmd.ApplyPostFilters(api.CreateTag(api.EPCfromSGTIN(4601234, 567890, 1, "1"))));
 
             var contradicting = RfidCommand.Parse("READ epc WHERE epc.serial == \"1\" and epc.serial == \"2\"");
-            Assert.Throws<System.ArgumentException>(() => contradicting.Validate());
+            Assert.Contains("Contradicting", Assert.Throws<System.ArgumentException>(() => contradicting.Validate()).Message);
         }
 
         [Fact]
