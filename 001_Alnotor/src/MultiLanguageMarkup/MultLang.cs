@@ -58,11 +58,12 @@ namespace MultiLang
 			catch { return Text;  }
 		}
 		/// <summary>
-		/// Text is ignored, so a missing key returns null rather than Text.
+		/// Calls written TR.Translate("id", "text") bind here (string beats object), so Text holds
+		/// the id and StringId the fallback text.
 		/// </summary>
 		public static string Translate(this string Text, string StringId)
 		{
-			return Translate((object)StringId);
+			return Translate((object)Text, StringId);
 		}
 		/// <summary>
 		/// Text in the form "StringID/ Text".

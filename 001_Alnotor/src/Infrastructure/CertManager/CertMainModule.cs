@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using System.Windows;
 using Alnotor.Common.SSL;
@@ -114,15 +115,12 @@ namespace Alnotor.Infrastructure.CertManager
             // Failures are silent unless throwIfError is set.
             try
             {
-                SslDialog dialog = new SslDialog(guid);
                 SslConfigItem sslBinding = ToSslConfigItem(guid, port, true);
 
-                dialog.SslConfig = sslBinding;
-
-                // The dialog is never shown; it is used only for its generation and hash state. No
-                // admin check is made here.
-                dialog.GenerateCertificatePossiblyKillingOldRoot();
-                Register(dialog.SslConfig, sslBinding);
+                // No window and no admin check here.
+                X509Certificate2 certificate = LocalhostCertificateGenerator.GenerateCertificatePossiblyKillingOldRoot();
+                SslConfigItem newBinding = new SslConfigItem(sslBinding, true) { HashString = certificate == null ? "" : certificate.GetCertHashString() };
+                Register(newBinding, sslBinding);
             }
             catch (Exception)
             {

@@ -12,7 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using System.Text;
 using System.Windows.Forms;
-using Alnotor.Infrastructure.CertManager.SSLConfig.Interop.Gen;
 using MultiLang;
 
 namespace Alnotor.Common.SSL.SSLConfig
@@ -63,7 +62,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 		/// </summary>
 		public static X509Certificate2 ImportPfxIntoLocalMachineStore(string certFilePath, string password, bool makePrivateKeyExportable, string storeName = "MY")
 		{
-			X509Certificate2 x509Certificate = OpenCertFromPfx(certFilePath, password);
+			X509Certificate2 x509Certificate = OpenCertFromPfx(certFilePath, password, makePrivateKeyExportable);
 			if (!x509Certificate.HasPrivateKey)
 			{
 				return x509Certificate;
@@ -78,8 +77,10 @@ namespace Alnotor.Common.SSL.SSLConfig
 				}
 			}
 			X509Store x509Store2 = new X509Store(storeName, StoreLocation.LocalMachine);
-			x509Store2.Open(OpenFlags.MaxAllowed);
+			// Mono opens a store read-only unless ReadWrite is asked for; MaxAllowed alone is enough on Windows.
+			x509Store2.Open(OpenFlags.MaxAllowed | OpenFlags.ReadWrite);
 			x509Store2.Add(x509Certificate);
+			X509CertHelper.KeepPrivateKey(x509Certificate);
 			x509Store2.Close();
 			// The store is searched again by thumbprint, and that result is what the caller gets.
 			using (X509Store x509Store3 = X509CertHelper.FindCertByHash(storeName, StoreLocation.LocalMachine, out result, thumbprint))
@@ -132,8 +133,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 		public static string GenerateCSR(CertificateType? certTypes, bool exportablePrivateKey, string DN, ushort keySizeKB, bool addPreAndPost, out X509Certificate2 csrX509)
 		{
-			csrX509 = null;
-			return "";
+			return GenerateCSRSelfSigned(certTypes, exportablePrivateKey, DN, keySizeKB, addPreAndPost, out csrX509);
 		}
 
 		/// <summary>
@@ -170,19 +170,60 @@ namespace Alnotor.Common.SSL.SSLConfig
 		}
 
 		/// <summary>
-		/// The input must be bare base64 with no BEGIN/END lines, which FromBase64String would
-		/// reject with FormatException.
+		/// The input is base64, with or without the BEGIN/END CERTIFICATE lines. The signed
+		/// certificate is joined with the private key of its pending request (same public key) in
+		/// REQUEST, put into MY, and the request is removed.
 		/// </summary>
 		public static X509Certificate2 MergeX509(string signedCertificateData)
 		{
-			byte[] rawData = Convert.FromBase64String(signedCertificateData);
-			return new X509Certificate2(rawData);
+			string base64 = signedCertificateData.Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", "");
+			byte[] rawData = Convert.FromBase64String(base64);
+			X509Certificate2 signedCert = new X509Certificate2(rawData);
+			X509Certificate2 pending = null;
+			X509Store requestStore = X509CertHelper.GetStore("REQUEST", StoreLocation.LocalMachine, false);
+			try
+			{
+				foreach (X509Certificate2 request in requestStore.Certificates)
+				{
+					if (request.GetPublicKeyString() == signedCert.GetPublicKeyString())
+					{
+						pending = X509CertHelper.WithStoredKey(request);
+						break;
+					}
+				}
+				if (pending == null || !pending.HasPrivateKey)
+				{
+					throw new Exception("The local machine has no pending request for this certificate.");
+				}
+				X509Certificate2 merged = signedCert.CopyWithPrivateKey((RSA)pending.PrivateKey);
+				X509Store myStore = new X509Store("MY", StoreLocation.LocalMachine);
+				myStore.Open(OpenFlags.ReadWrite);
+				myStore.Add(merged);
+				X509CertHelper.KeepPrivateKey(merged);
+				myStore.Close();
+				requestStore.Remove(pending);
+				return merged;
+			}
+			finally
+			{
+				requestStore.Close();
+			}
 		}
 
+		/// <summary>
+		/// A new request (and pending key) with the subject and key size of the certificate
+		/// certHash in storeName. The new key is exportable when the old one is.
+		/// </summary>
 		public static string IssueRenewalCSR(string storeName, string certHash, out X509Certificate2 csrX509)
 		{
-			csrX509 = null;
-			return "";
+			X509Certificate2 cert = X509CertHelper.FindCert(storeName, certHash, StoreLocation.LocalMachine);
+			if (cert == null)
+			{
+				throw new Exception(string.Format(TR.Translate("AmmqtA-495", "Certificate with thumbprint {0} was not found.It may have been deleted."), certHash));
+			}
+			ushort keySizeKB = (ushort)Math.Max(1, cert.PublicKey.Key.KeySize / 1024);
+			bool exportable = X509CertHelper.IsKeyExportable(X509CertHelper.GetPrivateKeyAsync(cert));
+			return GenerateCSR(null, exportable, cert.Subject, keySizeKB, true, out csrX509);
 		}
 	}
 	public class IpDropDownItem
@@ -267,7 +308,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 			List<string> list = base.CreateCellTextItems(item, cert, out daysToExpire, sslItems);
 			// daysToExpire is recomputed from the certificate, whatever the base produced.
 			daysToExpire = X509CertHelper.DaysToExpiration(cert);
-			string item2 = SslEndpoingDialog.FormatCertDaysToExpire(daysToExpire);
+			string item2 = X509CertHelper.FormatCertDaysToExpire(daysToExpire);
 			// Three cells go in after the first one: days to expiry, the issuer's CN, and the
 			// expiration date.
 			list.InsertRange(1, new string[3]

@@ -264,8 +264,9 @@ namespace Alnotor.Common.SSL.SSLConfig
                     // Counts only the rows actually added, so skipped certificates do not shift
                     // the index passed to SelectedIndices.
                     int itemIdx = 0;
-                    foreach (X509Certificate2 cert in certs)
+                    foreach (X509Certificate2 storedCert in certs)
                     {
+                        X509Certificate2 cert = X509CertHelper.WithStoredKey(storedCert);
                         // Certificates without a private key are skipped unless
                         // ShowCertsWithNoPrivateKey is set.
                         if (!(ShowCertsWithNoPrivateKey || cert.HasPrivateKey))

@@ -5,14 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
-using Alnotor.Common.SSL.X509;
 using System.Security.Cryptography;
 
 using System.Windows.Interop;
 
-using Alnotor.Common.SSL.ASN1;//expose  ASN.1 classes
 
-using Alnotor.Common.SSL.PFX;//for PKCS12
 
 #endregion using
 

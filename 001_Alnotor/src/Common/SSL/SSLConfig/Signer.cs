@@ -88,6 +88,10 @@ namespace Alnotor.Common.SSL.SSLConfig
 		/// </summary>
 		public unsafe static byte[] Sign(byte[] csr, int days, byte[] signingCertHash, string signingCertStoreName, out string certName)
 		{
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				return ManagedSign(csr, days, signingCertHash, signingCertStoreName, out certName);
+			}
 			uint hCryptProv = 0u;
 			byte[] result;
 			Win32API.CERT_CONTEXT* ptr = null;
@@ -101,7 +105,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 			}
 			finally
 			{
-				if (zero.ToInt32() != 0)
+				if (zero != IntPtr.Zero)
 				{
 					Marshal.FreeCoTaskMem(zero);
 				}
@@ -124,7 +128,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 		private static void VerifySuccess(string step, IntPtr pointer)
 		{
-			VerifySuccess(step, pointer.ToInt32() != 0);
+			VerifySuccess(step, pointer != IntPtr.Zero);
 		}
 
 		private static void VerifySuccess(string step, int success)
@@ -149,6 +153,10 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 		public static byte[] SignCertificate(CertificateSigningRequest request, X509Certificate2 CACert)
 		{
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				return ManagedSignCertificate(request, CACert);
+			}
 			IntPtr phProv = IntPtr.Zero;
 			IntPtr intPtr = IntPtr.Zero;
 			RuntimeHelpers.PrepareConstrainedRegions();

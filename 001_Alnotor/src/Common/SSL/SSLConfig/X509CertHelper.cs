@@ -270,9 +270,42 @@ namespace Alnotor.Common.SSL.SSLConfig
 			X509Certificate2 result = null;
 			if (specCertCollection != null && specCertCollection.Count > 0)
 			{
-				result = specCertCollection[0];
+				result = WithStoredKey(specCertCollection[0]);
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Mono's machine stores keep only the certificate, not its private key. After adding a
+		/// certificate with a key there, this keeps the key in a machine key container named by
+		/// the thumbprint. Windows stores keep the key themselves.
+		/// </summary>
+		internal static void KeepPrivateKey(X509Certificate2 cert)
+		{
+			if (Type.GetType("Mono.Runtime") == null || !cert.HasPrivateKey)
+				return;
+			var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = cert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore });
+			key.PersistKeyInCsp = true;
+			key.ImportParameters(((RSA)cert.PrivateKey).ExportParameters(true));
+		}
+
+		/// <summary>
+		/// A certificate read from a Mono store gets back the private key KeepPrivateKey kept
+		/// for it; any other certificate is returned as it is.
+		/// </summary>
+		internal static X509Certificate2 WithStoredKey(X509Certificate2 cert)
+		{
+			if (Type.GetType("Mono.Runtime") == null || cert.HasPrivateKey)
+				return cert;
+			try
+			{
+				var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = cert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore | CspProviderFlags.UseExistingKey });
+				return cert.CopyWithPrivateKey(key);
+			}
+			catch (CryptographicException)
+			{
+				return cert;
+			}
 		}
 
 		/// <summary>
@@ -649,8 +682,9 @@ namespace Alnotor.Common.SSL.SSLConfig
 				try
 				{
 					tempFile = Path.Combine(Path.GetTempPath(), "selfsigned.pfx");
-					ExportCertToFile("MY", storeScope, selfSignedCert.GetCertHashString(), tempFile, X509ContentType.Pfx, null);
-					CapiCert.ImportPfxIntoLocalMachineStore(tempFile, null, true, "ROOT");
+					// An empty password rather than none: Mono cannot read back a PFX exported with a null one.
+					ExportCertToFile("MY", storeScope, selfSignedCert.GetCertHashString(), tempFile, X509ContentType.Pfx, "");
+					CapiCert.ImportPfxIntoLocalMachineStore(tempFile, "", true, "ROOT");
 					DeleteCertificate("MY", storeScope, selfSignedCert.GetCertHashString());
 				}
 				catch
@@ -788,6 +822,16 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 			int daysLeft = (int)(cert.NotAfter - DateTime.Today).TotalDays;
 			return (daysLeft);
+		}
+
+		/// <summary>
+		/// Formats the number of days left until expiration
+		/// </summary>
+		public static string FormatCertDaysToExpire(int? daysToExpire)
+		{
+			// Null means "Didn't start", a negative count means "Expired!", and anything else is
+			// the number as text.
+			return !daysToExpire.HasValue ? MultiLang.TR.Translate("AkOeCw-245", "Didn't start") : (daysToExpire < 0 ? MultiLang.TR.Translate("AkOeCQ-244", "Expired!") : daysToExpire.Value.ToString());
 		}
 
 		#endregion
