@@ -11,7 +11,7 @@ cp stubs/regasm/bin/Debug/regasm.exe /usr/lib/mono/4.5/regasm.exe
 # are case-insensitive, Mono keeps each name in its own folder and calls Root "Trust": one folder per store.
 S=/usr/share/.mono/certs; mkdir -p $S/MY $S/Trust
 for pair in My:MY ROOT:Trust; do n=${pair%%:*}; t=${pair##*:}
-  [ -L $S/$n ] || { [ -d $S/$n ] && cp -n $S/$n/* $S/$t/ 2>/dev/null; rm -rf "${S:?}/$n"; ln -s $t $S/$n; }
+  [ -L $S/$n ] || { cp -n $S/$n/* $S/$t/ 2>/dev/null || true; rm -rf "${S:?}/$n"; ln -s $t $S/$n; }
 done
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
