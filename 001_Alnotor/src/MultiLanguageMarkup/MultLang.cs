@@ -58,6 +58,10 @@ namespace MultiLang
 			catch { return Text;  }
 		}
 		/// <summary>
+		/// Calls written TR.Translate("id", "text") bind here (string beats object), so Text holds
+		/// the id and StringId the fallback text.
+		public static string Translate(this string Text, string StringId)
+			return Translate((object)Text, StringId);
 		/// Text in the form "StringID/ Text".
 		/// </summary>
 		public static string TKTranslate(string IdAndText)
