@@ -60,8 +60,12 @@ namespace MultiLang
 		/// <summary>
 		/// Calls written TR.Translate("id", "text") bind here (string beats object), so Text holds
 		/// the id and StringId the fallback text.
+		/// </summary>
 		public static string Translate(this string Text, string StringId)
+		{
 			return Translate((object)Text, StringId);
+		}
+		/// <summary>
 		/// Text in the form "StringID/ Text".
 		/// </summary>
 		public static string TKTranslate(string IdAndText)

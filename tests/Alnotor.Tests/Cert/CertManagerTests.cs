@@ -155,7 +155,7 @@ namespace Alnotor.Tests.Cert
         {
             var root = X509CertHelper.GetObnoRelTempSigningCert();
             string csr = CSR.GenerateCSR(null, true, "CN=merge.test", 1, false, out var pending);
-            string signed = Signer.Sign(csr, 30, root.GetCertHashString(), "ROOT", out string name);
+            string signed = Alnotor.Common.SSL.SSLConfig.Signer.Sign(csr, 30, root.GetCertHashString(), "ROOT", out string name);
             Assert.Contains("merge.test", name);
 
             var merged = CSR.MergeX509("-----BEGIN CERTIFICATE-----\r\n" + signed + "\r\n-----END CERTIFICATE-----");
@@ -182,7 +182,7 @@ namespace Alnotor.Tests.Cert
             X509CertHelper.DeleteCertificate("REQUEST", Machine, pending.GetCertHashString());
             byte[] der = Convert.FromBase64String(csr);
             der[der.Length - 5] ^= 0xFF;
-            Assert.ThrowsAny<Exception>(() => Signer.Sign(Convert.ToBase64String(der), 30, root.GetCertHashString(), "ROOT", out string _));
+            Assert.ThrowsAny<Exception>(() => Alnotor.Common.SSL.SSLConfig.Signer.Sign(Convert.ToBase64String(der), 30, root.GetCertHashString(), "ROOT", out string _));
         }
 
         // 001-9: renewing makes a new request with the old certificate's subject and key size.
