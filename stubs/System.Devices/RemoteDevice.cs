@@ -189,7 +189,7 @@ namespace System.Devices
             if (!File.Exists(file))
                 return null;
             string prefix = item.ToString() + "=";
-            return File.ReadAllLines(file, Encoding.UTF8)
+            return File.ReadAllLines(file)
                 .Where(l => l.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                 .Select(l => l.Substring(prefix.Length))
                 .FirstOrDefault();
@@ -203,7 +203,7 @@ namespace System.Devices
         {
             string line = string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), what, target, arguments ?? "");
             lock (typeof(RemoteDevice))
-                File.AppendAllText(Path.Combine(folder, "Processes.log"), line + Environment.NewLine, Encoding.UTF8);
+                File.AppendAllText(Path.Combine(folder, "Processes.log"), line + Environment.NewLine, new UTF8Encoding(false));
         }
 
         /// <summary>
