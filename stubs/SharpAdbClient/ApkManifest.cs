@@ -1,6 +1,6 @@
-// Part of the SharpAdbClient and aapt stand-ins (not of SharpAdbClient itself): reads the package name and
-// version from an APK, as the device's package manager and the SDK's aapt do. The APK is a zip; its
-// AndroidManifest.xml is Android binary XML (as built) or, in APKs made by hand, text XML.
+// Stand-in for the APK reading of Android's package manager and of the SDK's aapt (shared by the SharpAdbClient
+// and aapt stand-ins): the package name and version of an APK. The APK is a zip; its AndroidManifest.xml is
+// Android binary XML (as built) or, in APKs made by hand, text XML.
 using System;
 using System.Collections.Generic;
 using System.IO;
