@@ -45,9 +45,9 @@ namespace Alnotor
                 // Cleared on every attempt. SuccessPageErrorText is written only when the helper
                 // recorded an exception.
                 LicenseWizardState.SuccessPageError = false;
-                // ActionMode 3 restores an existing license by device code alone. Any other mode
+                // Restore gets an existing license by device code alone. Any other mode
                 // requests a new one with the activation code and holder details.
-                if (LicenseWizardState.ActionMode == 3)
+                if (LicenseWizardState.ActionMode == LicenseActionMode.Restore)
                 {
                     var license = Alnotor.Licensing.LM.LicenseHelper.TryGetExistedLicense(LicenseWizardState.ObtainedDeviceCode, null);  //получаем лицензию от сервера
                     // A null or empty license means failure. The message is taken from the
@@ -135,9 +135,9 @@ namespace Alnotor
                 // context.
                 context.Post(d =>
                 {
-                    this.wizard.SuccessPageErrorVisibility = Visibility.Visible;
+                    this.wizard.SuccessPageErrorVisibility = LicenseWizardState.SuccessPageError ? Visibility.Visible : Visibility.Collapsed;
                     this.wizard.SuccessPageObtaining = Visibility.Collapsed;
-                    this.wizard.SuccessPageOkVisibility = Visibility.Collapsed;
+                    this.wizard.SuccessPageOkVisibility = LicenseWizardState.SuccessPageError ? Visibility.Collapsed : Visibility.Visible;
                     this.wizard.RequeryCommands();
                 }, null);
                 // Dropped after posting. The next TryObtainLicense captures it again.

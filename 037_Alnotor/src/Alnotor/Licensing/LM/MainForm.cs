@@ -11,7 +11,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Collections;
-using Special.Configuration.ConfigurationFile;
+using static Special.Configuration.ConfigurationFile;
 using Microsoft.Win32;
 using System.ServiceProcess;
 using System.Globalization;
@@ -20,7 +20,7 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Devices;
 using Alnotor.Infrastructure;
-using Alnotor.Infrastructure.Apps;
+using static Alnotor.Infrastructure.Apps;
 using Alnotor.Warehouse;
 using Alnotor.Warehouse.Com.Security;
 using Alnotor.Security;
@@ -1490,7 +1490,7 @@ namespace Alnotor.Licensing.LM
                     id = null;
                     return;
                 }
-                var terminalList = new LicenseManagerProgram.terminalWithoutLicense(new List<LicenseManagerProgram.License>());
+                var terminalList = new LicenseManagerProgram.terminalWithoutLicense(simpleView.Where(v => !v.Licensed).Select(v => new LicenseManagerProgram.License { terminalId = v.DeviceId, isLicensed = false }).ToList());
                 terminalList.ShowDialog();
 
                 if (terminalList.TerminalId != null)
@@ -2248,7 +2248,7 @@ namespace Alnotor.Licensing.LM
 
         private void ToCSVButton_Click(object sender, EventArgs e)
         {
-            SaveFileDialog dialog = new SaveFileDialog();
+            System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
             dialog.OverwritePrompt = true;
             dialog.Filter = MultiLang.TR.Translate("AU4arw-122","CSV files (*.csv)|*.csv|All files (*.*)|*.*");
             if (dialog.ShowDialog(this) != DialogResult.OK)

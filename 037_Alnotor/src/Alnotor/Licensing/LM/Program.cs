@@ -20,7 +20,7 @@ namespace Alnotor.Licensing.LM
         {
             Alnotor.Log.Initialize(FolderInfo.GetLogFilePath(FolderInfo.LevelType.Global, FolderInfo.LogFunction.Wizard));
 
-            AssemblyCommonPathResolver.Register();
+            AssemblyAllPathsResolver.Register();
 
             bool defaultMode = false;
 
@@ -34,7 +34,7 @@ namespace Alnotor.Licensing.LM
                     string id = args[i];
                     AppInstance inst = new AppsManager().FindById(id);
                     CurrentInstance = inst;
-                    LicenseWizardState.CurrentProductName = inst.AppName;                        
+                    LicenseWizardState.CurrentProductName = inst?.AppName;                        
                 }
 
                 if (arg == "/nowizard" || arg == "nowizard")
@@ -64,19 +64,26 @@ namespace Alnotor.Licensing.LM
                 }
                 else
                 {
-                    LicenseWizard wiz = new LicenseWizard(IntPtr.Zero, null);
-                    
-                    wiz.ShowDialog();
-
-                    if (LicenseWizardState.ActionMode == LicenseActionMode.DefaultMode)
-                    {
-                        LicenseWizardState.ActionMode = LicenseActionMode.Default;
-                        RunMainForm();
-                    }
+                    RunWizard();
                 }
 
             }
 
+        }
+
+        // Мастер (WPF) - в отдельном методе: Main компилируется целиком, и с /nowizard окна WPF не загружаются.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void RunWizard()
+        {
+            LicenseWizard wiz = new LicenseWizard(IntPtr.Zero, null);
+                    
+            wiz.ShowDialog();
+
+            if (LicenseWizardState.ActionMode == LicenseActionMode.DefaultMode)
+            {
+                LicenseWizardState.ActionMode = LicenseActionMode.Default;
+                RunMainForm();
+            }
         }
 
         static void RunMainForm()
