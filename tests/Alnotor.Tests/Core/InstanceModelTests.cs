@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Alnotor.Tests.Core
 {
-    /// <summary>The shared instance model: the instance list and each database's settings.xml under a platform folder made for the run.</summary>
-    [Collection("PlatformFolder")]
+    /// <summary>The shared instance model: the instance list and each database's settings.xml under a platform folder made for the run
+    /// (the folder is set for the process: tests run one at a time, as build.sh runs them).</summary>
     public class InstanceModelTests : IDisposable
     {
         readonly string _platform = ProgramRunner.TempDir();
@@ -96,7 +96,4 @@ namespace Alnotor.Tests.Core
             Assert.Equal(new Version(1, 2), back[0].AppDescription.AppVersion);
         }
     }
-
-    [CollectionDefinition("PlatformFolder", DisableParallelization = true)]
-    public class PlatformFolderCollection { }
 }
