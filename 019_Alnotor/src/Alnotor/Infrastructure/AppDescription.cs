@@ -31,6 +31,20 @@ namespace Alnotor.Infrastructure
         public string ApkUpdateLink { get; set; }
         public bool OnlineCallsSupported { get; set; }
         public bool DesktopReqPayment { get; set; }
+        public string ConfigId { get; set; }
+        public string Comment { get; set; }
+        public string AppLink { get; set; }
+        public string AboutLicLink { get; set; }
+        public Version ClientVersion { get; set; }
+        public Version PanelVersion { get; set; }
+        public Version MainServerVersion { get; set; }
+        public Version AppServerVersion { get; set; }
+        public Version MinPlatform35Version { get; set; }
+
+        /// <summary>
+        /// Показывать QR-код подключения к базе.
+        /// </summary>
+        public bool ConnectionQRCode { get; set; }
 
         public string GetDisplayString()
         {

@@ -35,6 +35,12 @@ namespace Alnotor.Infrastructure
         }
 
         [XmlIgnore]
+        public AppInstanceConnectionBarcode ConnectionBarcode
+        {
+            get { return new AppInstanceConnectionBarcode(this); }
+        }
+
+        [XmlIgnore]
         public App App
         {
             get { return Apps.FindById(AppId) ?? new App(AppId, AppName); }
