@@ -58,7 +58,7 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Настройки базы, прочитанные один раз (null, если их нет или они не читаются).
+        /// Настройки базы, прочитанные один раз (null, если файл настроек не читается).
         /// </summary>
         [XmlIgnore]
         public AppInstanceSettings CacheSettings
@@ -86,11 +86,11 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Читает настройки базы из файла.
+        /// Читает настройки базы из файла; без файла - настройки по умолчанию.
         /// </summary>
         public AppInstanceSettings GetSettings()
         {
-            return AppInstanceSettings.LoadSettings(GetSettingsPath());
+            return AppInstanceSettings.LoadSettings(GetSettingsPath()) ?? new AppInstanceSettings();
         }
 
         public void SaveSettings(AppInstanceSettings settings)
