@@ -86,11 +86,12 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Читает настройки базы из файла; без файла - настройки по умолчанию.
+        /// Читает настройки базы из файла (без файла - настройки по умолчанию) и обновляет ими CacheSettings.
         /// </summary>
         public AppInstanceSettings GetSettings()
         {
-            return AppInstanceSettings.LoadSettings(GetSettingsPath()) ?? new AppInstanceSettings();
+            _cacheSettings = AppInstanceSettings.LoadSettings(GetSettingsPath()) ?? new AppInstanceSettings();
+            return _cacheSettings;
         }
 
         public void SaveSettings(AppInstanceSettings settings)

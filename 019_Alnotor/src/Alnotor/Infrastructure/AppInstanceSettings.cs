@@ -24,7 +24,7 @@ namespace Alnotor.Infrastructure
 
         public AppInstanceMode Mode { get; set; }
 
-        public AppServerSettings ServerSettings { get; set; }
+        public AppInstanceServerSettings ServerSettings { get; set; }
 
         /// <summary>
         /// Id базы на сервере (для подключения к удалённому серверу).
@@ -145,8 +145,8 @@ namespace Alnotor.Infrastructure
         {
             AppInstanceSettings s = new AppInstanceSettings();
             s.Mode = (descr == null || descr.ServerModeSupported) ? AppInstanceMode.Server : AppInstanceMode.Direct;
-            s.ServerSettings = new AppServerSettings();
-            s.ServerSettings.GenerateFreePorts(descr != null && descr.DefaultServerPort > 0 ? (ushort)descr.DefaultServerPort : AppServerSettings.DEFAULT_PORT);
+            s.ServerSettings = new AppInstanceServerSettings();
+            s.ServerSettings.GenerateFreePorts(descr != null && descr.DefaultServerPort > 0 ? (ushort)descr.DefaultServerPort : AppInstanceServerSettings.DEFAULT_PORT);
             return s;
         }
 
@@ -166,6 +166,16 @@ namespace Alnotor.Infrastructure
             return (AppInstanceSettings)new XmlSerializer().DeserializeFile(path);
         }
 
+        /// <summary>
+        /// Записывает настройки в settings.xml папки базы (createFolder: создать папку, если её нет).
+        /// </summary>
+        public static void SaveSettings(AppInstanceSettings settings, string folder, bool createFolder)
+        {
+            if (createFolder)
+                Directory.CreateDirectory(folder);
+            settings.SaveSettings(Path.Combine(folder, SETTINGS_FILE_NAME));
+        }
+
         public void SaveSettings(string path)
         {
             if (Directory.Exists(path))
@@ -177,11 +187,11 @@ namespace Alnotor.Infrastructure
     /// <summary>
     /// Настройки серверов базы (сервер данных и сервер печати).
     /// </summary>
-    public class AppServerSettings
+    public class AppInstanceServerSettings
     {
         public const ushort DEFAULT_PORT = 8700;
 
-        public AppServerSettings()
+        public AppInstanceServerSettings()
         {
             DataService = new ServiceSettings();
             PrintService = new ServiceSettings();
