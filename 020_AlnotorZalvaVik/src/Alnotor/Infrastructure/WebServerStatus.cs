@@ -7,6 +7,12 @@ namespace Alnotor.Infrastructure
     {
         public enum StatusCode
         {
+            /// <summary>Ошибка запроса состояния (менеджер серверов отдаёт -1).</summary>
+            Error = -1,
+            Err = Error,
+            /// <summary>Состояние ещё не запрашивалось.</summary>
+            New = 0,
+            Unknown,
             Disableded,
             Launched,
             ConnectionAvailable,
