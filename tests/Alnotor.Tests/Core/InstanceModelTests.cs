@@ -70,6 +70,26 @@ namespace Alnotor.Tests.Core
         }
 
         [Fact]
+        public void MonitorReportsAChangedInstanceListOnceAfterTheDelay()
+        {
+            var manager = new AppsManager();
+            manager.SaveAppInstances();
+            int calls = 0;
+            string changed = null;
+            using (var monitor = new AppsFilesMonitor(manager.GetAppInstancesListPath(), "settings.xml", 300))
+            {
+                monitor.SetOnChanged((file, type) => { changed = file; System.Threading.Interlocked.Increment(ref calls); });
+                monitor.UpdateWatchers(manager.GetAppInstances(true));
+                manager.AddInstance(new AppInstance { Name = "One", Folder = Path.Combine(_platform, "one") });
+                manager.AddInstance(new AppInstance { Name = "Two", Folder = Path.Combine(_platform, "two") });
+                Assert.True(ProgramRunner.WaitFor(() => calls > 0, 10000));
+                System.Threading.Thread.Sleep(700);
+            }
+            Assert.Equal(1, calls);
+            Assert.Equal(manager.GetAppInstancesListPath(), changed);
+        }
+
+        [Fact]
         public void MainServerSettingsUndoReturnsToTheSavedValues()
         {
             var s = MainServerSettings.LoadFrom(AppsManager.GetServerSettingsPath());
