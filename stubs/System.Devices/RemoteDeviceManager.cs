@@ -14,6 +14,20 @@ namespace System.Devices
 
         private readonly RemoteDeviceList devices = new RemoteDeviceList();
 
+        private static RemoteDeviceManager dflt;
+
+        /// <summary>The manager shared by the whole program (made by Initialize, or on first use).</summary>
+        public static RemoteDeviceManager Dflt
+        {
+            get { return dflt ?? (dflt = new RemoteDeviceManager()); }
+        }
+
+        /// <summary>Starts the shared manager.</summary>
+        public static void Initialize()
+        {
+            dflt = new RemoteDeviceManager();
+        }
+
         /// <summary>The devices known to ActiveSync/WMDC.</summary>
         public RemoteDeviceList Devices
         {

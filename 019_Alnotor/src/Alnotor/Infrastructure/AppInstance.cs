@@ -35,6 +35,12 @@ namespace Alnotor.Infrastructure
         }
 
         [XmlIgnore]
+        public AppInstanceConnectionBarcode ConnectionBarcode
+        {
+            get { return new AppInstanceConnectionBarcode(this); }
+        }
+
+        [XmlIgnore]
         public App App
         {
             get { return Apps.FindById(AppId) ?? new App(AppId, AppName); }
@@ -52,7 +58,7 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Настройки базы, прочитанные один раз (null, если их нет или они не читаются).
+        /// Настройки базы, прочитанные один раз (null, если файл настроек не читается).
         /// </summary>
         [XmlIgnore]
         public AppInstanceSettings CacheSettings
@@ -80,11 +86,12 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Читает настройки базы из файла.
+        /// Читает настройки базы из файла (без файла - настройки по умолчанию) и обновляет ими CacheSettings.
         /// </summary>
         public AppInstanceSettings GetSettings()
         {
-            return AppInstanceSettings.LoadSettings(GetSettingsPath());
+            _cacheSettings = AppInstanceSettings.LoadSettings(GetSettingsPath()) ?? new AppInstanceSettings();
+            return _cacheSettings;
         }
 
         public void SaveSettings(AppInstanceSettings settings)
