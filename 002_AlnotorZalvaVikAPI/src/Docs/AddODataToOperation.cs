@@ -1,4 +1,3 @@
-using Alnotor.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Alnotor.Collections;
-using Alnotor.Log;
 using Alnotor.ZalvaVik.AggregationCache;
 using Alnotor.Warehouse;
 using System;

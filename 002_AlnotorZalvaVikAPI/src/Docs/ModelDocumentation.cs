@@ -1,5 +1,4 @@
 using Alnotor.Common.API;
-using Alnotor.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http.Description;
+using Operation = Swashbuckle.Swagger.Operation;
 
 namespace Alnotor.ZalvaVik.API.Docs
 {

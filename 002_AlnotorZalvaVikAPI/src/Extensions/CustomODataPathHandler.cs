@@ -1,6 +1,6 @@
 using System;
 using System.Web;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData.Routing;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

@@ -4,9 +4,9 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
-using System.Web.OData;
-using System.Web.OData.Extensions;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.OData.Routing;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

@@ -4,7 +4,7 @@ using Microsoft.OData.Edm;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Web.OData.Formatter.Deserialization;
+using Microsoft.AspNet.OData.Formatter.Deserialization;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

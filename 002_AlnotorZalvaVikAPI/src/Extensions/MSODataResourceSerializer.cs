@@ -3,8 +3,8 @@ using Microsoft.OData;
 using Microsoft.OData.Edm;
 using System;
 using System.Collections.Generic;
-using System.Web.OData;
-using System.Web.OData.Formatter.Serialization;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Formatter.Serialization;
 
 
 namespace Alnotor.ZalvaVik.API.Extensions

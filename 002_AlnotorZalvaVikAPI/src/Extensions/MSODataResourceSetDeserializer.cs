@@ -1,16 +1,16 @@
 using System;
-using System.Web.OData.Formatter.Deserialization;
+using Microsoft.AspNet.OData.Formatter.Deserialization;
 using System.Collections;
 using System.Reflection;
 using Microsoft.OData;
 using Microsoft.OData.Edm;
 using System.Linq;
 using Alnotor.ZalvaVik.API.V1;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Alnotor.Warehouse;
 
 namespace Alnotor.ZalvaVik.API.Extensions {
-    public class MSODataResourceSetDeserializer : System.Web.OData.Formatter.Deserialization.ODataResourceSetDeserializer {
+    public class MSODataResourceSetDeserializer : Microsoft.AspNet.OData.Formatter.Deserialization.ODataResourceSetDeserializer {
         public MSODataResourceSetDeserializer(ODataDeserializerProvider deserializerProvider) : base(deserializerProvider){	}
 
         public override object Read(ODataMessageReader messageReader, Type type, ODataDeserializerContext readContext) {
@@ -52,7 +52,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
                 return readContext.ResourceEdmType;
             }
 
-            return typeof(ODataResourceSetDeserializer).Assembly.GetType("System.Web.OData.Formatter.EdmLibHelpers").GetMethod("GetExpectedPayloadType",BindingFlags.Static|BindingFlags.NonPublic).Invoke(null, new object[] { type, readContext.Path, readContext.Model }) as IEdmTypeReference;
+            return typeof(ODataResourceSetDeserializer).Assembly.GetType("Microsoft.AspNet.OData.Formatter.EdmLibHelpers").GetMethod("GetExpectedPayloadType",BindingFlags.Static|BindingFlags.NonPublic).Invoke(null, new object[] { type, readContext.Path, readContext.Model }) as IEdmTypeReference;
         }
     }
 }

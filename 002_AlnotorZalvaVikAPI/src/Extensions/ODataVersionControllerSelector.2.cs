@@ -6,11 +6,11 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Dispatcher;
-using System.Web.OData;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Extensions;
 
 using V1 = Alnotor.ZalvaVik.API.V1;
-using System.Web.OData.Formatter.Deserialization;
+using Microsoft.AspNet.OData.Formatter.Deserialization;
 
 namespace Alnotor.ZalvaVik.API.Extensions {
     public class ODataVersionControllerSelector : DefaultHttpControllerSelector {

@@ -3,11 +3,11 @@ using System.Net.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Dispatcher;
 using System.Web.Http;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData.Extensions;
 using System;
 using System.Collections;
 using Newtonsoft.Json.Linq;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

@@ -1,4 +1,3 @@
-using Alnotor.Log;
 using Microsoft.OData.Edm;
 using Microsoft.OData.UriParser;
 using System;
@@ -6,9 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http.Controllers;
-using System.Web.OData.Routing;
-using System.Web.OData.Routing.Conventions;
-using ODataPath = System.Web.OData.Routing.ODataPath;
+using Microsoft.AspNet.OData.Routing;
+using Microsoft.AspNet.OData.Routing.Conventions;
+using ODataPath = Microsoft.AspNet.OData.Routing.ODataPath;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

@@ -1,7 +1,6 @@
-using Alnotor.Log;
 using Microsoft.OData.UriParser;
 using System.Net.Http;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData.Extensions;
 
 namespace Alnotor.ZalvaVik.API.Extensions
 {

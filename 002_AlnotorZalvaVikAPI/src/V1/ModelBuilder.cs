@@ -12,8 +12,9 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Reflection;
-using System.Web.OData.Builder;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData.Builder;
+using Microsoft.AspNet.OData.Extensions;
+using FieldInfo = Alnotor.Warehouse.FieldInfo;
 
 namespace Alnotor.ZalvaVik.API.V1
 {
@@ -49,20 +50,19 @@ namespace Alnotor.ZalvaVik.API.V1
 
                 builder.EntitySet<UserGroup>("UserGroups");
 
-                builder.EntitySet<User>("Users").EntityType
-                    .HasKey(p => p.Id)
-                    .Ignore(p => p.Fields)
-                    .Ignore(p => p.WarehouseIdsString)
-                ;
+                var usersType = builder.EntitySet<User>("Users").EntityType
+                    .HasKey(p => p.Id);
+                usersType.Ignore(p => p.Fields);
+                usersType.Ignore(p => p.WarehouseIdsString);
 
                 builder.EntitySet<Warehouse.Warehouse>("Warehouses").EntityType
                     .HasKey(p => p.Id)
                 ;
 
-                builder.EntitySet<DeviceInfo>("Devices").EntityType
-                    .HasKey(p => p.DeviceId)
-                    .Ignore(p => p.Fields)
-                    .Ignore(p => p.Document);
+                var devicesType = builder.EntitySet<DeviceInfo>("Devices").EntityType
+                    .HasKey(p => p.DeviceId);
+                devicesType.Ignore(p => p.Fields);
+                devicesType.Ignore(p => p.Document);
 
                 builder.EntitySet<LicensingInfo>("Licenses").EntityType
                     .HasKey(p => p.FilePath)
@@ -83,11 +83,11 @@ namespace Alnotor.ZalvaVik.API.V1
                     .Collection.Action("EndUpdate");
                 builder.EntityType<Product>()
                     .Collection.Action("ResetUpdate");
-                builder.EntityType<Product>()
-                    .Collection.Action("BeginUploadProducts")
-                    .CollectionParameter<string>("lschema")
-                    .Parameter<bool>("rewriteProductsBook")
-                    .Parameter<bool>("useFullTextSearch");
+                var beginUploadProducts = builder.EntityType<Product>()
+                    .Collection.Action("BeginUploadProducts");
+                beginUploadProducts.CollectionParameter<string>("lschema");
+                beginUploadProducts.Parameter<bool>("rewriteProductsBook");
+                beginUploadProducts.Parameter<bool>("useFullTextSearch");
                 builder.EntityType<Product>()
                     .Collection.Action("AddProductToUpload")
                     .CollectionParameter<string>("values");
@@ -123,10 +123,9 @@ namespace Alnotor.ZalvaVik.API.V1
                 var docTypesConfig = builder.EntitySet<DocumentType>("DocTypes").EntityType
                     .HasKey(p => p.Uni);
                 docTypesConfig.HasMany(p => p.Tables);
-                docTypesConfig
-                    .Ignore(p => p.DefaultMainButtonHeight)
-                    .Ignore(p => p.Actions)
-                    .Ignore(p => p.ItemFormat);
+                docTypesConfig.Ignore(p => p.DefaultMainButtonHeight);
+                docTypesConfig.Ignore(p => p.Actions);
+                docTypesConfig.Ignore(p => p.ItemFormat);
 
                 var messagesConfig = builder.EntitySet<MessageInfo>("Messages");
                 messagesConfig.EntityType.HasKey(p => p.Id);
@@ -207,21 +206,21 @@ namespace Alnotor.ZalvaVik.API.V1
                     }
                 }
 
-                builder.ComplexType<AppInstanceSettings>()
-                    .Ignore(p => p.MSServerAddress)
-                    .Ignore(p => p.ServerAppInstanceId)
-                    .Ignore(p => p.ServerAppInstanceName)
-                    .Ignore(p => p.ProxyServer)
-                    .Ignore(p => p.ProxyPort)
-                    .Ignore(p => p.ProxyPassword)
-                    .Ignore(p => p.ProxyUser)
-                    .Ignore(p => p.Values)
-                    .Ignore(p => p.ExchangeFolders);
+                var settingsType = builder.ComplexType<AppInstanceSettings>();
+                settingsType.Ignore(p => p.MSServerAddress);
+                settingsType.Ignore(p => p.ServerAppInstanceId);
+                settingsType.Ignore(p => p.ServerAppInstanceName);
+                settingsType.Ignore(p => p.ProxyServer);
+                settingsType.Ignore(p => p.ProxyPort);
+                settingsType.Ignore(p => p.ProxyPassword);
+                settingsType.Ignore(p => p.ProxyUser);
+                settingsType.Ignore(p => p.Values);
+                settingsType.Ignore(p => p.ExchangeFolders);
 
-                builder.ComplexType<AppDescription>()
-                    .Ignore(p => p.MainModule)
-                    .Ignore(p => p.UpdatesPath)
-                    .Ignore(p => p.DefaultServerPort);
+                var descriptionType = builder.ComplexType<AppDescription>();
+                descriptionType.Ignore(p => p.MainModule);
+                descriptionType.Ignore(p => p.UpdatesPath);
+                descriptionType.Ignore(p => p.DefaultServerPort);
 
                 builder.EntitySet<ProductSchema>("ProductSchema").EntityType.HasKey(p => p.ODataKey);
                 builder.EntityType<FieldInfo>().HasKey(p => p.Uni);

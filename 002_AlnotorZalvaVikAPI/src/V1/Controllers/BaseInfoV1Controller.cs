@@ -1,7 +1,7 @@
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Extensions;
 using Alnotor.ZalvaVik.API.Secutity;
 using Alnotor.Security;
 using Alnotor.Warehouse;

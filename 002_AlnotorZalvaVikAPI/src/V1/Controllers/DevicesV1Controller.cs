@@ -3,8 +3,8 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using System.Collections.Generic;
     using System.Linq;
     using System.Web.Http;
-    using System.Web.OData;
-    using System.Web.OData.Routing;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Routing;
     using Alnotor.ZalvaVik.API.Secutity;
     using Alnotor.Security;
     using Alnotor.Warehouse;
@@ -90,7 +90,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
                 return NotFound();
             }
             product.Patch(entity);
-            Authorization.Persist();
+            DeviceStorage.Persist();
             return Updated(entity);
         }
 

@@ -4,8 +4,8 @@ using Alnotor.Warehouse;
 using Alnotor.Security;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using Swashbuckle.Swagger.Annotations;
 
 namespace Alnotor.ZalvaVik.API.V1.Controllers

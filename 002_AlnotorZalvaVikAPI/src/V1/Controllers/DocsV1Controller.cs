@@ -7,7 +7,7 @@ using System.Net;
 using System.Text;
 using System.Web;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Alnotor.Common;
 using Alnotor.Licensing;
 using Alnotor.ZalvaVik.API.Extensions;

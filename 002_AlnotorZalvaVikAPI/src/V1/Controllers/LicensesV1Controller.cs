@@ -5,8 +5,8 @@ using Alnotor.Warehouse;
 using Alnotor.Security;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using Alnotor.Licensing;
 using Swashbuckle.Swagger.Annotations;
 

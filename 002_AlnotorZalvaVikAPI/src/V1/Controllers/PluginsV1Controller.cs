@@ -11,8 +11,8 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using Alnotor.WebServiceHost;
     using System.Net;
     using System.Web.Http;
-    using System.Web.OData;
-    using System.Web.OData.Routing;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Routing;
     using Swashbuckle.Swagger.Annotations;
 
     [ODataRoutePrefix("Plugins")]

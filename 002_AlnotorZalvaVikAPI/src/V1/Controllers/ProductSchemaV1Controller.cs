@@ -4,9 +4,10 @@ using Alnotor.Warehouse;
 using Alnotor.Security;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using Swashbuckle.Swagger.Annotations;
+using Environment = Alnotor.Warehouse.Environment;
 
 namespace Alnotor.ZalvaVik.API.V1.Controllers
 {

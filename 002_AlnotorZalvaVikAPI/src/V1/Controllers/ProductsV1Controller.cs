@@ -7,8 +7,8 @@ using Alnotor.Security;
 using Alnotor.Warehouse;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using Swashbuckle.Swagger.Annotations;
 
 namespace Alnotor.ZalvaVik.API.V1.Controllers

@@ -8,9 +8,9 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using System.Linq;
     using Alnotor.Warehouse;
     using System.Reflection;
-    using System.Web.OData;
-    using System.Web.OData.Query;
-    using System.Web.OData.Routing;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Query;
+    using Microsoft.AspNet.OData.Routing;
     using System.Web.Http;
     using Swashbuckle.Swagger.Annotations;
     using System.Net;

@@ -8,9 +8,9 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using Alnotor.ZalvaVik.API.V1.Saver;
     using Alnotor.ZalvaVik.API.V1.Saver.Providers;
     using Alnotor.ZalvaVik.API.Secutity;
-    using System.Web.OData;
-    using System.Web.OData.Query;
-    using System.Web.OData.Routing;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Query;
+    using Microsoft.AspNet.OData.Routing;
     using System.Web.Http;
     using Swashbuckle.Swagger.Annotations;
     using System.Net;

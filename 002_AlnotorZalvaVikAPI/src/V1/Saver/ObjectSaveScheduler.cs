@@ -203,6 +203,11 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
             }
         }
 
+        public void BeginUpdate(T entity)
+        {
+            BeginUpdate(entity, false);
+        }
+
         public T GetScheduledObject(string id)
         {
             lock (_docLock)
@@ -266,6 +271,16 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
                 return;
 
             EndUpdateById(_provider.GetId(entity), entity, overwrite);
+        }
+
+        public void EndUpdate(T entity)
+        {
+            EndUpdate(entity, false);
+        }
+
+        public void EndUpdateById(string id)
+        {
+            EndUpdateById(id, default(T), false);
         }
 
         /// <summary>

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace Alnotor.Warehouse
+{
+    /// <summary>
+    /// Документ: шапка, объявленные и текущие строки, таблицы
+    /// </summary>
+    public class Document : Expandable
+    {
+        private bool _updating;
+
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public string DocumentTypeName { get; set; }
+
+        public DocumentTableCollection Tables { get; set; } = new DocumentTableCollection();
+
+        /// <summary>
+        /// Строки, заданные при выгрузке документа
+        /// </summary>
+        public DocumentItemCollection DeclaredItems { get; set; } = new DocumentItemCollection();
+
+        /// <summary>
+        /// Строки, набранные на устройстве
+        /// </summary>
+        public DocumentItemCollection CurrentItems { get; set; } = new DocumentItemCollection();
+
+        /// <summary>
+        /// Дополнительные поля документа
+        /// </summary>
+        public DocumentItem ExtendedFields { get; set; }
+
+        /// <summary>
+        /// Документ находится в процессе изменения через API
+        /// </summary>
+        [JsonIgnore]
+        public bool IsUpdating
+        {
+            get { return _updating; }
+        }
+
+        public void SetUpdatingState(bool updating)
+        {
+            _updating = updating;
+        }
+
+        /// <summary>
+        /// Удаляет строку из набранных на устройстве
+        /// </summary>
+        public void DeleteItem(DocumentItem item)
+        {
+            var found = CurrentItems.FirstOrDefault(x => x == item || (item != null && x.Uid == item.Uid));
+            if (found != null)
+                CurrentItems.Remove(found);
+        }
+    }
+
+    public class DocumentCollection : Collection<Document>
+    {
+        public DocumentCollection()
+        {
+        }
+
+        public DocumentCollection(IList<Document> list) : base(list)
+        {
+        }
+
+        public Document FindById(string id)
+        {
+            return this.FirstOrDefault(d => d.Id == id);
+        }
+    }
+
+    /// <summary>
+    /// Строка документа
+    /// </summary>
+    public class DocumentItem : Expandable
+    {
+        public string Uid { get; set; } = Guid.NewGuid().ToString();
+
+        /// <summary>
+        /// Вложенные строки
+        /// </summary>
+        public DocumentItemCollection Lines { get; set; } = new DocumentItemCollection();
+    }
+
+    public class DocumentItemCollection : Collection<DocumentItem>
+    {
+    }
+
+    /// <summary>
+    /// Описание таблицы (справочника или таблицы документа)
+    /// </summary>
+    public class DocumentTableInfo
+    {
+        public string Name { get; set; }
+
+        public string Uni { get; set; }
+
+        /// <summary>
+        /// Таблица хранится в базе (справочник сервера)
+        /// </summary>
+        public bool IsSQLTable { get; set; }
+
+        public FieldInfoCollection Fields { get; set; } = new FieldInfoCollection();
+    }
+
+    public class DocumentTableInfoCollection : Collection<DocumentTableInfo>
+    {
+        public DocumentTableInfo FindByName(string name)
+        {
+            return this.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public DocumentTableInfo FindByUni(string uni)
+        {
+            return this.FirstOrDefault(t => string.Equals(t.Uni, uni, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>
+    /// Таблица с данными
+    /// </summary>
+    public class DocumentTable
+    {
+        private RowCollection _rows = new RowCollection();
+
+        public string Name { get; set; }
+
+        public DocumentTableInfo Info { get; set; }
+
+        public RowCollection Rows
+        {
+            get { return _rows; }
+            set
+            {
+                _rows = value ?? new RowCollection();
+                foreach (Row row in _rows)
+                    row.ParentTable = this;
+            }
+        }
+    }
+
+    public class DocumentTableCollection : Collection<DocumentTable>
+    {
+        public DocumentTable FindByName(string name)
+        {
+            return this.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>
+    /// Строка таблицы
+    /// </summary>
+    public class Row : Expandable
+    {
+        public string Uid { get; set; } = Guid.NewGuid().ToString();
+
+        [JsonIgnore]
+        public DocumentTable ParentTable { get; set; }
+    }
+
+    public class RowCollection : Collection<Row>
+    {
+        [JsonIgnore]
+        public DocumentTableInfo TableInfo { get; private set; }
+
+        public void SetDocumentTableInfo(DocumentTableInfo info)
+        {
+            TableInfo = info;
+        }
+
+        public Row FindByUid(string uid)
+        {
+            return this.FirstOrDefault(r => r.Uid == uid);
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Alnotor.Warehouse
+{
+    /// <summary>
+    /// Товар
+    /// </summary>
+    public class Product : Expandable
+    {
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Barcode { get; set; }
+
+        public string Marking { get; set; }
+
+        public string BasePackingId { get; set; }
+
+        public PackingCollection Packings { get; set; } = new PackingCollection();
+    }
+
+    public class ProductCollection : Collection<Product>
+    {
+        public Product FindById(string id)
+        {
+            return this.FirstOrDefault(p => p.Id == id);
+        }
+    }
+
+    /// <summary>
+    /// Упаковка товара
+    /// </summary>
+    public class Packing : Expandable
+    {
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Количество базовых единиц в упаковке
+        /// </summary>
+        public decimal UnitsQuantity { get; set; }
+
+        public StringCollection Barcodes { get; set; } = new StringCollection();
+    }
+
+    public class PackingCollection : Collection<Packing>
+    {
+        public Packing FindById(string id)
+        {
+            return FindById(id, false);
+        }
+
+        public Packing FindById(string id, bool ignoreCase)
+        {
+            return this.FirstOrDefault(p => string.Equals(p.Id, id, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
+        }
+
+        public PackingCollection FindByName(string name)
+        {
+            var result = new PackingCollection();
+            foreach (var p in this.Where(p => p.Name == name))
+                result.Add(p);
+            return result;
+        }
+
+        public PackingCollection FindByUnitsQuantity(decimal unitsQuantity)
+        {
+            var result = new PackingCollection();
+            foreach (var p in this.Where(p => p.UnitsQuantity == unitsQuantity))
+                result.Add(p);
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// Схема справочника товаров: дополнительные поля товаров и упаковок
+    /// </summary>
+    public class ProductSchema
+    {
+        /// <summary>
+        /// Ключ единственной записи схемы в API
+        /// </summary>
+        public string ODataKey { get; set; } = "ProductSchema";
+
+        public FieldInfoCollection ProductFields { get; set; } = new FieldInfoCollection();
+
+        public FieldInfoCollection PackingFields { get; set; } = new FieldInfoCollection();
+    }
+
+    /// <summary>
+    /// Изображение
+    /// </summary>
+    public class Picture
+    {
+        public string Name { get; set; }
+
+        public byte[] Data { get; set; }
+    }
+}
