@@ -26,7 +26,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
             List<IEdmProperty> removedProps = new List<IEdmProperty>();
 
             ODataResource resoure;
-            foreach (IEdmStructuralProperty prop in selectExpandNode.SelectedComplexProperties)
+            foreach (IEdmStructuralProperty prop in selectExpandNode.SelectedComplexProperties ?? new HashSet<IEdmStructuralProperty>())
             {
                 if (!CheckProperty(prop.DeclaringType, prop.Name.ToLower(), resourceContext))
                 {
@@ -42,7 +42,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
                 removedProps.Clear();
             }
 
-            foreach (IEdmNavigationProperty prop in selectExpandNode.SelectedNavigationProperties)
+            foreach (IEdmNavigationProperty prop in selectExpandNode.SelectedNavigationProperties ?? new HashSet<IEdmNavigationProperty>())
             {
                 if (!CheckProperty(prop.DeclaringType, prop.Name.ToLower(), resourceContext))
                 {

@@ -81,6 +81,8 @@ namespace Alnotor.ZalvaVik.API.V1
             routes.Insert(0, new SubRoutingConvention());
             var batchHandler = new DefaultODataBatchHandler(GlobalConfiguration.DefaultServer);
             config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Default;
+            // OData 7 reads "Docs/{type}" as a key by default; the sub-routes need it read as a cast.
+            config.SetUrlKeyDelimiter(ODataUrlKeyDelimiter.Parentheses);
 
             config.MapODataServiceRoute("V1RouteVersioning", _apiPrefix, builder =>
             {

@@ -36,7 +36,7 @@ namespace Alnotor.Warehouse
         /// <summary>
         /// Дополнительные поля документа
         /// </summary>
-        public DocumentItem ExtendedFields { get; set; }
+        public Row ExtendedFields { get; set; }
 
         /// <summary>
         /// Документ находится в процессе изменения через API

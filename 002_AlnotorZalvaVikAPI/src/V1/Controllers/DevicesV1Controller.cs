@@ -8,6 +8,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using Alnotor.ZalvaVik.API.Secutity;
     using Alnotor.Security;
     using Alnotor.Warehouse;
+    using Authorization = Alnotor.Warehouse.Authorization;
     using System.Net;
     using Swashbuckle.Swagger.Annotations;
 

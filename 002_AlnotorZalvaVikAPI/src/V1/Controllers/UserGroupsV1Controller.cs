@@ -5,6 +5,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using Alnotor.ZalvaVik.API.Extensions;
     using Alnotor.ZalvaVik.API.Secutity;
     using Alnotor.Warehouse;
+    using Authorization = Alnotor.Warehouse.Authorization;
     using System.Collections.Generic;
     using System.Linq;
     using Microsoft.AspNet.OData;
