@@ -82,7 +82,8 @@ namespace Alnotor.Warehouse
     }
 
     /// <summary>
-    /// Загрузка и изменение строк справочников; ключ загрузки - имя таблицы
+    /// Загрузка и изменение строк справочников; ключ загрузки - имя таблицы. Без перезаписи
+    /// загруженная строка обновляет заданные поля строки с тем же Uid.
     /// </summary>
     public class TablesManager : StorageUploadManager<RowCollection, Row>
     {
@@ -130,10 +131,14 @@ namespace Alnotor.Warehouse
                 {
                     row.ParentTable = table;
                     var old = table.Rows.FindByUid(row.Uid);
-                    if (old != null)
-                        table.Rows[table.Rows.IndexOf(old)] = row;
-                    else
+                    if (old == null)
+                    {
                         table.Rows.Add(row);
+                        continue;
+                    }
+                    // Как обновление строки по ключу: заданные поля меняются, остальные остаются
+                    foreach (FieldValue field in row.Fields)
+                        old.SetField(field.FieldName, field.Value);
                 }
                 TableStorage.SetTable(table);
             }
