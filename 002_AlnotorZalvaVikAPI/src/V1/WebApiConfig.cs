@@ -19,12 +19,12 @@ using System.Web.Http;
 using System.Web.Http.Description;
 using System.Web.Http.Dispatcher;
 using System.Web.Http.Validation;
-using System.Web.OData.Batch;
-using System.Web.OData.Extensions;
-using System.Web.OData.Formatter.Deserialization;
-using System.Web.OData.Formatter.Serialization;
-using System.Web.OData.Routing;
-using System.Web.OData.Routing.Conventions;
+using Microsoft.AspNet.OData.Batch;
+using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.OData.Formatter.Deserialization;
+using Microsoft.AspNet.OData.Formatter.Serialization;
+using Microsoft.AspNet.OData.Routing;
+using Microsoft.AspNet.OData.Routing.Conventions;
 
 namespace Alnotor.ZalvaVik.API.V1
 {
@@ -81,6 +81,8 @@ namespace Alnotor.ZalvaVik.API.V1
             routes.Insert(0, new SubRoutingConvention());
             var batchHandler = new DefaultODataBatchHandler(GlobalConfiguration.DefaultServer);
             config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Default;
+            // OData 7 reads "Docs/{type}" as a key by default; the sub-routes need it read as a cast.
+            config.SetUrlKeyDelimiter(ODataUrlKeyDelimiter.Parentheses);
 
             config.MapODataServiceRoute("V1RouteVersioning", _apiPrefix, builder =>
             {

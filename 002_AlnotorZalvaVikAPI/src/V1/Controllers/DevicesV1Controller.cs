@@ -3,11 +3,12 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     using System.Collections.Generic;
     using System.Linq;
     using System.Web.Http;
-    using System.Web.OData;
-    using System.Web.OData.Routing;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Routing;
     using Alnotor.ZalvaVik.API.Secutity;
     using Alnotor.Security;
     using Alnotor.Warehouse;
+    using Authorization = Alnotor.Warehouse.Authorization;
     using System.Net;
     using Swashbuckle.Swagger.Annotations;
 
@@ -90,7 +91,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
                 return NotFound();
             }
             product.Patch(entity);
-            Authorization.Persist();
+            DeviceStorage.Persist();
             return Updated(entity);
         }
 
