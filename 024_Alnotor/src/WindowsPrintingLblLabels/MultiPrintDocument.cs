@@ -6,7 +6,7 @@ using System.Drawing.Printing;
 
 namespace Alnotor.WindowsPrintingLblLabels
 {
-    public class MultiPrintDocument : PrintDocument
+    public class MultiPrintDocument : System.Drawing.Printing.PrintDocument
     {
         private int widthLabelOrig;
         private int heightLabelOrig;
@@ -96,7 +96,7 @@ namespace Alnotor.WindowsPrintingLblLabels
         void PaintBorder(Graphics graphics, int indexInX, int indexInY, ref int shiftX)
         {
             graphics.ResetClip();
-            Pen pen = new Pen(Color.Black, widthBorder);
+            System.Drawing.Pen pen = new System.Drawing.Pen(Color.Black, widthBorder);
             if (indexInY == 0)
             {
                 if (indexInX == 0)

@@ -135,6 +135,7 @@ namespace Alnotor.Printing.Labels
             #region SetSizes
             width = 0;
             height = 0;
+            bmp = MonochromeBitmap.Of(bmp);
             Rectangle rect = new Rectangle(0, 0, bmp.Width, bmp.Height);
             BitmapData bmpData = bmp.LockBits(rect, ImageLockMode.ReadWrite,
                                                     PixelFormat.Format1bppIndexed);

@@ -385,7 +385,7 @@ namespace Alnotor.Printing.Labels
             }
             else if (assemblyName.StartsWith("Alnotor.Reporting"))
             {
-                resultType = typeof(ZintNet.ZintNetLib).Assembly.GetType(typeName);
+                resultType = typeof(ZintBarcodeGlyph).Assembly.GetType(typeName);
             }
             else if (typeName == "DevExpress.XtraPrinting.TextAlignment")
             {
@@ -412,7 +412,7 @@ namespace Alnotor.Printing.Labels
                 || type.IsValueType
                 || type.Assembly == SystemDrawingRectangleAssembly
                 || type.Assembly == typeof(Glyph).Assembly
-                || type.Assembly == typeof(ZintNet.ZintNetLib).Assembly;
+                || type.Assembly == typeof(ZintBarcodeGlyph).Assembly;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Drawing.Printing;
-using Alnotor.Reporting;
 
 namespace Alnotor.Printing.Labels
 {

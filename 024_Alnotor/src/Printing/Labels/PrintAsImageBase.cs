@@ -196,6 +196,7 @@ namespace Alnotor.Printing.Labels
 		public byte[] GetBitmapArray(System.Drawing.Bitmap bmp, out int width, out int height, bool rightClippingOnly)
 		{
 			width = (height = 0);
+			bmp = MonochromeBitmap.Of(bmp);
 			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
 			// Gives a copy at 1 bit per pixel, 8 pixels per byte, with rows padded to Stride.
 			System.Drawing.Imaging.BitmapData bitmapData = bmp.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format1bppIndexed);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using Alnotor.Reporting.BarcodeGlyphs;
 
 namespace Alnotor.Printing.Labels
 {

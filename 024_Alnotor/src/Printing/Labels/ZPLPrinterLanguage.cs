@@ -12,6 +12,8 @@ namespace Alnotor.Printing.Labels
 {
     public class ZPLPrinterLanguage : PrinterLanguage
     {
+        private PrintLabelSettings printLabelSettings;
+
         public ZPLPrinterLanguage(Stream stream, PrintLabelSettings printLabelSettings) : base(stream, printLabelSettings)
         {
             this.printLabelSettings = printLabelSettings;

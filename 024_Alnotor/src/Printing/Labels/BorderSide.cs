@@ -1,0 +1,13 @@
+namespace Alnotor.Printing.Labels
+{
+    [System.Flags]
+    public enum BorderSide
+    {
+        None = 0,
+        Left = 1,
+        Top = 2,
+        Right = 4,
+        Bottom = 8,
+        All = 15
+    }
+}

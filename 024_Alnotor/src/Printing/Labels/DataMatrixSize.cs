@@ -1,0 +1,7 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum DataMatrixSize
+    {
+        Auto
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum EncodingMode
+    {
+        Auto,
+        Numeric,
+        AlphaNumeric,
+        Byte
+    }
+}

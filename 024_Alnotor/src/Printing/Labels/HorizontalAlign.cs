@@ -1,0 +1,9 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum HorizontalAlign
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum LineDirection
+    {
+        Horizontal,
+        Vertical,
+        BottomLeftToTopRight,
+        TopLeftToBottomRight,
+        TopRightToBottomLeft,
+        BottomRightToTopLeft
+    }
+}

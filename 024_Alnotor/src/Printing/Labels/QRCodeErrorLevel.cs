@@ -1,0 +1,10 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum QRCodeErrorLevel
+    {
+        L,
+        M,
+        Q,
+        H
+    }
+}

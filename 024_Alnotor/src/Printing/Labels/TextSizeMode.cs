@@ -1,0 +1,8 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum TextSizeMode
+    {
+        None,
+        AutoSize
+    }
+}

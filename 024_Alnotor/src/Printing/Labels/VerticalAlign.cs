@@ -1,0 +1,9 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum VerticalAlign
+    {
+        Top,
+        Middle,
+        Bottom
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alnotor.Printing.Labels
+{
+    public enum XRBarCodeOrientation
+    {
+        Normal,
+        UpsideDown,
+        RotateLeft,
+        RotateRight
+    }
+}
