@@ -32,6 +32,7 @@ ex = read_existing()
 if len(sys.argv) > 3 and sys.argv[2] == "--parts":
     parts = sys.argv[3].split(",")
     ex = {p: w for p, w in ex.items() if not (p[:3] in parts and w == "does not compile yet")}
+    write(ex)
 for it in range(60):
     r = subprocess.run(["dotnet", "build", "--no-restore", "-nologo", "-clp:NoSummary", os.path.join(root, "Alnotor")], capture_output=True, text=True)
     bad = {}

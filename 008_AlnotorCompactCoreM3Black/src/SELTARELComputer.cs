@@ -37,7 +37,7 @@ namespace Alnotor.Compact.Core.M3Black
 			}
 			catch (Exception ee)
 			{
-				Alnotor.Warehouse.Compact.Log.Write(LR.Get("Couldn't generate DeviceID"), ee);
+				Alnotor.Log.Write(LR.Get("Couldn't generate DeviceID"), ee);
 				return LR.Get("DeviceID not generated");
 			}
 		}

@@ -44,7 +44,7 @@ namespace Alnotor.Warehouse.Compact
 			}
 		}
 
-		public override Microsoft.WindowsMobile.SharedSource.Bluetooth.BluetoothInterface Bluetooth
+		public override BluetoothInterface Bluetooth
 		{
 			get
 			{
