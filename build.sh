@@ -7,10 +7,10 @@ export MONO_IOMAP=all
 dotnet build Alnotor.sln -nologo -v q -clp:ErrorsOnly
 # regasm stand-in: 005 runs regasm.exe from the runtime's directory.
 cp stubs/regasm/bin/Debug/regasm.exe /usr/lib/mono/4.5/regasm.exe
-# coredll stand-in (Windows CE API of the handheld adapters): a native library beside the assemblies that call it.
+# coredll stand-in (Windows CE API of the handheld adapters): a native library on the library path.
 mkdir -p stubs/coredll/bin
 gcc -shared -fPIC -O2 -o stubs/coredll/bin/libcoredll.so stubs/coredll/coredll.c
-cp stubs/coredll/bin/libcoredll.so tests/Alnotor.Tests/bin/Debug/
+export LD_LIBRARY_PATH=$PWD/stubs/coredll/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
 set +e

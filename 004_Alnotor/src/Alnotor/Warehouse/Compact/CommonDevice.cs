@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Reflection;
 
 namespace Alnotor.Warehouse.Compact {
     /// <summary>
@@ -40,8 +41,15 @@ namespace Alnotor.Warehouse.Compact {
         private static Type FindType(string name) {
             Type type = Type.GetType(name, false);
             if (type != null && typeof(MobileComputer).IsAssignableFrom(type)) return type;
-            foreach (Type t in typeof(MobileComputer).Assembly.GetTypes()) {
-                if (!t.IsAbstract && typeof(MobileComputer).IsAssignableFrom(t) && (t.Name == name || t.FullName == name)) {
+            Type[] types;
+            try {
+                types = typeof(MobileComputer).Assembly.GetTypes();
+            } catch (ReflectionTypeLoadException ex) {
+                // типы, которым нужны недоступные здесь сборки, пропускаются
+                types = ex.Types;
+            }
+            foreach (Type t in types) {
+                if (t != null && (t.Name == name || t.FullName == name) && !t.IsAbstract && typeof(MobileComputer).IsAssignableFrom(t)) {
                     return t;
                 }
             }
