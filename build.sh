@@ -13,6 +13,10 @@ S=/usr/share/.mono/certs; mkdir -p $S/MY $S/Trust
 for pair in My:MY ROOT:Trust; do n=${pair%%:*}; t=${pair##*:}
   [ -L $S/$n ] || { cp -n $S/$n/* $S/$t/ 2>/dev/null || true; rm -rf "${S:?}/$n"; ln -s $t $S/$n; }
 done
+# coredll stand-in (Windows CE API of the handheld adapters): a native library on the library path.
+mkdir -p stubs/coredll/bin
+gcc -shared -fPIC -O2 -o stubs/coredll/bin/libcoredll.so stubs/coredll/coredll.c
+export LD_LIBRARY_PATH=$PWD/stubs/coredll/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
 set +e
