@@ -62,10 +62,19 @@ namespace RegAsmStandIn
             var assemblyVisible = asm.GetCustomAttribute<ComVisibleAttribute>();
             foreach (Type t in types)
             {
-                if (!t.IsClass || !t.IsPublic || t.IsAbstract || t.GetConstructor(Type.EmptyTypes) == null)
-                    continue;
-                var visible = t.GetCustomAttribute<ComVisibleAttribute>(false);
-                if (visible != null ? visible.Value : assemblyVisible != null && assemblyVisible.Value)
+                bool register;
+                try
+                {
+                    // a type whose references can't be loaded here is not registered, as regasm would fail on it
+                    var visible = t.IsClass && t.IsPublic && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null ? t.GetCustomAttribute<ComVisibleAttribute>(false) : null;
+                    register = t.IsClass && t.IsPublic && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null
+                        && (visible != null ? visible.Value : assemblyVisible != null && assemblyVisible.Value);
+                }
+                catch (Exception)
+                {
+                    register = false;
+                }
+                if (register)
                     yield return t;
             }
         }

@@ -15,6 +15,7 @@ using Alnotor.Infrastructure;
 using Alnotor.Licensing;
 using Alnotor.Licensing.LM;
 using Alnotor.Warehouse;
+using Environment = System.Environment;
 using Xunit;
 
 namespace Alnotor.Tests.LM

@@ -96,8 +96,29 @@ namespace Alnotor.Warehouse
     /// </summary>
     public class Picture
     {
+        public Picture()
+        {
+        }
+
+        /// <summary>
+        /// Изображение из картинки (PNG)
+        /// </summary>
+        public Picture(System.Drawing.Bitmap bitmap)
+        {
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                Data = stream.ToArray();
+            }
+        }
+
         public string Name { get; set; }
 
         public byte[] Data { get; set; }
+
+        public byte[] GetBytes()
+        {
+            return Data;
+        }
     }
 }

@@ -27,6 +27,7 @@ using Alnotor.Security;
 using System.Security;
 using System.Security.Principal;
 using Alnotor.Warehouse.Com;
+using Environment = System.Environment;
 
 namespace Alnotor.Licensing.LM
 {
