@@ -9,7 +9,6 @@ using Alnotor.Infrastructure;
 using Alnotor.Security;
 
 using Alnotor.DataCollection.Xml;
-using Alnotor.Collections;
 
 namespace Alnotor.ZalvaVik.ManagerService
 {
@@ -111,10 +110,10 @@ namespace Alnotor.ZalvaVik.ManagerService
 
 			// Добавим событие, которое при обработке событий - одним из первых вызовется, 
 			// т.о. удастся выполнить действия перед тем, как начнется сохранение и передача событий
-			ManagerService.Statistic.PerformanceInfoEvent.StartTime = DateTime.Now;
+			Infrastructure.Statistics.Event.PerformanceInfoEvent.StartTime = DateTime.Now;
 			tmProc.OnBeforeProcess += (s, e) =>
 			{
-				ManagerService.Statistic.PerformanceInfoEvent.Send();
+				Infrastructure.Statistics.Event.PerformanceInfoEvent.Send();
 			};
 
 			var platfStatFile = "Main.stat";
@@ -136,7 +135,7 @@ namespace Alnotor.ZalvaVik.ManagerService
 		private void Filesql_OnAfterRecreate(object sender, EventArgs e)
 		{
 			// Отсылка event'а с информацией о компьютере
-			ManagerService.Statistic.ComputerInfoEvent.Send();
+			Infrastructure.Statistics.Event.ComputerInfoEvent.Send();
 		}
 
         /// <summary>

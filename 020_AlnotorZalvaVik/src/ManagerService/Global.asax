@@ -1,0 +1,1 @@
+<%@ Application Inherits="Alnotor.ZalvaVik.ManagerService.Global" Language="C#" %>

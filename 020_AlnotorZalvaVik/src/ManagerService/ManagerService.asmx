@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Alnotor.ZalvaVik.ManagerService.ManagerService, Alnotor.ZalvaVik.ManagerService" %>
