@@ -88,10 +88,13 @@ namespace Cassini
             string bin = Path.Combine(physicalPath, "bin");
             string self = typeof(Server).Assembly.Location;
             string copy = Path.Combine(bin, Path.GetFileName(self));
-            if (!File.Exists(copy))
+            lock (typeof(Host))
             {
-                Directory.CreateDirectory(bin);
-                File.Copy(self, copy);
+                if (!File.Exists(copy))
+                {
+                    Directory.CreateDirectory(bin);
+                    File.Copy(self, copy);
+                }
             }
 
             string virtualPath = string.IsNullOrEmpty(_settings.VirtualPath) ? "/" : _settings.VirtualPath;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Alnotor.Common;
 using Alnotor.Infrastructure;
 using Alnotor.ZalvaVik.ServerAdmin.ServerTree;
-using Alnotor.Collections;
 using Alnotor.Requirements;
 using System.Collections.ObjectModel;
 

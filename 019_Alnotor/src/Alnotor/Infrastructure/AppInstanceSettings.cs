@@ -166,6 +166,16 @@ namespace Alnotor.Infrastructure
             return (AppInstanceSettings)new XmlSerializer().DeserializeFile(path);
         }
 
+        /// <summary>
+        /// Записывает настройки в settings.xml папки базы; createFolder - создать папку, если её нет.
+        /// </summary>
+        public static void SaveSettings(AppInstanceSettings settings, string folder, bool createFolder)
+        {
+            if (createFolder && !Directory.Exists(folder))
+                Directory.CreateDirectory(folder);
+            settings.SaveSettings(folder);
+        }
+
         public void SaveSettings(string path)
         {
             if (Directory.Exists(path))

@@ -1,0 +1,130 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml.Linq;
+using Alnotor.DataCollection.Xml;
+using Alnotor.Infrastructure;
+
+namespace Alnotor.Tests.Server
+{
+    /// <summary>
+    /// The server manager as its README starts it (Alnotor.ZalvaVik.Server.exe) on 127.0.0.1, in a copy of the built
+    /// server folder, over a platform folder with two server-mode databases made for the run. The data service
+    /// application of this folder is a small ASMX (DataStorage/UpdateService) written here: the data server itself
+    /// is not in this branch.
+    /// </summary>
+    public sealed class ServerManagerFixture : IDisposable
+    {
+        readonly Process _process;
+        public int Port { get; }
+        public AppInstance Db1 { get; }
+        public AppInstance Db2 { get; }
+        public string ServerDir { get; }
+
+        const string DataStorage = @"<%@ WebService Language=""C#"" Class=""DataStorage"" %>
+using System.Web.Services;
+[WebService(Namespace = ""http://alnotor.ru/EasyWarehouse"")]
+public class DataStorage : WebService {
+    static string _instance;
+    [WebMethod] public void InitializeService(string strAppInstance) { _instance = strAppInstance; }
+    [WebMethod] public bool CheckConnection(string xml) { return _instance != null; }
+    [WebMethod] public void DisposeService() { _instance = null; }
+}";
+        const string UpdateService = @"<%@ WebService Language=""C#"" Class=""UpdateService"" %>
+using System.Web.Services;
+[WebService(Namespace = ""http://alnotor.ru/EasyWarehouse"")]
+public class UpdateService : WebService {
+    [WebMethod] public void InitializeService(string strAppInstance) { }
+    [WebMethod] public void DisposeService() { }
+}";
+
+        public ServerManagerFixture()
+        {
+            string root = ProgramRunner.TempDir();
+            string built = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.ZalvaVik.Server/bin/Debug/Server"));
+            ServerDir = Path.Combine(root, "Install", "Server");
+            Directory.CreateDirectory(Path.GetDirectoryName(ServerDir));
+            Process.Start("cp", "-r \"" + built + "\" \"" + ServerDir + "\"").WaitForExit();
+            string dataService = Path.Combine(ServerDir, "DataService");
+            Directory.CreateDirectory(Path.Combine(dataService, "www"));
+            Process.Start("ln", "-s \"" + Path.Combine(ServerDir, "ManagerService", "bin") + "\" \"" + Path.Combine(dataService, "bin") + "\"").WaitForExit();
+            File.WriteAllText(Path.Combine(dataService, "DataStorage.asmx"), DataStorage);
+            File.WriteAllText(Path.Combine(dataService, "UpdateService.asmx"), UpdateService);
+            File.WriteAllText(Path.Combine(dataService, "www", "hello.txt"), "hello from the data server");
+
+            string platform = Path.Combine(root, "platform");
+            Directory.CreateDirectory(platform);
+            Port = FreePort();
+            File.WriteAllText(Path.Combine(platform, AppsManager.SERVER_SETTINGS_FILE_NAME), "{\"HttpPort\": " + Port + "}");
+            Db1 = MakeDatabase(root, "First");
+            Db2 = MakeDatabase(root, "Second");
+            AppsManager.SaveObjectToFile(new AppInstanceCollection { Db1, Db2 }, Path.Combine(platform, AppsManager.APP_INSTANCES_FILE_NAME));
+
+            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(ServerDir, "Alnotor.ZalvaVik.Server.exe") + "\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = ServerDir
+            };
+            psi.EnvironmentVariables[FolderInfo.PLATFORM_DIR_VARIABLE] = platform;
+            _process = Process.Start(psi);
+            string line;
+            while ((line = _process.StandardOutput.ReadLine()) != null && !line.StartsWith("ZalvaVik server:")) { }
+            if (line == null) throw new InvalidOperationException("the server manager did not start");
+        }
+
+        static AppInstance MakeDatabase(string root, string name)
+        {
+            var inst = new AppInstance { Name = name, AppId = "Warehouse", AppName = "Warehouse", Folder = Path.Combine(root, "bases", name) };
+            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings() };
+            settings.ServerSettings.DataService.Port = (ushort)FreePort();
+            settings.ServerSettings.PrintService.Port = (ushort)FreePort();
+            inst.SaveSettings(settings);
+            new AppDescription().SaveToFolder(inst.Folder);
+            return inst;
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>One SOAP call of ManagerService.asmx; returns the text of its result (null when it has none).</summary>
+        public string Call(string method, string id = null)
+        {
+            XNamespace ns = "http://warehouse.example/EasyWarehouse", soap = "http://schemas.xmlsoap.org/soap/envelope/";
+            var body = new XElement(ns + method);
+            if (id != null) body.Add(new XElement(ns + "id", id));
+            var envelope = new XDocument(new XElement(soap + "Envelope", new XElement(soap + "Body", body)));
+            using (var web = new WebClient())
+            {
+                web.Headers["Content-Type"] = "text/xml; charset=utf-8";
+                web.Headers["SOAPAction"] = "\"" + ns.NamespaceName + "/" + method + "\"";
+                var answer = XDocument.Parse(web.UploadString("http://127.0.0.1:" + Port + "/ManagerService.asmx", envelope.ToString()));
+                return answer.Descendants(ns + (method + "Result")).Select(e => e.Value).FirstOrDefault();
+            }
+        }
+
+        public WebServerStatus Status(string method, string id)
+        {
+            return (WebServerStatus)new XmlSerializer().Deserialize(Call(method, id));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                _process.StandardInput.WriteLine();
+                if (!_process.WaitForExit(30000)) _process.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Alnotor.Infrastructure;
+using Alnotor.ZalvaVik.ServerAdmin;
+using Xunit;
+
+namespace Alnotor.Tests.Server
+{
+    /// <summary>020 server manager (started by its README command) and 003's LocalServerManager through its SOAP client.</summary>
+    public class ServerManagerTests : IClassFixture<ServerManagerFixture>
+    {
+        readonly ServerManagerFixture _server;
+
+        public ServerManagerTests(ServerManagerFixture server)
+        {
+            _server = server;
+        }
+
+        bool WaitStatus(string method, AppInstance db, WebServerStatus.StatusCode code)
+        {
+            return ProgramRunner.WaitFor(() => _server.Status(method, db.Id).Code == code, 60000);
+        }
+
+        [Fact]
+        public void ManagerStartsTheDatabasesServersAndListsThem()
+        {
+            foreach (var db in new[] { _server.Db1, _server.Db2 })
+            {
+                Assert.True(WaitStatus("GetDataServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable), _server.Call("GetDataServerStatus", db.Id));
+                Assert.True(WaitStatus("GetPrintServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable), _server.Call("GetPrintServerStatus", db.Id));
+            }
+
+            var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
+            var first = list.Single(i => i.Id == _server.Db1.Id);
+            Assert.Equal(2, list.Count);
+            Assert.True(first.IsDataServerActive);
+            Assert.Equal(_server.Db1.GetSettings().ServerSettings.DataService.Port, first.DataServerPort);
+            Assert.Equal("http://127.0.0.1:" + first.DataServerPort + "/ZalvaVik/DataStorage.asmx", first.DataServerUrl);
+
+            var one = (AppInstanceInfo)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceById", _server.Db2.Id));
+            Assert.Equal("Second", one.Name);
+            Assert.Null(_server.Call("GetServerAppInstanceById", "no-such-id"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
+                Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
+        }
+
+        [Fact]
+        public void ServerAdminStopsAndStartsOneDatabasesServers()
+        {
+            int saved = MainServerSettings.Current.HttpPort;
+            MainServerSettings.Current.HttpPort = _server.Port;
+            try
+            {
+                var manager = new LocalServerManager(false);
+                manager.UpdateMainServiceStatus();
+                Assert.True(manager.MainServiceStarted);
+
+                var db = _server.Db2;
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStop, 60000));
+                manager.StopDataService(db);
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStart, 30000));
+                manager.StartDataService(db);
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsGreenStatus, 60000));
+
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetPrintServerStatus(db).IsAllowStop, 60000));
+                manager.StopPrintService(db);
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetPrintServerStatus(db).IsRedStatus, 30000));
+                manager.StartPrintService(db);
+                Assert.True(ProgramRunner.WaitFor(() => manager.GetPrintServerStatus(db).IsGreenStatus, 60000));
+            }
+            finally
+            {
+                MainServerSettings.Current.HttpPort = saved;
+            }
+        }
+
+        [Fact]
+        public void VersionIsTheServerProgramsAndPingAnswers()
+        {
+            string exe = Path.Combine(_server.ServerDir, "Alnotor.ZalvaVik.Server.exe");
+            Assert.Equal(FileVersionInfo.GetVersionInfo(exe).ProductVersion, _server.Call("GetVersion"));
+            Assert.Null(_server.Call("Ping"));
+        }
+
+        [Fact]
+        public void ProxyPassesZalvaVikRequestsToTheDatabasesDataServer()
+        {
+            Assert.True(WaitStatus("GetDataServerStatus", _server.Db1, WebServerStatus.StatusCode.ConnectionAvailable));
+            using (var web = new WebClient())
+            {
+                string url = "http://127.0.0.1:" + _server.Port + "/zalvavik/" + _server.Db1.Id;
+                Assert.Equal("hello from the data server", web.DownloadString(url + "/www/hello.txt"));
+                Assert.Contains("CheckConnection", web.DownloadString(url + "/DataStorage.asmx?wsdl"));
+                var missing = Assert.Throws<WebException>(() => web.DownloadString("http://127.0.0.1:" + _server.Port + "/zalvavik/no-such-id/www/hello.txt"));
+                Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
+            }
+        }
+
+        [Fact]
+        public void StatusOfAnUnknownDatabaseTellsWhy()
+        {
+            var status = _server.Status("GetDataServerStatus", "no-such-id");
+            Assert.Contains("no-such-id", status.ErrDescription);
+            Assert.False(status.IsAllowStop);
+            Assert.Throws<System.Web.Services.Protocols.SoapException>(() =>
+                ManagerService.CreateManagerService("http://127.0.0.1:" + _server.Port).StartDataServer("no-such-id"));
+        }
+    }
+}
