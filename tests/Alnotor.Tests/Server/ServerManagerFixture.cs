@@ -19,6 +19,7 @@ namespace Alnotor.Tests.Server
     public sealed class ServerManagerFixture : IDisposable
     {
         readonly Process _process;
+        readonly string _root;
         public int Port { get; }
         public AppInstance Db1 { get; }
         public AppInstance Db2 { get; }
@@ -43,7 +44,7 @@ public class UpdateService : WebService {
 
         public ServerManagerFixture()
         {
-            string root = ProgramRunner.TempDir();
+            string root = _root = ProgramRunner.TempDir();
             string built = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.ZalvaVik.Server/bin/Debug/Server"));
             ServerDir = Path.Combine(root, "Install", "Server");
             Directory.CreateDirectory(Path.GetDirectoryName(ServerDir));
@@ -125,6 +126,7 @@ public class UpdateService : WebService {
             catch (InvalidOperationException)
             {
             }
+            Directory.Delete(_root, true);
         }
     }
 }
