@@ -58,10 +58,11 @@ public class UpdateService : WebService {
 
             string platform = Path.Combine(root, "platform");
             Directory.CreateDirectory(platform);
-            Port = FreePort();
+            var ports = FreePorts(5);
+            Port = ports[0];
             File.WriteAllText(Path.Combine(platform, AppsManager.SERVER_SETTINGS_FILE_NAME), "{\"HttpPort\": " + Port + "}");
-            Db1 = MakeDatabase(root, "First");
-            Db2 = MakeDatabase(root, "Second");
+            Db1 = MakeDatabase(root, "First", ports[1], ports[2]);
+            Db2 = MakeDatabase(root, "Second", ports[3], ports[4]);
             AppsManager.SaveObjectToFile(new AppInstanceCollection { Db1, Db2 }, Path.Combine(platform, AppsManager.APP_INSTANCES_FILE_NAME));
 
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(ServerDir, "Alnotor.ZalvaVik.Server.exe") + "\"")
@@ -75,24 +76,24 @@ public class UpdateService : WebService {
             if (line == null) throw new InvalidOperationException("the server manager did not start");
         }
 
-        static AppInstance MakeDatabase(string root, string name)
+        static AppInstance MakeDatabase(string root, string name, int dataPort, int printPort)
         {
             var inst = new AppInstance { Name = name, AppId = "Warehouse", AppName = "Warehouse", Folder = Path.Combine(root, "bases", name) };
             var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings() };
-            settings.ServerSettings.DataService.Port = (ushort)FreePort();
-            settings.ServerSettings.PrintService.Port = (ushort)FreePort();
+            settings.ServerSettings.DataService.Port = (ushort)dataPort;
+            settings.ServerSettings.PrintService.Port = (ushort)printPort;
             inst.SaveSettings(settings);
             new AppDescription().SaveToFolder(inst.Folder);
             return inst;
         }
 
-        static int FreePort()
+        static int[] FreePorts(int count)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
+            var listeners = Enumerable.Range(0, count).Select(i => new TcpListener(IPAddress.Loopback, 0)).ToList();
+            listeners.ForEach(l => l.Start());
+            var ports = listeners.Select(l => ((IPEndPoint)l.LocalEndpoint).Port).ToArray();
+            listeners.ForEach(l => l.Stop());
+            return ports;
         }
 
         /// <summary>One SOAP call of ManagerService.asmx; returns the text of its result (null when it has none).</summary>
