@@ -32,6 +32,11 @@ namespace Alnotor.Infrastructure
         public bool OnlineCallsSupported { get; set; }
         public bool DesktopReqPayment { get; set; }
 
+        /// <summary>
+        /// Показывать QR-код подключения к базе.
+        /// </summary>
+        public bool ConnectionQRCode { get; set; }
+
         public string GetDisplayString()
         {
             return AppVersion == null ? AppName : AppName + " " + AppVersion;
@@ -45,6 +50,16 @@ namespace Alnotor.Infrastructure
             if (!File.Exists(path))
                 return null;
             return new XmlSerializer().DeserializeFile(path) as AppDescription;
+        }
+
+        /// <summary>
+        /// Сохраняет в папку описание приложения базы id с главного сервера serverAddress.
+        /// </summary>
+        public static void SaveFromServer(string folder, string serverAddress, string id)
+        {
+            string data = AppsManager.CallManagerService(serverAddress, "GetServerAppDescriptionFileById", "id", id);
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, FILE_NAME), Convert.FromBase64String(data));
         }
 
         public void SaveToFolder(string folder)

@@ -240,6 +240,45 @@ namespace Alnotor.Infrastructure
                 throw new NotSupportedException(string.Format("The application requires platform version {0} or later (installed: {1}).", descr.MinPlatformVersion, platform));
         }
 
+        /// <summary>
+        /// Новая база по шаблону: имя и папка в папке баз платформы, настройки шаблона или по умолчанию.
+        /// </summary>
+        public static AppInstance CreateFromTemplate(AppsManager manager, AppDescriptionTemplateReference template, out AppInstanceSettings settings)
+        {
+            AppInstance inst = new AppInstance();
+            inst.AppId = template.AppDescription.AppId;
+            inst.AppName = template.AppDescription.AppName;
+            inst.Name = manager.GenerateUniqueAppInstanceName(template.AppDescription.AppName);
+            inst.Folder = Path.Combine(FolderInfo.GetPlatformDefaultBasesDir(), inst.Name.CleanForFileName());
+            settings = template.DefaultSettings ?? AppInstanceSettings.CreateNewForLocalDB(template.AppDescription);
+            return inst;
+        }
+
+        /// <summary>
+        /// Подключение существующей папки базы по шаблону её версии: недостающие файлы шаблона дописываются.
+        /// False - подключение отменено правилами шаблона.
+        /// </summary>
+        public static bool InstallByFolder(AppInstance instance, AppInstanceSettings settings, AppDescriptionTemplateReference template)
+        {
+            return template.InstallIntoFolder(instance);
+        }
+
+        /// <summary>
+        /// Подключение к удалённой базе: описание приложения берётся с сервера и сверяется с шаблоном платформы
+        /// для этого приложения, если он есть. Исключение - подключение отменено.
+        /// </summary>
+        public static void TemplateProcessingForRemoteConnection(AppInstance instance, AppInstanceSettings settings, bool silent)
+        {
+            if (!string.IsNullOrEmpty(settings.ServerAppInstanceId) && !string.IsNullOrEmpty(settings.MSServerAddress))
+                AppDescription.SaveFromServer(instance.Folder, settings.MSServerAddress, settings.ServerAppInstanceId);
+            AppDescription descr = instance.GetAppDescription();
+            if (descr == null)
+                return;
+            CheckRequirements(descr);
+            instance.AppId = descr.AppId;
+            instance.AppName = descr.AppName;
+        }
+
         public override string ToString()
         {
             return Name;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows;
-using Alnotor.ZalvaVik.ComConnector;
 using MultiLang;
 
 // ReSharper disable ConvertToAutoPropertyWithPrivateSetter

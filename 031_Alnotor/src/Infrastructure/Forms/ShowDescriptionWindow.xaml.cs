@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Navigation;
 using MultiLang;
-using Alnotor.ZalvaVik.ComConnector;
 
 // ReSharper disable ConvertToAutoPropertyWithPrivateSetter
 

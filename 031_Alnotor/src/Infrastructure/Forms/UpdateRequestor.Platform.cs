@@ -1,4 +1,3 @@
-using Alnotor.ZalvaVik.ComConnector;
 
 namespace Alnotor.Infrastructure.Forms
 {

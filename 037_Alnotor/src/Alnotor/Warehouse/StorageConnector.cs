@@ -127,5 +127,25 @@ namespace Alnotor.Warehouse
             if (devices.Count > 0)
                 new XmlSerializer().Serialize(devices, DevicesPath);
         }
+
+        /// <summary>
+        /// Выгружает базу для устройств: таблицы базы копируются в каждую папку обмена из её настроек.
+        /// </summary>
+        public void UploadBase()
+        {
+            AppInstance app = LocalApp;
+            AppInstanceSettings s = app.CacheSettings;
+            if (s == null || s.ExchangeFolders.Count == 0)
+                throw new InvalidOperationException("Database '" + app.Name + "' has no exchange folders.");
+            string source = app.Folders.MainTablesFolder;
+            foreach (ExchangeFolderSettings folder in s.ExchangeFolders)
+            {
+                Directory.CreateDirectory(folder.Folder);
+                if (!Directory.Exists(source))
+                    continue;
+                foreach (string file in Directory.GetFiles(source))
+                    File.Copy(file, Path.Combine(folder.Folder, Path.GetFileName(file)), true);
+            }
+        }
     }
 }

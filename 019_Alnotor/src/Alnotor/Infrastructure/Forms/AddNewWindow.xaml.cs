@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using Alnotor.Infrastructure;
 using System.IO;
 using Alnotor.Security;
-using Alnotor.Collections;
 
 namespace Alnotor.Infrastructure.Forms
 {

@@ -473,8 +473,8 @@ namespace Alnotor.Infrastructure.Forms
                 }
 
                 // исключить DataGrid из этого обработка
-                if (sel as Microsoft.Windows.Controls.DataGrid != null) return;
-                if ((sel as FrameworkElement) != null && (sel as FrameworkElement).FindParent<Microsoft.Windows.Controls.DataGrid>() != null) return;
+                if (sel as System.Windows.Controls.DataGrid != null) return;
+                if ((sel as FrameworkElement) != null && (sel as FrameworkElement).FindParent<System.Windows.Controls.DataGrid>() != null) return;
 
                 //Внутренние условия работы
                 //1) TextBox является многострочным (Возможен переход на следующую линию при нажатии Enter, поэтому не переходим на другой TextBox)

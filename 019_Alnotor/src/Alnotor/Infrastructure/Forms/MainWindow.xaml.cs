@@ -20,7 +20,6 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
 using Alnotor.Common.AppSettings;
-using Alnotor.Common.Security;
 using Alnotor.Connectivity.CloudLite;
 using Alnotor.Infrastructure;
 using Alnotor.Infrastructure.Forms;

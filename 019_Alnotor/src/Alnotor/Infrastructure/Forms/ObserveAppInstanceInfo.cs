@@ -2,7 +2,6 @@ using System;
 using System.IO.Compression;
 using System.ServiceProcess;
 using System.Windows.Forms;
-using Alnotor.Infrastructure.Properties;
 using Alnotor.LK;
 using Alnotor.Win;
 using Gma.QrCodeNet.Encoding;

@@ -1,4 +1,3 @@
-using Alnotor.Infrastructure.Properties;
 using Alnotor.Win;
 using Microsoft.Win32;
 using System;
@@ -564,7 +563,7 @@ namespace Alnotor.Infrastructure.Forms
 			OnPropertyChanged("IsCorrectData");
 		}
 
-		private void DataGrid_RowEditEnding(object sender, Microsoft.Windows.Controls.DataGridRowEditEndingEventArgs e)
+		private void DataGrid_RowEditEnding(object sender, System.Windows.Controls.DataGridRowEditEndingEventArgs e)
 		{
 			OnPropertyChanged("IsCorrectData");
 		}
