@@ -259,5 +259,35 @@ namespace Alnotor.Tests.DatabasesManager
             connector.SelectCurrentApp(instance.Id);
             Assert.Throws<InvalidOperationException>(() => connector.UploadBase());
         }
+
+        [Fact]
+        public void RelatedToolsStartFromTheInstallFolderWithTheDatabaseId()
+        {
+            string install = Path.Combine(_root, "install");
+            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, install);
+            try
+            {
+                var instance = new AppInstance { Name = "Shop" };
+                Assert.False(PlatformComponents.RunWinClient(instance));
+                string tool = Path.Combine(FolderInfo.GetPlatformInfrastructureDir(), "Alnotor.ZalvaVik.WinClient.exe");
+                Directory.CreateDirectory(Path.GetDirectoryName(tool));
+                File.WriteAllText(tool, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
+                Assert.True(PlatformComponents.RunWinClient(instance));
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(tool + ".args") && File.ReadAllText(tool + ".args").Length > 0, 10000));
+                Assert.Equal("/id " + instance.Id, File.ReadAllText(tool + ".args").Trim());
+            }
+            finally { Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null); }
+        }
+
+        [Fact]
+        public void SystemReportIsWrittenToTheManagerLog()
+        {
+            string log = FolderInfo.GetLogFilePath(FolderInfo.LevelType.Platform, FolderInfo.LogFunction.Manager, "", null);
+            Alnotor.Infrastructure.Helpers.Config.SystemInfo.SaveSystemInfoFromSC(log, null);
+            Assert.Contains("OS: " + Environment.OSVersion, File.ReadAllText(log));
+            Assert.StartsWith(Path.Combine(_root, "platform"), log);
+            Assert.NotEmpty(VersionNetFWFromRegistry.GetVersionFromRegistry());
+        }
     }
 }
