@@ -289,5 +289,43 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.StartsWith(Path.Combine(_root, "platform"), log);
             Assert.NotEmpty(VersionNetFWFromRegistry.GetVersionFromRegistry());
         }
+
+        [Fact]
+        public void ConnectionStringsComeFromTheDatabaseServer()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings() };
+            settings.ServerSettings.DataService.Port = (ushort)port;
+            var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", settings)), out _);
+            Assert.Equal("http://localhost:" + port, instance.ConnectionString);
+            // a local stand-in of the data server's api/v1/BaseInfo
+            var server = new System.Net.HttpListener();
+            server.Prefixes.Add("http://localhost:" + port + "/");
+            server.Start();
+            server.GetContextAsync().ContinueWith(t =>
+            {
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(t.Result.Request.Url.AbsolutePath == "/api/v1/BaseInfo"
+                    ? "{\"ConnectionQRCode\":\"qr\",\"AllConnectionStrings\":[\"http://shop:" + port + "\"],\"SwaggerAccessStrings\":[\"s\"],\"WebAppAccessStrings\":[\"w\"]}" : "{}");
+                t.Result.Response.OutputStream.Write(body, 0, body.Length);
+                t.Result.Response.Close();
+            });
+            try
+            {
+                var display = new InstanceDisplay(instance);
+                Assert.True(display.IsServer);
+                Assert.Equal("http://shop:" + port, display.ConnectionString);
+                Assert.Equal(("qr", "w"), (display.QRConnectionString, display.WebAppAccessStrings.Single()));
+            }
+            finally { server.Close(); }
+
+            // a remote database: the main server and the database id on it, which StorageConnector also accepts
+            var remote = AppInstance.CreateRemoteConnection(_manager, new Uri("http://srv:8080/db-7"), out var remoteSettings, true, true);
+            _manager.AddInstance(remote);
+            Assert.Equal(("db-7", "http://srv:8080/db-7"), (remoteSettings.ServerAppInstanceId, remote.ConnectionString));
+            var connector = new StorageConnector();
+            connector.SelectCurrentApp(remote.ConnectionString);
+            Assert.Equal(remote.Id, connector.CurrentAppId);
+        }
     }
 }

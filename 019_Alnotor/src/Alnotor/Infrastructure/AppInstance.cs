@@ -26,12 +26,21 @@ namespace Alnotor.Infrastructure
         public string Comment { get; set; }
 
         /// <summary>
-        /// Строка подключения к базе (для StorageConnector).
+        /// Строка подключения к базе: у базы на сервере - адрес её сервера данных (у удалённой - адрес
+        /// главного сервера и Id базы на нём), иначе Id и папка (для StorageConnector).
         /// </summary>
         [XmlIgnore]
         public string ConnectionString
         {
-            get { return "Id=" + Id + ";Folder=" + Folder; }
+            get
+            {
+                AppInstanceSettings s = string.IsNullOrEmpty(Folder) ? null : CacheSettings;
+                if (s != null && s.RemoteServerMode && !string.IsNullOrEmpty(s.MSServerAddress))
+                    return s.MSServerAddress.TrimEnd('/') + "/" + s.ServerAppInstanceId;
+                if (s != null && s.LocalServerMode && s.GetDataServerAddress() != null)
+                    return s.GetDataServerAddress();
+                return "Id=" + Id + ";Folder=" + Folder;
+            }
         }
 
         [XmlIgnore]
@@ -221,6 +230,7 @@ namespace Alnotor.Infrastructure
             inst.Folder = Path.Combine(FolderInfo.GetPlatformDefaultBasesDir(), inst.Id);
             settings = AppInstanceSettings.CreateNewForRemoteConnection();
             settings.MSServerAddress = serverUri.GetLeftPart(UriPartial.Authority);
+            settings.ServerAppInstanceId = serverUri.AbsolutePath.Trim('/');
             if (createFolder)
                 Directory.CreateDirectory(inst.Folder);
             if (save)

@@ -55,6 +55,8 @@ namespace Alnotor.Warehouse
                     .Select(kv => kv[1].Trim()).FirstOrDefault();
             }
             AppInstance app = string.IsNullOrEmpty(id) ? null : new AppsManager().FindById(id);
+            if (app == null && !string.IsNullOrEmpty(connectionString))
+                app = new AppsManager().GetAppInstances(false).Find(i => i.ConnectionString == connectionString);
             if (app == null)
                 throw new ArgumentException("Database not found: " + connectionString);
             _app = app;
