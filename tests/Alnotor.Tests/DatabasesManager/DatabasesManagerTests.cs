@@ -327,5 +327,57 @@ namespace Alnotor.Tests.DatabasesManager
             connector.SelectCurrentApp(remote.ConnectionString);
             Assert.Equal(remote.Id, connector.CurrentAppId);
         }
+
+        [Fact]
+        public void RemoteServersAndTheirDatabasesAreFoundThroughTheManagerService()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            string address = "http://127.0.0.1:" + port;
+            var descr = Path.Combine(_root, "descr");
+            new AppDescription { AppId = AppId, AppName = "Store", AppVersion = new Version(3, 1) }.SaveToFolder(Directory.CreateDirectory(descr).FullName);
+            var results = new Dictionary<string, string>
+            {
+                { "Ping", "" },
+                { "GetServerAppInstanceInfos", AppsManager.SaveObjectToString(new AppInstanceInfoList { new AppInstanceInfo { Id = "db-7", Name = "North", MSServerAddress = address } }) },
+                { "GetServerAppDescriptionFileById", Convert.ToBase64String(File.ReadAllBytes(Path.Combine(descr, AppDescription.FILE_NAME))) },
+            };
+            // a loopback stand-in of the main server's ManagerService.asmx (SOAP 1.1)
+            var server = new System.Net.HttpListener();
+            server.Prefixes.Add(address + "/");
+            server.Start();
+            var requests = new List<string>();
+            Task.Run(() =>
+            {
+                while (server.IsListening)
+                {
+                    var ctx = server.GetContext();
+                    string request = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    requests.Add(ctx.Request.Url.AbsolutePath + " " + request);
+                    string method = results.Keys.First(m => request.Contains("<" + m + " "));
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><"
+                        + method + "Response xmlns=\"http://warehouse.example/EasyWarehouse\"><" + method + "Result>" + System.Security.SecurityElement.Escape(results[method])
+                        + "</" + method + "Result></" + method + "Response></soap:Body></soap:Envelope>");
+                    ctx.Response.ContentType = "text/xml; charset=utf-8";
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            });
+            try
+            {
+                // a database already connected to that server makes it a candidate of the network search
+                var known = AppInstance.CreateRemoteConnection(_manager, new Uri(address + "/db-1"), out _, true, true);
+                _manager.AddInstance(known);
+                Assert.Contains(_manager.GetRemoteMSServers(), s => s.Address == address);
+                var found = _manager.GetRemoteAppInstanceInfos(address).Single();
+                Assert.Equal(("db-7", "North"), (found.Id, found.Name));
+
+                var remote = AppInstance.CreateRemoteConnection(_manager, new Uri(address + "/" + found.Id), out var settings, true, true);
+                AppInstance.TemplateProcessingForRemoteConnection(remote, settings, false);
+                Assert.Equal((AppId, new Version(3, 1)), (remote.AppId, remote.GetAppDescription().AppVersion));
+                Assert.Contains(requests, r => r.StartsWith("/ManagerService.asmx ") && r.Contains("<id>db-7</id>"));
+            }
+            finally { server.Close(); }
+        }
     }
 }

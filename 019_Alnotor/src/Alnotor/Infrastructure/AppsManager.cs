@@ -136,7 +136,7 @@ namespace Alnotor.Infrastructure
             return list;
         }
 
-        public const string MANAGER_SERVICE_PATH = "/ZalvaVik/ManagerService.asmx";
+        public const string MANAGER_SERVICE_PATH = "/ManagerService.asmx";
         const string MANAGER_SERVICE_NAMESPACE = "http://warehouse.example/EasyWarehouse";
 
         /// <summary>
