@@ -26,12 +26,21 @@ namespace Alnotor.Infrastructure
         public string Comment { get; set; }
 
         /// <summary>
-        /// Строка подключения к базе (для StorageConnector).
+        /// Строка подключения к базе: у базы на сервере - адрес её сервера данных (у удалённой - адрес
+        /// главного сервера и Id базы на нём), иначе Id и папка (для StorageConnector).
         /// </summary>
         [XmlIgnore]
         public string ConnectionString
         {
-            get { return "Id=" + Id + ";Folder=" + Folder; }
+            get
+            {
+                AppInstanceSettings s = string.IsNullOrEmpty(Folder) ? null : CacheSettings;
+                if (s != null && s.RemoteServerMode && !string.IsNullOrEmpty(s.MSServerAddress))
+                    return s.MSServerAddress.TrimEnd('/') + "/" + s.ServerAppInstanceId;
+                if (s != null && s.LocalServerMode && s.GetDataServerAddress() != null)
+                    return s.GetDataServerAddress();
+                return "Id=" + Id + ";Folder=" + Folder;
+            }
         }
 
         [XmlIgnore]
@@ -228,6 +237,7 @@ namespace Alnotor.Infrastructure
             inst.Folder = Path.Combine(FolderInfo.GetPlatformDefaultBasesDir(), inst.Id);
             settings = AppInstanceSettings.CreateNewForRemoteConnection();
             settings.MSServerAddress = serverUri.GetLeftPart(UriPartial.Authority);
+            settings.ServerAppInstanceId = serverUri.AbsolutePath.Trim('/');
             if (createFolder)
                 Directory.CreateDirectory(inst.Folder);
             if (save)
@@ -245,6 +255,45 @@ namespace Alnotor.Infrastructure
             Version platform = typeof(AppInstance).Assembly.GetName().Version;
             if (platform < descr.MinPlatformVersion)
                 throw new NotSupportedException(string.Format("The application requires platform version {0} or later (installed: {1}).", descr.MinPlatformVersion, platform));
+        }
+
+        /// <summary>
+        /// Новая база по шаблону: имя и папка в папке баз платформы, настройки шаблона или по умолчанию.
+        /// </summary>
+        public static AppInstance CreateFromTemplate(AppsManager manager, AppDescriptionTemplateReference template, out AppInstanceSettings settings)
+        {
+            AppInstance inst = new AppInstance();
+            inst.AppId = template.AppDescription.AppId;
+            inst.AppName = template.AppDescription.AppName;
+            inst.Name = manager.GenerateUniqueAppInstanceName(template.AppDescription.AppName);
+            inst.Folder = Path.Combine(FolderInfo.GetPlatformDefaultBasesDir(), inst.Name.CleanForFileName());
+            settings = template.DefaultSettings ?? AppInstanceSettings.CreateNewForLocalDB(template.AppDescription);
+            return inst;
+        }
+
+        /// <summary>
+        /// Подключение существующей папки базы по шаблону её версии: недостающие файлы шаблона дописываются.
+        /// False - подключение отменено правилами шаблона.
+        /// </summary>
+        public static bool InstallByFolder(AppInstance instance, AppInstanceSettings settings, AppDescriptionTemplateReference template)
+        {
+            return template.InstallIntoFolder(instance);
+        }
+
+        /// <summary>
+        /// Подключение к удалённой базе: описание приложения берётся с сервера и сверяется с шаблоном платформы
+        /// для этого приложения, если он есть. Исключение - подключение отменено.
+        /// </summary>
+        public static void TemplateProcessingForRemoteConnection(AppInstance instance, AppInstanceSettings settings, bool silent)
+        {
+            if (!string.IsNullOrEmpty(settings.ServerAppInstanceId) && !string.IsNullOrEmpty(settings.MSServerAddress))
+                AppDescription.SaveFromServer(instance.Folder, settings.MSServerAddress, settings.ServerAppInstanceId);
+            AppDescription descr = instance.GetAppDescription();
+            if (descr == null)
+                return;
+            CheckRequirements(descr);
+            instance.AppId = descr.AppId;
+            instance.AppName = descr.AppName;
         }
 
         public override string ToString()
