@@ -19,6 +19,14 @@ namespace Alnotor
         /// <summary>
         /// Версия установленной платформы: значение Version ключа платформы в реестре,
         /// иначе версия библиотеки инфраструктуры.
+        /// <summary>
+        /// Версия платформы, в которой работает процесс сервера.
+        /// </summary>
+        public static Version GetServerVersionFromServerProcess()
+        {
+            return typeof(PlatformComponents).Assembly.GetName().Version;
+        }
+
         /// </summary>
         public static Version GetMsiPlatformVersion(bool useCache)
         {

@@ -22,15 +22,6 @@ namespace Alnotor
         }
 
         /// <summary>
-        /// Строка без символов, недопустимых в имени файла.
-        /// </summary>
-        public static string CleanForFileName(this string name)
-        {
-            char[] invalid = Path.GetInvalidFileNameChars().Concat(new[] { '<', '>', ':', '"', '/', '\\', '|', '?', '*' }).ToArray();
-            return new string((name ?? string.Empty).Where(c => !invalid.Contains(c) && !char.IsControl(c)).ToArray()).Trim();
-        }
-
-        /// <summary>
         /// Адрес с явной схемой: без схемы подставляется http://.
         /// </summary>
         public static string HttpView(this string address)

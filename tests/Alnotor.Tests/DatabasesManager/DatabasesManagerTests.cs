@@ -15,6 +15,7 @@ using Alnotor.Infrastructure.Forms;
 using Alnotor.LK;
 using Alnotor.Tests.Misc;
 using Alnotor.Warehouse;
+using Environment = System.Environment;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -295,7 +296,7 @@ namespace Alnotor.Tests.DatabasesManager
         {
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings() };
+            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppInstanceServerSettings() };
             settings.ServerSettings.DataService.Port = (ushort)port;
             var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", settings)), out _);
             Assert.Equal("http://localhost:" + port, instance.ConnectionString);

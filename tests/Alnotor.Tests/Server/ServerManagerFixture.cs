@@ -79,7 +79,7 @@ public class UpdateService : WebService {
         static AppInstance MakeDatabase(string root, string name, int dataPort, int printPort)
         {
             var inst = new AppInstance { Name = name, AppId = "Warehouse", AppName = "Warehouse", Folder = Path.Combine(root, "bases", name) };
-            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings() };
+            var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppInstanceServerSettings() };
             settings.ServerSettings.DataService.Port = (ushort)dataPort;
             settings.ServerSettings.PrintService.Port = (ushort)printPort;
             inst.SaveSettings(settings);

@@ -46,11 +46,6 @@ namespace Alnotor.Infrastructure
         /// </summary>
         public bool ConnectionQRCode { get; set; }
 
-        /// <summary>
-        /// Показывать QR-код подключения к базе.
-        /// </summary>
-        public bool ConnectionQRCode { get; set; }
-
         public string GetDisplayString()
         {
             return AppVersion == null ? AppName : AppName + " " + AppVersion;

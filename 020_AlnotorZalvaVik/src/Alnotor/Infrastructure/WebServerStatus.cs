@@ -17,11 +17,7 @@ namespace Alnotor.Infrastructure
             Launched,
             ConnectionAvailable,
             ConnectionUnavailable,
-            UnknownError,
-            Unknown,
-            New,
-            Err,
-            Error
+            UnknownError
         }
 
         public StatusCode Code { get; set; }

@@ -179,7 +179,7 @@ namespace Alnotor.ZalvaVik.ServerAdmin.ServerTree
             get { return _inst.CacheSettings; }
         }
 
-        public AppServerSettings ServerSettings
+        public AppInstanceServerSettings ServerSettings
         {
             get
             {
