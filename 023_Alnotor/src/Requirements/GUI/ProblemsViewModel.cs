@@ -1,4 +1,3 @@
-using Alnotor.MultiLang.GUI;
 using Alnotor.Requirements.GUI.Model;
 using Alnotor.Requirements.Problems;
 using System;

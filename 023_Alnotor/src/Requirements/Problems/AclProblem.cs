@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using Alnotor.Common.SSL.SSLConfig;
 using Alnotor.Infrastructure.CertManager;
 using Alnotor.Infrastructure.CertManager.SSLConfig.Security;
-using Alnotor.ZalvaVik.ComConnector;
-using Alnotor.MultiLang;
+using MultiLang;
 
 namespace Alnotor.Requirements.Problems
 {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using Alnotor.Common.SSL.SSLConfig;
 using Alnotor.Infrastructure.CertManager;
-using Alnotor.MultiLang;
+using MultiLang;
 
 namespace Alnotor.Requirements.Problems
 {

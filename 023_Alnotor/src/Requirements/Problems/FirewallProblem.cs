@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alnotor.Common;
-using Alnotor.MultiLang;
+using MultiLang;
 using System.Management;
 
 namespace Alnotor.Requirements.Problems

@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Alnotor.MultiLang;
+using MultiLang;
 using Alnotor.ZalvaVik.Desktop.Support;
 using static Alnotor.Log;
 
@@ -252,7 +252,7 @@ namespace Alnotor.Warehouse.SupportHelpers
 		/// <param name="resultFileName">Полное имя файла архива</param>
 		/// <param name="filter">Фильтр для файлов при упаковки</param>
 		/// <returns>Возвращает true если упаковка была выполнена успешно</returns>
-		public static bool CompressFolder(string folder, string resultFileName, Func<string, bool> filter, int compressLevel = 6)
+		public static bool CompressFolder(string folder, string resultFileName, Func<string, bool> filter = null, int compressLevel = 6)
 		{
 			bool ret = false;
 

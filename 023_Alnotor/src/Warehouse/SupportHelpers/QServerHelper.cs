@@ -12,7 +12,21 @@ namespace Alnotor.Warehouse.SupportHelpers
     [System.Runtime.InteropServices.ComVisible(false)]
     public class QServerHelper
     {
-        private const string ServerUrl = "http://logs.vendor.example/api/Support/Upload/";
+        private const string DefaultServerUrl = "http://logs.vendor.example/api/Support/Upload/";
+
+        /// <summary>
+        /// Upload address: appSettings "SupportUploadUrl" or the ALNOTOR_SUPPORT_UPLOAD_URL variable, else the vendor's server.
+        /// </summary>
+        private static string ServerUrl
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("ALNOTOR_SUPPORT_UPLOAD_URL");
+                if (string.IsNullOrEmpty(url))
+                    url = System.Configuration.ConfigurationManager.AppSettings["SupportUploadUrl"];
+                return string.IsNullOrEmpty(url) ? DefaultServerUrl : url;
+            }
+        }
         private const int MAX_UPLOAD_SIZE = 5 * 1024 * 1024;
 
         private static string currentUploadingFile = string.Empty;
@@ -21,6 +35,7 @@ namespace Alnotor.Warehouse.SupportHelpers
         private static long currentUploadingFileBytesSent = 0;
         private static ManualResetEvent uploadComplete;
         private static bool breaked = false;
+        private static bool partFailed = false;
         private static int oldProgress = -1;
 
         public static event EventHandler UploadFileStarted;
@@ -58,6 +73,10 @@ namespace Alnotor.Warehouse.SupportHelpers
 
         private static void Client_UploadDataCompleted(object sender, UploadDataCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                partFailed = true;
+            }
             if (uploadComplete != null)
             {
                 uploadComplete.Set();
@@ -155,7 +174,10 @@ namespace Alnotor.Warehouse.SupportHelpers
                                         break;
                                     }
 
-                                    SendFileToQServer(client, uploadId, fileName);
+                                    if (!SendFileToQServer(client, uploadId, fileName))
+                                    {
+                                        failed = true;
+                                    }
                                 }
                             }
                         }
@@ -167,10 +189,6 @@ namespace Alnotor.Warehouse.SupportHelpers
                     }
                 }
 
-                if (breaked)
-                {
-                    uploadId = string.Empty;
-                }
             }
             catch (Exception ex)
             {
@@ -216,8 +234,10 @@ namespace Alnotor.Warehouse.SupportHelpers
             return uploadId;
         }
 
-        private static void SendFileToQServer(WebClient client, string uploadId, string fileName)
+        private static bool SendFileToQServer(WebClient client, string uploadId, string fileName)
         {
+            bool sent = true;
+            partFailed = false;
             oldProgress = -1;
             currentUploadingFile = string.Empty;
             currentUploadingFileTotalLength = 0;
@@ -304,6 +324,7 @@ namespace Alnotor.Warehouse.SupportHelpers
             }
             catch (Exception ex)
             {
+                sent = false;
                 uploadComplete?.Set();
                 if (!breaked)
                 {
@@ -321,6 +342,7 @@ namespace Alnotor.Warehouse.SupportHelpers
             {
                 UploadFileBreaked?.Invoke(currentUploadingFile, EventArgs.Empty);
             }
+            return sent && !partFailed;
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Alnotor.ZalvaVik.Desktop.Support;
 using Alnotor.Requirements.Problems;
 using Alnotor.Warehouse.SupportHelpers;
-using MSGResources;
 using MultiLang;
 
 namespace Alnotor.ZalvaVik.Desktop

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Alnotor.Infrastructure;
 using Alnotor.ZalvaVik.Desktop.Support;
 using Alnotor.Warehouse.SupportHelpers;
-using MSGResources;
 using MultiLang;
 
 namespace Alnotor.ZalvaVik.Desktop

@@ -280,7 +280,7 @@ namespace Alnotor.ZalvaVik.Desktop
             Thread.Sleep(1000);
         }
 
-        void QServerHelper_UploadingFileProgress(object sender, QServerHelper.UploadProgressChangedEventArgs e)
+        void QServerHelper_UploadingFileProgress(object sender, QServerHelper.UploadProgressChangedEventArgs1 e)
         {
             var total = (decimal)e.TotalBytesToSend / (decimal)(1024 * 1024);
             var current = (decimal)e.BytesSent / (decimal)(1024 * 1024);

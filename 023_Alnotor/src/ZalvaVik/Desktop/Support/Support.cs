@@ -1,13 +1,10 @@
 using Alnotor.Infrastructure;
-using Alnotor.Infrastructure.Architecture.Helpers;
 using Alnotor.ZalvaVik.Desktop.Products.ISMP;
-using Alnotor.Popups;
 using Alnotor.Requirements.Problems;
-using Alnotor.Requirements.Problems.CheckResult;
+using static Alnotor.Requirements.Problems.CheckResult;
 
 using Alnotor.Warehouse.SupportHelpers;
 
-using Alnotor_AppServer.Server;
 
 using MultiLang;
 
