@@ -31,6 +31,8 @@ namespace Alnotor.Infrastructure
         public string ApkUpdateLink { get; set; }
         public bool OnlineCallsSupported { get; set; }
         public bool DesktopReqPayment { get; set; }
+        public bool ConnectionQRCode { get; set; }
+        public string VersionProductWizard { get; set; }
 
         public string GetDisplayString()
         {

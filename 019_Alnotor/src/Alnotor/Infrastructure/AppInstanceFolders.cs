@@ -64,5 +64,10 @@ namespace Alnotor.Infrastructure
         {
             return Path.Combine(MainLogFolder, "main.log");
         }
+
+        public string GetMainLogFilePath(FolderInfo.LogFunction function)
+        {
+            return Path.Combine(MainLogFolder, function + ".log");
+        }
     }
 }

@@ -112,6 +112,15 @@ namespace Alnotor.Infrastructure
                 node.Value = value;
         }
 
+        /// <summary>
+        /// Значение пользовательской настройки или def, если её нет.
+        /// </summary>
+        public object TryGetValue(string name, object def)
+        {
+            SettingsValueNode node = GetSetting(name);
+            return node == null ? def : node.Value;
+        }
+
         public bool Remove(string name)
         {
             return Values.RemoveAll(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase)) > 0;

@@ -46,7 +46,7 @@ namespace Alnotor.Infrastructure
         /// <summary>
         /// Базы платформы. refresh: перечитать список из файла.
         /// </summary>
-        public AppInstanceCollection GetAppInstances(bool refresh)
+        public AppInstanceCollection GetAppInstances(bool refresh = false)
         {
             lock (_sync)
             {

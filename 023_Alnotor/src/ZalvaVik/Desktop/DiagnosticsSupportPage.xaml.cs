@@ -2,6 +2,7 @@ using Alnotor.ZalvaVik.Desktop.Support;
 using Alnotor.Requirements;
 using Alnotor.Requirements.GUI;
 using Alnotor.Requirements.GUI.Model;
+using Problems = Alnotor.Requirements.Problems;
 using MultiLang;
 using System;
 using System.Collections.Generic;

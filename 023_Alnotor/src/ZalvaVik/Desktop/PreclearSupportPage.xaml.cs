@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Alnotor.Infrastructure;
+using App = Alnotor.ZalvaVik.Desktop.Support.App;
 using Alnotor.ZalvaVik.Desktop.Support;
 using Alnotor.Warehouse.SupportHelpers;
 using MultiLang;

@@ -1,4 +1,5 @@
 using Alnotor.Infrastructure;
+using App = Alnotor.ZalvaVik.Desktop.Support.App;
 using Alnotor.Infrastructure.Forms;
 using MultiLang;
 using Alnotor.ZalvaVik.Desktop.Support;

@@ -192,7 +192,7 @@ namespace Alnotor.ZalvaVik.Desktop.Support
                     return false;
 
                 if (connectorFor == null)
-                    connector = new StorageConnector(autoConnect: false);
+                    connector = new StorageConnector(false);
                 else
                     connector = connectorFor;
 
