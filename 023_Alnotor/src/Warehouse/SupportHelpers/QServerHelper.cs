@@ -21,7 +21,7 @@ namespace Alnotor.Warehouse.SupportHelpers
         {
             get
             {
-                string url = Environment.GetEnvironmentVariable("ALNOTOR_SUPPORT_UPLOAD_URL");
+                string url = System.Environment.GetEnvironmentVariable("ALNOTOR_SUPPORT_UPLOAD_URL");
                 if (string.IsNullOrEmpty(url))
                     url = System.Configuration.ConfigurationManager.AppSettings["SupportUploadUrl"];
                 return string.IsNullOrEmpty(url) ? DefaultServerUrl : url;
