@@ -45,6 +45,7 @@ namespace Alnotor.Infrastructure
         /// Показывать QR-код подключения к базе.
         /// </summary>
         public bool ConnectionQRCode { get; set; }
+        public string VersionProductWizard { get; set; }
 
         public string GetDisplayString()
         {
