@@ -521,7 +521,7 @@ namespace Alnotor.PocketSetup
             string dll = @"\Windows\ItsUtils.dll";
             try
             {
-                if (dev.DeviceFileExists(dll)) dll = @"\ItsUtils.dll";
+                if (!dev.DeviceFileExists(dll)) dll = @"\ItsUtils.dll";
 
                 // CodeBase is a file URI; LocalPath turns it into a plain path to find the program
                 // folder.

@@ -11,10 +11,7 @@ using System.Runtime.Versioning;
 using System.Threading;
 using System.Windows.Forms;
 using Alnotor.Infrastructure;
-using Alnotor.ZalvaVik.ComConnector;
-using Alnotor.ZalvaVik.Common;
 using Alnotor.ZalvaVik.Desktop;
-using Alnotor.ZalvaVik.VisualMapiClass;
 using Alnotor.Warehouse;
 using MultiLang;
 using Timer = System.Windows.Forms.Timer;
@@ -23,13 +20,6 @@ namespace Alnotor.PocketSetup
 {
 	public partial class MainFormAdb : Form
 	{
-		enum TSD_Type
-		{
-			None,
-			Win,
-			Android
-		}
-
 		#region Availability checks, make main form visible
 
 		private void AfterAvailable(TSD_Type type)
@@ -607,6 +597,7 @@ namespace Alnotor.PocketSetup
 						}
 					}));
 					stopCheckAndroidDevice = false;
+					Invoke(new System.Action(() => timer1.Enabled = true));
 				});
 				threadInstall.Start();
 
@@ -615,6 +606,7 @@ namespace Alnotor.PocketSetup
 			{
 				this.buttonInstallAdb.Enabled = true;
 				stopCheckAndroidDevice = false;
+				timer1.Enabled = true;
 				downloadBaseClient_DownloadFileCompleted(null, new AsyncCompletedEventArgs(null, false, null));
 			}
 		}

@@ -3,14 +3,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Net;
 using System.IO;
-using Alnotor.WMI;
 using Alnotor.Infrastructure;
 using System.Reflection.Emit;
 using System.Management;
 using Alnotor.Warehouse;
 using System.Threading;
 using MultiLang;
-using AdvancedDialod2;
 using Alnotor.Printing;
 
 namespace Alnotor.PocketSetup
@@ -298,6 +296,7 @@ namespace Alnotor.PocketSetup
                 }
 
                 stopCheckAndroidDevice = false;
+                Invoke(new Action(() => timer1.Enabled = true));
             }));
             backgroundThread.Start();
         }
