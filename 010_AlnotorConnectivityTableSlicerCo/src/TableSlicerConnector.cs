@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.IO;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 using Alnotor.Common;
 using Alnotor.Connectivity;
@@ -11,7 +12,10 @@ using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.Licensing;
 using Alnotor.Warehouse;
+using Alnotor.Warehouse.Design;
+using Alnotor.Warehouse.Plugins;
 using Alnotor.Warehouse.SQLite;
+using MultiLang;
 using Environment = Alnotor.Warehouse.Environment;
 
 namespace Alnotor.Connectivity.TableSlicerConnector
@@ -140,15 +144,46 @@ namespace Alnotor.Connectivity.TableSlicerConnector
 
     public enum TableErrorEnumBehavior
     {
+        /// <summary>
+        /// Полное скачивание таблицы.
+        /// </summary>
         FullTable,
+        /// <summary>
+        /// Ничего не делать.
+        /// </summary>
         None
     }
 
-    public class TableSlicerConnector : IPlugin, IConnectivityBase, IConnectorExchanger
+    [ComVisible(false)]
+    [TR.ml_DisplayTypeName("BNKeXw-1", "Plugin for splitting additional tables")]
+    public class TableSlicerConnector : IPlugin, IConnectivityBase, IConnectorExchanger, IConnectivityDesign
     {
         bool _enabled = false;
 
-        [Description("Идентификатор.")]
+        #region Реализация специального интерфейса IConnectivityBase
+        /// ------------------------------------------------------------------------
+        /// <summary>
+        /// Получает отображаемый текст в инспекторе в редакторе
+        /// </summary>
+        /// ------------------------------------------------------------------------
+        public string GetDisplayTextForAction(Alnotor.Warehouse.InvokeMethodAction action)
+        {
+            return "";
+        }
+        /// ------------------------------------------------------------------------
+        /// <summary>
+        /// Получает тип, используемый во время выполнения 
+        /// </summary>
+        /// <param name="action">Текущее действие</param>
+        /// <returns>Тип для результата действия</returns>
+        /// ------------------------------------------------------------------------
+        public System.Type GetResultType(Alnotor.Warehouse.InvokeMethodAction action)
+        {
+            return null;
+        }
+        #endregion
+
+        [TR.ml_Description("BNKeYw-6", "ID.")]
         public string Id { get; set; }
 
 
@@ -164,6 +199,10 @@ namespace Alnotor.Connectivity.TableSlicerConnector
 
         private readonly object _lockObject = new object();
 
+        /// <summary>
+        /// Признак того, нужно ли включать коннектор при расчете модели данных.
+        /// </summary>
+        [Browsable(false)]
         public bool Enabled
         {
             get
@@ -203,16 +242,18 @@ namespace Alnotor.Connectivity.TableSlicerConnector
         }
         TableErrorEnumBehavior _onErrorBehaviour = TableErrorEnumBehavior.None;
 
-        [Description("Наименование таблицы")]
+        [TR.ml_Description("BNKeYQ-2", "Name of the table")]
         public string TableName { get; set; }
 
-        [Description("Наименование столбца, по которому происходит разделение")]
+        [TR.ml_Description("BNKeYg-3", "The name of the column by which the division takes place")]
         public string TableColumn { get; set; }
 
-        [Description("Выражение, согласно которому определяется таблица для отдачи на устройство")]
+        [TR.ml_Description("BNKeYw-4", "The expression according to which the table for the return to the device is determined")]
         public string SliceExpression { get; set; }
 
-        [Description("Поведение в случае каких-то ошибок соотнесения таблиц")]
+        [Editor("Alnotor.Connectivity.TableSlicerConnector.TableErrorEnumBehaviorEditor, Alnotor.Connectivity.TableSlicerConnector.Panel", typeof(System.Drawing.Design.UITypeEditor))]
+        [TypeConverter("Alnotor.Connectivity.TableSlicerConnector.TableErrorEnumBehaviorConverter, Alnotor.Connectivity.TableSlicerConnector.Panel")]
+        [TR.ml_Description("BNKeYw-5", "Behavior in case of some errors in the correlation of tables")]
         public string OnErrorBehaviour
         {
             get { return this._onErrorBehaviour.ToString(); }

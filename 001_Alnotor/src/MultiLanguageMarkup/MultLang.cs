@@ -81,6 +81,13 @@ namespace MultiLang
 				: base(TR.Translate(StringID, Text))
 			{ }
 		}
+
+		internal class ml_DisplayTypeNameAttribute : Alnotor.Warehouse.Design.DisplayTypeNameAttribute
+		{
+			public ml_DisplayTypeNameAttribute(string StringID, string Text)
+				: base(TR.Translate(StringID, Text))
+			{ }
+		}
 	}
 
 	internal class ml_CategoryAttribute : System.ComponentModel.CategoryAttribute

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Alnotor.Connectivity.CloudLite.Models.Request;
+using Alnotor.Connectivity.CloudLite.Models.Response;
 using Alnotor.Warehouse;
 using System.Threading;
 using System.IO;
@@ -64,6 +67,13 @@ namespace Alnotor.Connectivity.CloudLite
         public abstract bool UnRegDevice(string dev2);
 
         public abstract void SendDocument(Document document, string deviceId);
+
+        public abstract void SendTables();
+
+        public abstract List<BackupEntryInfo> GetDeletedDocuments(IEnumerable<FilterRow> filter, IEnumerable<OrderRow> orderBy,
+            DateTime? from, DateTime? to, int? offset, int? count);
+
+        public abstract bool RestoreDocuments(IEnumerable<Guid> fileNameList);
 
         public abstract void SendProducts(ActionSession session);
         public abstract void SendProducts(ActionSession session, string deviceId);

@@ -1725,6 +1725,8 @@ namespace Alnotor.Connectivity.CloudLite
                 DocumentStorage.SetDocumentsInternal(devDocs, true, false,
                                                                 new Warehouse.DeviceInfo() { DeviceId = deviceId, UserId = lastUserId, LastInfoTime = DateTime.Now }, "", (Document doc) => { }, false);
 
+                FireNewDocuments(new OnNewDocumentEventArgs());
+
                 return true;
             }
 

@@ -461,7 +461,7 @@ namespace Alnotor.Connectivity.CloudLite
             await _exchService.UnicornExchangeService.Stop();
         }
 
-        private void _exchService_OnNewDocument(object sender, CloudExchangeService.OnNewDocumentEventArgs ea)
+        private void _exchService_OnNewDocument(object sender, OnNewDocumentEventArgs ea)
         {
             ea.Result = false;
             if (string.IsNullOrEmpty(NewExternalDocumentListHandler)) { return; }

@@ -6,7 +6,7 @@ namespace Alnotor.Connectivity.CloudLite
   /// <summary>
   /// Настройки асинхронного сервиса для использования в клауд-лайт
   /// </summary>
-  public class CloudLiteSettings : Connectivity.CloudService.CloudServiceParameters
+  public class CloudLiteSettings : CloudService.CloudServiceParameters
   {
     /// <summary>
     /// Время создания обновления

@@ -152,6 +152,9 @@ namespace Alnotor.Warehouse
                     Persist(doc);
                 }
             }
+            foreach (var doc in documents)
+                BaseRuntimeContext.Current.PluginManager.FireDocumentEvent(EventType.AfterSaveDocumentOnServer,
+                    fromDevice ? DeviceStorage.Devices.FindByDeviceId(deviceId) : null, doc);
         }
 
         /// <summary>

@@ -49,6 +49,7 @@ namespace Alnotor.Warehouse
             DocumentStorage.Load();
             ProductsBook.Load();
             BaseRuntimeContext.Current = new BaseRuntimeContext();
+            BaseRuntimeContext.Current.PluginManager.Start();
             return Instance;
         }
 
