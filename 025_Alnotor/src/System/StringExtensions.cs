@@ -5,6 +5,15 @@ namespace System
 {
   public static class StringExtensions
   {
+    /// <summary>
+    /// Hash of the string (SHA-256 of its UTF-8 bytes, hex)
+    /// </summary>
+    public static string GetHashFromString(string source)
+    {
+      using (var sha = System.Security.Cryptography.SHA256.Create())
+        return string.Concat(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(source ?? "")).Select(b => b.ToString("x2")));
+    }
+
     public static bool Contains(this string source, string toCheck, StringComparison comp)
     {
       toCheck = toCheck ?? "";

@@ -9,7 +9,7 @@ namespace Alnotor.Warehouse
     /// </summary>
     public interface IConnectivityBase : IPlugin
     {
-        string Id { get; set; }
+        string Id { get; }
 
         bool Enabled { get; set; }
 

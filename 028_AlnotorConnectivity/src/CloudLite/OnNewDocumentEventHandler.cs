@@ -1,0 +1,4 @@
+namespace Alnotor.Connectivity.CloudLite
+{
+    public delegate void OnNewDocumentEventHandler(object sender, OnNewDocumentEventArgs ea);
+}
