@@ -17,6 +17,7 @@ using Alnotor.Security;
 using Alnotor.Warehouse;
 using LogType = Alnotor.Log.LogType;
 using TimeoutBehavaior = Alnotor.Infrastructure.TimeoutBehavaior;
+using DeviceInfo = Alnotor.Warehouse.DeviceInfo;
 
 namespace Alnotor.Connectivity.CloudLite
 {

@@ -164,6 +164,12 @@ namespace Alnotor.Warehouse
     {
         public string Uid { get; set; } = Guid.NewGuid().ToString();
 
+        /// <summary>
+        /// Номер строки в таблице
+        /// </summary>
+        [JsonIgnore]
+        public int Index { get; set; }
+
         [JsonIgnore]
         public DocumentTable ParentTable { get; set; }
     }

@@ -87,6 +87,36 @@ namespace Alnotor.Warehouse
     /// </summary>
     public class TablesManager : StorageUploadManager<RowCollection, Row>
     {
+        // Таблицы, за изменением которых следят (нарезка таблицы): true - таблица изменилась после начала
+        private readonly Dictionary<string, bool> _checkChanges = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Начинает следить за изменением таблицы
+        /// </summary>
+        public void BeginCheckChangesStarted(string name)
+        {
+            lock (_checkChanges)
+                _checkChanges[name] = false;
+        }
+
+        public void EndCheckChangesStarted(string name)
+        {
+            lock (_checkChanges)
+                _checkChanges.Remove(name);
+        }
+
+        /// <summary>
+        /// Началось ли изменение таблицы после BeginCheckChangesStarted
+        /// </summary>
+        public bool IsChangesStarted(string name)
+        {
+            lock (_checkChanges)
+            {
+                bool started;
+                return _checkChanges.TryGetValue(name, out started) && started;
+            }
+        }
+
         private static DocumentTable GetTable(string name)
         {
             var table = TableStorage.GetTableByName(name);
@@ -123,6 +153,11 @@ namespace Alnotor.Warehouse
         protected override void Apply(string key, List<Row> items, bool overwrite)
         {
             var table = GetTable(key);
+            lock (_checkChanges)
+            {
+                if (_checkChanges.ContainsKey(key))
+                    _checkChanges[key] = true;
+            }
             lock (table)
             {
                 if (overwrite)
