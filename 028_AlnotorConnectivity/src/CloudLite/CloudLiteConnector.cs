@@ -17,6 +17,7 @@ using Alnotor.Security;
 using Alnotor.Warehouse;
 using LogType = Alnotor.Log.LogType;
 using TimeoutBehavaior = Alnotor.Infrastructure.TimeoutBehavaior;
+using DeviceInfo = Alnotor.Warehouse.DeviceInfo;
 
 namespace Alnotor.Connectivity.CloudLite
 {
@@ -461,7 +462,7 @@ namespace Alnotor.Connectivity.CloudLite
             await _exchService.UnicornExchangeService.Stop();
         }
 
-        private void _exchService_OnNewDocument(object sender, CloudExchangeService.OnNewDocumentEventArgs ea)
+        private void _exchService_OnNewDocument(object sender, OnNewDocumentEventArgs ea)
         {
             ea.Result = false;
             if (string.IsNullOrEmpty(NewExternalDocumentListHandler)) { return; }
