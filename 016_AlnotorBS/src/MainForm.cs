@@ -30,9 +30,9 @@ namespace Alnotor.BS
             base.OnLoad(e);
             //определяем путь к приложению.
             string path = string.Empty;
-            // An empty CodeBase leaves mainPath empty, so the log and settings paths become
+            // An empty Location leaves mainPath empty, so the log and settings paths become
             // relative.
-            string codebase = Assembly.GetExecutingAssembly().GetName().CodeBase;
+            string codebase = Assembly.GetExecutingAssembly().Location;
             if (codebase != "")
             {
                 path = Path.GetDirectoryName(codebase);

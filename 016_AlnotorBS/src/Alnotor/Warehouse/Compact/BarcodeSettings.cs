@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alnotor.Warehouse;
 
 namespace Alnotor.Warehouse.Compact
 {
@@ -51,12 +52,5 @@ namespace Alnotor.Warehouse.Compact
 			field.Value = value;
 			fields.Add(field);
 		}
-	}
-
-	public class FieldValue
-	{
-		public string FieldName { get; set; }
-
-		public object Value { get; set; }
 	}
 }
