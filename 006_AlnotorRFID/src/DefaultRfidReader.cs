@@ -2,12 +2,10 @@ using System;
 using System.Windows.Forms;
 using Alnotor.RFID;
 using Alnotor.RFID.LLRP;
-using Alnotor.DataCollection.DataAccess;
+using Alnotor.DataCollection.Xml;
 using Alnotor.CompactForms;
 using Alnotor.Warehouse;
 using Alnotor.Warehouse.Compact;
-using Alnotor.Warehouse.Compact.UI;
-using Alnotor.Warehouse.ControlUtils;
 using Alnotor.Warehouse.Expressions;
 
 #pragma warning disable 1591

@@ -82,6 +82,18 @@ namespace Special.Configuration
           targetSection[key] = section[key];
       }
     }
+    /// <summary>
+    /// The section of that name; a missing one is added empty.
+    /// </summary>
+    public ConfigurationSettingsSection this[string sectionName]
+    {
+      get
+      {
+        if (!sections.ContainsKey(sectionName))
+          sections.Add(sectionName, new ConfigurationSettingsSection(sectionName));
+        return sections[sectionName];
+      }
+    }
     public AppSettingsSection AppSettings
     {
       get
