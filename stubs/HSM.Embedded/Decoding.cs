@@ -257,11 +257,14 @@ namespace HSM.Embedded.Decoding
         public void ScanBarcode()
         {
             if (!connected) throw new InvalidOperationException("decoder is not connected");
+            bool labelWaiting;
             lock (this)
             {
                 scanning = true;
-                if (labelMessage != null) ThreadPool.QueueUserWorkItem(delegate { Decode(); });
+                labelWaiting = labelMessage != null;
             }
+            // The label already in front of the decoder is read at once, so a label given right after is not raced.
+            if (labelWaiting) Decode();
         }
 
         public void CancelScanBarcode()
