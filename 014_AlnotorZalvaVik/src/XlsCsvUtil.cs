@@ -8,6 +8,16 @@ namespace Alnotor.ZalvaVik
     public delegate void WorkCompletedEventHandler(object sender, WorkCompleteInfo e);
     public delegate void ProgressEventHandler(object sender, ProgressInfo e);
 
+	public enum ExchangeFormat
+	{
+        Xls,
+        Csv,
+        CsvComma,
+        Xlsx,
+        Xml
+	}
+
+
 	/// <summary>
 	/// error is 0, so an unassigned value of this type means error.
 	/// </summary>
