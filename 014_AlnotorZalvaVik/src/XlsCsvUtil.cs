@@ -34,6 +34,68 @@ namespace Alnotor.ZalvaVik
         void ConvertObject(string downloadConvertFolder, string downloadTemplatesFolder, object obj, string shortfileNameNoExt);
     }
 
+	/// <summary>
+	/// Converter that can skip bad rows: how many it skipped.
+	/// </summary>
+	public interface ISkippedRows
+	{
+		int RowsCount { get; }
+	}
+
+	/// <summary>
+	/// A plug-in processor that wants to know where the converter works.
+	/// </summary>
+	public interface IProcessorParams
+	{
+		string ConvertFolder { get; set; }
+		string TemplatesFolder { get; set; }
+		string FilePath { get; set; }
+		DocumentTemplateInfo DocTemplate { get; set; }
+	}
+
+	public class DocumentItemConvertionExceptionInfo
+	{
+		public Exception Exception { get; set; }
+		public DocumentTemplateItemInfo TemplateItem { get; set; }
+	}
+
+	public class TableExchangeEventArgs : EventArgs
+	{
+		public RowCollection Rows { get; set; }
+		public Row Row { get; set; }
+		public bool Handled { get; set; }
+	}
+
+	/// <summary>
+	/// Document import plug-in (DocType.cs in the upload templates folder).
+	/// </summary>
+	public interface IDocumentImportProcessor
+	{
+		bool OnPreImport(IStorageAccessProvider storageAccessProvider, DocumentType docType);
+		bool IsImportFullDocument { get; }
+		Document ImportDocFull(DocumentType docType, string fileName, string convertFolder, string templatesFolder);
+		DocumentItem OnPreDocItem(Document doc);
+		bool OnPostDocItem(DocumentType docType, DocumentItem item);
+		Row OnPreDocTableRow(Document doc, DocumentTableInfo tableInfo);
+		bool OnPostDocTableRow(DocumentType docType, DocumentTableInfo tableInfo, Row row);
+		void OnPostImport(DocumentType docType, Document doc);
+	}
+
+	/// <summary>
+	/// Document export plug-in (DocType.cs in the download templates folder).
+	/// </summary>
+	public interface IDocumentExportProcessor
+	{
+		bool OnPreExport(IStorageAccessProvider storageAccessProvider, DocumentType docType, Document doc);
+		bool IsExportFullDocument { get; }
+		void ExportDocFull(DocumentType docType, Document doc, string convertFolder, string templatesFolder);
+		bool OnPreDocItem(DocumentType docType, DocumentItem item);
+		void OnPostDocItem(DocumentType docType, DocumentItem item);
+		bool OnPreDocTableRow(DocumentTableInfo tableInfo, Row row);
+		void OnPostDocTableRow(DocumentTableInfo tableInfo, Row row);
+		void OnPostExport(DocumentType docType, Document doc);
+	}
+
 	public interface ITableProcessor
 	{
 		RowCollection OnPreTable(DocumentTableInfo tableInfo);
