@@ -48,7 +48,7 @@ namespace Alnotor.ZalvaVik
                         if (direction == ExchangeDirection.From)
                             fileStream = new FileStream(Filename, fileMode, FileAccess.Read, FileShare.Read);
                         else
-                            fileStream = new FileStream(Filename, fileMode, FileAccess.ReadWrite, FileShare.None);
+                            fileStream = new FileStream(Filename, fileMode, FileAccess.Write, FileShare.None);
 
                     }
                     catch (Exception)
