@@ -105,7 +105,7 @@ namespace Alnotor.ZalvaVik
 
                     switch (IncorrectRowBehavior)
                     {
-                        case IncorrectRowBehaviorEnum.terminate:
+                        case IncorrectRowBehaviorEnum.error:
                             throw new Exception(message);
                         case IncorrectRowBehaviorEnum.warn:
                             WereWarnings = true;

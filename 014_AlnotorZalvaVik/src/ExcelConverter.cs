@@ -962,14 +962,14 @@ namespace Alnotor.ZalvaVik
                                 errorsMessage.AppendFormat(TR.Translate("AcId7Q-211", " {0}field, error: "), exception.TemplateItem.Name);
                                 errorsMessage.Append(exception.Exception.Message);
 
-                                if (irb == IncorrectRowBehaviorEnum.skip)
+                                if (irb == IncorrectRowBehaviorEnum.error)
                                 {
                                     Log.Write(exception.Exception, Log.LogType.ERROR);
                                 }
                             }
 
 
-                            if (irb == IncorrectRowBehaviorEnum.skip)
+                            if (irb == IncorrectRowBehaviorEnum.error)
                             {
                                 throw new Exception(errorsMessage.ToString());
                             }

@@ -35,6 +35,39 @@ namespace Alnotor.ZalvaVik
     }
 
 	/// <summary>
+	/// Data converter interface: what the synchronizer asks of a file format's converter
+	/// </summary>
+	public interface IDataConverter
+	{
+		event ProgressEventHandler ProgressChanged;
+		bool IsGoodBad { get; set; }
+		bool OverwriteOutputFiles { get; set; }
+		bool NotReadFirstString { get; set; }
+		bool WereWarnings { get; }
+		string GetExtension();
+
+		FilePathWithTemplate[] GetProductsFileNames();
+		bool MoveToTemp(ref string sourceFilePath);
+		void MoveIsGoodBad(bool IsGood, string sourceFilePath, bool move = true);
+		void BeginUploadProducts(bool overwriteExisting = true);
+		void ImportProductsAndUpload(FilePathWithTemplate source, bool overwriteExisting = true);
+		void EndUploadProducts();
+		void ResetUploadProducts();
+		string GetUsersFileName();
+		void ImportUsersAndUpload(string upSourceFilePath, bool overwriteAllExisting = true);
+		string GetPalletsFileName();
+		void ImportPalletsAndUpload(string sourceFilePath);
+		bool GetTableFilename(string tableName, out string filename);
+		void ImportTableAndUpload(string tableFilename, DocumentTableInfo tableInfo);
+		string GetCellsFileName();
+		void ImportCellsAndUpload(string upSourceFilePath, bool overwriteExisting = true);
+		string[] GetDocumentFilenames();
+		void ImportDocumentAndUpload(string sourceName);
+		void ExportDocument(Document doc);
+		void ExportObject(object obj, string fileName);
+	}
+
+	/// <summary>
 	/// Converter that can skip bad rows: how many it skipped.
 	/// </summary>
 	public interface ISkippedRows

@@ -10,7 +10,7 @@ namespace Alnotor.Data
 	/// </summary>
 	public class Session
 	{
-		private Session()
+		public Session()
 		{
 		}
 		
@@ -58,6 +58,19 @@ namespace Alnotor.Data
 		{
 			sessionObjects[name] = value;
 		}
+		
+		/// <summary>
+		/// Stores a named value (raises ValueChanged like the indexer).
+		/// </summary>
+		public void SetVariableValue(string name, object value)
+		{
+			this[name] = value;
+		}
+
+		/// <summary>
+		/// Type of the document being converted.
+		/// </summary>
+		public Alnotor.Warehouse.DocumentType DocumentType { get; set; }
 		
 		public bool Contains(string name)
 		{
