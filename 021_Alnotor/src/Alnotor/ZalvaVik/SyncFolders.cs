@@ -96,7 +96,7 @@ namespace Alnotor.ZalvaVik
 		{
 			get
 			{
-				return Infrastructure.FolderInfo.GetPlatformLicenseDir();
+				return Alnotor.Infrastructure.FolderInfo.GetPlatformLicenseDir();
 			}
 		}
 

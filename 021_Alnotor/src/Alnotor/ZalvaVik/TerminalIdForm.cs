@@ -28,7 +28,7 @@ namespace Alnotor.ZalvaVik
 		public TerminalIdForm(Synchronizer synchronizer) 
 		{
 			this.synchronizer = synchronizer;
-			this.synchronizer.WorkCompleted += new Alnotor.ZalvaVik.Synchronizers.WorkCompletedEventHandler(synchronizer_WorkCompleted);
+			this.synchronizer.WorkCompleted += new Alnotor.ZalvaVik.WorkCompletedEventHandler(synchronizer_WorkCompleted);
 
 			//
 			// Required for Windows Form Designer support
@@ -47,7 +47,7 @@ namespace Alnotor.ZalvaVik
 					components.Dispose();
 			}
 
-			this.synchronizer.WorkCompleted -= new Alnotor.ZalvaVik.Synchronizers.WorkCompletedEventHandler(synchronizer_WorkCompleted);
+			this.synchronizer.WorkCompleted -= new Alnotor.ZalvaVik.WorkCompletedEventHandler(synchronizer_WorkCompleted);
 			base.Dispose( disposing );
 		}
 
@@ -154,7 +154,7 @@ namespace Alnotor.ZalvaVik
 		{
 			base.OnClosed (e);
 			// Unsubscribing on close keeps a later completion from invoking on a closed form.
-			synchronizer.WorkCompleted -= new Alnotor.ZalvaVik.Synchronizers.WorkCompletedEventHandler(synchronizer_WorkCompleted);
+			synchronizer.WorkCompleted -= new Alnotor.ZalvaVik.WorkCompletedEventHandler(synchronizer_WorkCompleted);
 		}
 
 
@@ -208,7 +208,7 @@ namespace Alnotor.ZalvaVik
 		{
 			// WorkCompleted may fire on a worker thread, so the update is marshalled to the UI
 			// thread. Invoke blocks the caller until the handler has run.
-			this.Invoke(new Alnotor.ZalvaVik.Synchronizers.WorkCompletedEventHandler(OnWorkCompleted), new object[] { sender, e });
+			this.Invoke(new Alnotor.ZalvaVik.WorkCompletedEventHandler(OnWorkCompleted), new object[] { sender, e });
 		}
 
 	}

@@ -76,13 +76,13 @@ namespace Alnotor.ZalvaVik.Synchronizers
             }
             //3. Пытаемся получить последний пакет обмена с сервера (/Documents/{id}/Last.zip
             string lastExchangeInfo = synchronizer.GetLastExchangeInfo("Documents/" + Synchronizer.GetTerminalDatabaseFolder(appinfo));
-            ExchangeInfo exInfo = null;
+            Alnotor.Warehouse.Compact.ExchangeInfo exInfo = null;
             if (!string.IsNullOrEmpty(lastExchangeInfo))
             {
                 //Получили с сервера пакет обмена, сформированный нами при последней выгрузке
                 //Присвоим параметры профиля из него, если в них нет проблем
                 //Лучше всегда скачивать полные справочники, но иногда это может быть опасным, так что попробуем их откатить (т.е. если они совпадают с тем, что уже есть, то грузим полные версии)
-                exInfo = (ExchangeInfo)sc.FromXml(lastExchangeInfo);
+                exInfo = (Alnotor.Warehouse.Compact.ExchangeInfo)sc.FromXml(lastExchangeInfo);
 
                 //3.1. Проверка на совпадение профиля в пакете обмена с текущим профилем
                 if (appinfo.AppSettings != null && appinfo.AppSettings.RemoteServerMode)
@@ -580,13 +580,13 @@ namespace Alnotor.ZalvaVik.Synchronizers
 
             //3. Пытаемся получить последний пакет обмена с сервера (/Documents/{id}/Last.zip
             string lastExchangeInfo = synchronizer.GetLastExchangeInfo("Documents/" + Synchronizer.GetTerminalDatabaseFolder(appinfo));
-            ExchangeInfo exInfo = null;
+            Alnotor.Warehouse.Compact.ExchangeInfo exInfo = null;
             if (!string.IsNullOrEmpty(lastExchangeInfo))
             {
                 //Получили с сервера пакет обмена, сформированный нами при последней выгрузке
                 //Присвоим параметры профиля из него, если в них нет проблем
                 //Лучше всегда скачивать полные справочники, но иногда это может быть опасным, так что попробуем их откатить (т.е. если они совпадают с тем, что уже есть, то грузим полные версии)
-                exInfo = (ExchangeInfo)sc.FromXml(lastExchangeInfo);
+                exInfo = (Alnotor.Warehouse.Compact.ExchangeInfo)sc.FromXml(lastExchangeInfo);
 
                 //3.1. Проверка на совпадение профиля в пакете обмена с текущим профилем
                 if (appinfo.AppSettings != null && appinfo.AppSettings.RemoteServerMode)
