@@ -32,10 +32,11 @@ namespace Alnotor.Tests.Exchange
             {
                 File.WriteAllText(file, "<not settings");
                 Assert.Null(Settings.Load(file));
-                new Settings { FileName = "/opt/driver.dll", ClassName = "Addon.X" }.Save(file);
+                new Settings { FileName = "/opt/driver.dll", ClassName = "Addon.X", AppId = "db1" }.Save(file);
                 Settings loaded = Settings.Load(file);
                 Assert.Equal("/opt/driver.dll", loaded.FileName);
                 Assert.Equal("Addon.X", loaded.ClassName);
+                Assert.Equal("db1", loaded.AppId);
             }
             finally
             {

@@ -68,7 +68,7 @@ namespace Alnotor.Mivanix.PassthroughDriver
         /// </summary>
         private void StartTransferToDevice()
         {
-            SerialDataConverter converter = SerialDataConverter.Create();
+            SerialDataConverter converter = SerialDataConverter.Create(Settings.Load().AppId);
             currentTableTransform = TableTransform.Load(converter.getSerializationFilename());
             if (currentTableTransform == null)
             {
@@ -190,7 +190,7 @@ namespace Alnotor.Mivanix.PassthroughDriver
         {
             try
             {
-                converter = SerialDataConverter.Create();
+                converter = SerialDataConverter.Create(Settings.Load().AppId);
                 currentTableTransform = TableTransform.Load(converter.getSerializationFilename());
                 if (currentTableTransform == null)
                 {

@@ -16,6 +16,10 @@ namespace Alnotor.Mivanix.PassthroughDriver
         public string FileName = @"C:\Program Files (x86)\ATOL\Drivers8\Bin_Free\Pdx1c.dll";
         public string Guid = "A26A3C20-9DC9-11D3-9DB9-0000E8DBEDCE";
         public string ClassName = "Addon.PDX45";
+        /// <summary>
+        /// Id of the database (app instance) the emulated mode exchanges with
+        /// </summary>
+        public string AppId;
 
         public static string AlnotorFolder
         {
