@@ -8,6 +8,7 @@ using Alnotor.Infrastructure;
 
 namespace Alnotor.ZalvaVik.ManagerService
 {
+    using Settings = Alnotor.Hosting.Settings; // 014 has an Alnotor.ZalvaVik.Settings too
     [WebService(Namespace = "http://warehouse.example/EasyWarehouse")]
     public class ManagerService : WebService
     {

@@ -73,7 +73,7 @@ namespace Alnotor.Tests.Requirements
             {
                 new MainServerSettings { HttpPort = FreePort() }.Save();
                 var inst = new AppInstance { Name = "Store", AppId = "RetailMini", Folder = Path.Combine(env[FolderInfo.PLATFORM_DIR_VARIABLE], "Bases", "Store") };
-                var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppServerSettings(), ServerAppInstanceId = inst.Id };
+                var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppInstanceServerSettings(), ServerAppInstanceId = inst.Id };
                 settings.ServerSettings.DataService.Enabled = true;
                 settings.ServerSettings.DataService.Port = (ushort)FreePort();
                 settings.ServerSettings.PrintService.Enabled = true;
