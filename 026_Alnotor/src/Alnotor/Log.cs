@@ -78,6 +78,14 @@ namespace Alnotor
         }
 
         /// <summary>
+        /// Записать сообщение с подробностями в лог
+        /// </summary>
+        public static void Write(string text, string details)
+        {
+            Write(text + " " + details);
+        }
+
+        /// <summary>
         /// Текст исключения для показа пользователю (с вложенными)
         /// </summary>
         public static string GetUIExceptionMessage(Exception exp)

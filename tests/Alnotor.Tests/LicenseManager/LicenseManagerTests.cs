@@ -99,7 +99,7 @@ namespace Alnotor.Tests.LM
             using (var p = Process.Start(psi))
             {
                 // Started on the database, read the docked device's code and uploaded the licences: the device has no verified licence.
-                bool uploaded = ProgramRunner.WaitFor(() => !((DeviceInfoCollection)new XmlSerializer().DeserializeFile(DevicesPath)).FindByDeviceId(DeviceCode).Licensed);
+                bool uploaded = ProgramRunner.WaitFor(() => { try { return !((DeviceInfoCollection)new XmlSerializer().DeserializeFile(DevicesPath)).FindByDeviceId(DeviceCode).Licensed; } catch (XmlException) { return false; } }); // the program may be writing the file
                 bool running = !p.HasExited;
                 if (running) p.Kill();
                 p.WaitForExit();

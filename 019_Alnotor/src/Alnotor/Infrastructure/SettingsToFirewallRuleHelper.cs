@@ -14,9 +14,21 @@ namespace Alnotor.Infrastructure
         /// </summary>
         public static bool ProcessRules { get; set; }
 
+        /// <summary>
+        /// Правила для портов базы, если включена их обработка (менеджер баз).
+        /// </summary>
         public static void SyncRulesUtil(AppInstance instance, AppInstanceSettings settings)
         {
-            if (!ProcessRules || settings == null || !settings.LocalServerMode || settings.ServerSettings == null)
+            if (ProcessRules)
+                SyncRules(instance, settings);
+        }
+
+        /// <summary>
+        /// Правила для портов серверов базы (администратор серверов).
+        /// </summary>
+        public static void SyncRules(AppInstance instance, AppInstanceSettings settings)
+        {
+            if (settings == null || !settings.LocalServerMode || settings.ServerSettings == null)
                 return;
             List<ushort> ports = new List<ushort>();
             if (settings.ServerSettings.DataService.Enabled)
