@@ -134,12 +134,12 @@ namespace Alnotor.Tests.Cert
         [Fact]
         public void SelfSignedCertificateForHostIsIssuedByTestRoot()
         {
-            var cert = X509CertHelper.CreateSelfSignedSslCert("127.0.0.1", "Description=Test SSL certificate. Not for production. Don't trust.");
+            var cert = X509CertHelper.CreateSelfSignedSslCert("127.0.0.5", "Description=Test SSL certificate. Not for production. Don't trust.");
             try
             {
-                Assert.Equal("127.0.0.1", X509CertHelper.GetCNValue(cert.Subject));
+                Assert.Equal("127.0.0.5", X509CertHelper.GetCNValue(cert.Subject));
                 Assert.Equal("Don't trust. Use for SSL testing only.", X509CertHelper.GetCNValue(cert.Issuer));
-                Assert.Equal(cert.Thumbprint, X509CertHelper.FindSelfSignedCertByCN("127.0.0.1").Thumbprint);
+                Assert.Equal(cert.Thumbprint, X509CertHelper.FindSelfSignedCertByCN("127.0.0.5").Thumbprint);
                 Assert.True(Find("MY", cert.GetCertHashString()).HasPrivateKey);
                 Assert.Throws<Exception>(() => X509CertHelper.CreateSelfSignedSslCert("host.test", "no-equals-sign"));
             }
