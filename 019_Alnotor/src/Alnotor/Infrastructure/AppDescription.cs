@@ -22,6 +22,7 @@ namespace Alnotor.Infrastructure
         public Version AppVersion { get; set; }
         public string UpdateId { get; set; }
         public string MainModule { get; set; }
+        public string UpdatesPath { get; set; }
         public bool BatchModeSupported { get; set; }
         public bool ServerModeSupported { get; set; }
         public int DefaultServerPort { get; set; }

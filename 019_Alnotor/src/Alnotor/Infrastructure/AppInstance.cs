@@ -111,10 +111,9 @@ namespace Alnotor.Infrastructure
             _cacheSettings = settings;
         }
 
-        public void SaveCustomSettings()
+        public void SaveCustomSettings(AppInstanceSettings settings)
         {
-            if (_cacheSettings != null)
-                SaveSettings(_cacheSettings);
+            SaveSettings(settings);
         }
 
         public AppDescription GetAppDescription()

@@ -32,6 +32,11 @@ namespace Alnotor.Infrastructure
         public string ServerAppInstanceId { get; set; }
 
         /// <summary>
+        /// Имя базы на сервере (для подключения к удалённому серверу).
+        /// </summary>
+        public string ServerAppInstanceName { get; set; }
+
+        /// <summary>
         /// Адрес главного сервера (для подключения к удалённому серверу).
         /// </summary>
         public string MSServerAddress { get; set; }
@@ -103,13 +108,13 @@ namespace Alnotor.Infrastructure
             return node == null ? null : node.Value;
         }
 
-        public void SetValue(string name, string value)
+        public void SetValue(string name, object value)
         {
             SettingsValueNode node = GetSetting(name);
             if (node == null)
-                Values.Add(new SettingsValueNode { Name = name, Value = value });
+                Values.Add(new SettingsValueNode { Name = name, Value = value?.ToString() });
             else
-                node.Value = value;
+                node.Value = value?.ToString();
         }
 
         /// <summary>

@@ -238,5 +238,36 @@ namespace Alnotor.Licensing
                 throw new LicensingException(string.Format("No valid license found for the mobile device '{0}'.", device.DeviceId));
             return result;
         }
+
+        private const string LicenseStatusField = "LicenseStatus";
+        private const string DemoStatus = "Demo";
+        private const int DemoLinesCount = 3;
+
+        /// <summary>
+        /// Документ уже урезан как демо (проверять лицензию снова не нужно)
+        /// </summary>
+        public static bool IsLicenseStatusInDemo(Document document)
+        {
+            return document.Contains(LicenseStatusField) && Equals(document.GetField(LicenseStatusField), DemoStatus);
+        }
+
+        /// <summary>
+        /// Без подтверждённой лицензии оставляет в документе первые 3 строки и отмечает его как демо
+        /// </summary>
+        public static void ProcessCutDocIfDemoLicense(Document document, bool isDemo)
+        {
+            if (!isDemo)
+            {
+                return;
+            }
+            foreach (DocumentItemCollection items in new[] { document.DeclaredItems, document.CurrentItems })
+            {
+                while (items.Count > DemoLinesCount)
+                {
+                    items.RemoveAt(items.Count - 1);
+                }
+            }
+            document.SetField(LicenseStatusField, DemoStatus);
+        }
     }
 }

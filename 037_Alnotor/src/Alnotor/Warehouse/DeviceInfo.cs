@@ -21,6 +21,11 @@ namespace Alnotor.Warehouse
         /// </summary>
         public bool Licensed { get; set; }
 
+        /// <summary>
+        /// Документ, с которым работает устройство
+        /// </summary>
+        public Document Document { get; set; }
+
         public List<DeviceField> Fields { get; set; }
 
         public object GetField(string name)
