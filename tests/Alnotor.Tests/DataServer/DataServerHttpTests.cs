@@ -30,7 +30,9 @@ namespace Alnotor.Tests.DataServer
                 "{\"Id\":\"g3\",\"Name\":\"Supers\",\"Role\":\"SuperVisors\"}]}");
             File.WriteAllText(Path.Combine(Folder, "environment.json"),
                 "{\"Tables\":[{\"Name\":\"Clients\",\"Uni\":\"clients\",\"IsSQLTable\":true}]," +
-                "\"DocumentTypes\":[{\"Uni\":\"order\",\"Name\":\"Order\"}],\"Warehouses\":[{\"Id\":\"w1\",\"Name\":\"Main\"}]}");
+                "\"DocumentTypes\":[{\"Uni\":\"order\",\"Name\":\"Order\"}]," +
+                "\"Operations\":[{\"Uni\":\"greet\",\"Name\":\"Greet\",\"ServerHosted\":true,\"Shared\":true,\"Parameters\":[{\"FieldName\":\"name\"}]," +
+                "\"Returns\":[{\"FieldName\":\"text\",\"ValueTemplate\":\"'Hello, ' + name\"}]}],\"Warehouses\":[{\"Id\":\"w1\",\"Name\":\"Main\"}]}");
             // 002-20: this assembly's NotesApiPlugin is a plug-in of the database
             Directory.CreateDirectory(Path.Combine(Folder, "Plugins"));
             File.Copy(typeof(NotesApiPlugin).Assembly.Location, Path.Combine(Folder, "Plugins", "Notes.dll"));
@@ -84,6 +86,13 @@ namespace Alnotor.Tests.DataServer
             var r = _s.Send(user, method, path, json);
             Assert.True((int)r.Code < 300, method + " " + path + ": " + r.Code + " " + r.Body);
             return r.Body;
+        }
+
+        [Fact] // 002-19: a shared server operation computes its returns from the parameters; without them it fails
+        public void Operation_is_invoked()
+        {
+            Assert.Contains("Hello, Ann", Ok(Admin, HttpMethod.Post, "Operations/greet", "{\"name\":\"Ann\"}"));
+            Assert.Equal(HttpStatusCode.BadRequest, _s.Send(Admin, HttpMethod.Post, "Operations/greet", "{}").Code);
         }
 
         [Fact] // 002-1, 002-12: the model holds the database's document types and tables
