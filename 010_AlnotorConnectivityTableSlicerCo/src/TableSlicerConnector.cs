@@ -308,7 +308,7 @@ namespace Alnotor.Connectivity.TableSlicerConnector
                 {
                     return;
                 }
-                DocumentTableInfo tableInfo = Environment.Tables.FindByName(this.TableName);
+                DocumentTableInfo tableInfo = Environment.Instance.Tables.FindByName(this.TableName);
 
                 if (tableInfo == null)
                 {
@@ -580,7 +580,7 @@ namespace Alnotor.Connectivity.TableSlicerConnector
                 // Приоритет
                 SQLiteTableCommon.BeginSliceUpdates(tableName);
 
-                DocumentTableInfo tableInfo = Environment.Tables.FindByName(tableName);
+                DocumentTableInfo tableInfo = Environment.Instance.Tables.FindByName(tableName);
                 if (!tableInfo.IsSQLTable)
                 {
                     throw new Exception("Таблица должны быть Sqlite!");

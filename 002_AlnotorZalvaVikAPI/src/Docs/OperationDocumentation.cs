@@ -137,12 +137,12 @@ namespace Alnotor.ZalvaVik.API.Docs
                 switch (subrouting)
                 {
                     case "Docs":
-                        DocumentTypeCollection dtc = Alnotor.Warehouse.Environment.DocumentTypes.FindByUni(entityName);
+                        DocumentTypeCollection dtc = Alnotor.Warehouse.Environment.Instance.DocumentTypes.FindByUni(entityName);
                         if (dtc != null && dtc.Count > 0)
                             FieldInfoCollection = dtc[0].Fields;
                         break;
                     case "Tables":
-                        DocumentTableInfo table = Alnotor.Warehouse.Environment.Tables.FindByUni(entityName);
+                        DocumentTableInfo table = Alnotor.Warehouse.Environment.Instance.Tables.FindByUni(entityName);
                         if (table != null)
                             FieldInfoCollection = table.Fields;
                         break;

@@ -111,7 +111,7 @@ namespace Alnotor.ZalvaVik.API.V1
                 rowsConfig.EntityType.Collection.Action("EndUpdate");
                 rowsConfig.EntityType.Collection.Action("ResetUpdate");
 
-                foreach (var table in Warehouse.Environment.Tables)
+                foreach (var table in Warehouse.Environment.Instance.Tables)
                 {
                     builder.EntitySet<Row>("Tables/" + table.Uni);
                 }
@@ -150,7 +150,7 @@ namespace Alnotor.ZalvaVik.API.V1
                     .Parameter<int>("timeout");
                 docsConfig.EntityType
                     .Action("Unblock");
-                foreach (var type in Warehouse.Environment.DocumentTypes)
+                foreach (var type in Warehouse.Environment.Instance.DocumentTypes)
                 {
                     if (type.Virtual)
                         continue;

@@ -1975,7 +1975,7 @@ namespace Alnotor.Connectivity.CloudLite
         
         void FillVersionsForCheckNeedTables(CloudLiteSettings settings, string deviceId, InvokeArgs verInfo, bool fillLast)
         {
-            foreach (DocumentTableInfo tableInfo in Warehouse.Environment.Tables)
+            foreach (DocumentTableInfo tableInfo in Warehouse.Environment.Instance.Tables)
             {
                 if (!tableInfo.OnlyLocal && (!tableInfo.ServerTable && !tableInfo.ErpSide || tableInfo.DeviceSide))
                 {

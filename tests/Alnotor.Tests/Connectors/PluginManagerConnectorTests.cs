@@ -64,10 +64,10 @@ namespace Alnotor.Tests.Connectors
 
             var sql = new List<string>();
             var device = new DeviceInfo { DeviceId = "dev1" };
-            Assert.True(manager.NeedExchangeTables(Environment.Tables.FindByName("Clients"), device, "3", new List<string>(), sql, false));
+            Assert.True(manager.NeedExchangeTables(Environment.Instance.Tables.FindByName("Clients"), device, "3", new List<string>(), sql, false));
             Assert.Equal(new[] { "dev1*3" }, sql);
             manager.Connectors.First().Enabled = false;
-            Assert.Null(manager.NeedExchangeTables(Environment.Tables.FindByName("Clients"), device, "3", new List<string>(), sql, false));
+            Assert.Null(manager.NeedExchangeTables(Environment.Instance.Tables.FindByName("Clients"), device, "3", new List<string>(), sql, false));
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Alnotor.Tests.DataServer
         public void Definitions_users_and_messages_persist()
         {
             string dir = NewDatabase();
-            Environment.Tables.Add(new DocumentTableInfo { Name = "Goods", Uni = "goods" });
+            Environment.Instance.Tables.Add(new DocumentTableInfo { Name = "Goods", Uni = "goods" });
             Environment.UpdateEnvironmentVersion(true, true);
             var user = new User { Id = "u1", Name = "bob", GroupName = "Viewers" };
             user.SetAuthorizationHash("pw", "123");
@@ -143,7 +143,7 @@ namespace Alnotor.Tests.DataServer
             MessageCenter.AddNewMessage(new MessageInfo { Text = "Hello" });
 
             StorageManager.Open(dir);
-            Assert.NotNull(Environment.Tables.FindByUni("goods"));
+            Assert.NotNull(Environment.Instance.Tables.FindByUni("goods"));
             Assert.True(Authorization.Users.FindByName("bob").CheckPassword("pw"));
             Assert.False(Authorization.Users.FindByName("bob").CheckPassword("wrong"));
             Assert.Equal("Hello", Assert.Single(MessageCenter.ActiveMessages).Text);

@@ -92,7 +92,7 @@ namespace Alnotor.Warehouse
                 foreach (var table in doc.Tables)
                 {
                     if (table.Info == null)
-                        table.Info = Environment.Tables.FindByName(table.Name);
+                        table.Info = Environment.Instance.Tables.FindByName(table.Name);
                     table.Rows = table.Rows;
                 }
             }

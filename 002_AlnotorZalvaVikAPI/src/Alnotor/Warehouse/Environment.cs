@@ -1,13 +1,17 @@
 using System;
+using System.IO;
+using Alnotor.DataCollection.Xml;
 
 namespace Alnotor.Warehouse
 {
     /// <summary>
     /// Конфигурация базы: таблицы, типы документов, операции, склады, схема товаров
-    /// (файлы environment.json и productschema.json)
+    /// (файлы environment.json и productschema.json). Текущая конфигурация сервера - Instance;
+    /// конфигурация, загруженная из папки базы (Alnotor.Warehouse.Environment.xml), - отдельный объект
     /// </summary>
-    public static class Environment
+    public class Environment
     {
+        private const string XmlFileName = "Alnotor.Warehouse.Environment.xml";
         private const string FileName = "environment.json";
         private const string SchemaFileName = "productschema.json";
 
@@ -22,7 +26,40 @@ namespace Alnotor.Warehouse
             public WarehouseCollection Warehouses { get; set; } = new WarehouseCollection();
         }
 
-        private static Data _data = new Data();
+        private Data _data = new Data();
+
+        /// <summary>
+        /// Текущая конфигурация
+        /// </summary>
+        public static Environment Instance { get; private set; } = new Environment();
+
+        /// <summary>
+        /// Автор конфигурации
+        /// </summary>
+        public string OwnerUserName { get; set; }
+
+        /// <summary>
+        /// Описание конфигурации
+        /// </summary>
+        public string Comment { get; set; }
+
+        /// <summary>
+        /// Пользователи базы (у текущей конфигурации - пользователи Authorization)
+        /// </summary>
+        public UserCollection Users
+        {
+            get { return this == Instance ? Authorization.Users : _users; }
+        }
+        private readonly UserCollection _users = new UserCollection();
+
+        /// <summary>
+        /// Группы пользователей базы (у текущей конфигурации - группы Authorization)
+        /// </summary>
+        public UserGroupCollection Groups
+        {
+            get { return this == Instance ? Authorization.Groups : _groups; }
+        }
+        private readonly UserGroupCollection _groups = new UserGroupCollection();
 
         /// <summary>
         /// Конфигурация изменена (таблицы, типы документов)
@@ -34,48 +71,49 @@ namespace Alnotor.Warehouse
         /// </summary>
         public static event EventHandler OnEnvironmentUpdated;
 
-        public static string Id
+        public string Id
         {
             get { return _data.Id; }
+            set { _data.Id = value; }
         }
 
         public static int Version
         {
-            get { return _data.Version; }
-            set { _data.Version = value; }
+            get { return Instance._data.Version; }
+            set { Instance._data.Version = value; }
         }
 
-        public static DateTime LastUpdate
+        public DateTime LastUpdate
         {
             get { return _data.LastUpdate; }
             set { _data.LastUpdate = value; }
         }
 
-        public static DocumentTableInfoCollection Tables
+        public DocumentTableInfoCollection Tables
         {
             get { return _data.Tables; }
         }
 
-        public static DocumentTypeCollection DocumentTypes
+        public DocumentTypeCollection DocumentTypes
         {
             get { return _data.DocumentTypes; }
         }
 
         public static OperationCollection Operations
         {
-            get { return _data.Operations; }
+            get { return Instance._data.Operations; }
         }
 
         public static WarehouseCollection Warehouses
         {
-            get { return _data.Warehouses; }
+            get { return Instance._data.Warehouses; }
         }
 
         public static ProductSchema ProductSchema { get; set; } = new ProductSchema();
 
         internal static void Load()
         {
-            _data = StorageManager.ReadFile<Data>(FileName) ?? new Data();
+            Instance = new Environment { _data = StorageManager.ReadFile<Data>(FileName) ?? new Data() };
             ProductSchema = StorageManager.ReadFile<ProductSchema>(SchemaFileName) ?? new ProductSchema();
             ConfigurationChanged?.Invoke(null, EventArgs.Empty);
         }
@@ -85,7 +123,7 @@ namespace Alnotor.Warehouse
         /// </summary>
         public static void Persist(bool changed)
         {
-            StorageManager.WriteFile(FileName, _data);
+            StorageManager.WriteFile(FileName, Instance._data);
             if (changed)
                 ConfigurationChanged?.Invoke(null, EventArgs.Empty);
             OnEnvironmentUpdated?.Invoke(null, EventArgs.Empty);
@@ -96,8 +134,8 @@ namespace Alnotor.Warehouse
         /// </summary>
         public static void UpdateEnvironmentVersion(bool persist, bool changed)
         {
-            _data.Version++;
-            _data.LastUpdate = DateTime.Now;
+            Instance._data.Version++;
+            Instance._data.LastUpdate = DateTime.Now;
             if (persist)
                 Persist(changed);
             else if (changed)
@@ -108,6 +146,29 @@ namespace Alnotor.Warehouse
         {
             StorageManager.WriteFile(SchemaFileName, ProductSchema);
             OnEnvironmentUpdated?.Invoke(null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Загружает конфигурацию из Alnotor.Warehouse.Environment.xml папки базы path, а если там её нет
+        /// или она не читается - из папки копии backupFolder; null, если нигде не прочитана
+        /// </summary>
+        public static Environment LoadFromDirectory(string path, string backupFolder)
+        {
+            foreach (string folder in new[] { path, backupFolder })
+            {
+                if (string.IsNullOrEmpty(folder) || !File.Exists(Path.Combine(folder, XmlFileName)))
+                    continue;
+                try
+                {
+                    var env = new XmlSerializer().DeserializeFile(Path.Combine(folder, XmlFileName)) as Environment;
+                    if (env != null)
+                        return env;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return null;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Alnotor.Warehouse
     /// <summary>
     /// Справочник товаров базы (файл products.json)
     /// </summary>
-    public static class ProductsBook
+    public class ProductsBook
     {
         private const string FileName = "products.json";
         internal static readonly object Lock = new object();

@@ -29,7 +29,7 @@ namespace Alnotor.Warehouse
         /// </summary>
         public static DocumentTable GetTableByName(string name)
         {
-            var info = Environment.Tables.FindByName(name);
+            var info = Environment.Instance.Tables.FindByName(name);
             if (info == null)
                 return null;
             lock (_tables)
@@ -52,7 +52,7 @@ namespace Alnotor.Warehouse
         /// </summary>
         public static DocumentTable GetTableByUni(string uni)
         {
-            var info = Environment.Tables.FindByUni(uni);
+            var info = Environment.Instance.Tables.FindByUni(uni);
             return info == null ? null : GetTableByName(info.Name);
         }
 

@@ -150,7 +150,7 @@ namespace Alnotor.Warehouse
     /// <summary>
     /// Пользователи и группы базы (файл users.json)
     /// </summary>
-    public static class Authorization
+    public class Authorization
     {
         private const string FileName = "users.json";
 

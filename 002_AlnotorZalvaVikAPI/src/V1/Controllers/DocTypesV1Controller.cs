@@ -19,7 +19,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         [EnableQuery(MaxNodeCount = 1000)]
         public IQueryable<DocumentType> Get()
         {
-            return Environment.DocumentTypes.AsQueryable();
+            return Environment.Instance.DocumentTypes.AsQueryable();
         }
 
         [EnableQuery(MaxNodeCount = 1000)]
@@ -37,10 +37,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
 
         private DocumentType GetDocType(string key)
         {
-            var entity = Environment.DocumentTypes.FindByName(key);
+            var entity = Environment.Instance.DocumentTypes.FindByName(key);
             if (entity == null)
             {
-                var uniEntity = Environment.DocumentTypes.FindByUni(key);
+                var uniEntity = Environment.Instance.DocumentTypes.FindByUni(key);
                 if (uniEntity != null && uniEntity.Count > 0)
                 {
                     entity = uniEntity[0];

@@ -790,7 +790,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
 
         private DocumentCollection GetDocsByTypeName(string doctypename)
         {
-            DocumentTypeCollection docTypes = Environment.DocumentTypes.FindByUni(doctypename);
+            DocumentTypeCollection docTypes = Environment.Instance.DocumentTypes.FindByUni(doctypename);
             if (docTypes != null && docTypes.Count > 0)
             {
                 return DocumentStorage.GetAllDocumentsWithFinishedCheck(docTypes[0].Name);
@@ -876,7 +876,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
                     BaseRuntimeContext.Current.AppInstance,
                     DateTime.Now,
                     document.DocumentTypeName,
-                    Environment.Id);
+                    Environment.Instance.Id);
                 if (licenses == null || licenses.Count == 0)
                 {
                     throw new LicensingException(String.Format(LR.GetLog("No licenses found for device with id '{0}'."), document.DeviceId));

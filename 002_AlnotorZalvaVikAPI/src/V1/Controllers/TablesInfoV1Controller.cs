@@ -24,7 +24,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         [EnableQuery(MaxNodeCount = 1000)]
         public IQueryable<DocumentTableInfo> Get()
         {
-            var list = Environment.Tables.AsQueryable();
+            var list = Environment.Instance.Tables.AsQueryable();
             return list;
         }
 
@@ -57,7 +57,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             }
             else
             {
-                Environment.Tables.Add(entity);
+                Environment.Instance.Tables.Add(entity);
             }
             Environment.UpdateEnvironmentVersion(true, true);
             return Created(entity);
@@ -92,7 +92,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             }
             else
             {
-                Environment.Tables.Add(update);
+                Environment.Instance.Tables.Add(update);
             }
             Environment.UpdateEnvironmentVersion(true, true);
             return Updated(update);
@@ -131,7 +131,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
                         TableStorage.RemoveTable(table);
                 }
                 catch (Exception) { }
-                Environment.Tables.Remove(entity);
+                Environment.Instance.Tables.Remove(entity);
                 Environment.UpdateEnvironmentVersion(true, true);
             }
             
@@ -169,10 +169,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         }
         private DocumentTableInfo FindTable(string key)
         {
-            DocumentTableInfo entity = Environment.Tables.FindByName(key);
+            DocumentTableInfo entity = Environment.Instance.Tables.FindByName(key);
             if (entity == null)
             {
-                entity = Environment.Tables.FindByUni(key);
+                entity = Environment.Instance.Tables.FindByUni(key);
             }
             return entity;
         }        

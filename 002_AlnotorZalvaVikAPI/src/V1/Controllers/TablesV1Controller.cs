@@ -174,7 +174,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         private static ObjectSaveScheduler<string, IEnumerable<Row>> _scheduler = new ObjectSaveScheduler<string, IEnumerable<Row>>(_provider);
         internal static DocumentTableInfo GetTableInfo(string name)
         {
-            return Environment.Tables.FindByUni(name);
+            return Environment.Instance.Tables.FindByUni(name);
         }
     }
 }

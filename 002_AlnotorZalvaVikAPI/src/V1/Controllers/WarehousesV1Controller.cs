@@ -48,7 +48,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             AddOrUpdate(entity);
 
             Warehouse.Environment.Version++;
-            Warehouse.Environment.LastUpdate = DateTime.Now;
+            Warehouse.Environment.Instance.LastUpdate = DateTime.Now;
             Warehouse.Environment.Persist(false);
 
             return Created(entity);

@@ -85,10 +85,10 @@ namespace Alnotor.ZalvaVik.API.V1.Saver.Providers
 
         internal static DocumentTableInfo GetTableInfo(string uni)
         {
-            DocumentTableInfo table = Alnotor.Warehouse.Environment.Tables.FindByUni(uni);
+            DocumentTableInfo table = Alnotor.Warehouse.Environment.Instance.Tables.FindByUni(uni);
             if (table == null)
             {
-                table = Alnotor.Warehouse.Environment.Tables.FindByName(uni);
+                table = Alnotor.Warehouse.Environment.Instance.Tables.FindByName(uni);
             }
             if (table == null)
             {
