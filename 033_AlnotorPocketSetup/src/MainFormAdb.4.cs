@@ -11,6 +11,7 @@ using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.Security;
 using Alnotor.Warehouse;
+using Authorization = Alnotor.Warehouse.Authorization;
 using Alnotor.Warehouse.Com.Security;
 using Microsoft.Win32;
 using SharpAdbClient;
