@@ -43,6 +43,14 @@ namespace Alnotor.Infrastructure
             }
         }
 
+        /// <summary>
+        /// Клиент сервера данных базы.
+        /// </summary>
+        public DataStorage GetDataStorage()
+        {
+            return CacheSettings.GetDataStorage();
+        }
+
         [XmlIgnore]
         public AppInstanceConnectionBarcode ConnectionBarcode
         {

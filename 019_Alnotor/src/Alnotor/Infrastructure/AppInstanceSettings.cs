@@ -143,6 +143,15 @@ namespace Alnotor.Infrastructure
             return ServerSettings.DataService.GetAddress("localhost");
         }
 
+        /// <summary>
+        /// Клиент сервера данных базы (подключение, через которое уже выполнен вход, если оно на тот же адрес).
+        /// </summary>
+        public DataStorage GetDataStorage()
+        {
+            string url = GetDataServerAddress();
+            return DataStorage.GetInternalDataStorageInstance(url) ?? new DataStorage { Url = url };
+        }
+
         public string GetPrintServerAddress()
         {
             if (ServerSettings == null || ServerSettings.PrintService == null)

@@ -19,6 +19,11 @@ namespace Alnotor.Warehouse.Com.Security
             _folder = folder;
         }
 
+        /// <summary>
+        /// Вход на сервер данных после Authenticate (без авторизации на сервере - не нужен, null).
+        /// </summary>
+        public IClientAuthenticate ClientAuth { get; private set; }
+
         public bool Authenticate(StorageConnector connector, RoleUserGroup role = RoleUserGroup.Users, bool autoLogin = false)
         {
             AppInstanceSettings settings = AppInstanceSettings.LoadSettings(_folder);

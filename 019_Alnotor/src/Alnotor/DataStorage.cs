@@ -1,9 +1,10 @@
 using System;
 using System.ComponentModel;
+using System.Net;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 
-namespace Alnotor.PocketSetup
+namespace Alnotor
 {
     public delegate void GetEnvironmentCompletedEventHandler(object sender, GetEnvironmentCompletedEventArgs e);
 
@@ -37,6 +38,62 @@ namespace Alnotor.PocketSetup
     [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://tempuri.org/")]
     public class DataStorage : SoapHttpClientProtocol
     {
+        private static DataStorage internalInstance;
+
+        /// <summary>
+        /// Вход на сервер данных: его заголовки у каждого запроса, его токены из каждого ответа.
+        /// </summary>
+        public IClientAuthenticate ClientAuth { get; set; }
+
+        /// <summary>
+        /// Подключение, через которое уже выполнен вход: его отдаёт GetDataStorage() для того же адреса.
+        /// </summary>
+        public static void SetInternalDataStorageInstance(DataStorage dataStorage)
+        {
+            internalInstance = dataStorage;
+        }
+
+        internal static DataStorage GetInternalDataStorageInstance(string url)
+        {
+            var ds = internalInstance;
+            return ds != null && string.Equals(ds.Url, url, StringComparison.OrdinalIgnoreCase) ? ds : null;
+        }
+
+        protected override WebRequest GetWebRequest(Uri uri)
+        {
+            WebRequest request = base.GetWebRequest(uri);
+            if (ClientAuth != null && request is HttpWebRequest)
+                ClientAuth.Request((HttpWebRequest)request);
+            return request;
+        }
+
+        protected override WebResponse GetWebResponse(WebRequest request)
+        {
+            WebResponse response = base.GetWebResponse(request);
+            if (ClientAuth != null && response is HttpWebResponse)
+                ClientAuth.Response((HttpWebResponse)response);
+            return response;
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/CheckConnection")]
+        public bool CheckConnection(string clientInfo)
+        {
+            object[] results = Invoke("CheckConnection", new object[] { clientInfo });
+            return (bool)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/SetTemporaryLogLevelDebug")]
+        public void SetTemporaryLogLevelDebug()
+        {
+            Invoke("SetTemporaryLogLevelDebug", new object[0]);
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/ResetTemporaryLogLevelDebug")]
+        public void ResetTemporaryLogLevelDebug()
+        {
+            Invoke("ResetTemporaryLogLevelDebug", new object[0]);
+        }
+
         private System.Threading.SendOrPostCallback getEnvironmentCompleted;
 
         public event GetEnvironmentCompletedEventHandler GetEnvironmentCompleted;
