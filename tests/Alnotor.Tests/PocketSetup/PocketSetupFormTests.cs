@@ -12,7 +12,6 @@ namespace Alnotor.Tests.PocketSetup
     /// </summary>
     public class PocketSetupFormTests
     {
-        const string Blocked = "MainFormAdb does not compile yet: 002's Environment/Authorization are static, 031's CheckUpdate lacks IsUpdateAvailableFullInfoPath(Local)/PATH_SERVER, 037's UserAuthFileForm lacks ClientAuth";
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
         static readonly Type FormType = Type.GetType("Alnotor.PocketSetup.MainFormAdb, Alnotor");
 
@@ -36,7 +35,7 @@ namespace Alnotor.Tests.PocketSetup
             return dev;
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void DeviceCodeIsReadFromTheTerminal()
         {
             using (var form = NewForm(Device("DEV-0042")))
@@ -46,7 +45,7 @@ namespace Alnotor.Tests.PocketSetup
             }
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void AndroidTerminalOnAdbIsTakenWhenNoneIsDocked()
         {
             string android = ProgramRunner.TempDir();
@@ -63,7 +62,7 @@ namespace Alnotor.Tests.PocketSetup
             }
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void DeviceSettingsFileTakesTheFormsValues()
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Alnotor", "ClientInstaller");

@@ -13,7 +13,6 @@ namespace Alnotor.Tests.PocketSetup
     public class PocketSetupStartTests
     {
         // The program project is built only once MainFormAdb compiles (see the README row of the installer).
-        const string Blocked = "MainFormAdb does not compile yet: 002's Environment/Authorization are static, 031's CheckUpdate lacks IsUpdateAvailableFullInfoPath(Local)/PATH_SERVER, 037's UserAuthFileForm lacks ClientAuth";
 
         static string Platform(string presetXml)
         {
@@ -54,7 +53,7 @@ namespace Alnotor.Tests.PocketSetup
             }
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void DockedTerminalIsFoundAndItsSecurityPolicyOpened()
         {
             string dev = Device();
@@ -62,7 +61,7 @@ namespace Alnotor.Tests.PocketSetup
             Assert.True(RunUntil(dir, dev, () => File.ReadAllText(Path.Combine(dev, "Registry.xml")).Contains("00001001")));
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void ModelDetectionByOemInfoPutsGetSysInfoOnTheDevice()
         {
             string dev = Device();
