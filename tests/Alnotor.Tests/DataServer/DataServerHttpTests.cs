@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -134,6 +135,31 @@ namespace Alnotor.Tests.DataServer
             Ok(Viewer, HttpMethod.Put, "Docs('d5')", "{\"id\":\"d5\",\"name\":\"B\"}");
             Ok(Viewer, HttpMethod.Post, "Docs('d5')/Block", "{\"timeout\":100}");
             Ok(Viewer, HttpMethod.Post, "Docs('d5')/Unblock");
+        }
+
+        [Fact] // 002-6: no licence for the document's device, so an exchange read (exchtype, connectiontoken) gets it trimmed as demo
+        public void Documents_of_an_unlicensed_device_are_trimmed_to_three_lines()
+        {
+            Ok(Viewer, HttpMethod.Put, "Docs('d6')", "{\"id\":\"d6\",\"name\":\"D6\",\"deviceId\":\"dev-6\"}");
+            for (int i = 1; i <= 5; i++)
+                Ok(Viewer, HttpMethod.Post, "Docs('d6')/DeclaredItems", "{\"uid\":\"line" + i + "\",\"product\":\"p1\"}");
+            Ok(Viewer, HttpMethod.Post, "Docs('d6')/EndUpdate");
+            Assert.Contains("line5", Ok(Viewer, HttpMethod.Get, "Docs('d6')?$expand=DeclaredItems"));
+
+            using (var client = new HttpClient())
+            {
+                var request = new HttpRequestMessage(HttpMethod.Get, _s.Root + "Docs('d6')?$expand=DeclaredItems");
+                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(Viewer)));
+                request.Headers.Add("exchtype", "1C");
+                request.Headers.Add("connectiontoken", "2026-01-01");
+                string served = client.SendAsync(request).Result.Content.ReadAsStringAsync().Result;
+                Assert.Contains("line3", served);
+                Assert.DoesNotContain("line4", served);
+                Assert.Contains("\"LicenseStatus\":\"Demo\"", served);
+            }
+            string stored = File.ReadAllText(Path.Combine(_s.Folder, "Documents", "d6.json"));
+            Assert.DoesNotContain("line4", stored);
+            Assert.Contains("line5", string.Concat(Directory.GetFiles(Path.Combine(_s.Folder, "Backup"), "*before_trimming*").Select(File.ReadAllText)));
         }
 
         [Fact] // 002-7, 002-8, 002-9: products by batch and by column schema, the product schema

@@ -12,9 +12,8 @@ namespace Alnotor.Tests.Server
 {
     /// <summary>
     /// The server manager as its README starts it (Alnotor.ZalvaVik.Server.exe) on 127.0.0.1, in a copy of the built
-    /// server folder, over a platform folder with two server-mode databases made for the run. The data service
-    /// application of this folder is a small ASMX (DataStorage/UpdateService) written here: the data server itself
-    /// is not in this branch.
+    /// server folder, over a platform folder with two server-mode databases made for the run, each with a document type
+    /// of its own.
     /// </summary>
     public sealed class ServerManagerFixture : IDisposable
     {
@@ -25,23 +24,6 @@ namespace Alnotor.Tests.Server
         public AppInstance Db2 { get; }
         public string ServerDir { get; }
 
-        const string DataStorage = @"<%@ WebService Language=""C#"" Class=""DataStorage"" %>
-using System.Web.Services;
-[WebService(Namespace = ""http://alnotor.ru/EasyWarehouse"")]
-public class DataStorage : WebService {
-    static string _instance;
-    [WebMethod] public void InitializeService(string strAppInstance) { _instance = strAppInstance; }
-    [WebMethod] public bool CheckConnection(string xml) { return _instance != null; }
-    [WebMethod] public void DisposeService() { _instance = null; }
-}";
-        const string UpdateService = @"<%@ WebService Language=""C#"" Class=""UpdateService"" %>
-using System.Web.Services;
-[WebService(Namespace = ""http://alnotor.ru/EasyWarehouse"")]
-public class UpdateService : WebService {
-    [WebMethod] public void InitializeService(string strAppInstance) { }
-    [WebMethod] public void DisposeService() { }
-}";
-
         public ServerManagerFixture()
         {
             string root = _root = ProgramRunner.TempDir();
@@ -51,9 +33,6 @@ public class UpdateService : WebService {
             Process.Start("cp", "-r \"" + built + "\" \"" + ServerDir + "\"").WaitForExit();
             string dataService = Path.Combine(ServerDir, "DataService");
             Directory.CreateDirectory(Path.Combine(dataService, "www"));
-            Process.Start("ln", "-s \"" + Path.Combine(ServerDir, "ManagerService", "bin") + "\" \"" + Path.Combine(dataService, "bin") + "\"").WaitForExit();
-            File.WriteAllText(Path.Combine(dataService, "DataStorage.asmx"), DataStorage);
-            File.WriteAllText(Path.Combine(dataService, "UpdateService.asmx"), UpdateService);
             File.WriteAllText(Path.Combine(dataService, "www", "hello.txt"), "hello from the data server");
 
             string platform = Path.Combine(root, "platform");
@@ -84,6 +63,7 @@ public class UpdateService : WebService {
             settings.ServerSettings.PrintService.Port = (ushort)printPort;
             inst.SaveSettings(settings);
             new AppDescription().SaveToFolder(inst.Folder);
+            File.WriteAllText(Path.Combine(inst.Folder, "environment.json"), "{\"DocumentTypes\":[{\"Uni\":\"t\",\"Name\":\"" + name + " order\"}]}");
             return inst;
         }
 

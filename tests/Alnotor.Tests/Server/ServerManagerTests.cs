@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.ZalvaVik.ServerAdmin;
 using Xunit;
@@ -45,6 +46,23 @@ namespace Alnotor.Tests.Server
             Assert.Null(_server.Call("GetServerAppInstanceById", "no-such-id"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
+        }
+
+        [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration
+        public void DataServersAnswerTheirDatabasesThroughTheClient()
+        {
+            var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
+            foreach (var db in new[] { _server.Db1, _server.Db2 })
+            {
+                Assert.True(WaitStatus("GetDataServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable));
+                using (var storage = new Alnotor.DataStorage { Url = list.Single(i => i.Id == db.Id).DataServerUrl })
+                {
+                    Assert.True(storage.CheckConnection(""));
+                    var env = (Alnotor.Warehouse.Environment)new XmlSerializer().Deserialize(storage.GetEnvironment(null));
+                    Assert.Equal(db.Name + " order", env.DocumentTypes.Single().Name);
+                    Assert.IsType<Alnotor.Warehouse.Authorization>(new XmlSerializer().Deserialize(storage.GetAuthorization(null)));
+                }
+            }
         }
 
         [Fact]

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Alnotor.ZalvaVik.DataService.DataStorage, Alnotor.ZalvaVik.DataService" %>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Alnotor.ZalvaVik.DataService.Global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Alnotor.ZalvaVik.DataService.UpdateService, Alnotor.ZalvaVik.DataService" %>
