@@ -19,15 +19,6 @@ namespace Alnotor.DataServer
     /// </summary>
     static class Program
     {
-        static bool IsApiController(Type type)
-        {
-            return type.Namespace != null
-                && (type.Namespace.StartsWith("Alnotor.ZalvaVik.API", StringComparison.Ordinal) || type.Namespace == "Microsoft.AspNet.OData")
-                && type.IsClass && type.IsPublic && !type.IsAbstract
-                && typeof(System.Web.Http.Controllers.IHttpController).IsAssignableFrom(type)
-                && type.Name.EndsWith("Controller", StringComparison.OrdinalIgnoreCase);
-        }
-
         static int Main(string[] args)
         {
             if (args.Length < 1)
@@ -49,7 +40,7 @@ namespace Alnotor.DataServer
             config.MessageHandlers.Add(new DatabaseUserHandler());
             // Controllers are looked up in the API's and OData's namespaces only: the library also holds WPF types,
             // which Mono cannot load.
-            config.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(IsApiController));
+            config.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(ApiControllers.IsApiController));
             config.AddODataQueryFilter();
             config.Services.Replace(typeof(IHttpControllerSelector), new ODataVersionControllerSelector(config));
             WebApiConfig.Register(config);

@@ -111,7 +111,8 @@ namespace Alnotor.ZalvaVik.API.V1
             if (v != null)
                 v.RouteVersionSuffixMapping.Add("V1RouteVersioning", "V1");
 
-            var appName = Alnotor.Warehouse.Main.AppInstance.AppName;
+            // In the data server's web application the database comes later (InitializeService), after Application_Start.
+            var appName = Alnotor.Warehouse.Main.AppInstance == null ? null : Alnotor.Warehouse.Main.AppInstance.AppName;
             config
               .EnableSwagger(c =>
               {

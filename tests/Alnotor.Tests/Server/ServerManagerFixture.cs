@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Server
     /// <summary>
     /// The server manager as its README starts it (Alnotor.ZalvaVik.Server.exe) on 127.0.0.1, in a copy of the built
     /// server folder, over a platform folder with two server-mode databases made for the run, each with a document type
-    /// of its own.
+    /// of its own and a user.
     /// </summary>
     public sealed class ServerManagerFixture : IDisposable
     {
@@ -64,6 +64,8 @@ namespace Alnotor.Tests.Server
             inst.SaveSettings(settings);
             new AppDescription().SaveToFolder(inst.Folder);
             File.WriteAllText(Path.Combine(inst.Folder, "environment.json"), "{\"DocumentTypes\":[{\"Uni\":\"t\",\"Name\":\"" + name + " order\"}]}");
+            File.WriteAllText(Path.Combine(inst.Folder, "users.json"),
+                "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"viewer\",\"Password\":\"pw\",\"GroupName\":\"V\"}],\"Groups\":[{\"Id\":\"g1\",\"Name\":\"V\",\"Role\":\"HttpFullUser\"}]}");
             return inst;
         }
 

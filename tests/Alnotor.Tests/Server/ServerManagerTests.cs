@@ -48,19 +48,30 @@ namespace Alnotor.Tests.Server
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
         }
 
-        [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration
+        [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration,
+               // and its web API (api/v1, registered by Global's Application_Start) serves that database to its users
         public void DataServersAnswerTheirDatabasesThroughTheClient()
         {
             var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
             foreach (var db in new[] { _server.Db1, _server.Db2 })
             {
                 Assert.True(WaitStatus("GetDataServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable));
-                using (var storage = new Alnotor.DataStorage { Url = list.Single(i => i.Id == db.Id).DataServerUrl })
+                string url = list.Single(i => i.Id == db.Id).DataServerUrl;
+                using (var storage = new Alnotor.DataStorage { Url = url })
                 {
                     Assert.True(storage.CheckConnection(""));
                     var env = (Alnotor.Warehouse.Environment)new XmlSerializer().Deserialize(storage.GetEnvironment(null));
                     Assert.Equal(db.Name + " order", env.DocumentTypes.Single().Name);
                     Assert.IsType<Alnotor.Warehouse.Authorization>(new XmlSerializer().Deserialize(storage.GetAuthorization(null)));
+                }
+                string api = url.Replace("DataStorage.asmx", "api/v1/");
+                using (var web = new WebClient())
+                {
+                    Assert.Contains("EntitySet Name=\"Docs/t\"", web.DownloadString(api + "$metadata"));
+                    var refused = Assert.Throws<WebException>(() => web.DownloadString(api + "Docs"));
+                    Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+                    web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("viewer:pw"));
+                    Assert.Contains("\"value\":[]", web.DownloadString(api + "Docs"));
                 }
             }
         }
