@@ -13,7 +13,8 @@ namespace Alnotor.ZalvaVik.DataService
     /// <summary>
     /// Сервер данных базы (ZalvaVik/DataStorage.asmx): менеджер серверов открывает в нём базу (InitializeService),
     /// проверяет его работу (CheckConnection) и закрывает базу (DisposeService); клиенты (Alnotor.DataStorage)
-    /// берут конфигурацию и пользователей базы в XML (GetEnvironment, GetAuthorization).
+    /// берут конфигурацию и пользователей базы в XML (GetEnvironment, GetAuthorization) и включают на время
+    /// отладочный лог (SetTemporaryLogLevelDebug, ResetTemporaryLogLevelDebug).
     /// </summary>
     [WebService(Namespace = "http://alnotor.ru/EasyWarehouse")]
     public class DataStorage : WebService
@@ -64,6 +65,25 @@ namespace Alnotor.ZalvaVik.DataService
                     Log.Write(String.Format("Сервер данных базы данных '{0}' остановлен", _instance.Name));
                 _instance = null;
             }
+        }
+
+        /// <summary>
+        /// Временно пишет в лог сервера и отладочные сообщения (для обращения в поддержку)
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "SetTemporaryLogLevelDebug", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void SetTemporaryLogLevelDebug()
+        {
+            CheckInitialized();
+            Log.Initialize(Log.FilePath, true);
+        }
+
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "ResetTemporaryLogLevelDebug", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void ResetTemporaryLogLevelDebug()
+        {
+            CheckInitialized();
+            Log.Initialize(Log.FilePath, false);
         }
 
         /// <summary>

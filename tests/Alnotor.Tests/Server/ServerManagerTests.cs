@@ -63,6 +63,8 @@ namespace Alnotor.Tests.Server
                     var env = (Alnotor.Warehouse.Environment)new XmlSerializer().Deserialize(storage.GetEnvironment(null));
                     Assert.Equal(db.Name + " order", env.DocumentTypes.Single().Name);
                     Assert.IsType<Alnotor.Warehouse.Authorization>(new XmlSerializer().Deserialize(storage.GetAuthorization(null)));
+                    storage.SetTemporaryLogLevelDebug();
+                    storage.ResetTemporaryLogLevelDebug();
                 }
                 string api = url.Replace("DataStorage.asmx", "api/v1/");
                 using (var web = new WebClient())
