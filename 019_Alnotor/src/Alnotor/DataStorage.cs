@@ -36,7 +36,7 @@ namespace Alnotor
     /// the users of the database, as XML.
     /// </summary>
     [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://tempuri.org/")]
-    public class DataStorage : SoapHttpClientProtocol
+    public partial class DataStorage : SoapHttpClientProtocol
     {
         private static DataStorage internalInstance;
 

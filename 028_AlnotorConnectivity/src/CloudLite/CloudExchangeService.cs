@@ -32,6 +32,8 @@ using DeviceInfo = Alnotor.Connectivity.CloudLite.Models.DeviceInfo;
 
 namespace Alnotor.Connectivity.CloudLite
 {
+    using StringExtensions = System.StringExtensions;
+
     public class CloudExchangeService : AbstractExchangeService
     {
         #region Constants

@@ -9,6 +9,7 @@ using System.Threading;
 using Alnotor.Common;
 using Alnotor.Connectivity.CloudLite.Extensions;
 using Alnotor.Connectivity.CloudLite.Models;
+using Alnotor.Connectivity.CloudLite.Models.Request;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Execution;
 using Alnotor.Infrastructure;

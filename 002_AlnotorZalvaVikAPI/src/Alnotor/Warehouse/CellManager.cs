@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace Alnotor.Warehouse
@@ -6,8 +8,26 @@ namespace Alnotor.Warehouse
     /// <summary>
     /// Ячейки складов; ключ загрузки - идентификатор склада. Ячейки хранятся в конфигурации.
     /// </summary>
-    public class CellManager : StorageUploadManager<CellCollection, Cell>
+    public class CellManager : StorageUploadManager<CellCollection, Cell>, Managers.ICellsManager
     {
+        /// <summary>
+        /// Ячейки изменены
+        /// </summary>
+        public event EventHandler CellsChanged;
+
+        /// <summary>
+        /// Версия справочника ячеек (файл PathConfiguration.CellsBookPath)
+        /// </summary>
+        public string GetVersion()
+        {
+            return PathConfiguration.GetBookVersion(PathConfiguration.CellsBookPath);
+        }
+
+        public bool WriteBookZip(Stream stream)
+        {
+            return PathConfiguration.WriteBookZip(PathConfiguration.CellsBookPath, stream);
+        }
+
         public CellCollection GetCells(string warehouseId)
         {
             var warehouse = Environment.Warehouses.FindById(warehouseId);
@@ -25,6 +45,7 @@ namespace Alnotor.Warehouse
                 }
                 Environment.Persist(false);
             }
+            CellsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void Apply(string key, List<Cell> items, bool overwrite)
@@ -46,6 +67,7 @@ namespace Alnotor.Warehouse
                 }
                 Environment.Persist(false);
             }
+            CellsChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

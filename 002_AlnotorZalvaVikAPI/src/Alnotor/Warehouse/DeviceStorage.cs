@@ -1,3 +1,5 @@
+using System;
+
 namespace Alnotor.Warehouse
 {
     /// <summary>
@@ -20,6 +22,23 @@ namespace Alnotor.Warehouse
                 }
                 return _devices;
             }
+        }
+
+        /// <summary>
+        /// Добавляет устройство или обновляет известное
+        /// </summary>
+        public static void Register(DeviceInfo device)
+        {
+            var old = Devices.FindByDeviceId(device.DeviceId);
+            if (old != null)
+                Devices[Devices.IndexOf(old)] = device;
+            else
+                Devices.Add(device);
+        }
+
+        public static void Unregister(string deviceId)
+        {
+            Devices.RemoveAll(d => string.Equals(d.DeviceId, deviceId, StringComparison.OrdinalIgnoreCase));
         }
 
         public static void Persist()

@@ -34,6 +34,51 @@ namespace Alnotor.Warehouse
         public DocumentItemCollection CurrentItems { get; set; } = new DocumentItemCollection();
 
         /// <summary>
+        /// Устройство, которому назначен документ
+        /// </summary>
+        public string Appointment { get; set; }
+
+        /// <summary>
+        /// Документ назначен устройству сервером
+        /// </summary>
+        public bool AutoAppointed { get; set; }
+
+        /// <summary>
+        /// Документ в работе на устройстве
+        /// </summary>
+        public bool InProcess { get; set; }
+
+        public bool Finished { get; set; }
+
+        /// <summary>
+        /// Пользователь, последним изменивший документ
+        /// </summary>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// История состояний документа
+        /// </summary>
+        public DocumentStateCollection States { get; set; } = new DocumentStateCollection();
+
+        /// <summary>
+        /// Тип документа из конфигурации
+        /// </summary>
+        [JsonIgnore]
+        public DocumentType DocumentType
+        {
+            get { return Environment.Instance.DocumentTypes.FindByName(DocumentTypeName); }
+        }
+
+        /// <summary>
+        /// Ставит (снимает) состояние "в работе" от имени пользователя
+        /// </summary>
+        public void SetStateInProcess(string userId, bool inProcess)
+        {
+            InProcess = inProcess;
+            States.Add(new DocumentState { UserId = userId, InProcess = inProcess, Date = DateTime.Now });
+        }
+
+        /// <summary>
         /// Дополнительные поля документа
         /// </summary>
         public Row ExtendedFields { get; set; }
@@ -80,6 +125,22 @@ namespace Alnotor.Warehouse
     }
 
     /// <summary>
+    /// Состояние документа, заданное пользователем
+    /// </summary>
+    public class DocumentState
+    {
+        public string UserId { get; set; }
+
+        public bool InProcess { get; set; }
+
+        public DateTime Date { get; set; }
+    }
+
+    public class DocumentStateCollection : List<DocumentState>
+    {
+    }
+
+    /// <summary>
     /// Строка документа
     /// </summary>
     public class DocumentItem : Expandable
@@ -109,6 +170,26 @@ namespace Alnotor.Warehouse
         /// Таблица хранится в базе (справочник сервера)
         /// </summary>
         public bool IsSQLTable { get; set; }
+
+        /// <summary>
+        /// Таблица только для устройства, на сервер не выгружается
+        /// </summary>
+        public bool OnlyLocal { get; set; }
+
+        /// <summary>
+        /// Таблица сервера, на устройства не выгружается
+        /// </summary>
+        public bool ServerTable { get; set; }
+
+        /// <summary>
+        /// Таблица ведётся учётной системой
+        /// </summary>
+        public bool ErpSide { get; set; }
+
+        /// <summary>
+        /// Таблица нужна устройствам
+        /// </summary>
+        public bool DeviceSide { get; set; }
 
         public FieldInfoCollection Fields { get; set; } = new FieldInfoCollection();
     }

@@ -22,6 +22,11 @@ namespace Alnotor.Warehouse
         /// </summary>
         public event EventHandler<RemoveDocumentEventArgs> DocumentRemoved;
 
+        /// <summary>
+        /// Перед выдачей всех документов устройству (коннекторы успевают принять новые)
+        /// </summary>
+        public static event EventHandler OnPrepareAllDocuments;
+
         internal static void Load()
         {
             var documents = new DocumentCollection();
@@ -155,6 +160,17 @@ namespace Alnotor.Warehouse
             foreach (var doc in documents)
                 BaseRuntimeContext.Current.PluginManager.FireDocumentEvent(EventType.AfterSaveDocumentOnServer,
                     fromDevice ? DeviceStorage.Devices.FindByDeviceId(deviceId) : null, doc);
+        }
+
+        /// <summary>
+        /// Записывает документы, полученные с устройства deviceInfo
+        /// </summary>
+        public static void SetDocumentsInternal(List<Document> documents, bool fromDevice, bool checkOnly, DeviceInfo deviceInfo,
+            string clientAddress, Action<Document> afterSave, bool backup)
+        {
+            StorageManager.Instance.DocumentStorage.SetDocumentsInternal(documents.ToArray(), fromDevice, deviceInfo.DeviceId);
+            foreach (var doc in documents)
+                afterSave(doc);
         }
 
         /// <summary>

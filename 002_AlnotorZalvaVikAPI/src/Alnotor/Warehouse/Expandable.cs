@@ -62,6 +62,11 @@ namespace Alnotor.Warehouse
             return this.FirstOrDefault(f => string.Equals(f.FieldName, fieldName, StringComparison.OrdinalIgnoreCase));
         }
 
+        public void Add(string fieldName, object value)
+        {
+            Add(new FieldValue(fieldName, value));
+        }
+
         public object this[string fieldName]
         {
             get

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace Alnotor.Warehouse
 {
@@ -21,6 +23,56 @@ namespace Alnotor.Warehouse
         internal static void Persist()
         {
             StorageManager.WriteFile(FileName, Products);
+        }
+
+        /// <summary>
+        /// Версия справочника: время последнего сохранения файла
+        /// </summary>
+        public static string Version
+        {
+            get
+            {
+                string path = StorageManager.GetPath(FileName);
+                return File.Exists(path) ? File.GetLastWriteTimeUtc(path).Ticks.ToString() : string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Версия файла изменений справочника (изменения отдельно от справочника не хранятся)
+        /// </summary>
+        public static string UpdateFileVersion
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// Справочник в zip-файле для устройств (products.zip рядом с файлом справочника, пересоздаётся после его изменения)
+        /// </summary>
+        public static string GetProductZipFilePath()
+        {
+            string source = StorageManager.GetPath(FileName);
+            string zip = StorageManager.GetPath("products.zip");
+            lock (Lock)
+            {
+                if (File.Exists(source) && (!File.Exists(zip) || File.GetLastWriteTimeUtc(zip) < File.GetLastWriteTimeUtc(source)))
+                {
+                    using (var stream = new ZipOutputStream(File.Create(zip)))
+                    {
+                        stream.PutNextEntry(new ZipEntry(FileName));
+                        byte[] data = File.ReadAllBytes(source);
+                        stream.Write(data, 0, data.Length);
+                    }
+                }
+            }
+            return zip;
+        }
+
+        /// <summary>
+        /// Файл изменений справочника (products.update.zip, если есть)
+        /// </summary>
+        public static string GetProductUpdateZipFilePath()
+        {
+            return StorageManager.GetPath("products.update.zip");
         }
     }
 
@@ -65,6 +117,7 @@ namespace Alnotor.Warehouse
                 }
                 ProductsBook.Persist();
             }
+            BaseRuntimeContext.Current.PluginManager.FireEvent(EventType.OnProductsUploaded, null, true, overwrite, false);
         }
     }
 }

@@ -49,6 +49,7 @@ namespace Alnotor.Warehouse
             DocumentStorage.Load();
             ProductsBook.Load();
             BaseRuntimeContext.Current = new BaseRuntimeContext();
+            BaseRuntimeContext.Current.AppInstance = new Infrastructure.AppInstance { Id = Path.GetFileName(folder), Name = Path.GetFileName(folder), Folder = folder };
             BaseRuntimeContext.Current.PluginManager.Start();
             return Instance;
         }

@@ -69,6 +69,14 @@ namespace Alnotor.Warehouse
         }
 
         /// <summary>
+        /// Файл таблицы в папке базы
+        /// </summary>
+        internal static string GetTablePath(string name)
+        {
+            return StorageManager.GetPath(GetFile(name));
+        }
+
+        /// <summary>
         /// Удаляет таблицу из базы
         /// </summary>
         public static void RemoveTable(DocumentTable table)
@@ -177,6 +185,97 @@ namespace Alnotor.Warehouse
                 }
                 TableStorage.SetTable(table);
             }
+            DataStorage.RaiseUploadTableEnded(key);
+        }
+
+        /// <summary>
+        /// Таблицы, которые коннекторы-обменщики нарезают по устройствам
+        /// </summary>
+        public List<string> GetSplitTableNames()
+        {
+            var plugins = BaseRuntimeContext.Current.PluginManager;
+            return Environment.Instance.Tables
+                .Where(t => plugins.NeedExchangeTables(t, new DeviceInfo(), string.Empty, new List<string>(), new List<string>(), true) == true)
+                .Select(t => t.Name).ToList();
+        }
+
+        /// <summary>
+        /// Версия таблицы: время последнего сохранения её файла, "0" - таблица пуста
+        /// </summary>
+        public static string GetTableVersion(string name)
+        {
+            string path = TableStorage.GetTablePath(name);
+            return File.Exists(path) ? File.GetLastWriteTimeUtc(path).Ticks.ToString() : "0";
+        }
+
+        /// <summary>
+        /// Таблицы, которые нужно выгрузить устройству: в verInfo "#Table:имя" - версия таблицы на устройстве
+        /// (пусто - таблицы нет). Результат - строки "имя*версия" (SQL-таблицы - "файл*версия")
+        /// </summary>
+        public void IntNeedExchangeTables(DeviceInfo deviceInfo, InvokeArgs verInfo, ref List<string> forExchange, ref List<string> forExchangeSQL,
+            bool isCheck, ref bool notHistoryVersion, bool onlyChanged)
+        {
+            foreach (var info in Environment.Instance.Tables)
+            {
+                string key = "#Table:" + info.Name;
+                if (!verInfo.Contains(key))
+                    continue;
+                string version = GetTableVersion(info.Name);
+                if (verInfo.GetString(key) == version)
+                    continue;
+                if (info.IsSQLTable)
+                    forExchangeSQL.Add(TableStorage.GetTablePath(info.Name) + "*" + version);
+                else
+                    forExchange.Add(info.Name + "*" + version);
+            }
+        }
+
+        /// <summary>
+        /// Версии SQL-таблиц со счётчиком строк: "файл*версия*счётчик" (-1 - без счётчика)
+        /// </summary>
+        public List<string> AddSQLiteCounter(List<string> forExchangeSQL)
+        {
+            return forExchangeSQL.Select(v => v.Split('*').Length > 2 ? v : v + "*-1").ToList();
+        }
+
+        /// <summary>
+        /// Упаковывает файлы таблиц в zip (по файлу на таблицу)
+        /// </summary>
+        public void ZipTablesToFile(string zipFileName, ref List<string> forExchange, ref List<string> forExchangeSQL, InvokeArgs verInfo, bool full)
+        {
+            var files = forExchange.Select(v => TableStorage.GetTablePath(v.Split('*')[0]))
+                .Concat(forExchangeSQL.Select(v => v.Split('*')[0])).Where(File.Exists).ToList();
+            if (files.Count == 0)
+                return;
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(zipFileName)))
+            {
+                foreach (var file in files)
+                {
+                    zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(Path.GetFileName(file)));
+                    byte[] data = File.ReadAllBytes(file);
+                    zip.Write(data, 0, data.Length);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Версии выгружаемых таблиц по имени: "версия*счётчик"
+        /// </summary>
+        public static Dictionary<string, string> GetTableVersions(List<string> forExchange, List<string> forExchangeSQL)
+        {
+            var result = new Dictionary<string, string>();
+            foreach (var item in forExchange)
+            {
+                string[] parts = item.Split('*');
+                result[parts[0]] = (parts.Length > 1 ? parts[1] : string.Empty) + "*-1";
+            }
+            foreach (var item in forExchangeSQL)
+            {
+                string[] parts = item.Split('*');
+                string name = Uri.UnescapeDataString(Path.GetFileNameWithoutExtension(parts[0]));
+                result[name] = (parts.Length > 1 ? parts[1] : string.Empty) + "*" + (parts.Length > 2 ? parts[2] : "-1");
+            }
+            return result;
         }
     }
 }

@@ -158,6 +158,7 @@ namespace Alnotor.Warehouse
         {
             public UserCollection Users { get; set; } = new UserCollection();
             public UserGroupCollection Groups { get; set; } = new UserGroupCollection();
+            public int Version { get; set; }
         }
 
         private static Data _data = new Data();
@@ -172,6 +173,14 @@ namespace Alnotor.Warehouse
             get { return _data.Groups; }
         }
 
+        /// <summary>
+        /// Версия пользователей и групп: растёт при каждом сохранении
+        /// </summary>
+        public static int Version
+        {
+            get { return _data.Version; }
+        }
+
         internal static void Load()
         {
             _data = StorageManager.ReadFile<Data>(FileName) ?? new Data();
@@ -179,6 +188,7 @@ namespace Alnotor.Warehouse
 
         public static void Persist()
         {
+            _data.Version++;
             StorageManager.WriteFile(FileName, _data);
         }
     }

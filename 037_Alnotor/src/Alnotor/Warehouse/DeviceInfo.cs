@@ -22,6 +22,21 @@ namespace Alnotor.Warehouse
         public bool Licensed { get; set; }
 
         /// <summary>
+        /// Пользователь, последним работавший на устройстве
+        /// </summary>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// Пин-код устройства в сервисе обмена через Интернет
+        /// </summary>
+        public string Pincode { get; set; }
+
+        /// <summary>
+        /// Время последних сведений от устройства
+        /// </summary>
+        public DateTime LastInfoTime { get; set; }
+
+        /// <summary>
         /// Документ, с которым работает устройство
         /// </summary>
         public Document Document { get; set; }
