@@ -98,6 +98,12 @@ namespace Alnotor.Barcoding
             get { return Get("21"); }
         }
 
+        /// <summary>The AIs found, in the order of the text.</summary>
+        public IEnumerable<KeyValuePair<string, string>> Values
+        {
+            get { return values; }
+        }
+
         private string Get(string ai)
         {
             string value;
