@@ -82,29 +82,39 @@ namespace Alnotor.Warehouse
             return IsAndroidDeviceConnected() && !string.IsNullOrEmpty(Manager.GetZalvaVikPath());
         }
 
+        /// <summary>
+        /// Device paths are given and taken in a docked terminal's form (\sdcard\ZalvaVikv3), which the installer
+        /// builds on with Path.Combine and checks for a leading backslash; adb gets them with '/'.
+        /// </summary>
+        private static string AdbPath(string path)
+        {
+            return path == null ? null : path.Replace('\\', '/');
+        }
+
         public string GetZalvaVikPath()
         {
-            return Manager.GetZalvaVikPath();
+            string path = Manager.GetZalvaVikPath();
+            return path == null ? null : path.Replace('/', '\\');
         }
 
         public bool DeviceDirectoryExists(string path)
         {
-            return Manager.DeviceDirectoryExists(path);
+            return Manager.DeviceDirectoryExists(AdbPath(path));
         }
 
         public bool DeviceFileExists(string path)
         {
-            return Manager.DeviceFileExists(path);
+            return Manager.DeviceFileExists(AdbPath(path));
         }
 
         public void CreateDeviceDirectory(string path)
         {
-            Manager.CreateDeviceDirectory(path);
+            Manager.CreateDeviceDirectory(AdbPath(path));
         }
 
         public void CopyFileToDevice(string localFileName, string remoteFileName, bool overwrite)
         {
-            Manager.CopyFileToDevice(localFileName, remoteFileName, overwrite);
+            Manager.CopyFileToDevice(localFileName, AdbPath(remoteFileName), overwrite);
         }
     }
 }
