@@ -42,6 +42,8 @@ namespace Alnotor.Tests.PocketSetup
             {
                 Call(form, "UpdateDeviceCode", true);
                 Assert.Equal("DEV-0042", Control<TextBox>(form, "deviceCodeTextBox").Text);
+                Call(form, "copyToBufferButton_Click", null, EventArgs.Empty);
+                Assert.Equal("DEV-0042", Clipboard.GetText());
             }
         }
 

@@ -195,6 +195,20 @@ namespace Alnotor.Tests.PocketSetup
         }
 
         [Fact]
+        public void TerminalWithoutWindowsFolderIsRebootedThroughItsUtilsAtItsRoot()
+        {
+            string dir = Platform(), dev = Device();
+            File.WriteAllText(Path.Combine(dir, "Presets", "CK3.xml"), "<config installNETResources=\"false\" reboot=\"true\"><modelKeys>"
+                + "<key path=\"HKEY_LOCAL_MACHINE\\Ident\" valueName=\"Name\" value=\"CK3\" /></modelKeys></config>");
+            // Setup step: the device utilities the installer ships beside itself (a vendor binary, not in the repo).
+            File.WriteAllText(Path.Combine(ProgramRunner.Dir, "itsutils.dl_"), "itsutils");
+            string output = Run(dir, dev, null, null, "Folder", Database(), "setup");
+            Assert.Contains("To complete the installation, reboot the mobile device.", output);
+            // The device has no \Windows\ItsUtils.dll: the utilities go to the root and are called there.
+            Assert.Contains("invoke\t\\ItsUtils.dll\tITReboot", File.ReadAllText(Path.Combine(dev, "Processes.log")));
+        }
+
+        [Fact]
         public void AndroidClientIsInstalledOverAdbAndPollingGoesOn()
         {
             // The database, with the Android client in its update folder.
