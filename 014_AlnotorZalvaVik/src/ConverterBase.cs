@@ -3133,6 +3133,7 @@ namespace Alnotor.ZalvaVik
         protected const string cellsBookName = "Места хранения|cells|Ячейки";
 
         protected const string productsBookName = "Номенклатура|products|Товары";
+        protected const string TABLE_CURRENTITEMS_SECTION = "CurrentItems";
         protected const string usersBookName = "Пользователи|users";
 
         private Dictionary<string, bool> tableFiles;

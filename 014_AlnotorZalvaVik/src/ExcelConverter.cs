@@ -13,7 +13,7 @@ using Alnotor.Data;
 using Alnotor.DataCollection;
 using Alnotor.DataCollection.Xml;
 using Alnotor.DataCollection.DataAccess;
-using Alnotor.MultiLang;
+using MultiLang;
 using ExcelFormulaParser;
 
 #pragma warning disable 1591

@@ -7,7 +7,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System.Drawing;
 using System.Text;
-using Alnotor.WebConnector;
 using Alnotor.DataCollection;
 
 namespace Alnotor.ZalvaVik

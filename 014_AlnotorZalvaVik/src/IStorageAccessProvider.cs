@@ -9,6 +9,7 @@ namespace Alnotor.ZalvaVik
     /// </summary>
     public interface IStorageAccessProvider
     {
+        Alnotor.Warehouse.Environment GetEnvironment();
         DocumentTypeCollection GetDocumentTypes();
         DocumentTableInfoCollection GetTableInfos();
         ProductCollection GetProducts();
@@ -40,6 +41,7 @@ namespace Alnotor.ZalvaVik
         void ResetUploadProductsArr();
 
         void SetUsers(UserCollection users, bool overwriteAllExisting);
+        void SetPallets(PalletCollection pallets);
         void UploadDocument(Document doc);
     }
 }

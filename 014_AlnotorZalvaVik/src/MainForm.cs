@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Alnotor.Data.Convertion;
 using Alnotor.Win;
 using Alnotor.Infrastructure;
-using Alnotor.ZalvaVik.Infrastructure;
 using Alnotor.Licensing;
 using Special.Configuration;
 using Alnotor.Common;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Alnotor.Configuration;
 using NPOI.SS.UserModel;
 
 namespace Alnotor.ZalvaVik

@@ -92,7 +92,7 @@ namespace Alnotor.ZalvaVik
             catch (Exception ex)
             {
                 OnProgress(0, String.Format(MultiLang.TR.Translate("AUz6ig-83", "Failed to download file {0}"), fileName), true);
-                Common.Log.Write("Syncronizer::LoadObjectFromFile failed", ex);
+                Log.Write("Syncronizer::LoadObjectFromFile failed", ex);
                 return null;
             }
         }
@@ -149,7 +149,7 @@ namespace Alnotor.ZalvaVik
             }
             catch (Exception e)
             {
-                Common.Log.Write(String.Format( MultiLang.TR.Translate("AUz6mg-85", "Error validating a license for the mobile device '{0}'"), devId), e);
+                Log.Write(String.Format( MultiLang.TR.Translate("AUz6mg-85", "Error validating a license for the mobile device '{0}'"), devId), e);
                 throw;
             }
         }
@@ -369,7 +369,7 @@ namespace Alnotor.ZalvaVik
             if (fileNames.Where(filepath => !string.IsNullOrEmpty(filepath.FilePath) && File.Exists(filepath.FilePath)).Count() == 0)
                 return;
 
-            if (this._connector.GetProductsCount() > 0 && this.OverwriteExistingProducts && MainForm.ConsoleModeProp == false)
+            if (this._connector.GetProductsCount() > 0 && this.OverwriteExistingProducts && MainForm.ConsoleModeProp == MainForm.ConsoleMode.None)
             {
                 if (MessageBox.Show(MultiLang.TR.Translate("BocWaQ-258", "Nomenclature will be irretrievably deleted! Are you sure you want to overwrite the nomenclature?"),
                                   MultiLang.TR.Translate("BocWcQ-259", "Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.No)
@@ -424,8 +424,8 @@ namespace Alnotor.ZalvaVik
                 catch (Exception ex)
                 {
                     OnProgress(0, String.Format(MultiLang.TR.Translate("AUz6tg-92", "Error completing the downloading '{0}'."), ex.Message), true, ex);
-                    Common.Log.Write(String.Format(MultiLang.TR.Translate("AUz6tg-92", "Error completing the downloading '{0}'."), ex.Message));
-                    Common.Log.Write(ex);
+                    Log.Write(String.Format(MultiLang.TR.Translate("AUz6tg-92", "Error completing the downloading '{0}'."), ex.Message));
+                    Log.Write(ex);
                     dataConverter.ResetUploadProducts();
                 }
             }
@@ -554,7 +554,7 @@ namespace Alnotor.ZalvaVik
                         }
                         catch (Exception ex)
                         {
-                            Common.Log.Write(MultiLang.TR.Translate("AUz64g-104", "Error downloading table to the mobile device"), ex);
+                            Log.Write(MultiLang.TR.Translate("AUz64g-104", "Error downloading table to the mobile device"), ex);
                             OnProgress(0, String.Format(MultiLang.TR.Translate("AUz65A-105", "Error downloading table: ‘{0}'\r\n{1}"), fileName, ex.Message), true);
                             dataConverter.MoveIsGoodBad(false, fileName);
                         }
@@ -566,7 +566,7 @@ namespace Alnotor.ZalvaVik
             }
             catch (Exception ex)
             {
-                Common.Log.Write(MultiLang.TR.Translate("AUz64g-104", "Error downloading table to the mobile device"), ex);
+                Log.Write(MultiLang.TR.Translate("AUz64g-104", "Error downloading table to the mobile device"), ex);
                 OnProgress(0, MultiLang.TR.Translate("AUz67w-108", "Error downloading tables") + ex.Message, true);
                 dataConverter.MoveIsGoodBad(false, fileName);
             }
@@ -619,7 +619,7 @@ namespace Alnotor.ZalvaVik
             }
             catch (Exception ex)
             {
-                Common.Log.Write(MultiLang.TR.Translate("AUz7AA-117", "Cell uploading error"), ex);
+                Log.Write(MultiLang.TR.Translate("AUz7AA-117", "Cell uploading error"), ex);
                 OnProgress(0, MultiLang.TR.Translate("AUz7AQ-118", "Error uploading cells:") + ex.Message, true);
                 dataConverter.MoveIsGoodBad(false, fileName);
             }
@@ -671,7 +671,7 @@ namespace Alnotor.ZalvaVik
                     }
                     catch (Exception ex)
                     {
-                        Common.Log.Write(MultiLang.TR.Translate("AUz_qQ-124", "UploadDocuments failed"), ex);
+                        Log.Write(MultiLang.TR.Translate("AUz_qQ-124", "UploadDocuments failed"), ex);
                         OnProgress(0, String.Format(MultiLang.TR.Translate("AUz_pw-123", "Error downloading {0} document from file: {1}"), fileNameT, ex.Message), true);
 
                         hasErrors = true;
@@ -911,7 +911,7 @@ namespace Alnotor.ZalvaVik
                             }
                             catch (Exception ex)
                             {
-                                Common.Log.Write(String.Format(MultiLang.TR.Translate("AUz51A-70", "Downloading document '{0} - {1}'"), doc.Id, doc.Name), ex);
+                                Log.Write(String.Format(MultiLang.TR.Translate("AUz51A-70", "Downloading document '{0} - {1}'"), doc.Id, doc.Name), ex);
                                 OnProgress(0, String.Format(MultiLang.TR.Translate("AUz50Q-67", "Downloading document '{0}' to format '{1}' failed! {2}\r\nFor details, view error log file!"),
                                    doc.Name, this.dataConverter.GetExtension(), ex.Message), true);
                                 hasError = true;
@@ -928,7 +928,7 @@ namespace Alnotor.ZalvaVik
                             }
                             catch (Exception ex)
                             {
-                                Common.Log.Write(String.Format(MultiLang.TR.Translate("AUz50g-68", "Downloading document '{0} - {1}' to format '{2}'"), doc.Id, doc.Name, converter.GetExtension()), ex);
+                                Log.Write(String.Format(MultiLang.TR.Translate("AUz50g-68", "Downloading document '{0} - {1}' to format '{2}'"), doc.Id, doc.Name, converter.GetExtension()), ex);
                                 OnProgress(0, String.Format(MultiLang.TR.Translate("AUz50Q-67", "Downloading document '{0}' to format '{1}' failed! {2}\r\nFor details, view error log file!"),
                                     doc.Name, converter.GetExtension(), ex.Message), true);
                                 hasError = true;
@@ -1049,7 +1049,7 @@ namespace Alnotor.ZalvaVik
             }
             catch (Exception ex)
             {
-                Common.Log.Write(ex);
+                Log.Write(ex);
                 OnWorkCompleted(ex, "Upload");
                 return;
             }
@@ -1176,7 +1176,7 @@ namespace Alnotor.ZalvaVik
             catch (Exception ex)
             {
                 success = false;
-                Common.Log.Write(String.Format(MultiLang.TR.Translate("AUz5lg-61", "Error uploading message '{0}' to {1}"), m.Id, con.GetExtension()), ex);
+                Log.Write(String.Format(MultiLang.TR.Translate("AUz5lg-61", "Error uploading message '{0}' to {1}"), m.Id, con.GetExtension()), ex);
                 OnProgress(0, String.Format(MultiLang.TR.Translate("AUz5lA-60", "Downloading message '{0}' to format '{1}' failed! '{2}'\r\nFor details, view error log file!"),
                     m.Id, con.GetExtension(), m.Text), true);
             }

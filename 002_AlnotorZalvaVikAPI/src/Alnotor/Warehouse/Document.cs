@@ -21,6 +21,41 @@ namespace Alnotor.Warehouse
 
         public string DocumentTypeName { get; set; }
 
+        public DateTime CreateDate { get; set; }
+
+        /// <summary>
+        /// Пользователь, которому назначен документ
+        /// </summary>
+        public string Appointment { get; set; }
+
+        public bool AutoAppointed { get; set; }
+
+        public bool ServerHosted { get; set; }
+
+        public string Barcode { get; set; }
+
+        public string WarehouseId { get; set; }
+
+        /// <summary>
+        /// Документ завершён на устройстве
+        /// </summary>
+        public bool Finished { get; set; }
+
+        [JsonIgnore]
+        public DocumentType DocumentType
+        {
+            get { return Environment.Instance.DocumentTypes.FindByName(DocumentTypeName); }
+        }
+
+        /// <summary>
+        /// Статус лицензии устройства, с которого пришёл документ
+        /// </summary>
+        [JsonIgnore]
+        public Alnotor.Licensing.LicenseStatus LicenseStatus
+        {
+            get { return Alnotor.Licensing.LicenseManager.IsLicenseStatusInDemo(this) ? Alnotor.Licensing.LicenseStatus.PermissionDenied : Alnotor.Licensing.LicenseStatus.Granted; }
+        }
+
         public DocumentTableCollection Tables { get; set; } = new DocumentTableCollection();
 
         /// <summary>
@@ -32,6 +67,21 @@ namespace Alnotor.Warehouse
         /// Строки, набранные на устройстве
         /// </summary>
         public DocumentItemCollection CurrentItems { get; set; } = new DocumentItemCollection();
+
+        /// <summary>
+        /// Объявленные и текущие строки вместе
+        /// </summary>
+        [JsonIgnore]
+        public DocumentItemCollection CombinedItems
+        {
+            get
+            {
+                var items = new DocumentItemCollection();
+                foreach (var item in DeclaredItems.Concat(CurrentItems))
+                    items.Add(item);
+                return items;
+            }
+        }
 
         /// <summary>
         /// Дополнительные поля документа
@@ -86,6 +136,34 @@ namespace Alnotor.Warehouse
     {
         public string Uid { get; set; } = Guid.NewGuid().ToString();
 
+        public string ProductId { get; set; }
+
+        public string PackingId { get; set; }
+
+        /// <summary>
+        /// Товар строки из справочника товаров
+        /// </summary>
+        [JsonIgnore]
+        public Product Product
+        {
+            get { return string.IsNullOrEmpty(ProductId) ? null : ProductsBook.Products.FindById(ProductId); }
+        }
+
+        public bool IsWithoutProduct()
+        {
+            return string.IsNullOrEmpty(ProductId);
+        }
+
+        /// <summary>
+        /// Заполняет упаковку строки базовой упаковкой товара; overwrite - и когда упаковка уже задана
+        /// </summary>
+        public void FillByVirtualProductPackingFields(bool overwrite)
+        {
+            Product product = Product;
+            if (product != null && (overwrite || string.IsNullOrEmpty(PackingId)))
+                PackingId = product.BasePackingId;
+        }
+
         /// <summary>
         /// Вложенные строки
         /// </summary>
@@ -94,6 +172,12 @@ namespace Alnotor.Warehouse
 
     public class DocumentItemCollection : Collection<DocumentItem>
     {
+        public DocumentItem AddNew()
+        {
+            var item = new DocumentItem();
+            Add(item);
+            return item;
+        }
     }
 
     /// <summary>

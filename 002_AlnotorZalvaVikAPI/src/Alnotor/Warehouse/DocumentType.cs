@@ -15,6 +15,22 @@ namespace Alnotor.Warehouse
         public string Name { get; set; }
 
         /// <summary>
+        /// Другое имя типа (в именах файлов обмена)
+        /// </summary>
+        public string Alias { get; set; } = "";
+
+        /// <summary>
+        /// Дополнительные колонки строк документа
+        /// </summary>
+        public FieldInfoCollection Columns { get; set; } = new FieldInfoCollection();
+
+        public bool BarcodeDocumentSelection { get; set; }
+
+        public bool CheckServerBarcodes { get; set; }
+
+        public bool ShowDocumentsFromServerInList { get; set; }
+
+        /// <summary>
         /// Виртуальный тип: документы этого типа не хранятся
         /// </summary>
         public bool Virtual { get; set; }
@@ -67,6 +83,16 @@ namespace Alnotor.Warehouse
         public string Comment { get; set; }
 
         public string ValueTemplate { get; set; }
+
+        /// <summary>
+        /// Имя типа значения поля (Int32, Double, Decimal, String...)
+        /// </summary>
+        public string FieldType { get; set; }
+
+        /// <summary>
+        /// Шаблон значения вычисляется один раз при загрузке строки
+        /// </summary>
+        public bool OneTimeTemplateExecution { get; set; }
 
         /// <summary>
         /// Поле - ключ строк таблицы

@@ -142,6 +142,16 @@ namespace Alnotor.Warehouse
                 ConfigurationChanged?.Invoke(null, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Заменяет конфигурацию базы загруженной и сохраняет её с новой версией
+        /// </summary>
+        public static void SetInstance(Environment environment)
+        {
+            environment._data.Version = Instance._data.Version;
+            Instance = environment;
+            UpdateEnvironmentVersion(true, true);
+        }
+
         public static void PersistProductSchema()
         {
             StorageManager.WriteFile(SchemaFileName, ProductSchema);

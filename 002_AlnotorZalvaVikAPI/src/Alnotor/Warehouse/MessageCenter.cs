@@ -46,6 +46,19 @@ namespace Alnotor.Warehouse
             ActiveMessages = StorageManager.ReadFile<MessageInfoCollection>(FileName) ?? new MessageInfoCollection();
         }
 
+        /// <summary>
+        /// Удаляет доставленные получателю сообщения
+        /// </summary>
+        public static void RemoveMessages(string recipient, string[] ids)
+        {
+            lock (_lock)
+            {
+                foreach (var m in ActiveMessages.Where(m => m.Recipient == recipient && ids.Contains(m.Id)).ToList())
+                    ActiveMessages.Remove(m);
+                StorageManager.WriteFile(FileName, ActiveMessages);
+            }
+        }
+
         public static void AddNewMessage(MessageInfo message)
         {
             lock (_lock)

@@ -13,6 +13,11 @@ namespace Alnotor.Warehouse
 
         public static ProductCollection Products { get; private set; } = new ProductCollection();
 
+        /// <summary>
+        /// Поиск по справочнику товаров включён
+        /// </summary>
+        public static bool ProductsSearchAvaible { get; set; }
+
         internal static void Load()
         {
             Products = StorageManager.ReadFile<ProductCollection>(FileName) ?? new ProductCollection();

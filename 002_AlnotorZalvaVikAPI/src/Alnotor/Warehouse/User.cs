@@ -30,6 +30,42 @@ namespace Alnotor.Warehouse
         public string WarehouseIdsString { get; set; }
 
         /// <summary>
+        /// Склады пользователя (изменения пишутся в WarehouseIdsString)
+        /// </summary>
+        [JsonIgnore]
+        public Collection<string> WarehouseIds
+        {
+            get { return new WarehouseIdList(this); }
+        }
+
+        class WarehouseIdList : Collection<string>
+        {
+            readonly User _user;
+
+            public WarehouseIdList(User user)
+            {
+                _user = user;
+                if (!string.IsNullOrEmpty(user.WarehouseIdsString))
+                    foreach (string id in user.WarehouseIdsString.Split(','))
+                        base.InsertItem(Count, id);
+            }
+
+            protected override void InsertItem(int index, string item)
+            {
+                base.InsertItem(index, item);
+                _user.WarehouseIdsString = string.Join(",", this);
+            }
+        }
+
+        /// <summary>
+        /// Заменяет пароль и штрихкод пользователя их хэшами для хранения
+        /// </summary>
+        public void Encrypt()
+        {
+            SetAuthorizationHash(Password, Barcode);
+        }
+
+        /// <summary>
         /// Хэш пароля для проверки входа
         /// </summary>
         [JsonProperty]
@@ -161,6 +197,11 @@ namespace Alnotor.Warehouse
         }
 
         private static Data _data = new Data();
+
+        /// <summary>
+        /// Версия справочника пользователей
+        /// </summary>
+        public string Version { get; set; }
 
         public static UserCollection Users
         {

@@ -12,5 +12,13 @@ namespace Alnotor.Win
             string name = System.Environment.GetEnvironmentVariable("CLIENTNAME");
             return string.IsNullOrEmpty(name) || name == "Console" ? System.Environment.MachineName : name;
         }
+
+        /// <summary>
+        /// Программа запущена в терминальной (RDP) сессии
+        /// </summary>
+        public static bool IsRDPSession()
+        {
+            return System.Windows.Forms.SystemInformation.TerminalServerSession;
+        }
     }
 }

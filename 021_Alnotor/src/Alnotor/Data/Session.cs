@@ -261,6 +261,73 @@ namespace Alnotor.Data
 			}
 		}
 		
+		/// <summary>
+		/// Evaluates a template. With code set, the text is an expression without braces and may be an
+		/// assignment "Path.To.Field = expression": the right side is evaluated and stored at the path.
+		/// </summary>
+		public object FindTemplateValue(string name, bool code)
+		{
+			if (!code || name == null)
+				return FindTemplateValue(name);
+			string text = name.Trim();
+			if (text.StartsWith("{") && text.EndsWith("}"))
+				text = text.Substring(1, text.Length - 2).Trim();
+			int eq = text.IndexOf('=');
+			if (eq > 0 && text.IndexOf("==", StringComparison.Ordinal) < 0)
+			{
+				object value = FindTemplateValue("{" + text.Substring(eq + 1).Trim() + "}");
+				SetTemplateValue(text.Substring(0, eq).Trim(), value);
+				return value;
+			}
+			return FindTemplateValue("{" + text + "}");
+		}
+
+		/// <summary>
+		/// Stores a value at a template path ("{Document.Name}" or "Item.Field"): a public property of
+		/// the object the path leads to, else its IExpandable field; a one-part path names a session value.
+		/// </summary>
+		public void SetTemplateValue(string template, object value)
+		{
+			string path = template.Trim().TrimStart('{').TrimEnd('}').Trim();
+			int dot = path.LastIndexOf('.');
+			if (dot < 0)
+			{
+				this[path] = value;
+				return;
+			}
+			object target = FindTemplateValue("{" + path.Substring(0, dot) + "}");
+			string member = path.Substring(dot + 1);
+			if (target == null)
+				return;
+			System.Reflection.PropertyInfo pinfo = target.GetType().GetProperty(member);
+			if (pinfo != null && pinfo.CanWrite)
+			{
+				Type type = Nullable.GetUnderlyingType(pinfo.PropertyType) ?? pinfo.PropertyType;
+				if (value != null && !type.IsInstanceOfType(value) && value is IConvertible)
+					value = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+				pinfo.SetValue(target, value, null);
+			}
+			else if (target is Warehouse.Expandable)
+			{
+				(target as Warehouse.Expandable).SetField(member, value);
+			}
+		}
+
+		/// <summary>
+		/// A public property of the object, else its IExpandable field.
+		/// </summary>
+		public object GetPropertyValue(object obj, string name)
+		{
+			if (obj == null)
+				return null;
+			System.Reflection.PropertyInfo pinfo = obj.GetType().GetProperty(name);
+			if (pinfo != null)
+				return pinfo.GetValue(obj, null);
+			if (obj is Warehouse.IExpandable)
+				return (obj as Warehouse.IExpandable).GetField(name);
+			return null;
+		}
+
 		public object FindTemplateValue(string name)
 		{      
 			if (name == null || name == String.Empty)

@@ -13,7 +13,7 @@ namespace Alnotor.Warehouse
     /// лицензии в Folders.LicenseFolder, реестр устройств в файле Devices.xml папки данных.
     /// Хранилище базы на удалённом сервере отсюда недоступно.
     /// </summary>
-    public class StorageConnector
+    public partial class StorageConnector
     {
         public const string DEVICES_FILE_NAME = "Devices.xml";
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alnotor.ZalvaVik;
 using Alnotor.Warehouse;
-using Alnotor.Warehouse.Adapters.FileCommon;
+using Alnotor.DataCollection.DataAccess;
 using System.Runtime.InteropServices;
 using System.IO;
 

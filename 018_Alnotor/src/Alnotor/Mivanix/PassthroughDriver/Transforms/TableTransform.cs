@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using XlsCsvUtil;
 using Alnotor.Warehouse;
 
 namespace Alnotor.Mivanix.PassthroughDriver.Transforms

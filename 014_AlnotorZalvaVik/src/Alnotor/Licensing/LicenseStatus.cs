@@ -1,0 +1,11 @@
+namespace Alnotor.Licensing
+{
+    /// <summary>
+    /// Статус лицензии устройства для документа
+    /// </summary>
+    public enum LicenseStatus
+    {
+        Granted,
+        PermissionDenied
+    }
+}
