@@ -372,8 +372,8 @@ namespace Alnotor.ZalvaVik
 
                 if (consoleMode != ConsoleMode.None)
 				{
-					this.WindowState = FormWindowState.Minimized;
 					this.ShowInTaskbar = false;
+					this.WindowState = FormWindowState.Minimized;
 					notifyIcon.Visible = consoleShowInTray;
 				}
 				else

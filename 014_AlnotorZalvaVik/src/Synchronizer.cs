@@ -894,7 +894,7 @@ namespace Alnotor.ZalvaVik
                         }
 
                         
-                        if (doc.LicenseStatus == LicenseStatus.PermissionDenied && _appInstance.GetSettings().ServerMode)
+                        if (LicenseManager.IsLicenseStatusInDemo(doc) && _appInstance.GetSettings().ServerMode)
                         {
                             OnProgress(0, String.Format(MultiLang.TR.Translate("AUz51g-71", "The document downloaded to the server was cut to three lines since the mobile device '{0}’ license validation failed!"),
                                 doc.DeviceId), true);

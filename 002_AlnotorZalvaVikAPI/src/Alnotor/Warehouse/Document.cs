@@ -47,15 +47,6 @@ namespace Alnotor.Warehouse
             get { return Environment.Instance.DocumentTypes.FindByName(DocumentTypeName); }
         }
 
-        /// <summary>
-        /// Статус лицензии устройства, с которого пришёл документ
-        /// </summary>
-        [JsonIgnore]
-        public Alnotor.Licensing.LicenseStatus LicenseStatus
-        {
-            get { return Alnotor.Licensing.LicenseManager.IsLicenseStatusInDemo(this) ? Alnotor.Licensing.LicenseStatus.PermissionDenied : Alnotor.Licensing.LicenseStatus.Granted; }
-        }
-
         public DocumentTableCollection Tables { get; set; } = new DocumentTableCollection();
 
         /// <summary>

@@ -94,7 +94,6 @@ namespace Alnotor.ZalvaVik
                 converter.CreateProductsNameLookup = synchronizer.CreateProductsNameLookup;
                 converter.IncorrectRowBehavior = synchronizer.IncorrectRowBehavior;
                 converter.SetEncoding(encoding);
-                converter.ProgressChanged += (sender, args) => synchronizer.OnProgress(args.Progress, args.Message, args.IsError);
             }
         }
 
