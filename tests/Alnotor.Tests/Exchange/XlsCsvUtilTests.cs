@@ -1,0 +1,106 @@
+using System.IO;
+using System.Linq;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using Xunit;
+
+namespace Alnotor.Tests.Exchange
+{
+    /// <summary>
+    /// 014: the exchange utility started as its scheduler does (/id &lt;database&gt; upload|download) on a database made
+    /// for the run: its products filled from .csv and .xlsx files, its finished documents written as .xlsx and .csv.
+    /// </summary>
+    public class XlsCsvUtilTests
+    {
+        static readonly string Exe = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/XlsCsvUtil/bin/Debug/XlsCsvUtil.exe"));
+
+        readonly string _root = ProgramRunner.TempDir();
+
+        string Db => Path.Combine(_root, "db");
+        string Data => Path.Combine(Db, "Data");
+        string UploadDir => Path.Combine(Db, "XlsCsv", "На терминал");
+        string DownloadDir => Path.Combine(Db, "XlsCsv", "С терминала");
+
+        public XlsCsvUtilTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_root, "platform"));
+            Directory.CreateDirectory(UploadDir);
+            Directory.CreateDirectory(Data);
+            File.WriteAllText(Path.Combine(_root, "platform", "AppInstances.xml"),
+                "<AppInstanceCollection type=\"Alnotor.Infrastructure.AppInstanceCollection\"><AppInstance><Id>db1</Id><Name>Shop</Name><Folder>" + Db +
+                "</Folder><AppId>RetailFull</AppId></AppInstance></AppInstanceCollection>");
+            File.WriteAllText(Path.Combine(Db, "settings.xml"), "<AppInstanceSettings type=\"Alnotor.Infrastructure.AppInstanceSettings\"><Mode>Local</Mode></AppInstanceSettings>");
+        }
+
+        void Config(string format, string extra = "")
+        {
+            File.WriteAllText(Path.Combine(Db, "XlsCsv", "XlsCsvUtil.exe.config"),
+                "<configuration><appSettings><add key=\"exchangeformat\" value=\"" + format + "\" />" + extra + "</appSettings></configuration>");
+        }
+
+        (int Code, string Output) Run(string args) =>
+            ProgramRunner.Run(Exe, "/id db1 " + args, psi => psi.EnvironmentVariables["ALNOTOR_PLATFORM_DIR"] = Path.Combine(_root, "platform"));
+
+        string Products => File.ReadAllText(Path.Combine(Data, "products.json"));
+
+        [Fact]
+        public void UploadFillsProductsFromCsvThenXlsx()
+        {
+            Config("csv");
+            File.WriteAllText(Path.Combine(UploadDir, "products.csv"), "Product.Id;Product.Name;Packing.Id\nP1;Milk;pcs\nP2;Bread;pcs\n");
+            var run = Run("upload");
+            Assert.True(run.Code == 0, run.Output);
+            Assert.Contains("\"Milk\"", Products);
+            Assert.Contains("\"Bread\"", Products);
+
+            Config("xlsx");
+            var wb = new XSSFWorkbook();
+            ISheet sheet = wb.CreateSheet("Products");
+            string[][] rows = { new[] { "Product.Id", "Product.Name", "Packing.Id" }, new[] { "X1", "Tea", "box" } };
+            for (int i = 0; i < rows.Length; i++)
+                for (int j = 0; j < rows[i].Length; j++)
+                    (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(j).SetCellValue(rows[i][j]);
+            using (var f = File.Create(Path.Combine(UploadDir, "products.xlsx")))
+                wb.Write(f);
+            run = Run("upload");
+            Assert.True(run.Code == 0, run.Output);
+            Assert.Contains("\"Tea\"", Products);
+            Assert.DoesNotContain("\"Milk\"", Products);
+        }
+
+        [Fact]
+        public void DownloadWritesFinishedDocumentAsXlsxAndCsv()
+        {
+            Config("csv", "<add key=\"outputFormats\" value=\"xlsx;csv\" />");
+            File.WriteAllText(Path.Combine(Data, "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"receipt\", \"Name\": \"Receipt\"}]}");
+            Directory.CreateDirectory(Path.Combine(Data, "Documents"));
+            File.WriteAllText(Path.Combine(Data, "Documents", "d1.json"),
+                "{\"Id\": \"d1\", \"Name\": \"Receipt 1\", \"DocumentTypeName\": \"Receipt\", \"Finished\": true, \"CurrentItems\": " +
+                "[{\"ProductId\": \"X1\", \"PackingId\": \"box\", \"Fields\": [{\"FieldName\": \"CurrentQuantity\", \"Value\": 3}]}]}");
+            var run = Run("download");
+            Assert.True(run.Code == 0, run.Output);
+            Assert.Contains("X1;;;box;;3", File.ReadAllText(Path.Combine(DownloadDir, "Receipt 1.csv")));
+            using (var f = File.OpenRead(Path.Combine(DownloadDir, "Receipt 1.xlsx")))
+            {
+                ISheet sheet = WorkbookFactory.Create(f).GetSheetAt(0);
+                var cells = Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow).Where(r => r != null)
+                    .SelectMany(r => r.Cells).Select(c => c.ToString()).ToList();
+                Assert.Contains("Receipt 1", cells);
+                Assert.Contains("X1", cells);
+                Assert.Contains("3", cells);
+            }
+            Assert.False(File.Exists(Path.Combine(Data, "Documents", "d1.json")));
+        }
+
+        [Fact]
+        public void ProductsFileWithoutCodeColumnFailsWithExitCode1()
+        {
+            Config("csv");
+            File.WriteAllText(Path.Combine(UploadDir, "products.csv"), "Product.Code;Product.Name;Packing.Id\nP9;Salt;pcs\n");
+            var run = Run("upload closeerr");
+            Assert.Equal(1, run.Code);
+            Assert.Contains("Колонка кода товара не задана в схеме выгрузки.", run.Output);
+            Assert.False(File.Exists(Path.Combine(Data, "products.json")));
+        }
+    }
+}
