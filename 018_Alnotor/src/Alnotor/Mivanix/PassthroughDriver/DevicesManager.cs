@@ -37,14 +37,22 @@ namespace Alnotor.Mivanix.PassthroughDriver
         static int nDevcies;
         bool checkDevicesNumber()
         {
-            using (var s = new ManagementObjectSearcher("Select * From Win32_USBHub"))
-            using (var results = s.Get())
+            try
             {
-                var res = nDevcies != results.Count;
-                nDevcies = results.Count;
-                if (res)
-                    Log.Write(TR.Translate("AWXmAQ-53", "USB Devices number changed; looking fo ZalvaVik device"));
-                return res;
+                using (var s = new ManagementObjectSearcher("Select * From Win32_USBHub"))
+                using (var results = s.Get())
+                {
+                    var res = nDevcies != results.Count;
+                    nDevcies = results.Count;
+                    if (res)
+                        Log.Write(TR.Translate("AWXmAQ-53", "USB Devices number changed; looking fo ZalvaVik device"));
+                    return res;
+                }
+            }
+            catch (NotImplementedException)
+            {
+                // No WMI on this system (Mono): the hub count is unknown, the cached answer stands.
+                return false;
             }
         }
 
