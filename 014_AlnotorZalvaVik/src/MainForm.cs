@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Alnotor.Data.Convertion;
 using Alnotor.Win;
 using Alnotor.Infrastructure;
-using Alnotor.ZalvaVik.Infrastructure;
 using Alnotor.Licensing;
 using Special.Configuration;
 using Alnotor.Common;
@@ -373,8 +372,8 @@ namespace Alnotor.ZalvaVik
 
                 if (consoleMode != ConsoleMode.None)
 				{
-					this.WindowState = FormWindowState.Minimized;
 					this.ShowInTaskbar = false;
+					this.WindowState = FormWindowState.Minimized;
 					notifyIcon.Visible = consoleShowInTray;
 				}
 				else

@@ -21,6 +21,14 @@ namespace Alnotor.Warehouse
 
         public string DocumentTypeName { get; set; }
 
+        public DateTime CreateDate { get; set; }
+
+        public bool ServerHosted { get; set; }
+
+        public string Barcode { get; set; }
+
+        public string WarehouseId { get; set; }
+
         public DocumentTableCollection Tables { get; set; } = new DocumentTableCollection();
 
         /// <summary>
@@ -32,6 +40,21 @@ namespace Alnotor.Warehouse
         /// Строки, набранные на устройстве
         /// </summary>
         public DocumentItemCollection CurrentItems { get; set; } = new DocumentItemCollection();
+
+        /// <summary>
+        /// Объявленные и текущие строки вместе
+        /// </summary>
+        [JsonIgnore]
+        public DocumentItemCollection CombinedItems
+        {
+            get
+            {
+                var items = new DocumentItemCollection();
+                foreach (var item in DeclaredItems.Concat(CurrentItems))
+                    items.Add(item);
+                return items;
+            }
+        }
 
         /// <summary>
         /// Устройство, которому назначен документ
@@ -151,10 +174,44 @@ namespace Alnotor.Warehouse
         /// Вложенные строки
         /// </summary>
         public DocumentItemCollection Lines { get; set; } = new DocumentItemCollection();
+
+        public string ProductId { get; set; }
+
+        public string PackingId { get; set; }
+
+        /// <summary>
+        /// Товар строки из справочника товаров
+        /// </summary>
+        [JsonIgnore]
+        public Product Product
+        {
+            get { return string.IsNullOrEmpty(ProductId) ? null : ProductsBook.Products.FindById(ProductId); }
+        }
+
+        public bool IsWithoutProduct()
+        {
+            return string.IsNullOrEmpty(ProductId);
+        }
+
+        /// <summary>
+        /// Заполняет упаковку строки базовой упаковкой товара; overwrite - и когда упаковка уже задана
+        /// </summary>
+        public void FillByVirtualProductPackingFields(bool overwrite)
+        {
+            Product product = Product;
+            if (product != null && (overwrite || string.IsNullOrEmpty(PackingId)))
+                PackingId = product.BasePackingId;
+        }
     }
 
     public class DocumentItemCollection : Collection<DocumentItem>
     {
+        public DocumentItem AddNew()
+        {
+            var item = new DocumentItem();
+            Add(item);
+            return item;
+        }
     }
 
     /// <summary>
