@@ -199,11 +199,6 @@ namespace Alnotor.Warehouse
 
         private static Data _data = new Data();
 
-        /// <summary>
-        /// Версия справочника пользователей
-        /// </summary>
-        public string Version { get; set; }
-
         public static UserCollection Users
         {
             get { return _data.Users; }

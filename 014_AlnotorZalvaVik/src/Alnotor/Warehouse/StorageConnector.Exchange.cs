@@ -93,10 +93,18 @@ namespace Alnotor.Warehouse
             return FileVersion(Path.Combine("Tables", StorageManager.ToFileName(tableName)));
         }
 
-        public Authorization GetAuthorization()
+        /// <summary>
+        /// Версия пользователей базы (Authorization.Version у самой базы - счётчик сохранений)
+        /// </summary>
+        public class AuthorizationVersion
+        {
+            public string Version { get; set; }
+        }
+
+        public AuthorizationVersion GetAuthorization()
         {
             OpenStorage();
-            return new Authorization { Version = FileVersion("users.json") };
+            return new AuthorizationVersion { Version = FileVersion("users.json") };
         }
 
         public Environment GetEnvironment()
