@@ -33,6 +33,7 @@ using DeviceInfo = Alnotor.Connectivity.CloudLite.Models.DeviceInfo;
 namespace Alnotor.Connectivity.CloudLite
 {
     using StringExtensions = System.StringExtensions;
+    using WinMachineHardwareId = Alnotor.Connectivity.CloudLite.Helpers.WinMachineHardwareId;
 
     public class CloudExchangeService : AbstractExchangeService
     {
@@ -240,7 +241,7 @@ namespace Alnotor.Connectivity.CloudLite
                 if (_needFinish)
                     break;
 
-                InvokeSafe(Exchange);
+                InvokeSafe(() => Exchange().Wait());
 
                 lock (_lockMonitorObject)
                 {
@@ -256,7 +257,7 @@ namespace Alnotor.Connectivity.CloudLite
             _stoppedEvent.Set();
         }
 
-        private async void Exchange()
+        private async Task Exchange()
         {
             if (NeedImportExchangeFolder())
             {
