@@ -32,7 +32,12 @@ namespace Alnotor
 
         internal static void RaiseUploadTableEnded(string tableName)
         {
-            UploadTableEnded?.Invoke(tableName, EventArgs.Empty);
+            UploadTableEnded?.Invoke(Warehouse.Environment.Instance.Tables.FindByName(tableName), EventArgs.Empty);
+        }
+
+        internal static void RaiseApplyTableEnded(string tableName)
+        {
+            ApplyTableEnded?.Invoke(Warehouse.Environment.Instance.Tables.FindByName(tableName), EventArgs.Empty);
         }
     }
 }

@@ -65,7 +65,33 @@ namespace Alnotor.Warehouse
             {
                 _tables[table.Name] = table;
                 StorageManager.WriteFile(GetFile(table.Name), table.Rows);
+                if (table.Info != null && table.Info.IsSQLTable)
+                    WriteSQLiteTable(table);
             }
+        }
+
+        /// <summary>
+        /// SQL-таблица пишется и в свой файл SQLite (Tables\env_имя.db) со следующей версией
+        /// </summary>
+        private static void WriteSQLiteTable(DocumentTable table)
+        {
+            string path = StorageManager.GetPath(Path.Combine(Folder, SQLite.SQLiteTableFile.GetEnvironmentTableFileName(table.Name)));
+            string temp = path + "_temp";
+            long version = 0;
+            if (File.Exists(path))
+            {
+                using (var file = new SQLite.SQLiteTableFile(path, SQLite.SQLiteFile.OpenType.ReadOnly, table.Info))
+                    version = file.EnvironmentTable.Version;
+            }
+            if (File.Exists(temp))
+                File.Delete(temp);
+            using (var file = new SQLite.SQLiteTableFile(temp, SQLite.SQLiteFile.OpenType.Full, table.Info))
+            {
+                file.Create(version + 1);
+                file.InsertRows(table.Rows);
+            }
+            File.Copy(temp, path, true);
+            File.Delete(temp);
         }
 
         /// <summary>
@@ -85,6 +111,31 @@ namespace Alnotor.Warehouse
             {
                 _tables.Remove(table.Name);
                 StorageManager.DeleteFile(GetFile(table.Name));
+            }
+        }
+
+        /// <summary>
+        /// Удаляет таблицу из базы по имени
+        /// </summary>
+        public static void RemoveTable(string name)
+        {
+            lock (_tables)
+            {
+                _tables.Remove(name);
+                StorageManager.DeleteFile(GetFile(name));
+            }
+        }
+
+        /// <summary>
+        /// Добавленная сюда таблица записывается в базу (SetTable); сама коллекция таблиц не хранит
+        /// </summary>
+        public static DocumentTableCollection Tables { get; } = new StoredTableCollection();
+
+        private class StoredTableCollection : DocumentTableCollection
+        {
+            protected override void InsertItem(int index, DocumentTable item)
+            {
+                SetTable(item);
             }
         }
     }
@@ -156,6 +207,7 @@ namespace Alnotor.Warehouse
                     table.Rows.Remove(row);
                 TableStorage.SetTable(table);
             }
+            DataStorage.RaiseApplyTableEnded(name);
         }
 
         protected override void Apply(string key, List<Row> items, bool overwrite)
