@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.ZalvaVik.ServerAdmin;
 using Xunit;
@@ -45,6 +46,36 @@ namespace Alnotor.Tests.Server
             Assert.Null(_server.Call("GetServerAppInstanceById", "no-such-id"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
+        }
+
+        [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration,
+               // and its web API (api/v1, registered by Global's Application_Start) serves that database to its users
+        public void DataServersAnswerTheirDatabasesThroughTheClient()
+        {
+            var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
+            foreach (var db in new[] { _server.Db1, _server.Db2 })
+            {
+                Assert.True(WaitStatus("GetDataServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable));
+                string url = list.Single(i => i.Id == db.Id).DataServerUrl;
+                using (var storage = new Alnotor.DataStorage { Url = url })
+                {
+                    Assert.True(storage.CheckConnection(""));
+                    var env = (Alnotor.Warehouse.Environment)new XmlSerializer().Deserialize(storage.GetEnvironment(null));
+                    Assert.Equal(db.Name + " order", env.DocumentTypes.Single().Name);
+                    Assert.IsType<Alnotor.Warehouse.Authorization>(new XmlSerializer().Deserialize(storage.GetAuthorization(null)));
+                    storage.SetTemporaryLogLevelDebug();
+                    storage.ResetTemporaryLogLevelDebug();
+                }
+                string api = url.Replace("DataStorage.asmx", "api/v1/");
+                using (var web = new WebClient())
+                {
+                    Assert.Contains("EntitySet Name=\"Docs/t\"", web.DownloadString(api + "$metadata"));
+                    var refused = Assert.Throws<WebException>(() => web.DownloadString(api + "Docs"));
+                    Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+                    web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("viewer:pw"));
+                    Assert.Contains("\"value\":[]", web.DownloadString(api + "Docs"));
+                }
+            }
         }
 
         [Fact]
