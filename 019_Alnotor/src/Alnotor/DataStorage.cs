@@ -82,6 +82,13 @@ namespace Alnotor
             return (bool)results[0];
         }
 
+        [SoapDocumentMethod("http://tempuri.org/PrintLabelTemplate")]
+        public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
+        {
+            object[] results = Invoke("PrintLabelTemplate", new object[] { printerId, labelTemplate, keys, values, copies });
+            return (bool)results[0];
+        }
+
         [SoapDocumentMethod("http://tempuri.org/SetTemporaryLogLevelDebug")]
         public void SetTemporaryLogLevelDebug()
         {

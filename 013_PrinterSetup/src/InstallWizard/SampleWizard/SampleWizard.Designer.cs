@@ -203,6 +203,7 @@ namespace InstallWizard.SampleWizard
 			this.printButton.FlatAppearance.BorderColor = System.Drawing.SystemColors.ControlDark;
 			this.printButton.Name = "printButton";
 			this.printButton.UseVisualStyleBackColor = true;
+			this.printButton.Click += new System.EventHandler(this.PrintButton_Click);
 			// 
 			// propertyGrid1
 			// 
@@ -829,7 +830,7 @@ namespace InstallWizard.SampleWizard
 				if (currFile.ToLower().EndsWith(".raw") || currFile.ToLower().EndsWith(".lbl"))
 				{
 					// Получим имя
-					var strLabelFileTitle = currFile.Replace(scanFolder + "\\", "");
+					var strLabelFileTitle = currFile.Replace(scanFolder + Path.DirectorySeparatorChar, "");
 					if (!strResultingFiles.Contains(strLabelFileTitle))
 					{
 						if (!strLabelFileTitle.ToLower().Contains("printer_setup"))

@@ -16,6 +16,7 @@ namespace Alnotor.Warehouse
     public class StorageConnector
     {
         public const string DEVICES_FILE_NAME = "Devices.xml";
+        public const string PRINTERS_FILE_NAME = "Printers.xml";
 
         readonly bool _interactive;
         AppInstance _app;
@@ -97,6 +98,44 @@ namespace Alnotor.Warehouse
             if (!File.Exists(path))
                 return new DeviceInfoCollection();
             return (DeviceInfoCollection)new XmlSerializer().DeserializeFile(path);
+        }
+
+        string PrintersPath
+        {
+            get { return Path.Combine(LocalApp.Folders.MainDataFolder, PRINTERS_FILE_NAME); }
+        }
+
+        /// <summary>
+        /// Принтеры базы.
+        /// </summary>
+        public PrintersBook GetPrintersBook()
+        {
+            string path = PrintersPath;
+            if (!File.Exists(path))
+                return new PrintersBook();
+            return (PrintersBook)new XmlSerializer().DeserializeFile(path);
+        }
+
+        public void SetPrintersBook(PrintersBook book)
+        {
+            new XmlSerializer().Serialize(book, PrintersPath);
+        }
+
+        public string ToXml(object obj)
+        {
+            return new XmlSerializer().Serialize(obj);
+        }
+
+        /// <summary>
+        /// Клиент сервера данных базы (null, если сервер данных у базы не включён).
+        /// </summary>
+        DataStorage DataStorage
+        {
+            get
+            {
+                string url = App.CreateAppInstanceInfo(true, false).DataServerUrl;
+                return string.IsNullOrEmpty(url) ? null : new DataStorage { Url = url };
+            }
         }
 
         /// <summary>

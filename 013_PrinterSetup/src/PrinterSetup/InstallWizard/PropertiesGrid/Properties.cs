@@ -121,9 +121,8 @@ namespace PrinterSetup.InstallWizard.PropertiesGrid
         ml_Category("BC4Lhg-211", "Other"),
         ml_DisplayName("BC4LhQ-210", "Printer settings"),
         ml_Description("BC4Lhw-212", "Printer settings"),
-        Editor("PrinterSetup.InstallWizard.PropertiesGrid.PrinterSettingEditor, PrinterSetup.InstallWizard.PropertiesGrid",
-            typeof(UITypeEditor)),
-        TypeConverterAttribute("PrinterSetup.InstallWizard.PropertiesGrid.PrinterSettingTypeConverter, Alnotor.ZalvaVik.Design")]
+        Editor(typeof(PrinterSettingEditor), typeof(UITypeEditor)),
+        TypeConverterAttribute(typeof(PrinterSettingTypeConverter))]
         public byte[] PrinterParams
         {
             get
