@@ -37,7 +37,7 @@ namespace Alnotor.Tests.Handheld
             return scanner;
         }
 
-        private void Trigger(Keys key, Action present)
+        private void Trigger(Keys key, System.Action present)
         {
             keys.Press(key);
             present();
@@ -99,7 +99,7 @@ namespace Alnotor.Tests.Handheld
         [Fact]
         public void Pitech_OneReadPerTurnOn_SymbologiesBackupRestore_DeviceId()
         {
-            Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "HHT");
+            System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "HHT");
             try
             {
                 BarcodeScanner scanner = Choose("PitechLPT20MobileComputer");
@@ -124,14 +124,14 @@ namespace Alnotor.Tests.Handheld
             }
             finally
             {
-                Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
+                System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
             }
         }
 
         [Fact]
         public void Pitech_UnknownModel_IsNotSupported()
         {
-            Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "Some PC");
+            System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "Some PC");
             try
             {
                 CommonDevice.DeviceName = "PitechLPT20MobileComputer";
@@ -140,7 +140,7 @@ namespace Alnotor.Tests.Handheld
             }
             finally
             {
-                Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
+                System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
             }
         }
 

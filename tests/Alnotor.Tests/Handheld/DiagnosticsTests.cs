@@ -34,7 +34,7 @@ namespace Alnotor.Tests.Handheld
         [Fact]
         public void PerformScan_ReachesTheDeviceScanner()
         {
-            Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "HHT");
+            System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "HHT");
             try
             {
                 CommonDevice.DeviceName = "PitechLPT20MobileComputer";
@@ -47,7 +47,7 @@ namespace Alnotor.Tests.Handheld
             {
                 CommonDevice.DisposeAll();
                 CommonDevice.DeviceName = null;
-                Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
+                System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
             }
         }
     }

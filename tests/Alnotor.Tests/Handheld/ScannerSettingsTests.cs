@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Alnotor.BS;
 using Alnotor.Warehouse.Compact;
+using MainForm = Alnotor.BS.MainForm;
 using Symbol.Barcode;
 using Xunit;
 

@@ -115,6 +115,18 @@ namespace Alnotor.Warehouse
         public FieldInfoCollection Parameters { get; set; } = new FieldInfoCollection();
 
         public FieldInfoCollection Returns { get; set; } = new FieldInfoCollection();
+
+        /// <summary>
+        /// Действия операции на клиенте
+        /// </summary>
+        [IgnoreDataMember]
+        public Compact.ActionCollection Actions { get; set; } = new Compact.ActionCollection();
+
+        /// <summary>
+        /// Операция, из которой запущена эта (null - запущена сама)
+        /// </summary>
+        [IgnoreDataMember]
+        public object ParentActivity { get; set; }
     }
 
     public class OperationCollection : Collection<Operation>

@@ -30,6 +30,24 @@ namespace Alnotor.Warehouse
         public string WarehouseIdsString { get; set; }
 
         /// <summary>
+        /// Склады пользователя (из WarehouseIdsString)
+        /// </summary>
+        [JsonIgnore]
+        public System.Collections.Generic.List<string> WarehouseIds
+        {
+            get { return (WarehouseIdsString ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToList(); }
+        }
+
+        /// <summary>
+        /// Склад пользователя по номеру в WarehouseIds (склад конфигурации, иначе склад с этим id)
+        /// </summary>
+        public Warehouse GetWarehouse(int index)
+        {
+            string id = WarehouseIds[index];
+            return Environment.Warehouses.FirstOrDefault(w => w.Id == id) ?? new Warehouse { Id = id, Name = id };
+        }
+
+        /// <summary>
         /// Хэш пароля для проверки входа
         /// </summary>
         [JsonProperty]
@@ -73,6 +91,25 @@ namespace Alnotor.Warehouse
         public User FindByName(string name)
         {
             return this.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Пользователи с этим паролем (хэшем пароля, как он хранится)
+        /// </summary>
+        public UserCollection FindByPassword(string password)
+        {
+            var users = new UserCollection();
+            foreach (var user in this.Where(u => u.Password == password))
+                users.Add(user);
+            return users;
+        }
+
+        /// <summary>
+        /// Пользователь с этим штрихкодом
+        /// </summary>
+        public User FindByBarcode(string barcode)
+        {
+            return this.FirstOrDefault(u => !string.IsNullOrEmpty(u.Barcode) && u.Barcode == barcode);
         }
     }
 
@@ -129,6 +166,32 @@ namespace Alnotor.Warehouse
     /// </summary>
     public static class MD5
     {
+        /// <summary>
+        /// MD5 строки (как CreatePassword)
+        /// </summary>
+        public static string ComputeMD5HashFromString(string value)
+        {
+            return CreatePassword(value);
+        }
+
+        /// <summary>
+        /// MD5 строки в UTF-8 как Guid из 16 байт хэша
+        /// </summary>
+        public static Guid Digest(string value)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(value ?? "")));
+        }
+
+        /// <summary>
+        /// Хэш - MD5 пустой строки (пароль не задан)
+        /// </summary>
+        public static bool IsMD5FromEmptyString(string hash)
+        {
+            return string.Equals(hash, CreatePassword(""), StringComparison.OrdinalIgnoreCase)
+                || string.Equals(hash, Digest("").ToString(), StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>
         /// MD5 строки в UTF-8 шестнадцатеричными цифрами; пустая строка для null
         /// </summary>

@@ -9,6 +9,11 @@ namespace Alnotor.CompactForms {
         public static event KeyEventHandler GlobalKeyDown;
         public static event KeyEventHandler GlobalKeyUp;
 
+        /// <summary>
+        /// Экраны без меню
+        /// </summary>
+        public static bool NoMenuMode { get; set; }
+
         public FormControl() {
             KeyPreview = true;
         }

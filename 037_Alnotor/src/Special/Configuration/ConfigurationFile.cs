@@ -219,6 +219,14 @@ namespace Special.Configuration
         : base("appSettings")
       {
       }
+      /// <summary>
+      /// The key's value as a boolean ("true"/"false", any case); a missing or unreadable value gives defaultValue.
+      /// </summary>
+      public bool GetBoolean(string key, bool defaultValue = false)
+      {
+        bool value;
+        return bool.TryParse(this[key], out value) ? value : defaultValue;
+      }
     }
   }
 }
