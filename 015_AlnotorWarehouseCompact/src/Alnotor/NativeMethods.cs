@@ -7,7 +7,7 @@ namespace Alnotor
     /// <summary>
     /// Функции Windows CE (coredll.dll), которые вызывают адаптеры устройств.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         private const string CoreDll = "coredll.dll";
 

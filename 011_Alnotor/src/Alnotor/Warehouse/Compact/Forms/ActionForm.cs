@@ -22,5 +22,21 @@ namespace Alnotor.Warehouse.Compact
                 top += control.Height + 2;
             }
         }
+
+        /// <summary>
+        /// Кнопка-картинка устройства (вспышка камеры) в правом верхнем углу экрана
+        /// </summary>
+        public void AddControlPic(Control pic)
+        {
+            pic.Location = new System.Drawing.Point(ClientSize.Width - pic.Width - 2, 2);
+            pic.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            Controls.Add(pic);
+            pic.BringToFront();
+        }
+
+        public void RemoveControlPic(Control pic)
+        {
+            Controls.Remove(pic);
+        }
     }
 }
