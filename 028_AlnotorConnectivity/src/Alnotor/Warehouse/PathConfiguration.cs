@@ -8,6 +8,14 @@ namespace Alnotor.Warehouse
     /// </summary>
     public static class PathConfiguration
     {
+        /// <summary>
+        /// Папка программы клиента (см. Alnotor.Warehouse.Compact.PathConfiguration)
+        /// </summary>
+        public static string MainPath
+        {
+            get { return Compact.PathConfiguration.MainPath; }
+        }
+
         public static string CellsBookPath
         {
             get { return StorageManager.GetPath("Alnotor.Warehouse.CellsBook.xml"); }
