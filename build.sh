@@ -17,6 +17,11 @@ done
 mkdir -p stubs/coredll/bin
 gcc -shared -fPIC -O2 -o stubs/coredll/bin/libcoredll.so stubs/coredll/coredll.c
 export LD_LIBRARY_PATH=$PWD/stubs/coredll/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
+# kernel32 module loader stand-in (018's FileLoader) and the third-party driver 018 proxies: native libraries
+mkdir -p stubs/kernel32/bin stubs/PDX45Driver/bin
+gcc -shared -fPIC -O2 -o stubs/kernel32/bin/libkernel32.so stubs/kernel32/kernel32.c -ldl
+gcc -shared -fPIC -O2 -o stubs/PDX45Driver/bin/libpdx45.so stubs/PDX45Driver/pdx45.c
+export LD_LIBRARY_PATH=$PWD/stubs/kernel32/bin:$LD_LIBRARY_PATH
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
 set +e

@@ -95,7 +95,10 @@ namespace Alnotor.Mivanix.PassthroughDriver
 
                     Log.Write(TR.Translate("AWXfGA-31", "new Thread started"));
                     if (currentTableTransform.MapsTo == MappedEntity.Products)
+                    {
                         converter.ImportProductsAndUpload("external_data", true, currentTableTransform.GetUploadTemplate(converter.UploadTemplatesFolder));
+                        converter.EndUploadProducts(); // the upload it began is completed into the products book
+                    }
                     // Documents, CurrentItems and DeclaredItems all go through ImportDocument. Any
                     // other MapsTo value imports nothing but still signals completion.
                     if (currentTableTransform.MapsTo == MappedEntity.Documents || currentTableTransform.MapsTo == MappedEntity.CurrentItems || currentTableTransform.MapsTo == MappedEntity.DeclaredItems)
