@@ -99,7 +99,7 @@ namespace Alnotor.Tests.Exchange
             File.WriteAllText(Path.Combine(UploadDir, "products.csv"), "Product.Code;Product.Name;Packing.Id\nP9;Salt;pcs\n");
             var run = Run("upload closeerr");
             Assert.Equal(1, run.Code);
-            Assert.Contains("Колонка кода товара не задана в схеме выгрузки.", run.Output);
+            Assert.True(run.Output.Contains("Колонка кода товара не задана в схеме выгрузки."), run.Output);
             Assert.False(File.Exists(Path.Combine(Data, "products.json")));
         }
     }
