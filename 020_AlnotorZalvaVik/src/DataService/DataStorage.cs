@@ -1,10 +1,14 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
+using Alnotor.Printing.Labels;
 using Alnotor.Warehouse;
+using Alnotor.WindowsPrintingLblLabels;
 using Environment = Alnotor.Warehouse.Environment;
 using Authorization = Alnotor.Warehouse.Authorization;
 
@@ -14,7 +18,8 @@ namespace Alnotor.ZalvaVik.DataService
     /// Сервер данных базы (ZalvaVik/DataStorage.asmx): менеджер серверов открывает в нём базу (InitializeService),
     /// проверяет его работу (CheckConnection) и закрывает базу (DisposeService); клиенты (Alnotor.DataStorage)
     /// берут конфигурацию и пользователей базы в XML (GetEnvironment, GetAuthorization) и включают на время
-    /// отладочный лог (SetTemporaryLogLevelDebug, ResetTemporaryLogLevelDebug).
+    /// отладочный лог (SetTemporaryLogLevelDebug, ResetTemporaryLogLevelDebug), печатают этикетки на принтеры базы
+    /// (PrintLabelTemplate).
     /// </summary>
     [WebService(Namespace = "http://alnotor.ru/EasyWarehouse")]
     public class DataStorage : WebService
@@ -24,6 +29,7 @@ namespace Alnotor.ZalvaVik.DataService
 
         private static readonly object _lock = new object();
         private static AppInstance _instance;
+        private static readonly CachedDesignPageInfo _layouts = new CachedDesignPageInfo();
 
         [WebMethod]
         public void InitializeService(string strAppInstance)
@@ -108,6 +114,51 @@ namespace Alnotor.ZalvaVik.DataService
         {
             CheckInitialized();
             return new XmlSerializer().Serialize(new Authorization());
+        }
+
+        /// <summary>
+        /// Печать этикетки на принтер базы (Printers.xml): макет labelTemplate с данными keys/values рисуется
+        /// в картинку "<подключение принтера>.jpg"; если модель принтера (PrinterModels.xml) говорит на языке
+        /// принтера, его команды (copies раз) пишутся в файл "<подключение принтера>" вместо порта.
+        /// Принтеры Windows отсюда не печатают. false - принтера нет или макет не читается (причина в логе).
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "PrintLabelTemplate", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
+        {
+            CheckInitialized();
+            try
+            {
+                Printer printer = new StorageConnector(_instance.Id).GetPrintersBook().Printers.FindById(printerId);
+                if (printer == null)
+                    return false;
+                PrinterSetting model;
+                using (Stream stream = typeof(PrinterSetting).Assembly.GetManifestResourceStream(PrinterModelsReader.ResourceName))
+                    model = PrinterModelsReader.Read(stream).FirstOrDefault(m => m.Name == printer.PrinterModel);
+                DpiScale dpi = model != null ? model.Dpi : new DpiScale(203, 203);
+
+                DesignPageInfo page = _layouts.GetCachedDesignPageInfo(labelTemplate);
+                PrintPageInfo.PrintLblToImage(page, keys, values, (int)dpi.DpiX, (int)dpi.DpiY, printer.ConnectionString);
+                if (model == null)
+                    return true;
+
+                var settings = new PrintLabelSettings();
+                settings.Check(model);
+                settings.Check(page);
+                using (Bitmap bmp = PrintPageInfo.DrawLblToImage(page, keys, values, (int)dpi.DpiX, (int)dpi.DpiY))
+                using (var g = ImgPrintingGraphicsCommon.FromSizeInSourcePoints(page.PrintingPageInfo.GetRealSize(), settings, DpiScale.DesignDefault, model.LanguageType))
+                using (var port = File.Create(printer.ConnectionString))
+                {
+                    for (int i = 0; i < copies; i++)
+                        g.PrintImage((Bitmap)bmp.Clone(), port, true);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(String.Format("Ошибка печати этикетки на принтер '{0}'", printerId), ex);
+                return false;
+            }
         }
 
         private static void CheckInitialized()

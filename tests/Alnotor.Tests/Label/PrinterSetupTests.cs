@@ -10,8 +10,8 @@ using Environment = System.Environment;
 
 namespace Alnotor.Tests.Label
 {
-    /// <summary>013: the printer setup wizard adds a stationary label printer to a database made for the run; its
-    /// test print goes through the data server's print call (stand-in stubs/DataStoragePrint) to an image and to
+    /// <summary>013: the printer setup wizard adds a stationary label printer to a server-mode database made for the run;
+    /// its test print goes through the database's data server (started by the server manager, 020) to an image and to
     /// ZPL and CPCL bytes written in place of the printer's port.</summary>
     public class PrinterSetupTests
     {
@@ -33,18 +33,28 @@ namespace Alnotor.Tests.Label
         {
             string root = ProgramRunner.TempDir();
             Environment.SetEnvironmentVariable(FolderInfo.PLATFORM_DIR_VARIABLE, Path.Combine(root, "platform"));
-            Misc.StubServer server = null;
+            System.Diagnostics.Process server = null;
             try
             {
                 var manager = new AppsManager();
                 manager.GetAppInstances(true);
                 var instance = new AppInstance { Name = "Shop", Folder = Path.Combine(root, "shop") };
                 manager.AddInstance(instance);
-                server = new Misc.StubServer("DataStoragePrint", instance.Id);
+                var ports = Server.ServerManagerFixture.FreePorts(3);
                 var settings = new AppInstanceSettings { Mode = AppInstanceMode.Server, ServerSettings = new AppInstanceServerSettings() };
                 settings.ServerSettings.DataService.Enabled = true;
-                settings.ServerSettings.DataService.Port = (ushort)server.Port;
+                settings.ServerSettings.DataService.Port = (ushort)ports[1];
+                settings.ServerSettings.PrintService.Port = (ushort)ports[2];
                 instance.SaveSettings(settings);
+                new AppDescription().SaveToFolder(instance.Folder);
+                File.WriteAllText(Path.Combine(root, "platform", AppsManager.SERVER_SETTINGS_FILE_NAME), "{\"HttpPort\": " + ports[0] + "}");
+                server = Server.ServerManagerFixture.Start(Server.ServerManagerFixture.CopyServer(root), Path.Combine(root, "platform"));
+                string url = instance.CreateAppInstanceInfo(true, false).DataServerUrl;
+                Assert.True(ProgramRunner.WaitFor(() =>
+                {
+                    try { using (var storage = new Alnotor.DataStorage { Url = url }) return storage.CheckConnection(""); }
+                    catch (Exception) { return false; }
+                }, 60000));
                 string templates = instance.Folders.LabelTemplatesFolder;
                 Directory.CreateDirectory(Path.Combine(templates, "Zebra ZPL 203 dpi"));
                 Directory.CreateDirectory(Path.Combine(templates, "Zebra CPCL 203 dpi"));
@@ -102,8 +112,9 @@ namespace Alnotor.Tests.Label
             }
             finally
             {
-                server?.Dispose();
+                if (server != null) Server.ServerManagerFixture.Stop(server);
                 Environment.SetEnvironmentVariable(FolderInfo.PLATFORM_DIR_VARIABLE, null);
+                Directory.Delete(root, true);
             }
         }
     }

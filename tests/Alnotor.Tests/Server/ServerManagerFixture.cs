@@ -27,10 +27,7 @@ namespace Alnotor.Tests.Server
         public ServerManagerFixture()
         {
             string root = _root = ProgramRunner.TempDir();
-            string built = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.ZalvaVik.Server/bin/Debug/Server"));
-            ServerDir = Path.Combine(root, "Install", "Server");
-            Directory.CreateDirectory(Path.GetDirectoryName(ServerDir));
-            Process.Start("cp", "-r \"" + built + "\" \"" + ServerDir + "\"").WaitForExit();
+            ServerDir = CopyServer(root);
             string dataService = Path.Combine(ServerDir, "DataService");
             Directory.CreateDirectory(Path.Combine(dataService, "www"));
             File.WriteAllText(Path.Combine(dataService, "www", "hello.txt"), "hello from the data server");
@@ -44,15 +41,45 @@ namespace Alnotor.Tests.Server
             Db2 = MakeDatabase(root, "Second", ports[3], ports[4]);
             AppsManager.SaveObjectToFile(new AppInstanceCollection { Db1, Db2 }, Path.Combine(platform, AppsManager.APP_INSTANCES_FILE_NAME));
 
-            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(ServerDir, "Alnotor.ZalvaVik.Server.exe") + "\"")
+            _process = Start(ServerDir, platform);
+        }
+
+        /// <summary>A copy of the built server folder in root/Install/Server.</summary>
+        public static string CopyServer(string root)
+        {
+            string built = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.ZalvaVik.Server/bin/Debug/Server"));
+            string serverDir = Path.Combine(root, "Install", "Server");
+            Directory.CreateDirectory(Path.GetDirectoryName(serverDir));
+            Process.Start("cp", "-r \"" + built + "\" \"" + serverDir + "\"").WaitForExit();
+            return serverDir;
+        }
+
+        /// <summary>Starts the server manager of serverDir over the platform folder; returns once it serves.</summary>
+        public static Process Start(string serverDir, string platform)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(serverDir, "Alnotor.ZalvaVik.Server.exe") + "\"")
             {
-                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = ServerDir
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = serverDir
             };
             psi.EnvironmentVariables[FolderInfo.PLATFORM_DIR_VARIABLE] = platform;
-            _process = Process.Start(psi);
+            var process = Process.Start(psi);
             string line;
-            while ((line = _process.StandardOutput.ReadLine()) != null && !line.StartsWith("ZalvaVik server:")) { }
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("ZalvaVik server:")) { }
             if (line == null) throw new InvalidOperationException("the server manager did not start");
+            return process;
+        }
+
+        /// <summary>Enter stops the server manager.</summary>
+        public static void Stop(Process process)
+        {
+            try
+            {
+                process.StandardInput.WriteLine();
+                if (!process.WaitForExit(30000)) process.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         static AppInstance MakeDatabase(string root, string name, int dataPort, int printPort)
@@ -69,7 +96,7 @@ namespace Alnotor.Tests.Server
             return inst;
         }
 
-        static int[] FreePorts(int count)
+        public static int[] FreePorts(int count)
         {
             var listeners = Enumerable.Range(0, count).Select(i => new TcpListener(IPAddress.Loopback, 0)).ToList();
             listeners.ForEach(l => l.Start());
@@ -101,14 +128,7 @@ namespace Alnotor.Tests.Server
 
         public void Dispose()
         {
-            try
-            {
-                _process.StandardInput.WriteLine();
-                if (!_process.WaitForExit(30000)) _process.Kill();
-            }
-            catch (InvalidOperationException)
-            {
-            }
+            Stop(_process);
             Directory.Delete(_root, true);
         }
     }
