@@ -406,7 +406,8 @@ namespace Alnotor.PocketSetup
 				result.Credentials = CredentialCache.DefaultCredentials;
 			}
 
-			if (selectedInstance.GetSettings().HasServerAuth)
+			// LocalServer mode loads from the address before any database is selected.
+			if (selectedInstance != null && selectedInstance.GetSettings().HasServerAuth)
 			{
 				var sc = new Alnotor.Warehouse.StorageConnector(false);
 				sc.SelectCurrentApp(selectedInstance.ConnectionString);

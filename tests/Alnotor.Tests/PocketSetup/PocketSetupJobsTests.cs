@@ -50,6 +50,8 @@ namespace Alnotor.Tests.PocketSetup
             form.Shown += (s, e) => typeof(Form).GetMethod("OnActivated", Private).Invoke(form, new object[] { EventArgs.Empty });
             form.Show();
             Pump(() => Get<System.Windows.Forms.Timer>("timer1").Enabled, 30000);
+            // A configuration from a data server arrives later: the list is disabled until then.
+            Pump(() => Get<ComboBox>("chooseConfigComboBox").Enabled, 30000);
             foreach (string action in args.Skip(2))
             {
                 if (action == "addins")
@@ -192,6 +194,24 @@ namespace Alnotor.Tests.PocketSetup
             Assert.Contains("ZalvaVik.exe", File.ReadAllText(Path.Combine(dev, "Processes.log")));
             // The font the preset names is missing from the installer folder: reported once, the install goes on.
             Assert.Single(output.Split('\n').Where(l => l.Contains("tahoma.ttf") && l.Contains("does not exist")));
+        }
+
+        [Fact] // LocalServer mode: the configuration of a server-mode database comes from its data server (020's server manager)
+        public void ClientIsInstalledWithTheConfigurationOfTheDataServer()
+        {
+            using (var server = new Alnotor.Tests.Server.ServerManagerFixture())
+            {
+                var db = server.Db1;
+                Assert.True(ProgramRunner.WaitFor(() => server.Status("GetDataServerStatus", db.Id).Code == WebServerStatus.StatusCode.ConnectionAvailable, 60000));
+                string url = "http://127.0.0.1:" + db.GetSettings().ServerSettings.DataService.Port + "/ZalvaVik/DataStorage.asmx";
+                string dev = Device();
+                string output = Run(Platform(), dev, null, null, "LocalServer", url, "setup");
+
+                Assert.Contains("CONFIG /no description", output);
+                Assert.Contains("Installation completed successfully.", output);
+                Assert.Contains("First order", File.ReadAllText(Directory.GetFiles(dev, "Alnotor.Warehouse.Environment.xml", SearchOption.AllDirectories).Single()));
+                Assert.Single(Directory.GetFiles(dev, "Alnotor.Warehouse.Authorization.xml", SearchOption.AllDirectories));
+            }
         }
 
         [Fact]
