@@ -1,7 +1,12 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
 using System.Threading.Tasks;
 using Alnotor.Common.AppSettings;
 using Alnotor.Connectivity.CloudLite;
@@ -112,6 +117,32 @@ namespace Alnotor.Tests.Misc
 
             var anonymous = await service.GetUserInformation("GET /?user_id=9&mail=&firstName=&lastName=&token=t HTTP/1.1\r\n");
             Assert.Equal("User 9", anonymous.UserName);
+        }
+
+        // 012-1: Authorize's loopback listener (its steps less the WebView2 window, which Mono cannot show) takes the browser's
+        // redirect; GetUserInformation answers the browser and parses the user
+        [Fact]
+        public async Task LoopbackListenerTakesTheRedirectAndAnswersTheBrowser()
+        {
+            var service = SignInService();
+            object Call(string name, params object[] args) =>
+                typeof(AuthorizationService).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, args);
+            service.AuthTcpListener = new TcpListener(IPAddress.Loopback, 0);
+            service.AuthTcpListener.Start();
+            using (var browser = new TcpClient("127.0.0.1", ((IPEndPoint)service.AuthTcpListener.LocalEndpoint).Port))
+            {
+                byte[] request = Encoding.ASCII.GetBytes("GET /?user_id=42&mail=a%40b.c&firstName=Ann&lastName=Lee&token=t1 HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                browser.GetStream().Write(request, 0, request.Length);
+                var client = await (Task<TcpClient>)Call("AcceptTcpClientWithCancellationAsync", service.AuthTcpListener, CancellationToken.None);
+                typeof(AuthorizationService).GetField("_authTcpClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service, client);
+                Assert.True(ProgramRunner.WaitFor(() => client.Available == request.Length, 5000));
+
+                var info = await service.GetUserInformation((string)Call("ReadString", client));
+                Assert.Equal(("42", "a@b.c", "Ann Lee", "t1"), (info.UserCode, info.UserMail, info.UserName, info.UserToken));
+                string page = new StreamReader(browser.GetStream()).ReadToEnd();
+                Assert.StartsWith("HTTP/1.0 200 OK", page);
+                Assert.Contains("Please return to the app.", page);
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alnotor.Common;
 using Alnotor.Infrastructure;
 using Alnotor.Tests.Server;
 using Alnotor.ZalvaVik;
@@ -22,6 +23,7 @@ namespace Alnotor.Tests.ServerAdmin
             _server = server;
             Environment.SetEnvironmentVariable(FolderInfo.PLATFORM_DIR_VARIABLE, Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(server.Db1.Folder)), "platform"));
             Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, _install);
+            Environment.SetEnvironmentVariable("NETFW_RULES_FILE", Path.Combine(_install, "firewall.txt"));
             Directory.CreateDirectory(FolderInfo.GetPlatformDataServiceDir());
             File.WriteAllText(Path.Combine(FolderInfo.GetPlatformDataServiceDir(), "Web.config"), "<configuration />");
             MainServerSettings.Current.Load();
@@ -31,6 +33,7 @@ namespace Alnotor.Tests.ServerAdmin
         {
             Environment.SetEnvironmentVariable(FolderInfo.PLATFORM_DIR_VARIABLE, null);
             Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null);
+            Environment.SetEnvironmentVariable("NETFW_RULES_FILE", null);
             MainServerSettings.Current.Load();
         }
 
@@ -61,6 +64,31 @@ namespace Alnotor.Tests.ServerAdmin
             Assert.Equal("http://localhost:" + _server.Db1.GetSettings().ServerSettings.DataService.Port, node.DataServerAddress);
         }
 
+        // 003-3: MainServerEditor's apply: the settings file, the main server's firewall rule, the SOAP client pointed at the new port
+        [Fact]
+        public void MainServerSettingsApplyOpensThePortAndRepointsTheClient()
+        {
+            var manager = new LocalServerManager(false);
+            int free = new Random().Next(20000, 30000);
+            try
+            {
+                MainServerSettings.Current.HttpPort = free;
+                MainServerSettings.Current.Save();
+                FirewallHelper.AllowForMainServer(MainServerSettings.Current.Port.ToString());
+                manager.UpteWebServiceReference();
+
+                Assert.Equal(free, MainServerSettings.LoadFrom(AppsManager.GetServerSettingsPath()).HttpPort);
+                Assert.Contains("ZalvaVik_Main\t6\t" + free, File.ReadAllText(Path.Combine(_install, "firewall.txt")));
+                manager.UpdateMainServiceStatus();
+                Assert.False(manager.MainServiceStarted);
+            }
+            finally
+            {
+                MainServerSettings.Current.HttpPort = _server.Port;
+                MainServerSettings.Current.Save();
+            }
+        }
+
         // 003-6 and 003-8: AppInstanceEditor edits a port, the log level and a request-log filter; apply saves them, undo drops unsaved ones
         [Fact]
         public void DatabaseServerSettingsAreSavedAndUndone()
@@ -72,11 +100,13 @@ namespace Alnotor.Tests.ServerAdmin
             node.DataConfig.Config.LoggerDebugSettings.FilterExclude.Add(new LoggerFilterSettings { FilterType = LoggerFilterType.ApiAction, RegEx = "^GetLicense" });
             node.SettingsChanged = true;
             node.SaveSettings();
+            SettingsToFirewallRuleHelper.SyncRules(node.Instance, node.Settings);
 
             Assert.Equal(9400, new AppInstance { Folder = inst.Folder }.GetSettings().ServerSettings.DataService.Port);
             var saved = new AppInstanceDataServiceConfig(inst.AppId, inst.Folders.DataServicePath, FolderInfo.GetPlatformDataServiceDir()).Config;
             Assert.Equal(Log.LogType.Debug, saved.LogLevel);
             Assert.Equal("^GetLicense", saved.LoggerDebugSettings.FilterExclude.Single().RegEx);
+            Assert.Contains("ZalvaVik_Data_Third_" + inst.Id + "\t6\t9400", File.ReadAllText(Path.Combine(_install, "firewall.txt")));
 
             node.DataConfig.Config.LogLevel = Log.LogType.Error;
             node.Undo();

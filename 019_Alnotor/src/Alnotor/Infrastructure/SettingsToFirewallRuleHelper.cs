@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
+using Alnotor.Common;
 
 namespace Alnotor.Infrastructure
 {
     /// <summary>
-    /// Правила брандмауэра Windows для портов серверов базы (netsh advfirewall).
+    /// Правила брандмауэра Windows для портов серверов базы.
     /// </summary>
     public static class SettingsToFirewallRuleHelper
     {
@@ -24,36 +23,25 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Правила для портов серверов базы (администратор серверов).
+        /// Правила для портов серверов базы (администратор серверов): те же правила, что ставит проверка требований
+        /// (FirewallProblem, имя "&lt;имя базы&gt;_&lt;код&gt;").
         /// </summary>
         public static void SyncRules(AppInstance instance, AppInstanceSettings settings)
         {
             if (settings == null || !settings.LocalServerMode || settings.ServerSettings == null)
                 return;
-            List<ushort> ports = new List<ushort>();
-            if (settings.ServerSettings.DataService.Enabled)
-                ports.Add(settings.ServerSettings.DataService.Port);
-            if (settings.ServerSettings.PrintService.Enabled)
-                ports.Add(settings.ServerSettings.PrintService.Port);
-            foreach (ushort port in ports)
+            string name = string.Format("{0}_{1}", instance.Name, instance.Id);
+            try
             {
-                string rule = "ZalvaVik " + instance.Id + " " + port;
-                try
-                {
-                    RunNetsh("advfirewall firewall delete rule name=\"" + rule + "\"");
-                    RunNetsh("advfirewall firewall add rule name=\"" + rule + "\" dir=in action=allow protocol=TCP localport=" + port);
-                }
-                catch (Exception ex)
-                {
-                    Log.Write("SyncRulesUtil " + rule, ex);
-                }
+                if (settings.ServerSettings.DataService.Enabled)
+                    FirewallHelper.AllowForDataServer(name, settings.ServerSettings.DataService.Port.ToString());
+                if (settings.ServerSettings.PrintService.Enabled)
+                    FirewallHelper.AllowForPrintServer(name, settings.ServerSettings.PrintService.Port.ToString());
             }
-        }
-
-        static void RunNetsh(string args)
-        {
-            using (Process p = Process.Start(new ProcessStartInfo("netsh", args) { UseShellExecute = false, CreateNoWindow = true }))
-                p.WaitForExit();
+            catch (Exception ex)
+            {
+                Log.Write("SyncRulesUtil " + name, ex);
+            }
         }
     }
 }
