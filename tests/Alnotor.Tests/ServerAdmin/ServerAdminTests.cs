@@ -62,6 +62,18 @@ namespace Alnotor.Tests.ServerAdmin
             var poll = new WaitingPoll(TimeSpan.FromMilliseconds(500), () => { node.ForceServersStatusUpdate(); return node.DataServerStatus.IsGreenStatus; });
             Assert.False(poll.IsTimeout(TimeSpan.FromSeconds(60)), node.DataServerStatus.ErrDescription);
             Assert.Equal("http://localhost:" + _server.Db1.GetSettings().ServerSettings.DataService.Port, node.DataServerAddress);
+
+            // 023's MakeArchiveSupportPage stops a local server database's servers through the client of its MSServerAddress, which is empty
+            Assert.Null(_server.Db1.GetSettings().MSServerAddress);
+            ManagerService.CreateManagerService(_server.Db1.GetSettings().MSServerAddress).Ping();
+        }
+
+        // 003-9: MainServerEditor.OpenMainLog_Click opens the newest mainserver*.log of the platform's log folder
+        [Fact]
+        public void MainServerLogIsWhereTheAdminOpensIt()
+        {
+            _server.Call("Ping");
+            Assert.NotEmpty(Directory.GetFiles(FolderInfo.GetPlatformLogsDir(), "mainserver*.log"));
         }
 
         // 003-3: MainServerEditor's apply: the settings file, the main server's firewall rule, the SOAP client pointed at the new port

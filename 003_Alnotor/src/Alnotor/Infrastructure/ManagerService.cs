@@ -13,6 +13,9 @@ namespace Alnotor.Infrastructure
         /// Клиент службы главного сервера по его адресу (http://host:port).
         /// </summary>
         public static ManagerService CreateManagerService(string serverAddress) {
+            // база локального сервера адреса не хранит (MSServerAddress пуст): её служба - служба главного сервера этой машины
+            if (string.IsNullOrEmpty(serverAddress))
+                serverAddress = string.Format("http://localhost:{0}", MainServerSettings.Current.Port);
             return new ManagerService(serverAddress.TrimEnd('/') + "/ManagerService.asmx");
         }
 

@@ -165,7 +165,8 @@ namespace Alnotor.Infrastructure
             else
                 dir = GetPlatformLogsDir();
 
-            string name = (level == LevelType.ManagerService || level == LevelType.Server) ? level.ToString() : level + "." + function;
+            // журнал главного сервера администратор серверов ищет как mainserver*.log в папке журналов платформы
+            string name = level == LevelType.ManagerService ? "mainserver" : level == LevelType.Server ? level.ToString() : level + "." + function;
             if (!string.IsNullOrEmpty(suffix))
                 name += "." + suffix;
             return Path.Combine(Ensure(dir), name + ".log");
