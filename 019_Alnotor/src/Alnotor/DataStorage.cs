@@ -36,7 +36,7 @@ namespace Alnotor
     /// the users of the database, as XML.
     /// </summary>
     [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://tempuri.org/")]
-    public class DataStorage : SoapHttpClientProtocol
+    public partial class DataStorage : SoapHttpClientProtocol
     {
         private static DataStorage internalInstance;
 
@@ -79,6 +79,13 @@ namespace Alnotor
         public bool CheckConnection(string clientInfo)
         {
             object[] results = Invoke("CheckConnection", new object[] { clientInfo });
+            return (bool)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/PrintLabelTemplate")]
+        public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
+        {
+            object[] results = Invoke("PrintLabelTemplate", new object[] { printerId, labelTemplate, keys, values, copies });
             return (bool)results[0];
         }
 

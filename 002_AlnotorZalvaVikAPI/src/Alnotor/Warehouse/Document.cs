@@ -21,6 +21,14 @@ namespace Alnotor.Warehouse
 
         public string DocumentTypeName { get; set; }
 
+        public DateTime CreateDate { get; set; }
+
+        public bool ServerHosted { get; set; }
+
+        public string Barcode { get; set; }
+
+        public string WarehouseId { get; set; }
+
         public DocumentTableCollection Tables { get; set; } = new DocumentTableCollection();
 
         /// <summary>
@@ -32,6 +40,66 @@ namespace Alnotor.Warehouse
         /// Строки, набранные на устройстве
         /// </summary>
         public DocumentItemCollection CurrentItems { get; set; } = new DocumentItemCollection();
+
+        /// <summary>
+        /// Объявленные и текущие строки вместе
+        /// </summary>
+        [JsonIgnore]
+        public DocumentItemCollection CombinedItems
+        {
+            get
+            {
+                var items = new DocumentItemCollection();
+                foreach (var item in DeclaredItems.Concat(CurrentItems))
+                    items.Add(item);
+                return items;
+            }
+        }
+
+        /// <summary>
+        /// Устройство, которому назначен документ
+        /// </summary>
+        public string Appointment { get; set; }
+
+        /// <summary>
+        /// Документ назначен устройству сервером
+        /// </summary>
+        public bool AutoAppointed { get; set; }
+
+        /// <summary>
+        /// Документ в работе на устройстве
+        /// </summary>
+        public bool InProcess { get; set; }
+
+        public bool Finished { get; set; }
+
+        /// <summary>
+        /// Пользователь, последним изменивший документ
+        /// </summary>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// История состояний документа
+        /// </summary>
+        public DocumentStateCollection States { get; set; } = new DocumentStateCollection();
+
+        /// <summary>
+        /// Тип документа из конфигурации
+        /// </summary>
+        [JsonIgnore]
+        public DocumentType DocumentType
+        {
+            get { return Environment.Instance.DocumentTypes.FindByName(DocumentTypeName); }
+        }
+
+        /// <summary>
+        /// Ставит (снимает) состояние "в работе" от имени пользователя
+        /// </summary>
+        public void SetStateInProcess(string userId, bool inProcess)
+        {
+            InProcess = inProcess;
+            States.Add(new DocumentState { UserId = userId, InProcess = inProcess, Date = DateTime.Now });
+        }
 
         /// <summary>
         /// Дополнительные поля документа
@@ -80,6 +148,22 @@ namespace Alnotor.Warehouse
     }
 
     /// <summary>
+    /// Состояние документа, заданное пользователем
+    /// </summary>
+    public class DocumentState
+    {
+        public string UserId { get; set; }
+
+        public bool InProcess { get; set; }
+
+        public DateTime Date { get; set; }
+    }
+
+    public class DocumentStateCollection : List<DocumentState>
+    {
+    }
+
+    /// <summary>
     /// Строка документа
     /// </summary>
     public class DocumentItem : Expandable
@@ -90,10 +174,44 @@ namespace Alnotor.Warehouse
         /// Вложенные строки
         /// </summary>
         public DocumentItemCollection Lines { get; set; } = new DocumentItemCollection();
+
+        public string ProductId { get; set; }
+
+        public string PackingId { get; set; }
+
+        /// <summary>
+        /// Товар строки из справочника товаров
+        /// </summary>
+        [JsonIgnore]
+        public Product Product
+        {
+            get { return string.IsNullOrEmpty(ProductId) ? null : ProductsBook.Products.FindById(ProductId); }
+        }
+
+        public bool IsWithoutProduct()
+        {
+            return string.IsNullOrEmpty(ProductId);
+        }
+
+        /// <summary>
+        /// Заполняет упаковку строки базовой упаковкой товара; overwrite - и когда упаковка уже задана
+        /// </summary>
+        public void FillByVirtualProductPackingFields(bool overwrite)
+        {
+            Product product = Product;
+            if (product != null && (overwrite || string.IsNullOrEmpty(PackingId)))
+                PackingId = product.BasePackingId;
+        }
     }
 
     public class DocumentItemCollection : Collection<DocumentItem>
     {
+        public DocumentItem AddNew()
+        {
+            var item = new DocumentItem();
+            Add(item);
+            return item;
+        }
     }
 
     /// <summary>
@@ -109,6 +227,26 @@ namespace Alnotor.Warehouse
         /// Таблица хранится в базе (справочник сервера)
         /// </summary>
         public bool IsSQLTable { get; set; }
+
+        /// <summary>
+        /// Таблица только для устройства, на сервер не выгружается
+        /// </summary>
+        public bool OnlyLocal { get; set; }
+
+        /// <summary>
+        /// Таблица сервера, на устройства не выгружается
+        /// </summary>
+        public bool ServerTable { get; set; }
+
+        /// <summary>
+        /// Таблица ведётся учётной системой
+        /// </summary>
+        public bool ErpSide { get; set; }
+
+        /// <summary>
+        /// Таблица нужна устройствам
+        /// </summary>
+        public bool DeviceSide { get; set; }
 
         public FieldInfoCollection Fields { get; set; } = new FieldInfoCollection();
     }

@@ -30,6 +30,51 @@ namespace Alnotor.Warehouse
         public string WarehouseIdsString { get; set; }
 
         /// <summary>
+        /// Склады пользователя (изменения пишутся в WarehouseIdsString)
+        /// </summary>
+        [JsonIgnore]
+        public Collection<string> WarehouseIds
+        {
+            get { return new WarehouseIdList(this); }
+        }
+
+        class WarehouseIdList : Collection<string>
+        {
+            readonly User _user;
+
+            public WarehouseIdList(User user)
+            {
+                _user = user;
+                if (!string.IsNullOrEmpty(user.WarehouseIdsString))
+                    foreach (string id in user.WarehouseIdsString.Split(','))
+                        base.InsertItem(Count, id);
+            }
+
+            protected override void InsertItem(int index, string item)
+            {
+                base.InsertItem(index, item);
+                _user.WarehouseIdsString = string.Join(",", this);
+            }
+        }
+
+        /// <summary>
+        /// Заменяет пароль и штрихкод пользователя их хэшами для хранения
+        /// </summary>
+        public void Encrypt()
+        {
+            SetAuthorizationHash(Password, Barcode);
+        }
+
+        /// <summary>
+        /// Склад пользователя по номеру в WarehouseIds (склад конфигурации, иначе склад с этим id)
+        /// </summary>
+        public Warehouse GetWarehouse(int index)
+        {
+            string id = WarehouseIds[index];
+            return Environment.Warehouses.FirstOrDefault(w => w.Id == id) ?? new Warehouse { Id = id, Name = id };
+        }
+
+        /// <summary>
         /// Хэш пароля для проверки входа
         /// </summary>
         [JsonProperty]
@@ -73,6 +118,25 @@ namespace Alnotor.Warehouse
         public User FindByName(string name)
         {
             return this.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Пользователи с этим паролем (хэшем пароля, как он хранится)
+        /// </summary>
+        public UserCollection FindByPassword(string password)
+        {
+            var users = new UserCollection();
+            foreach (var user in this.Where(u => u.Password == password))
+                users.Add(user);
+            return users;
+        }
+
+        /// <summary>
+        /// Пользователь с этим штрихкодом
+        /// </summary>
+        public User FindByBarcode(string barcode)
+        {
+            return this.FirstOrDefault(u => !string.IsNullOrEmpty(u.Barcode) && u.Barcode == barcode);
         }
     }
 
@@ -130,6 +194,32 @@ namespace Alnotor.Warehouse
     public static class MD5
     {
         /// <summary>
+        /// MD5 строки (как CreatePassword)
+        /// </summary>
+        public static string ComputeMD5HashFromString(string value)
+        {
+            return CreatePassword(value);
+        }
+
+        /// <summary>
+        /// MD5 строки в UTF-8 как Guid из 16 байт хэша
+        /// </summary>
+        public static Guid Digest(string value)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(value ?? "")));
+        }
+
+        /// <summary>
+        /// Хэш - MD5 пустой строки (пароль не задан)
+        /// </summary>
+        public static bool IsMD5FromEmptyString(string hash)
+        {
+            return string.Equals(hash, CreatePassword(""), StringComparison.OrdinalIgnoreCase)
+                || string.Equals(hash, Digest("").ToString(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// MD5 строки в UTF-8 шестнадцатеричными цифрами; пустая строка для null
         /// </summary>
         public static string CreatePassword(string value)
@@ -158,6 +248,7 @@ namespace Alnotor.Warehouse
         {
             public UserCollection Users { get; set; } = new UserCollection();
             public UserGroupCollection Groups { get; set; } = new UserGroupCollection();
+            public int Version { get; set; }
         }
 
         private static Data _data = new Data();
@@ -172,6 +263,14 @@ namespace Alnotor.Warehouse
             get { return _data.Groups; }
         }
 
+        /// <summary>
+        /// Версия пользователей и групп: растёт при каждом сохранении
+        /// </summary>
+        public static int Version
+        {
+            get { return _data.Version; }
+        }
+
         internal static void Load()
         {
             _data = StorageManager.ReadFile<Data>(FileName) ?? new Data();
@@ -179,6 +278,7 @@ namespace Alnotor.Warehouse
 
         public static void Persist()
         {
+            _data.Version++;
             StorageManager.WriteFile(FileName, _data);
         }
     }
