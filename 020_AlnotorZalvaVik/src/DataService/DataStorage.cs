@@ -39,7 +39,8 @@ namespace Alnotor.ZalvaVik.DataService
                 throw new ArgumentException("Не передана база данных сервера данных.");
             lock (_lock)
             {
-                Log.Initialize(Path.Combine(instance.Folder, "dataserver.log"));
+                Directory.CreateDirectory(instance.Folders.MainLogFolder);
+                Log.Initialize(Path.Combine(instance.Folders.MainLogFolder, "dataserver.log"));
                 StorageManager.Open(instance.Folder);
                 BaseRuntimeContext.Current.AppInstance = instance;
                 _instance = instance;
