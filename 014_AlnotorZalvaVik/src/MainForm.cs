@@ -238,6 +238,8 @@ namespace Alnotor.ZalvaVik
 			okImage = LoadImageFromResource("OKShield.png");
 
 			HideInfoPanel();
+            // Mono raises Load inside the first CreateHandle, before InvokeRequired can see the UI thread: create it here
+            CreateHandle();
 
             if (Utils.IsRDPSession())
                 this.Text += ".";
