@@ -358,6 +358,53 @@ namespace Alnotor.ZalvaVik
             }
         }
 
+        // Для обмена устройства через сервер (ServerSynchronizer)
+        public StorageConnector StorageConnector
+        {
+            get { return this._connector; }
+        }
+
+        /// <summary>
+        /// Хранилище, с которым идёт обмен, доступно
+        /// </summary>
+        public bool IsDeviceConnected
+        {
+            get
+            {
+                try
+                {
+                    return this._connector != null && this._connector.CheckConnection();
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Папка базы на устройстве
+        /// </summary>
+        public static string GetTerminalDatabaseFolder(AppInstanceInfo appInfo)
+        {
+            return appInfo.Id;
+        }
+
+        /// <summary>
+        /// Пакет последнего обмена (ExchangeInfo.xml), который устройство оставило в папке folder (относительно папки
+        /// "с терминала"); null, если его нет
+        /// </summary>
+        public string GetLastExchangeInfo(string folder)
+        {
+            string file = Path.Combine(Path.Combine(this.DownloadFolder, folder), "ExchangeInfo.xml");
+            return File.Exists(file) ? File.ReadAllText(file) : null;
+        }
+
+        public void OnDownloadStarted(string message)
+        {
+            OnProgress(0, message, false);
+        }
+
         bool notReadFirstString = false;
         private bool CheckIsGoodBad(IDataConverter dataConverter, string sourceFilePath)
         {

@@ -135,5 +135,120 @@ namespace Alnotor
             object[] results = Invoke("GetAuthorization", new object[] { lastUpdate });
             return (string)results[0];
         }
+            // Обмен устройства через сервер (ServerSynchronizer): справочники, лицензии, таблицы и документы для устройства
+
+        [SoapDocumentMethod("http://tempuri.org/CheckUpdateStatus")]
+        public string CheckUpdateStatus(string booksVersion, string deviceInfo)
+        {
+            object[] results = Invoke("CheckUpdateStatus", new object[] { booksVersion, deviceInfo });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetEnvironmentThingsAsZip")]
+        public string GetEnvironmentThingsAsZip(string deviceInfo)
+        {
+            object[] results = Invoke("GetEnvironmentThingsAsZip", new object[] { deviceInfo });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetLicenseFilesForDevice")]
+        public string GetLicenseFilesForDevice(string deviceInfo, string[] existingFiles)
+        {
+            object[] results = Invoke("GetLicenseFilesForDevice", new object[] { deviceInfo, existingFiles });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetPalletsBook")]
+        public string GetPalletsBook(string deviceInfo)
+        {
+            object[] results = Invoke("GetPalletsBook", new object[] { deviceInfo });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetCashRegistersBook")]
+        public string GetCashRegistersBook()
+        {
+            object[] results = Invoke("GetCashRegistersBook", new object[0]);
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetLabelTemplatesAsZip")]
+        public string GetLabelTemplatesAsZip(string deviceInfo)
+        {
+            object[] results = Invoke("GetLabelTemplatesAsZip", new object[] { deviceInfo });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetProductsVersion")]
+        public string GetProductsVersion()
+        {
+            object[] results = Invoke("GetProductsVersion", new object[0]);
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/BeginGetProductsBookZip")]
+        public string BeginGetProductsBookZip(string deviceInfo, bool fullBook)
+        {
+            object[] results = Invoke("BeginGetProductsBookZip", new object[] { deviceInfo, fullBook });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/EndGetProductsBookZip")]
+        public void EndGetProductsBookZip(string deviceInfo)
+        {
+            Invoke("EndGetProductsBookZip", new object[] { deviceInfo });
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/BeginGetTablesZip")]
+        public string BeginGetTablesZip(string versions, string deviceInfo)
+        {
+            object[] results = Invoke("BeginGetTablesZip", new object[] { versions, deviceInfo });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/EndGetTablesZip")]
+        public void EndGetTablesZip(string deviceInfo)
+        {
+            Invoke("EndGetTablesZip", new object[] { deviceInfo });
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/GetDocumentIdsForProcessing")]
+        public string GetDocumentIdsForProcessing(string deviceInfo, bool all)
+        {
+            object[] results = Invoke("GetDocumentIdsForProcessing", new object[] { deviceInfo, all });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/BeginGetDocumentInZip")]
+        public string BeginGetDocumentInZip(string deviceInfo, string documentId)
+        {
+            object[] results = Invoke("BeginGetDocumentInZip", new object[] { deviceInfo, documentId });
+            return (string)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/EndGetDocumentInZip")]
+        public void EndGetDocumentInZip(string deviceInfo, string documentId)
+        {
+            Invoke("EndGetDocumentInZip", new object[] { deviceInfo, documentId });
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/SubmitDocuments")]
+        public void SubmitDocuments(string[] documentIds, string deviceInfo)
+        {
+            Invoke("SubmitDocuments", new object[] { documentIds, deviceInfo });
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/SetDocumentFromTerminal")]
+        public bool SetDocumentFromTerminal(string document, string deviceInfo)
+        {
+            object[] results = Invoke("SetDocumentFromTerminal", new object[] { document, deviceInfo });
+            return (bool)results[0];
+        }
+
+        [SoapDocumentMethod("http://tempuri.org/AddLicense")]
+        public void AddLicense(string fileName, byte[] content)
+        {
+            Invoke("AddLicense", new object[] { fileName, content });
+        }
     }
 }

@@ -79,6 +79,26 @@ namespace Alnotor.Warehouse
         public string UserId { get; set; }
 
         /// <summary>
+        /// Имя пользователя, последним изменившего документ
+        /// </summary>
+        public string UserName { get; set; }
+
+        /// <summary>
+        /// Документ изменён после выгрузки
+        /// </summary>
+        public bool Modified { get; set; }
+
+        /// <summary>
+        /// Приоритет документа в списке устройства
+        /// </summary>
+        public int Priority { get; set; }
+
+        /// <summary>
+        /// Строки распределяются по штрихкоду
+        /// </summary>
+        public bool DistributeByBarcode { get; set; }
+
+        /// <summary>
         /// История состояний документа
         /// </summary>
         public DocumentStateCollection States { get; set; } = new DocumentStateCollection();

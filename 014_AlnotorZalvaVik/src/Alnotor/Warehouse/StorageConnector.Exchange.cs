@@ -43,6 +43,20 @@ namespace Alnotor.Warehouse
                 StorageManager.Open(folder);
         }
 
+        /// <summary>
+        /// Сервер данных базы со входом клиента (ClientAuth), как его берут загрузки файлов с сервера
+        /// </summary>
+        public DataStorage AuthenticateClient
+        {
+            get
+            {
+                DataStorage ds = App.GetDataStorage();
+                ds.ClientAuth = DefaultClientAuthenticate.CreateAuthIfNeed(ds.ClientAuth, App.CacheSettings.GetDataServerAddress(),
+                    () => new TokenProtectedSource(App.Folder), null);
+                return ds;
+            }
+        }
+
         public bool CheckConnection()
         {
             OpenStorage();

@@ -168,6 +168,7 @@ namespace Alnotor.Infrastructure
                 if (s.RemoteServerMode)
                 {
                     info.DataServerUrl = s.MSServerAddress;
+                    info.AppSettings = s;
                     if (!string.IsNullOrEmpty(s.MSServerAddress))
                     {
                         Uri uri;

@@ -32,6 +32,12 @@ namespace Alnotor.Infrastructure
         public AppDescription AppDescription { get; set; }
 
         /// <summary>
+        /// Настройки удалённой базы на главном сервере (только у удалённой базы; не сохраняется).
+        /// </summary>
+        [XmlIgnore]
+        public AppInstanceSettings AppSettings { get; set; }
+
+        /// <summary>
         /// Локальная база, по которой построены сведения (не сохраняется).
         /// </summary>
         [XmlIgnore]

@@ -10,11 +10,16 @@ namespace Alnotor.Warehouse
     {
         public DeviceInfo()
         {
-            Fields = new List<DeviceField>();
+            Fields = new DeviceFieldCollection();
         }
 
         public string DeviceId { get; set; }
         public string Name { get; set; }
+
+        /// <summary>
+        /// Склад, на котором работает устройство
+        /// </summary>
+        public string WarehouseId { get; set; }
 
         /// <summary>
         /// Устройство имеет проверенную действующую лицензию для базы.
@@ -41,7 +46,7 @@ namespace Alnotor.Warehouse
         /// </summary>
         public Document Document { get; set; }
 
-        public List<DeviceField> Fields { get; set; }
+        public DeviceFieldCollection Fields { get; set; }
 
         public object GetField(string name)
         {
@@ -63,6 +68,29 @@ namespace Alnotor.Warehouse
     {
         public string Name { get; set; }
         public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// Поля устройства; по имени - значение поля
+    /// </summary>
+    public class DeviceFieldCollection : List<DeviceField>
+    {
+        public string this[string name]
+        {
+            get
+            {
+                DeviceField f = Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+                return f == null ? null : f.Value;
+            }
+            set
+            {
+                DeviceField f = Find(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+                if (f == null)
+                    Add(new DeviceField { Name = name, Value = value });
+                else
+                    f.Value = value;
+            }
+        }
     }
 
     public class DeviceInfoCollection : List<DeviceInfo>

@@ -126,6 +126,11 @@ namespace Alnotor.Warehouse
             return new XmlSerializer().Serialize(obj);
         }
 
+        public object FromXml(string xml)
+        {
+            return new XmlSerializer().Deserialize(xml);
+        }
+
         /// <summary>
         /// Клиент сервера данных базы (null, если сервер данных у базы не включён).
         /// </summary>

@@ -11,7 +11,7 @@ namespace Alnotor.Warehouse.Compact
 		// Информация о версиях справочников (нужно, чтобы путем некорректных манипуляций не потерять данные в базе, возможно, придется отказаться)
 		public InvokeArgs BooksVersion { get; set; }
 		// Также версии таблиц (нужно, чтобы не хранить сколь угодно долго все таблицы, а последний раз их передать полностью и регулярно их схлопывать)
-		public Warehouse.InvokeArgs TablesVersion { get; set; }
+		public Alnotor.Warehouse.InvokeArgs TablesVersion { get; set; }
 		/// <summary>
 		/// A null or empty value forces a full products book.
 		/// </summary>

@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using Alnotor.Warehouse.ExchangeUnit;
 
 namespace Alnotor.ZalvaVik.Synchronizers
 {
@@ -508,7 +507,7 @@ namespace Alnotor.ZalvaVik.Synchronizers
                 int size = 49152;
                 byte[] data = new byte[size];
                 int total = 0;
-                using (FileStream fs = File.Open(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))
+                using (FileStream fs = File.Open(fileName, FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
                 {
                     while (true)
                     {
