@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.Warehouse;
+using ICSharpCode.SharpZipLib.Zip;
 using Environment = Alnotor.Warehouse.Environment;
 using Authorization = Alnotor.Warehouse.Authorization;
 
@@ -115,5 +119,316 @@ namespace Alnotor.ZalvaVik.DataService
             if (_instance == null)
                 throw new InvalidOperationException("Сервер данных не инициализирован.");
         }
+            #region Обмен устройства через сервер (ServerSynchronizer)
+
+        /// <summary>
+        /// Какие справочники устройству нужно загрузить заново: по ключу из booksVersion (версия на устройстве) -
+        /// true, если версия базы другая или неизвестна
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "CheckUpdateStatus", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string CheckUpdateStatus(string booksVersion, string deviceInfo)
+        {
+            CheckInitialized();
+            InvokeArgs versions = (InvokeArgs)new XmlSerializer().Deserialize(booksVersion);
+            InvokeResult result = new InvokeResult();
+            foreach (string key in versions.Items.Keys)
+            {
+                string version = BookVersion(key);
+                result[key] = version == null || version != versions.GetString(key);
+            }
+            return new XmlSerializer().Serialize(result);
+        }
+
+        private static string BookVersion(string book)
+        {
+            switch (book)
+            {
+                case "Environment": return Environment.Version.ToString();
+                case "Products": return ProductsBook.Version;
+                case "Pallets": return FileVersion(Path.Combine(StorageManager.Instance.Folder, PalletsFile));
+                default: return null;
+            }
+        }
+
+        private const string PalletsFile = "pallets.json";
+
+        private static string FileVersion(string path)
+        {
+            return File.Exists(path) ? File.GetLastWriteTimeUtc(path).Ticks.ToString() : "0";
+        }
+
+        /// <summary>
+        /// Конфигурация базы для устройства: zip (base64) с Alnotor.Warehouse.Environment.xml
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetEnvironmentThingsAsZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetEnvironmentThingsAsZip(string deviceInfo)
+        {
+            CheckInitialized();
+            using (MemoryStream ms = new MemoryStream())
+            {
+                using (ZipOutputStream zip = new ZipOutputStream(ms))
+                    AddZipEntry(zip, "Alnotor.Warehouse.Environment.xml", Encoding.UTF8.GetBytes(new XmlSerializer().Serialize(Environment.Instance)));
+                return Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Файлы лицензий базы (папка Licenses), которых нет среди existingFiles: zip (base64); пусто, если таких нет
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetLicenseFilesForDevice", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetLicenseFilesForDevice(string deviceInfo, string[] existingFiles)
+        {
+            CheckInitialized();
+            string folder = _instance.Folders.LicenseFolder;
+            if (!Directory.Exists(folder))
+                return string.Empty;
+            string[] files = Directory.GetFiles(folder).Where(f => existingFiles == null || !existingFiles.Contains(Path.GetFileName(f))).ToArray();
+            return files.Length == 0 ? string.Empty : ZipFilesToBase64(files);
+        }
+
+        /// <summary>
+        /// Справочник контейнеров базы в XML
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetPalletsBook", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetPalletsBook(string deviceInfo)
+        {
+            CheckInitialized();
+            PalletsBook book = new PalletsBook();
+            string path = Path.Combine(StorageManager.Instance.Folder, PalletsFile);
+            if (File.Exists(path))
+                book.Pallets = Newtonsoft.Json.JsonConvert.DeserializeObject<PalletCollection>(File.ReadAllText(path, Encoding.UTF8)) ?? new PalletCollection();
+            return new XmlSerializer().Serialize(book);
+        }
+
+        /// <summary>
+        /// Справочник касс: база касс не хранит
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetCashRegistersBook", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetCashRegistersBook()
+        {
+            CheckInitialized();
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Шаблоны этикеток базы (папка LabelTemplates): zip (base64); пусто, если их нет
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetLabelTemplatesAsZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetLabelTemplatesAsZip(string deviceInfo)
+        {
+            CheckInitialized();
+            string folder = _instance.Folders.LabelTemplatesFolder;
+            string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+            return files.Length == 0 ? string.Empty : ZipFilesToBase64(files);
+        }
+
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetProductsVersion", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetProductsVersion()
+        {
+            CheckInitialized();
+            return ProductsBook.Version;
+        }
+
+        /// <summary>
+        /// Кладёт zip справочника товаров (полного или изменений) в папку обмена сервера; возвращает его адрес
+        /// относительно сервера данных (пусто, если файла нет)
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "BeginGetProductsBookZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string BeginGetProductsBookZip(string deviceInfo, bool fullBook)
+        {
+            CheckInitialized();
+            string source = fullBook ? ProductsBook.GetProductZipFilePath() : ProductsBook.GetProductUpdateZipFilePath();
+            return File.Exists(source) ? PublishExchangeFile(source, DeviceFileName(deviceInfo, "products.zip")) : string.Empty;
+        }
+
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "EndGetProductsBookZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void EndGetProductsBookZip(string deviceInfo)
+        {
+            CheckInitialized();
+            File.Delete(ExchangeFilePath(DeviceFileName(deviceInfo, "products.zip")));
+        }
+
+        /// <summary>
+        /// Таблицы, версии которых на устройстве (versions, "#Table:имя") отстают от базы: zip в папке обмена;
+        /// возвращает адреса файлов по строке (пусто, если выгружать нечего)
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "BeginGetTablesZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string BeginGetTablesZip(string versions, string deviceInfo)
+        {
+            CheckInitialized();
+            InvokeArgs verInfo = (InvokeArgs)new XmlSerializer().Deserialize(versions);
+            TablesManager manager = new TablesManager();
+            List<string> forExchange = new List<string>(), forExchangeSQL = new List<string>();
+            bool notHistoryVersion = false;
+            manager.IntNeedExchangeTables(ReadDeviceInfo(deviceInfo), verInfo, ref forExchange, ref forExchangeSQL, false, ref notHistoryVersion, false);
+            string name = DeviceFileName(deviceInfo, "tables.zip");
+            string zip = ExchangeFilePath(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(zip));
+            manager.ZipTablesToFile(zip, ref forExchange, ref forExchangeSQL, verInfo, verInfo.GetBoolean("#NeedFullTables:"));
+            return File.Exists(zip) ? ExchangeFileUri(name) : string.Empty;
+        }
+
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "EndGetTablesZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void EndGetTablesZip(string deviceInfo)
+        {
+            CheckInitialized();
+            File.Delete(ExchangeFilePath(DeviceFileName(deviceInfo, "tables.zip")));
+        }
+
+        /// <summary>
+        /// Документы, которые устройство должно взять в работу: не завершённые, не в работе, назначенные ему или
+        /// никому (XML StringCollection их Id)
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "GetDocumentIdsForProcessing", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string GetDocumentIdsForProcessing(string deviceInfo, bool all)
+        {
+            CheckInitialized();
+            DeviceInfo device = ReadDeviceInfo(deviceInfo);
+            StringCollection ids = new StringCollection(DocumentStorage.Documents
+                .Where(d => !d.Finished && !d.InProcess && (string.IsNullOrEmpty(d.Appointment) || d.Appointment == device.DeviceId))
+                .Select(d => d.Id).ToArray());
+            return new XmlSerializer().Serialize(ids);
+        }
+
+        /// <summary>
+        /// Документ в zip (Id.xml) в папке обмена; возвращает адрес файла
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "BeginGetDocumentInZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public string BeginGetDocumentInZip(string deviceInfo, string documentId)
+        {
+            CheckInitialized();
+            Document document = DocumentStorage.Documents.FindById(documentId);
+            if (document == null)
+                throw new ArgumentException("Документ не найден: " + documentId);
+            string name = DeviceFileName(deviceInfo, SafeName(documentId) + ".zip");
+            string zip = ExchangeFilePath(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(zip));
+            using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
+                AddZipEntry(stream, SafeName(documentId) + ".xml", Encoding.UTF8.GetBytes(new XmlSerializer().Serialize(document)));
+            return ExchangeFileUri(name);
+        }
+
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "EndGetDocumentInZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void EndGetDocumentInZip(string deviceInfo, string documentId)
+        {
+            CheckInitialized();
+            File.Delete(ExchangeFilePath(DeviceFileName(deviceInfo, SafeName(documentId) + ".zip")));
+        }
+
+        /// <summary>
+        /// Документы, загруженные устройством: назначены ему и в работе от его пользователя
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "SubmitDocuments", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void SubmitDocuments(string[] documentIds, string deviceInfo)
+        {
+            CheckInitialized();
+            DeviceInfo device = ReadDeviceInfo(deviceInfo);
+            foreach (string id in documentIds)
+            {
+                Document document = DocumentStorage.Documents.FindById(id);
+                if (document == null)
+                    continue;
+                lock (DocumentStorage.GetDocumentLock(id))
+                {
+                    document.Appointment = device.DeviceId;
+                    document.SetStateInProcess(device.UserId, true);
+                    DocumentStorage.Persist(document);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Документ (XML) с устройства: записывается в базу
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "SetDocumentFromTerminal", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public bool SetDocumentFromTerminal(string document, string deviceInfo)
+        {
+            CheckInitialized();
+            Document doc = (Document)new XmlSerializer().Deserialize(document);
+            StorageManager.Instance.DocumentStorage.SetDocumentsInternal(new[] { doc }, true, ReadDeviceInfo(deviceInfo).DeviceId);
+            return true;
+        }
+
+        /// <summary>
+        /// Файл лицензии с устройства: в папку лицензий базы
+        /// </summary>
+        [WebMethod]
+        [SoapDocumentMethod(ClientNamespace + "AddLicense", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
+        public void AddLicense(string fileName, byte[] content)
+        {
+            CheckInitialized();
+            string folder = _instance.Folders.LicenseFolder;
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(fileName)), content);
+        }
+
+        private static DeviceInfo ReadDeviceInfo(string deviceInfo)
+        {
+            return (DeviceInfo)new XmlSerializer().Deserialize(deviceInfo);
+        }
+
+        // Файлы обмена лежат в www/exchange/<база>/<устройство>_<имя> папки сервера данных, откуда их и берёт устройство
+        private static string DeviceFileName(string deviceInfo, string name)
+        {
+            return SafeName(ReadDeviceInfo(deviceInfo).DeviceId) + "_" + name;
+        }
+
+        private static string SafeName(string id)
+        {
+            return new string((id ?? string.Empty).Select(c => char.IsLetterOrDigit(c) || c == '-' ? c : '_').ToArray());
+        }
+
+        private static string ExchangeFileUri(string name)
+        {
+            return "www/exchange/" + _instance.Id + "/" + name;
+        }
+
+        private static string ExchangeFilePath(string name)
+        {
+            return Path.Combine(_instance.Folders.DataServicePath, "www", "exchange", _instance.Id, name);
+        }
+
+        private static string PublishExchangeFile(string source, string name)
+        {
+            string path = ExchangeFilePath(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.Copy(source, path, true);
+            return ExchangeFileUri(name);
+        }
+
+        private static string ZipFilesToBase64(string[] files)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                using (ZipOutputStream zip = new ZipOutputStream(ms))
+                    foreach (string file in files)
+                        AddZipEntry(zip, Path.GetFileName(file), File.ReadAllBytes(file));
+                return Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
+        private static void AddZipEntry(ZipOutputStream zip, string name, byte[] data)
+        {
+            zip.PutNextEntry(new ZipEntry(name));
+            zip.Write(data, 0, data.Length);
+        }
+
+        #endregion
     }
 }

@@ -154,6 +154,8 @@ namespace Alnotor.Infrastructure
         public DataStorage GetDataStorage()
         {
             string url = GetDataServerAddress();
+            if (!RemoteServerMode && url != null)
+                url += "/ZalvaVik/DataStorage.asmx"; // веб-сервис сервера данных базы
             return DataStorage.GetInternalDataStorageInstance(url) ?? new DataStorage { Url = url };
         }
 

@@ -17,6 +17,21 @@ namespace Alnotor.Warehouse
             set { _args[name] = value; }
         }
 
+        /// <summary>
+        /// Все аргументы по имени (так их пишет и читает XmlSerializer)
+        /// </summary>
+        public Dictionary<string, object> Items
+        {
+            get { return _args; }
+            set
+            {
+                _args.Clear();
+                if (value != null)
+                    foreach (KeyValuePair<string, object> pair in value)
+                        _args[pair.Key] = pair.Value;
+            }
+        }
+
         public bool Contains(string name)
         {
             return _args.ContainsKey(name);
