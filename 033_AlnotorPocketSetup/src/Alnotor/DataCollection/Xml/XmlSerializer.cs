@@ -16,6 +16,7 @@ namespace Alnotor.DataCollection.Xml
     /// (атрибут type хранит полное имя типа). Пишутся открытые свойства с get и set, открытые поля и
     /// свойства-списки только для чтения (они заполняются на месте). [XmlIgnore] и [NonSerialized] пропускаются.
     /// Элементы списка называются по типу элемента; значение другого типа, чем объявлен, получает атрибут type.
+    /// IXmlSelfSerializable пишет себя сам (WriteObjectData) и читается своим конструктором (schema, formatter).
     /// </summary>
     public class XmlSerializer
     {
@@ -218,6 +219,10 @@ namespace Alnotor.DataCollection.Xml
                     element.Add(child);
                 }
             }
+            else if (value is IXmlSelfSerializable)
+            {
+                ((IXmlSelfSerializable)value).WriteObjectData(new XmlSerializationSchema(type), new XmlSerializationFormatter(element));
+            }
             else
             {
                 foreach (MemberInfo m in Members(type))
@@ -257,6 +262,13 @@ namespace Alnotor.DataCollection.Xml
                 for (int i = 0; i < items.Count; i++)
                     array.SetValue(items[i], i);
                 return array;
+            }
+
+            if (typeof(IXmlSelfSerializable).IsAssignableFrom(type))
+            {
+                ConstructorInfo reading = type.GetConstructor(new[] { typeof(XmlSerializationSchema), typeof(XmlSerializationFormatter) });
+                if (reading != null)
+                    return reading.Invoke(new object[] { new XmlSerializationSchema(type), new XmlSerializationFormatter(element) });
             }
 
             object obj = Activator.CreateInstance(type, true);
