@@ -47,5 +47,48 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.True(run.Code == 0, run.Output);
             Assert.Equal("Receipt 1 X1", File.ReadAllText(Path.Combine(xlsCsv, "С терминала", "plugin.txt")));
         }
+
+        /// <summary>021-1: a .config's appSettings read, changed and saved as 014 keeps its options; other sections stay.</summary>
+        [Fact]
+        public void ConfigurationFileSavesAppSettings()
+        {
+            string file = Path.Combine(ProgramRunner.TempDir(), "XlsCsvUtil.exe.config");
+            File.WriteAllText(file, "<configuration><startup /><appSettings><add key=\"exchangeformat\" value=\"csv\" />" +
+                "<add key=\"overwriteUsers\" value=\"False\" /></appSettings></configuration>");
+            var cf = new Special.Configuration.ConfigurationFile(file);
+            Assert.Equal("csv", cf.AppSettings["ExchangeFormat"]);
+            Assert.False(cf.AppSettings.GetBoolean("overwriteUsers", true));
+            cf.AppSettings["exchangeformat"] = "xlsx";
+            cf.AppSettings["encoding"] = "utf-8";
+            cf.SaveDocument();
+
+            var again = new Special.Configuration.ConfigurationFile(file);
+            Assert.Equal("xlsx", again.AppSettings["exchangeformat"]);
+            Assert.Equal("utf-8", again.AppSettings["encoding"]);
+            Assert.Equal("", again.AppSettings["missing"]);
+            Assert.Contains("<startup", File.ReadAllText(file));
+        }
+
+        /// <summary>021-7: the synchronizer's folder tree under the user's local data folder.</summary>
+        [Fact]
+        public void SyncFoldersCreatesFolderTree()
+        {
+            string old = System.Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", ProgramRunner.TempDir());
+            try
+            {
+                Alnotor.ZalvaVik.SyncFolders.InitFolders();
+                foreach (string dir in new[] { Alnotor.ZalvaVik.SyncFolders.LicenseFolder, Alnotor.ZalvaVik.SyncFolders.UploadArchiveFolder,
+                    Alnotor.ZalvaVik.SyncFolders.DownloadArchiveFolder, Alnotor.ZalvaVik.SyncFolders.UploadConvertArchiveFolder,
+                    Alnotor.ZalvaVik.SyncFolders.DownloadConvertFolder, Alnotor.ZalvaVik.SyncFolders.MainLogFolder })
+                    Assert.True(Directory.Exists(dir), dir);
+                Assert.Equal(Path.Combine(Alnotor.ZalvaVik.SyncFolders.DataFolder, "UploadDocuments", "Archive"), Alnotor.ZalvaVik.SyncFolders.UploadArchiveFolder);
+                Assert.EndsWith(Path.Combine("Alnotor", "Synchronizer"), Alnotor.ZalvaVik.SyncFolders.DataFolder);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", old);
+            }
+        }
     }
 }
