@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace Alnotor.Tests.Exchange
@@ -10,21 +12,73 @@ namespace Alnotor.Tests.Exchange
     {
         static readonly string Exe = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/XlsCsvUtil/bin/Debug/XlsCsvUtil.exe"));
 
-        /// <summary>014-8: a &lt;DocType&gt;.cs in the download templates folder is compiled and exports the document itself.</summary>
-        [Fact]
-        public void DownloadCompilesDocumentTypePlugin()
+        /// <summary>A database db1 (local mode) registered in root/platform, exchanging CSV files.</summary>
+        static string NewDatabase()
         {
-            string root = ProgramRunner.TempDir(), db = Path.Combine(root, "db"), data = Path.Combine(db, "Data");
-            string xlsCsv = Path.Combine(db, "XlsCsv"), templates = Path.Combine(xlsCsv, "Templates", "Download");
+            string root = ProgramRunner.TempDir(), db = Path.Combine(root, "db");
             Directory.CreateDirectory(Path.Combine(root, "platform"));
-            Directory.CreateDirectory(Path.Combine(data, "Documents"));
-            Directory.CreateDirectory(templates);
+            Directory.CreateDirectory(Path.Combine(db, "Data"));
+            Directory.CreateDirectory(Path.Combine(db, "XlsCsv"));
             File.WriteAllText(Path.Combine(root, "platform", "AppInstances.xml"),
                 "<AppInstanceCollection type=\"Alnotor.Infrastructure.AppInstanceCollection\"><AppInstance><Id>db1</Id><Name>Shop</Name><Folder>" + db +
                 "</Folder><AppId>RetailFull</AppId></AppInstance></AppInstanceCollection>");
             File.WriteAllText(Path.Combine(db, "settings.xml"), "<AppInstanceSettings type=\"Alnotor.Infrastructure.AppInstanceSettings\"><Mode>Local</Mode></AppInstanceSettings>");
-            File.WriteAllText(Path.Combine(xlsCsv, "XlsCsvUtil.exe.config"),
+            File.WriteAllText(Path.Combine(db, "XlsCsv", "XlsCsvUtil.exe.config"),
                 "<configuration><appSettings><add key=\"exchangeformat\" value=\"csv\" /></appSettings></configuration>");
+            return root;
+        }
+
+        /// <summary>The main window opened in this process on db1 of root, as the utility starts by hand.</summary>
+        static System.Windows.Forms.Form OpenMainForm(string root)
+        {
+            System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", Path.Combine(root, "platform"));
+            typeof(Alnotor.ZalvaVik.MainForm).GetField("StrId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "db1");
+            var form = new Alnotor.ZalvaVik.MainForm();
+            form.Show();
+            return form;
+        }
+
+        /// <summary>Clicks a menu item of the main window; the dialog it opens is handed to answer once shown.</summary>
+        static void ClickWithDialog<T>(System.Windows.Forms.Form form, string item, System.Action<T> answer) where T : System.Windows.Forms.Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                T dialog = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault();
+                if (dialog == null || !dialog.Visible)
+                    return;
+                timer.Stop();
+                answer(dialog);
+            };
+            timer.Start();
+            var menu = (System.Windows.Forms.MenuItem)form.GetType().GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            menu.PerformClick();
+            timer.Dispose();
+        }
+
+        /// <summary>014-5: the exchange settings dialog, its format changed to xlsx and OK pressed, saves the database's .config.</summary>
+        [Fact]
+        public void ExchangeSettingsDialogSavesFormat()
+        {
+            string root = NewDatabase(), config = Path.Combine(root, "db", "XlsCsv", Path.GetFileName(System.Windows.Forms.Application.ExecutablePath) + ".config");
+            File.Copy(Path.Combine(root, "db", "XlsCsv", "XlsCsvUtil.exe.config"), config);
+            using (var form = OpenMainForm(root))
+                ClickWithDialog<Alnotor.ZalvaVik.ExchangeParamsForm>(form, "exchangeParamsItem", d =>
+                {
+                    d.CurrentFormat = Alnotor.ZalvaVik.ExchangeFormat.Xlsx;
+                    d.DialogResult = System.Windows.Forms.DialogResult.OK;
+                });
+            Assert.Equal("xlsx", new Special.Configuration.ConfigurationFile(config).AppSettings["exchangeformat"]);
+        }
+
+        /// <summary>014-8: a &lt;DocType&gt;.cs in the download templates folder is compiled and exports the document itself.</summary>
+        [Fact]
+        public void DownloadCompilesDocumentTypePlugin()
+        {
+            string root = NewDatabase(), data = Path.Combine(root, "db", "Data"), xlsCsv = Path.Combine(root, "db", "XlsCsv");
+            string templates = Path.Combine(xlsCsv, "Templates", "Download");
+            Directory.CreateDirectory(Path.Combine(data, "Documents"));
+            Directory.CreateDirectory(templates);
             File.WriteAllText(Path.Combine(data, "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"receipt\", \"Name\": \"Receipt\"}]}");
             File.WriteAllText(Path.Combine(data, "Documents", "d1.json"),
                 "{\"Id\": \"d1\", \"Name\": \"Receipt 1\", \"DocumentTypeName\": \"Receipt\", \"Finished\": true, \"CurrentItems\": " +
