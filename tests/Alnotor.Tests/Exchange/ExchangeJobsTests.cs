@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Exchange
         static readonly string Exe = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/XlsCsvUtil/bin/Debug/XlsCsvUtil.exe"));
 
         /// <summary>A database db1 (local mode) registered in root/platform, exchanging CSV files.</summary>
-        static string NewDatabase()
+        static string NewDatabase(string settings = "")
         {
             string root = ProgramRunner.TempDir(), db = Path.Combine(root, "db");
             Directory.CreateDirectory(Path.Combine(root, "platform"));
@@ -24,7 +24,7 @@ namespace Alnotor.Tests.Exchange
                 "</Folder><AppId>RetailFull</AppId></AppInstance></AppInstanceCollection>");
             File.WriteAllText(Path.Combine(db, "settings.xml"), "<AppInstanceSettings type=\"Alnotor.Infrastructure.AppInstanceSettings\"><Mode>Local</Mode></AppInstanceSettings>");
             File.WriteAllText(Path.Combine(db, "XlsCsv", "XlsCsvUtil.exe.config"),
-                "<configuration><appSettings><add key=\"exchangeformat\" value=\"csv\" /></appSettings></configuration>");
+                "<configuration><appSettings><add key=\"exchangeformat\" value=\"csv\" />" + settings + "</appSettings></configuration>");
             return root;
         }
 
@@ -143,6 +143,22 @@ public class ReceiptExport : IDocumentExportProcessor
             {
                 System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", old);
             }
+        }
+            /// <summary>014-11: the database's settings are read (documents kept when set) and its exchange folder tree made.</summary>
+        [Fact]
+        public void SettingsKeepDocumentsAndMakeFolderTree()
+        {
+            string root = NewDatabase("<add key=\"notDeleteCompletedDocuments\" value=\"True\" />"), db = Path.Combine(root, "db");
+            string doc = Path.Combine(db, "Data", "Documents", "d1.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(doc));
+            File.WriteAllText(Path.Combine(db, "Data", "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"receipt\", \"Name\": \"Receipt\"}]}");
+            File.WriteAllText(doc, "{\"Id\": \"d1\", \"Name\": \"Receipt 1\", \"DocumentTypeName\": \"Receipt\", \"Finished\": true}");
+            var run = ProgramRunner.Run(Exe, "/id db1 download", psi => psi.EnvironmentVariables["ALNOTOR_PLATFORM_DIR"] = Path.Combine(root, "platform"));
+            Assert.True(run.Code == 0, run.Output);
+            Assert.True(File.Exists(Path.Combine(db, "XlsCsv", "С терминала", "Receipt 1.csv")));
+            Assert.True(File.Exists(doc));
+            foreach (string dir in new[] { "На терминал/Архив", "С терминала/Архив", "Templates/Upload", "Templates/Download" })
+                Assert.True(Directory.Exists(Path.Combine(db, "XlsCsv", dir)), dir);
         }
     }
 }
