@@ -160,5 +160,27 @@ public class ReceiptExport : IDocumentExportProcessor
             foreach (string dir in new[] { "На терминал/Архив", "С терминала/Архив", "Templates/Upload", "Templates/Download" })
                 Assert.True(Directory.Exists(Path.Combine(db, "XlsCsv", dir)), dir);
         }
+            /// <summary>021-9: a duration as Russian text, zero days/hours/minutes left out.</summary>
+        [Fact]
+        public void TimeSpanAsHumanReadableText()
+        {
+            Assert.Equal("1 дн.,05.007 c.", Alnotor.ZalvaVik.TimeSpanHelper.ToHRString(new System.TimeSpan(1, 0, 0, 5, 7)));
+            Assert.Equal("2 ч.,3 мин.,00.000 c.", Alnotor.ZalvaVik.TimeSpanHelper.ToHRString(new System.TimeSpan(2, 3, 0)));
+        }
+
+        /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>
+        [Fact]
+        public void AboutBoxShowsNameAndVersion()
+        {
+            string text = null;
+            using (var form = OpenMainForm(NewDatabase()))
+                ClickWithDialog<Alnotor.ZalvaVik.AboutForm>(form, "menuItem10", d =>
+                {
+                    text = string.Join("|", d.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text));
+                    d.AcceptButton.PerformClick();
+                });
+            Assert.Contains("Excel and CSV exchange utility", text);
+            Assert.Contains("OK", text);
+        }
     }
 }
