@@ -31,10 +31,12 @@ namespace Alnotor.Tests.Exchange
         /// <summary>The main window opened in this process on db1 of root, as the utility starts by hand.</summary>
         static System.Windows.Forms.Form OpenMainForm(string root)
         {
+            string old = System.Environment.GetEnvironmentVariable("ALNOTOR_PLATFORM_DIR");
             System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", Path.Combine(root, "platform"));
             typeof(Alnotor.ZalvaVik.MainForm).GetField("StrId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "db1");
             var form = new Alnotor.ZalvaVik.MainForm();
             form.Show();
+            System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", old);
             return form;
         }
 
