@@ -37,13 +37,13 @@ namespace Alnotor.Tests.Handheld
             {
                 client.Start();
                 Assert.True(ProgramRunner.WaitFor(() => FormStack.Current is BarcodeLoginForm && FormStack.Current.Visible));
-                PT.Barcode.Reader.Present("2000000000022", PT.Barcode.DecoderTypes.EAN13);
+                Assert.True(ProgramRunner.WaitFor(() => Present("2000000000022", PT.Barcode.DecoderTypes.EAN13)));
 
                 Assert.True(ProgramRunner.WaitFor(() => FormStack.Current is MainForm && FormStack.Current.Visible));
                 Assert.Equal("Olga", MainApp.CurrentUser.Name);
                 Assert.Equal("main", MainApp.CurrentWarehouse.Id);
                 MainForm main = (MainForm)FormStack.Current;
-                PT.Barcode.Reader.Present("0104600000000005", PT.Barcode.DecoderTypes.CODE128);
+                Assert.True(ProgramRunner.WaitFor(() => Present("0104600000000005", PT.Barcode.DecoderTypes.CODE128)));
                 Assert.True(ProgramRunner.WaitFor(() => main.LastScan != null));
                 Assert.Equal("0104600000000005", main.LastScan.Barcode);
                 Assert.Equal(BarcodeType.Code128, main.LastScan.Type);
@@ -58,6 +58,13 @@ namespace Alnotor.Tests.Handheld
                 System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", null);
             }
             Assert.False(client.IsAlive);
+        }
+
+        // The scanner is opened after the screen shows: a label waits until there is a reader.
+        static bool Present(string text, PT.Barcode.DecoderTypes type)
+        {
+            try { PT.Barcode.Reader.Present(text, type); return true; }
+            catch (System.InvalidOperationException) { return false; }
         }
     }
 }
