@@ -35,7 +35,7 @@ namespace Alnotor
     /// Client of the data server's web service ZalvaVik/DataStorage.asmx: the configuration and
     /// the users of the database, as XML.
     /// </summary>
-    [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://alnotor.ru/EasyWarehouse")]
+    [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://tempuri.org/")]
     public partial class DataStorage : SoapHttpClientProtocol
     {
         private static DataStorage internalInstance;
@@ -75,27 +75,27 @@ namespace Alnotor
             return response;
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/CheckConnection")]
+        [SoapDocumentMethod("http://tempuri.org/CheckConnection")]
         public bool CheckConnection(string clientInfo)
         {
             object[] results = Invoke("CheckConnection", new object[] { clientInfo });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/PrintLabelTemplate")]
+        [SoapDocumentMethod("http://tempuri.org/PrintLabelTemplate")]
         public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
         {
             object[] results = Invoke("PrintLabelTemplate", new object[] { printerId, labelTemplate, keys, values, copies });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SetTemporaryLogLevelDebug")]
+        [SoapDocumentMethod("http://tempuri.org/SetTemporaryLogLevelDebug")]
         public void SetTemporaryLogLevelDebug()
         {
             Invoke("SetTemporaryLogLevelDebug", new object[0]);
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/ResetTemporaryLogLevelDebug")]
+        [SoapDocumentMethod("http://tempuri.org/ResetTemporaryLogLevelDebug")]
         public void ResetTemporaryLogLevelDebug()
         {
             Invoke("ResetTemporaryLogLevelDebug", new object[0]);
@@ -105,7 +105,7 @@ namespace Alnotor
 
         public event GetEnvironmentCompletedEventHandler GetEnvironmentCompleted;
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetEnvironment")]
+        [SoapDocumentMethod("http://tempuri.org/GetEnvironment")]
         public string GetEnvironment(object lastUpdate)
         {
             object[] results = Invoke("GetEnvironment", new object[] { lastUpdate });
@@ -129,7 +129,7 @@ namespace Alnotor
             }
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetAuthorization")]
+        [SoapDocumentMethod("http://tempuri.org/GetAuthorization")]
         public string GetAuthorization(object lastUpdate)
         {
             object[] results = Invoke("GetAuthorization", new object[] { lastUpdate });
@@ -137,115 +137,115 @@ namespace Alnotor
         }
             // Обмен устройства через сервер (ServerSynchronizer): справочники, лицензии, таблицы и документы для устройства
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/CheckUpdateStatus")]
+        [SoapDocumentMethod("http://tempuri.org/CheckUpdateStatus")]
         public string CheckUpdateStatus(string booksVersion, string deviceInfo)
         {
             object[] results = Invoke("CheckUpdateStatus", new object[] { booksVersion, deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetEnvironmentThingsAsZip")]
+        [SoapDocumentMethod("http://tempuri.org/GetEnvironmentThingsAsZip")]
         public string GetEnvironmentThingsAsZip(string deviceInfo)
         {
             object[] results = Invoke("GetEnvironmentThingsAsZip", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetLicenseFilesForDevice")]
+        [SoapDocumentMethod("http://tempuri.org/GetLicenseFilesForDevice")]
         public string GetLicenseFilesForDevice(string deviceInfo, string[] existingFiles)
         {
             object[] results = Invoke("GetLicenseFilesForDevice", new object[] { deviceInfo, existingFiles });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetPalletsBook")]
+        [SoapDocumentMethod("http://tempuri.org/GetPalletsBook")]
         public string GetPalletsBook(string deviceInfo)
         {
             object[] results = Invoke("GetPalletsBook", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetCashRegistersBook")]
+        [SoapDocumentMethod("http://tempuri.org/GetCashRegistersBook")]
         public string GetCashRegistersBook()
         {
             object[] results = Invoke("GetCashRegistersBook", new object[0]);
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetLabelTemplatesAsZip")]
+        [SoapDocumentMethod("http://tempuri.org/GetLabelTemplatesAsZip")]
         public string GetLabelTemplatesAsZip(string deviceInfo)
         {
             object[] results = Invoke("GetLabelTemplatesAsZip", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetProductsVersion")]
+        [SoapDocumentMethod("http://tempuri.org/GetProductsVersion")]
         public string GetProductsVersion()
         {
             object[] results = Invoke("GetProductsVersion", new object[0]);
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetProductsBookZip")]
+        [SoapDocumentMethod("http://tempuri.org/BeginGetProductsBookZip")]
         public string BeginGetProductsBookZip(string deviceInfo, bool fullBook)
         {
             object[] results = Invoke("BeginGetProductsBookZip", new object[] { deviceInfo, fullBook });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetProductsBookZip")]
+        [SoapDocumentMethod("http://tempuri.org/EndGetProductsBookZip")]
         public void EndGetProductsBookZip(string deviceInfo)
         {
             Invoke("EndGetProductsBookZip", new object[] { deviceInfo });
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetTablesZip")]
+        [SoapDocumentMethod("http://tempuri.org/BeginGetTablesZip")]
         public string BeginGetTablesZip(string versions, string deviceInfo)
         {
             object[] results = Invoke("BeginGetTablesZip", new object[] { versions, deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetTablesZip")]
+        [SoapDocumentMethod("http://tempuri.org/EndGetTablesZip")]
         public void EndGetTablesZip(string deviceInfo)
         {
             Invoke("EndGetTablesZip", new object[] { deviceInfo });
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetDocumentIdsForProcessing")]
+        [SoapDocumentMethod("http://tempuri.org/GetDocumentIdsForProcessing")]
         public string GetDocumentIdsForProcessing(string deviceInfo, bool all)
         {
             object[] results = Invoke("GetDocumentIdsForProcessing", new object[] { deviceInfo, all });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetDocumentInZip")]
+        [SoapDocumentMethod("http://tempuri.org/BeginGetDocumentInZip")]
         public string BeginGetDocumentInZip(string deviceInfo, string documentId)
         {
             object[] results = Invoke("BeginGetDocumentInZip", new object[] { deviceInfo, documentId });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetDocumentInZip")]
+        [SoapDocumentMethod("http://tempuri.org/EndGetDocumentInZip")]
         public void EndGetDocumentInZip(string deviceInfo, string documentId)
         {
             Invoke("EndGetDocumentInZip", new object[] { deviceInfo, documentId });
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SubmitDocuments")]
+        [SoapDocumentMethod("http://tempuri.org/SubmitDocuments")]
         public void SubmitDocuments(string[] documentIds, string deviceInfo)
         {
             Invoke("SubmitDocuments", new object[] { documentIds, deviceInfo });
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SetDocumentFromTerminal")]
+        [SoapDocumentMethod("http://tempuri.org/SetDocumentFromTerminal")]
         public bool SetDocumentFromTerminal(string document, string deviceInfo)
         {
             object[] results = Invoke("SetDocumentFromTerminal", new object[] { document, deviceInfo });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/AddLicense")]
+        [SoapDocumentMethod("http://tempuri.org/AddLicense")]
         public void AddLicense(string fileName, byte[] content)
         {
             Invoke("AddLicense", new object[] { fileName, content });
