@@ -35,7 +35,7 @@ namespace Alnotor
     /// Client of the data server's web service ZalvaVik/DataStorage.asmx: the configuration and
     /// the users of the database, as XML.
     /// </summary>
-    [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(Name = "DataStorageSoap", Namespace = "http://alnotor.ru/EasyWarehouse")]
     public partial class DataStorage : SoapHttpClientProtocol
     {
         private static DataStorage internalInstance;
@@ -75,27 +75,27 @@ namespace Alnotor
             return response;
         }
 
-        [SoapDocumentMethod("http://tempuri.org/CheckConnection")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/CheckConnection")]
         public bool CheckConnection(string clientInfo)
         {
             object[] results = Invoke("CheckConnection", new object[] { clientInfo });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/PrintLabelTemplate")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/PrintLabelTemplate")]
         public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
         {
             object[] results = Invoke("PrintLabelTemplate", new object[] { printerId, labelTemplate, keys, values, copies });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/SetTemporaryLogLevelDebug")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SetTemporaryLogLevelDebug")]
         public void SetTemporaryLogLevelDebug()
         {
             Invoke("SetTemporaryLogLevelDebug", new object[0]);
         }
 
-        [SoapDocumentMethod("http://tempuri.org/ResetTemporaryLogLevelDebug")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/ResetTemporaryLogLevelDebug")]
         public void ResetTemporaryLogLevelDebug()
         {
             Invoke("ResetTemporaryLogLevelDebug", new object[0]);
@@ -105,7 +105,7 @@ namespace Alnotor
 
         public event GetEnvironmentCompletedEventHandler GetEnvironmentCompleted;
 
-        [SoapDocumentMethod("http://tempuri.org/GetEnvironment")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetEnvironment")]
         public string GetEnvironment(object lastUpdate)
         {
             object[] results = Invoke("GetEnvironment", new object[] { lastUpdate });
@@ -129,7 +129,7 @@ namespace Alnotor
             }
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetAuthorization")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetAuthorization")]
         public string GetAuthorization(object lastUpdate)
         {
             object[] results = Invoke("GetAuthorization", new object[] { lastUpdate });
@@ -137,115 +137,115 @@ namespace Alnotor
         }
             // Обмен устройства через сервер (ServerSynchronizer): справочники, лицензии, таблицы и документы для устройства
 
-        [SoapDocumentMethod("http://tempuri.org/CheckUpdateStatus")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/CheckUpdateStatus")]
         public string CheckUpdateStatus(string booksVersion, string deviceInfo)
         {
             object[] results = Invoke("CheckUpdateStatus", new object[] { booksVersion, deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetEnvironmentThingsAsZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetEnvironmentThingsAsZip")]
         public string GetEnvironmentThingsAsZip(string deviceInfo)
         {
             object[] results = Invoke("GetEnvironmentThingsAsZip", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetLicenseFilesForDevice")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetLicenseFilesForDevice")]
         public string GetLicenseFilesForDevice(string deviceInfo, string[] existingFiles)
         {
             object[] results = Invoke("GetLicenseFilesForDevice", new object[] { deviceInfo, existingFiles });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetPalletsBook")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetPalletsBook")]
         public string GetPalletsBook(string deviceInfo)
         {
             object[] results = Invoke("GetPalletsBook", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetCashRegistersBook")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetCashRegistersBook")]
         public string GetCashRegistersBook()
         {
             object[] results = Invoke("GetCashRegistersBook", new object[0]);
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetLabelTemplatesAsZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetLabelTemplatesAsZip")]
         public string GetLabelTemplatesAsZip(string deviceInfo)
         {
             object[] results = Invoke("GetLabelTemplatesAsZip", new object[] { deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetProductsVersion")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetProductsVersion")]
         public string GetProductsVersion()
         {
             object[] results = Invoke("GetProductsVersion", new object[0]);
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/BeginGetProductsBookZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetProductsBookZip")]
         public string BeginGetProductsBookZip(string deviceInfo, bool fullBook)
         {
             object[] results = Invoke("BeginGetProductsBookZip", new object[] { deviceInfo, fullBook });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/EndGetProductsBookZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetProductsBookZip")]
         public void EndGetProductsBookZip(string deviceInfo)
         {
             Invoke("EndGetProductsBookZip", new object[] { deviceInfo });
         }
 
-        [SoapDocumentMethod("http://tempuri.org/BeginGetTablesZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetTablesZip")]
         public string BeginGetTablesZip(string versions, string deviceInfo)
         {
             object[] results = Invoke("BeginGetTablesZip", new object[] { versions, deviceInfo });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/EndGetTablesZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetTablesZip")]
         public void EndGetTablesZip(string deviceInfo)
         {
             Invoke("EndGetTablesZip", new object[] { deviceInfo });
         }
 
-        [SoapDocumentMethod("http://tempuri.org/GetDocumentIdsForProcessing")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/GetDocumentIdsForProcessing")]
         public string GetDocumentIdsForProcessing(string deviceInfo, bool all)
         {
             object[] results = Invoke("GetDocumentIdsForProcessing", new object[] { deviceInfo, all });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/BeginGetDocumentInZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/BeginGetDocumentInZip")]
         public string BeginGetDocumentInZip(string deviceInfo, string documentId)
         {
             object[] results = Invoke("BeginGetDocumentInZip", new object[] { deviceInfo, documentId });
             return (string)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/EndGetDocumentInZip")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/EndGetDocumentInZip")]
         public void EndGetDocumentInZip(string deviceInfo, string documentId)
         {
             Invoke("EndGetDocumentInZip", new object[] { deviceInfo, documentId });
         }
 
-        [SoapDocumentMethod("http://tempuri.org/SubmitDocuments")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SubmitDocuments")]
         public void SubmitDocuments(string[] documentIds, string deviceInfo)
         {
             Invoke("SubmitDocuments", new object[] { documentIds, deviceInfo });
         }
 
-        [SoapDocumentMethod("http://tempuri.org/SetDocumentFromTerminal")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/SetDocumentFromTerminal")]
         public bool SetDocumentFromTerminal(string document, string deviceInfo)
         {
             object[] results = Invoke("SetDocumentFromTerminal", new object[] { document, deviceInfo });
             return (bool)results[0];
         }
 
-        [SoapDocumentMethod("http://tempuri.org/AddLicense")]
+        [SoapDocumentMethod("http://alnotor.ru/EasyWarehouse/AddLicense")]
         public void AddLicense(string fileName, byte[] content)
         {
             Invoke("AddLicense", new object[] { fileName, content });

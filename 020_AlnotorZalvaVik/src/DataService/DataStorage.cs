@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Text;
 using System.Web.Services;
-using System.Web.Services.Protocols;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.Printing.Labels;
@@ -27,9 +26,6 @@ namespace Alnotor.ZalvaVik.DataService
     [WebService(Namespace = "http://alnotor.ru/EasyWarehouse")]
     public class DataStorage : WebService
     {
-        // Клиент Alnotor.DataStorage обращается к серверу в этом пространстве имён
-        private const string ClientNamespace = "http://tempuri.org/";
-
         private static readonly object _lock = new object();
         private static AppInstance _instance;
         private static readonly CachedDesignPageInfo _layouts = new CachedDesignPageInfo();
@@ -57,15 +53,6 @@ namespace Alnotor.ZalvaVik.DataService
             return _instance != null;
         }
 
-        [WebMethod(MessageName = "CheckClientConnection")]
-        [SoapDocumentMethod(ClientNamespace + "CheckConnection", RequestElementName = "CheckConnection", ResponseElementName = "CheckConnectionResponse",
-            RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
-        [return: System.Xml.Serialization.XmlElement("CheckConnectionResult")]
-        public bool CheckClientConnection(string clientInfo)
-        {
-            return CheckConnection(clientInfo);
-        }
-
         [WebMethod]
         public void DisposeService()
         {
@@ -81,7 +68,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Временно пишет в лог сервера и отладочные сообщения (для обращения в поддержку)
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "SetTemporaryLogLevelDebug", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void SetTemporaryLogLevelDebug()
         {
             CheckInitialized();
@@ -89,7 +75,6 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "ResetTemporaryLogLevelDebug", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void ResetTemporaryLogLevelDebug()
         {
             CheckInitialized();
@@ -100,7 +85,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Конфигурация базы в XML; null, если она не менялась после lastUpdate
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetEnvironment", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetEnvironment(object lastUpdate)
         {
             CheckInitialized();
@@ -113,7 +97,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Пользователи базы в XML
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetAuthorization", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetAuthorization(object lastUpdate)
         {
             CheckInitialized();
@@ -127,7 +110,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Принтеры Windows отсюда не печатают. false - принтера нет или макет не читается (причина в логе).
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "PrintLabelTemplate", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
         {
             CheckInitialized();
@@ -177,7 +159,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// true, если версия базы другая или неизвестна
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "CheckUpdateStatus", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string CheckUpdateStatus(string booksVersion, string deviceInfo)
         {
             CheckInitialized();
@@ -213,7 +194,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Конфигурация базы для устройства: zip (base64) с Alnotor.Warehouse.Environment.xml
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetEnvironmentThingsAsZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetEnvironmentThingsAsZip(string deviceInfo)
         {
             CheckInitialized();
@@ -229,7 +209,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Файлы лицензий базы (папка Licenses), которых нет среди existingFiles: zip (base64); пусто, если таких нет
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetLicenseFilesForDevice", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetLicenseFilesForDevice(string deviceInfo, string[] existingFiles)
         {
             CheckInitialized();
@@ -244,7 +223,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Справочник контейнеров базы в XML
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetPalletsBook", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetPalletsBook(string deviceInfo)
         {
             CheckInitialized();
@@ -259,7 +237,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Справочник касс: база касс не хранит
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetCashRegistersBook", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetCashRegistersBook()
         {
             CheckInitialized();
@@ -270,7 +247,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Шаблоны этикеток базы (папка LabelTemplates): zip (base64); пусто, если их нет
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetLabelTemplatesAsZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetLabelTemplatesAsZip(string deviceInfo)
         {
             CheckInitialized();
@@ -280,7 +256,6 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetProductsVersion", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetProductsVersion()
         {
             CheckInitialized();
@@ -292,7 +267,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// относительно сервера данных (пусто, если файла нет)
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "BeginGetProductsBookZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string BeginGetProductsBookZip(string deviceInfo, bool fullBook)
         {
             CheckInitialized();
@@ -301,7 +275,6 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "EndGetProductsBookZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void EndGetProductsBookZip(string deviceInfo)
         {
             CheckInitialized();
@@ -313,7 +286,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// возвращает адреса файлов по строке (пусто, если выгружать нечего)
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "BeginGetTablesZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string BeginGetTablesZip(string versions, string deviceInfo)
         {
             CheckInitialized();
@@ -330,7 +302,6 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "EndGetTablesZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void EndGetTablesZip(string deviceInfo)
         {
             CheckInitialized();
@@ -342,7 +313,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// никому (XML StringCollection их Id)
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "GetDocumentIdsForProcessing", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string GetDocumentIdsForProcessing(string deviceInfo, bool all)
         {
             CheckInitialized();
@@ -357,7 +327,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Документ в zip (Id.xml) в папке обмена; возвращает адрес файла
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "BeginGetDocumentInZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public string BeginGetDocumentInZip(string deviceInfo, string documentId)
         {
             CheckInitialized();
@@ -373,7 +342,6 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "EndGetDocumentInZip", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void EndGetDocumentInZip(string deviceInfo, string documentId)
         {
             CheckInitialized();
@@ -384,7 +352,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Документы, загруженные устройством: назначены ему и в работе от его пользователя
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "SubmitDocuments", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void SubmitDocuments(string[] documentIds, string deviceInfo)
         {
             CheckInitialized();
@@ -407,7 +374,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Документ (XML) с устройства: записывается в базу
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "SetDocumentFromTerminal", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public bool SetDocumentFromTerminal(string document, string deviceInfo)
         {
             CheckInitialized();
@@ -420,7 +386,6 @@ namespace Alnotor.ZalvaVik.DataService
         /// Файл лицензии с устройства: в папку лицензий базы
         /// </summary>
         [WebMethod]
-        [SoapDocumentMethod(ClientNamespace + "AddLicense", RequestNamespace = ClientNamespace, ResponseNamespace = ClientNamespace)]
         public void AddLicense(string fileName, byte[] content)
         {
             CheckInitialized();
