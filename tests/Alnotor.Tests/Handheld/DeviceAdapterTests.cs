@@ -168,6 +168,29 @@ namespace Alnotor.Tests.Handheld
         }
 
         [Fact]
+        public void IntermecSK3_ReadTrimsLineEnds_SymbologiesBackupRestore_DeviceId()
+        {
+            BarcodeScanner scanner = Choose("IntermecSK3Computer");
+            Intermec.DataCollection2.BarcodeReader.Present("A1\r\n", "CODE_128");
+            Intermec.DataCollection2.BarcodeReader.Present("A\r\n1", "CODE_128");
+            Assert.Equal(new[] { "A1", "A\r\n1" }, scans.ConvertAll(e => e.Barcode));
+            Assert.Equal(BarcodeType.Undefined, scans[0].Type);
+
+            scanner.BackupSymbologySettings();
+            scanner.EnableBarcodeType(BarcodeType.QR_CODE, true);
+            Assert.False(Intermec.DataCollection2.BarcodeReader.Present("A1", "CODE_128"));
+            Assert.True(Intermec.DataCollection2.BarcodeReader.Present("Q", "QR_CODE"));
+            scanner.RestoreSymbologySettings();
+            Assert.True(Intermec.DataCollection2.BarcodeReader.Present("A1", "CODE_128"));
+
+            scanner.DisableBarcodeType(BarcodeType.CODE_128);
+            scanner.EnableDefaultBarcodeTypes();
+            Assert.True(Intermec.DataCollection2.BarcodeReader.Present("A1", "CODE_128"));
+
+            Assert.Equal("INTERMEC-" + MachineId, CommonDevice.Current.GetDeviceId());
+        }
+
+        [Fact]
         public void UnknownDeviceSetting_Throws()
         {
             CommonDevice.DeviceName = "NoSuchComputer";
