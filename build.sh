@@ -22,6 +22,10 @@ mkdir -p stubs/kernel32/bin stubs/PDX45Driver/bin
 gcc -shared -fPIC -O2 -o stubs/kernel32/bin/libkernel32.so stubs/kernel32/kernel32.c -ldl
 gcc -shared -fPIC -O2 -o stubs/PDX45Driver/bin/libpdx45.so stubs/PDX45Driver/pdx45.c
 export LD_LIBRARY_PATH=$PWD/stubs/kernel32/bin:$LD_LIBRARY_PATH
+# CUPS stand-in (the printers Mono's System.Drawing.Printing reaches through libcups): libcups.so.2 first on the path
+mkdir -p stubs/cups/bin
+gcc -shared -fPIC -O2 -o stubs/cups/bin/libcups.so.2 stubs/cups/cups.c -ldl
+export LD_LIBRARY_PATH=$PWD/stubs/cups/bin:$LD_LIBRARY_PATH
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)/xunit.console.exe
 RESULTS=$(mktemp)
 set +e
