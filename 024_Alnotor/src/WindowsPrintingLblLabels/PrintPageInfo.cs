@@ -351,6 +351,8 @@ namespace Alnotor.WindowsPrintingLblLabels
                 using (var printDocument = new PrintDocument(designPageInfo, printerName, copies, printerSetting, dataFieldNames, data))
                 {
                     printDocument.PrintController = new StandardPrintController();
+                    if (Type.GetType("Mono.Runtime") != null)
+                        printDocument.PrintController = new ImagePrintController();   // Mono: no Windows printer drivers
                     printDocument.Print();
                 }
             }
@@ -386,6 +388,8 @@ namespace Alnotor.WindowsPrintingLblLabels
                 printerSetting, copies))
             {
                 printDocument.PrintController = new StandardPrintController();
+                if (Type.GetType("Mono.Runtime") != null)
+                    printDocument.PrintController = new ImagePrintController();
                 printDocument.Print();
             }
 

@@ -76,6 +76,34 @@ namespace Alnotor.Tests.Label
             Assert.True(new FileInfo(file + ".jpg").Length > 1000);
         }
 
+        [Fact] // 024-6: under Mono the page is drawn into an image; the printer is a queue of the CUPS stand-in
+        public void PrintsABoundLabelOnAWindowsPrinter()
+        {
+            string root = ProgramRunner.TempDir();
+            Directory.CreateDirectory(Path.Combine(root, "printers", "Label printer"));
+            System.Environment.SetEnvironmentVariable("CUPS_STANDIN_DIR", Path.Combine(root, "printers"));
+            System.Environment.SetEnvironmentVariable(ImagePrintController.FolderVariable, Path.Combine(root, "out"));
+            try
+            {
+                PrintPageInfo.PrintPage("Label printer", Load(), LabelLayout.Keys, Data, 1, null);
+                // the printer's page (A4, Mono's default paper) at 96 dpi, the layout auto-resized to it
+                using (var page = new Bitmap(Path.Combine(root, "out", "Label printer-1.png")))
+                {
+                    Assert.Equal(new Size(827, 1169), page.Size);
+                    Assert.True(LabelLayout.Dark(page, new Rectangle(5, 5, 200, 30)) > 200);     // the name
+                    Assert.True(LabelLayout.Dark(page, new Rectangle(750, 8, 35, 22)) > 700);    // the promo box
+                    Assert.True(LabelLayout.Dark(page, new Rectangle(300, 540, 160, 60)) > 800); // the bars
+                    Assert.Equal(0, LabelLayout.Dark(page, new Rectangle(100, 100, 600, 400)));
+                }
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("CUPS_STANDIN_DIR", null);
+                System.Environment.SetEnvironmentVariable(ImagePrintController.FolderVariable, null);
+                Directory.Delete(root, true);
+            }
+        }
+
         static byte[] Encode(PrinterLanguageType language, string name)
         {
             var page = Load();
