@@ -107,7 +107,7 @@ namespace Alnotor.ZalvaVik.DataService
         /// Печать этикетки на принтер базы (Printers.xml): макет labelTemplate с данными keys/values рисуется
         /// в картинку "<подключение принтера>.jpg"; если модель принтера (PrinterModels.xml) говорит на языке
         /// принтера, его команды (copies раз) пишутся в файл "<подключение принтера>" вместо порта.
-        /// Принтеры Windows отсюда не печатают. false - принтера нет или макет не читается (причина в логе).
+        /// Модели нет в PrinterModels.xml - печать на принтер Windows (PrintDocument). false - принтера нет или макет не читается (причина в логе).
         /// </summary>
         [WebMethod]
         public bool PrintLabelTemplate(string printerId, string labelTemplate, string[] keys, object[] values, int copies)
@@ -126,7 +126,10 @@ namespace Alnotor.ZalvaVik.DataService
                 DesignPageInfo page = _layouts.GetCachedDesignPageInfo(labelTemplate);
                 PrintPageInfo.PrintLblToImage(page, keys, values, (int)dpi.DpiX, (int)dpi.DpiY, printer.ConnectionString);
                 if (model == null)
+                {
+                    PrintPageInfo.PrintPage(printer.ConnectionString, page, keys, values, copies, printer.DevModeData);   // принтер Windows: через драйвер
                     return true;
+                }
 
                 var settings = new PrintLabelSettings();
                 settings.Check(model);

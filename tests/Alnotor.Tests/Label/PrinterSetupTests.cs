@@ -12,7 +12,7 @@ namespace Alnotor.Tests.Label
 {
     /// <summary>013: the printer setup wizard adds a stationary label printer to a server-mode database made for the run;
     /// its test print goes through the database's data server (started by the server manager, 020) to an image and to
-    /// ZPL and CPCL bytes written in place of the printer's port.</summary>
+    /// ZPL and CPCL bytes written in place of the printer's port; a printer of no listed model prints through PrintDocument.</summary>
     public class PrinterSetupTests
     {
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
@@ -48,6 +48,9 @@ namespace Alnotor.Tests.Label
                 instance.SaveSettings(settings);
                 new AppDescription().SaveToFolder(instance.Folder);
                 File.WriteAllText(Path.Combine(root, "platform", AppsManager.SERVER_SETTINGS_FILE_NAME), "{\"HttpPort\": " + ports[0] + "}");
+                Directory.CreateDirectory(Path.Combine(root, "printers", "Office"));   // a queue of the CUPS stand-in
+                Environment.SetEnvironmentVariable("CUPS_STANDIN_DIR", Path.Combine(root, "printers"));
+                Environment.SetEnvironmentVariable(Alnotor.WindowsPrintingLblLabels.ImagePrintController.FolderVariable, Path.Combine(root, "out"));
                 server = Server.ServerManagerFixture.Start(Server.ServerManagerFixture.CopyServer(root), Path.Combine(root, "platform"));
                 string url = instance.CreateAppInstanceInfo(true, false).DataServerUrl;
                 Assert.True(ProgramRunner.WaitFor(() =>
@@ -109,11 +112,22 @@ namespace Alnotor.Tests.Label
                 Assert.Equal(("Price labels", port, "Zebra CPCL 203 dpi"), (saved.PrinterName, saved.ConnectionString, saved.PrinterModel));
                 Assert.False(string.IsNullOrEmpty(saved.Id));
                 Assert.Equal(new byte[] { 1, 2, 3 }, saved.DevModeData);
+
+                // 024-6: a printer whose model is not in the list prints through its Windows driver (here: the page as an image)
+                var book = new StorageConnector(instance.Id).GetPrintersBook();
+                book.Printers.Add(new Printer { Id = "office", PrinterName = "Office", ConnectionString = "Office", PrinterModel = "Other" });
+                new StorageConnector(instance.Id).SetPrintersBook(book);
+                using (var storage = new Alnotor.DataStorage { Url = url })
+                    Assert.True(storage.PrintLabelTemplate("office", LabelLayout.Xml(), LabelLayout.Keys, new object[] { "Green tea", "01234567890", true }, 1));
+                using (var page = new System.Drawing.Bitmap(Path.Combine(root, "out", "Office-1.png")))
+                    Assert.True(LabelLayout.Dark(page, new System.Drawing.Rectangle(300, 540, 160, 60)) > 800);   // the bars
             }
             finally
             {
                 if (server != null) Server.ServerManagerFixture.Stop(server);
                 Environment.SetEnvironmentVariable(FolderInfo.PLATFORM_DIR_VARIABLE, null);
+                Environment.SetEnvironmentVariable("CUPS_STANDIN_DIR", null);
+                Environment.SetEnvironmentVariable(Alnotor.WindowsPrintingLblLabels.ImagePrintController.FolderVariable, null);
                 Directory.Delete(root, true);
             }
         }
