@@ -170,6 +170,34 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("2 ч.,3 мин.,00.000 c.", Alnotor.ZalvaVik.TimeSpanHelper.ToHRString(new System.TimeSpan(2, 3, 0)));
         }
 
+        /// <summary>014-4: the "Mobile device ID" item shows the code of the handheld docked through ActiveSync (the RAPI stand-in's
+        /// device folder, its registry holding the code the handheld program wrote).</summary>
+        [Fact]
+        public void DeviceIdOfDockedHandheldIsShown()
+        {
+            string dev = ProgramRunner.TempDir(), shown = null, old = System.Environment.GetEnvironmentVariable("RAPI_DEVICE");
+            File.WriteAllText(Path.Combine(dev, "Registry.xml"),
+                "<Registry><Key Name=\"HKEY_LOCAL_MACHINE\"><Key Name=\"SOFTWARE\"><Key Name=\"Apps\"><Key Name=\"Alnotor ZalvaVik\">" +
+                "<Value Name=\"DeviceId\" Type=\"String\">DEV-0777</Value></Key></Key></Key></Key></Registry>");
+            System.Environment.SetEnvironmentVariable("RAPI_DEVICE", dev);
+            try
+            {
+                using (var form = OpenMainForm(NewDatabase()))
+                    ClickWithDialog<Alnotor.ZalvaVik.TerminalIdForm>(form, "codeMenuItem", d =>
+                    {
+                        var box = d.Controls.OfType<System.Windows.Forms.TextBox>().Single();
+                        ProgramRunner.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return box.Text != ""; }, 10000);
+                        shown = box.Text;
+                        d.Close();
+                    });
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("RAPI_DEVICE", old);
+            }
+            Assert.Equal("DEV-0777", shown);
+        }
+
         /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>
         [Fact]
         public void AboutBoxShowsNameAndVersion()

@@ -70,11 +70,19 @@ namespace Alnotor.Warehouse
         }
 
         /// <summary>
-        /// Код подключённого мобильного устройства; у базы в папке устройство не подключено
+        /// Код мобильного устройства, подключённого через ActiveSync/WMDC (код, записанный программой устройства в его реестр);
+        /// нет устройства или кода - MissingDeviceIdException
         /// </summary>
         public string GetConnectedDeviceId()
         {
-            throw new MissingDeviceIdException();
+            using (System.Devices.RemoteDevice device = System.Devices.RemoteDeviceManager.Dflt.Devices.FirstConnectedDevice)
+            using (var key = device == null ? null : device.DeviceRegistryLocalMachine.OpenSubKey(@"SOFTWARE\Apps\Alnotor ZalvaVik"))
+            {
+                string id = key == null ? null : key.GetValue("DeviceId", "") as string;
+                if (string.IsNullOrEmpty(id))
+                    throw new MissingDeviceIdException();
+                return id;
+            }
         }
 
         static string FileVersion(string relative)
