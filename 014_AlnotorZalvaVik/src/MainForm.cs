@@ -848,8 +848,8 @@ namespace Alnotor.ZalvaVik
 
             HideInfoPanel();
 
-            synchronizer.BeginUpload();
-            synchronizer.BeginDownload();
+            // Synchronizer ведёт одну операцию за раз: выгрузка, затем загрузка в одном потоке
+            new System.Threading.Thread(() => { synchronizer.Upload(); synchronizer.Download(); }).Start();
 		}
 
         private void Upload()
@@ -1023,7 +1023,8 @@ namespace Alnotor.ZalvaVik
                     statusBar.Text = TR.Translate("AUz6Zg-78", "Synchronization completed successfully.");
                 }
             }
-            if (consoleMode != ConsoleMode.None )
+            // при полном обмене окно закрывает конец загрузки, что идёт за выгрузкой
+            if (consoleMode != ConsoleMode.None && !(consoleMode == ConsoleMode.FullExchange && e.Description == "Upload"))
             {
                 if (returnConsoleValue == 0)
                 {

@@ -92,6 +92,21 @@ namespace Alnotor.Tests.Exchange
             Assert.False(File.Exists(Path.Combine(Data, "Documents", "d1.json")));
         }
 
+        /// <summary>`full`: upload, then download (they ran together on one synchronizer and raced: mended); both done, exit 0.</summary>
+        [Fact]
+        public void FullExchangeUploadsProductsAndDownloadsDocuments()
+        {
+            Config("csv");
+            File.WriteAllText(Path.Combine(UploadDir, "products.csv"), "Product.Id;Product.Name;Packing.Id\nP1;Milk;pcs\n");
+            File.WriteAllText(Path.Combine(Data, "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"receipt\", \"Name\": \"Receipt\"}]}");
+            Directory.CreateDirectory(Path.Combine(Data, "Documents"));
+            File.WriteAllText(Path.Combine(Data, "Documents", "d1.json"), "{\"Id\": \"d1\", \"Name\": \"Receipt 1\", \"DocumentTypeName\": \"Receipt\", \"Finished\": true}");
+            var run = Run("full");
+            Assert.True(run.Code == 0, run.Output);
+            Assert.Contains("\"Milk\"", Products);
+            Assert.True(File.Exists(Path.Combine(DownloadDir, "Receipt 1.csv")), run.Output);
+        }
+
         [Fact]
         public void ProductsFileWithoutCodeColumnFailsWithExitCode1()
         {
