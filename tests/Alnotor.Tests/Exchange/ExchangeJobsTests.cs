@@ -198,6 +198,32 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("DEV-0777", shown);
         }
 
+        /// <summary>014-6: the menu items open the upload, download and licence folders in the file manager (the explorer.exe
+        /// stand-in on PATH logs each folder it shows).</summary>
+        [Fact]
+        public void FolderItemsOpenFoldersInExplorer()
+        {
+            string root = NewDatabase(), db = Path.Combine(root, "db"), log = Path.Combine(root, "explorer.log");
+            string stub = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../stubs/explorer"));
+            string oldPath = System.Environment.GetEnvironmentVariable("PATH");
+            Directory.CreateDirectory(Path.Combine(db, "Licenses"));
+            System.Environment.SetEnvironmentVariable("PATH", stub + Path.PathSeparator + oldPath);
+            System.Environment.SetEnvironmentVariable("EXPLORER_LOG", log);
+            try
+            {
+                using (var form = OpenMainForm(root))
+                    foreach (string item in new[] { "menuItem6", "menuItem7", "menuItem8" })
+                        ((System.Windows.Forms.MenuItem)form.GetType().GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Length == 3), File.Exists(log) ? File.ReadAllText(log) : "no log");
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("PATH", oldPath);
+                System.Environment.SetEnvironmentVariable("EXPLORER_LOG", null);
+            }
+            Assert.Equal(new[] { "На терминал", "С терминала", "Licenses" }, File.ReadAllLines(log).Select(Path.GetFileName).OrderBy(n => n == "Licenses").ToArray());
+        }
+
         /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>
         [Fact]
         public void AboutBoxShowsNameAndVersion()
