@@ -30,7 +30,6 @@ namespace Alnotor.Tests.Server
             {
                 var sync = new Synchronizer { DownloadFolder = Path.Combine(root, "fromDevice") };
                 AppInstance app = sync.SelectApp(db.Id);
-                app.CacheSettings.MSServerAddress = "http://127.0.0.1:" + _server.Port;
                 StorageConnector sc = sync.Connector;
                 string device = Path.Combine(root, "device");
                 Directory.CreateDirectory(device);
@@ -51,6 +50,7 @@ namespace Alnotor.Tests.Server
                 AppInstanceInfo info = ServerSynchronizer.Download(sc, app, device, sync, out userId);
                 Assert.Equal("u1", userId);
                 Assert.Equal(db.Id, info.Id);
+                Assert.Equal("localhost:" + MainServerSettings.Current.Port, info.MSServerAddress); // this machine's main server
                 Assert.Contains("First order", File.ReadAllText(Path.Combine(device, "Alnotor.Warehouse.Environment.xml")));
                 Assert.Equal("licence of dev1", File.ReadAllText(Path.Combine(device, "dev1.lic")));
                 Assert.Contains("Nut M6", File.ReadAllText(Path.Combine(device, "products.json")));

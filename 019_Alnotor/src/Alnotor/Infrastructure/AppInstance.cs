@@ -178,6 +178,8 @@ namespace Alnotor.Infrastructure
                 }
                 else if (s.HasServerSettings)
                 {
+                    // база локального сервера: её главный сервер - сервер этого компьютера
+                    info.MSServerAddress = (MainServerSettings.Current.IsHttps ? "https" : "http") + "://" + host + ":" + MainServerSettings.Current.Port;
                     if (s.ServerSettings.DataService.Enabled)
                     {
                         info.IsDataServerEnabled = true;
