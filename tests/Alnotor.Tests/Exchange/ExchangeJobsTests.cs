@@ -170,6 +170,60 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("2 ч.,3 мин.,00.000 c.", Alnotor.ZalvaVik.TimeSpanHelper.ToHRString(new System.TimeSpan(2, 3, 0)));
         }
 
+        /// <summary>014-4: the "Mobile device ID" item shows the code of the handheld docked through ActiveSync (the RAPI stand-in's
+        /// device folder, its registry holding the code the handheld program wrote).</summary>
+        [Fact]
+        public void DeviceIdOfDockedHandheldIsShown()
+        {
+            string dev = ProgramRunner.TempDir(), shown = null, old = System.Environment.GetEnvironmentVariable("RAPI_DEVICE");
+            File.WriteAllText(Path.Combine(dev, "Registry.xml"),
+                "<Registry><Key Name=\"HKEY_LOCAL_MACHINE\"><Key Name=\"SOFTWARE\"><Key Name=\"Apps\"><Key Name=\"Alnotor ZalvaVik\">" +
+                "<Value Name=\"DeviceId\" Type=\"String\">DEV-0777</Value></Key></Key></Key></Key></Registry>");
+            System.Environment.SetEnvironmentVariable("RAPI_DEVICE", dev);
+            try
+            {
+                using (var form = OpenMainForm(NewDatabase()))
+                    ClickWithDialog<Alnotor.ZalvaVik.TerminalIdForm>(form, "codeMenuItem", d =>
+                    {
+                        var box = d.Controls.OfType<System.Windows.Forms.TextBox>().Single();
+                        ProgramRunner.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return box.Text != ""; }, 10000);
+                        shown = box.Text;
+                        d.Close();
+                    });
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("RAPI_DEVICE", old);
+            }
+            Assert.Equal("DEV-0777", shown);
+        }
+
+        /// <summary>014-6: the menu items open the upload, download and licence folders in the file manager (the explorer.exe
+        /// stand-in on PATH logs each folder it shows).</summary>
+        [Fact]
+        public void FolderItemsOpenFoldersInExplorer()
+        {
+            string root = NewDatabase(), db = Path.Combine(root, "db"), log = Path.Combine(root, "explorer.log");
+            string stub = Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../stubs/explorer"));
+            string oldPath = System.Environment.GetEnvironmentVariable("PATH");
+            Directory.CreateDirectory(Path.Combine(db, "Licenses"));
+            System.Environment.SetEnvironmentVariable("PATH", stub + Path.PathSeparator + oldPath);
+            System.Environment.SetEnvironmentVariable("EXPLORER_LOG", log);
+            try
+            {
+                using (var form = OpenMainForm(root))
+                    foreach (string item in new[] { "menuItem6", "menuItem7", "menuItem8" })
+                        ((System.Windows.Forms.MenuItem)form.GetType().GetField(item, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Length == 3), File.Exists(log) ? File.ReadAllText(log) : "no log");
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("PATH", oldPath);
+                System.Environment.SetEnvironmentVariable("EXPLORER_LOG", null);
+            }
+            Assert.Equal(new[] { "На терминал", "С терминала", "Licenses" }, File.ReadAllLines(log).Select(Path.GetFileName).OrderBy(n => n == "Licenses").ToArray());
+        }
+
         /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>
         [Fact]
         public void AboutBoxShowsNameAndVersion()
