@@ -113,6 +113,20 @@ namespace Alnotor.Tests.Label
                 Assert.False(string.IsNullOrEmpty(saved.Id));
                 Assert.Equal(new byte[] { 1, 2, 3 }, saved.DevModeData);
 
+                // a mobile printer: the wizard skips the system's printers, lists the models and ends on the connection help
+                var mobile = (Form)Activator.CreateInstance(wizardType, new object[] { new string[0] });
+                wizardType.GetProperty("Printer").SetValue(mobile, new Printer());
+                mobile.Show();
+                Field<RadioButton>(mobile, "radioMobileLabelPrinter").Checked = true;
+                wizard = Field<InstallWizard.Controls.Wizard>(mobile, "wizardSample");
+                wizard.buttonNext.PerformClick();
+                Field<ListBox>(mobile, "printerModelsListBox").SelectedIndex = 1;
+                wizard.buttonNext.PerformClick();
+                Assert.Equal("Mobile Printer Connection", Field<InstallWizard.Controls.WizardPage>(mobile, "pageFinish").Title);
+                Assert.False(Field<Button>(mobile, "printButton").Visible);
+                wizard.buttonCancel.PerformClick();   // Finish: the device prints itself, nothing is saved
+                Assert.Single(new StorageConnector(instance.Id).GetPrintersBook().Printers);
+
                 // 024-6: a printer whose model is not in the list prints through its Windows driver (here: the page as an image)
                 var book = new StorageConnector(instance.Id).GetPrintersBook();
                 book.Printers.Add(new Printer { Id = "office", PrinterName = "Office", ConnectionString = "Office", PrinterModel = "Other" });
