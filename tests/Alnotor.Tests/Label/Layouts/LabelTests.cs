@@ -80,14 +80,15 @@ namespace Alnotor.Tests.Label
         public void PrintsABoundLabelOnAWindowsPrinter()
         {
             string root = ProgramRunner.TempDir();
-            Directory.CreateDirectory(Path.Combine(root, "printers", "Label printer"));
+            // Mono lists the system's printers once a process: the queue PrinterSetupTests' wizard may have listed first
+            Directory.CreateDirectory(Path.Combine(root, "printers", "Office"));
             System.Environment.SetEnvironmentVariable("CUPS_STANDIN_DIR", Path.Combine(root, "printers"));
             System.Environment.SetEnvironmentVariable(ImagePrintController.FolderVariable, Path.Combine(root, "out"));
             try
             {
-                PrintPageInfo.PrintPage("Label printer", Load(), LabelLayout.Keys, Data, 1, null);
+                PrintPageInfo.PrintPage("Office", Load(), LabelLayout.Keys, Data, 1, null);
                 // the printer's page (A4, Mono's default paper) at 96 dpi, the layout auto-resized to it
-                using (var page = new Bitmap(Path.Combine(root, "out", "Label printer-1.png")))
+                using (var page = new Bitmap(Path.Combine(root, "out", "Office-1.png")))
                 {
                     Assert.Equal(new Size(827, 1169), page.Size);
                     Assert.True(LabelLayout.Dark(page, new Rectangle(5, 5, 200, 30)) > 200);     // the name
