@@ -221,7 +221,7 @@ public class ReceiptExport : IDocumentExportProcessor
                 System.Environment.SetEnvironmentVariable("PATH", oldPath);
                 System.Environment.SetEnvironmentVariable("EXPLORER_LOG", null);
             }
-            Assert.Equal(new[] { "На терминал", "С терминала", "Licenses" }, File.ReadAllLines(log).Select(Path.GetFileName).OrderBy(n => n == "Licenses").ToArray());
+            Assert.Equal(new[] { "Licenses", "На терминал", "С терминала" }, File.ReadAllLines(log).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal).ToArray());
         }
 
         /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>

@@ -103,7 +103,7 @@ namespace Alnotor.Infrastructure.CertManager
                             (string)null,
                             X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet
                             );
-                        nc = nc.CopyWithPrivateKey((RSA)certificate.PrivateKey);
+                        nc = X509CertHelper.CopyWithKey(nc, (RSA)certificate.PrivateKey);
                         StoreCert(StoreName.My, StoreLocation.LocalMachine, nc);
                         certificate = nc;
                     }

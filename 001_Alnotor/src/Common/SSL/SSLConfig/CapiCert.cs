@@ -195,7 +195,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 				{
 					throw new Exception("The local machine has no pending request for this certificate.");
 				}
-				X509Certificate2 merged = signedCert.CopyWithPrivateKey((RSA)pending.PrivateKey);
+				X509Certificate2 merged = X509CertHelper.CopyWithKey(signedCert, (RSA)pending.PrivateKey);
 				X509Store myStore = new X509Store("MY", StoreLocation.LocalMachine);
 				myStore.Open(OpenFlags.ReadWrite);
 				myStore.Add(merged);

@@ -160,7 +160,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 		internal static X509Certificate2 WithKey(byte[] der, RSA key)
 		{
-			return new X509Certificate2(der).CopyWithPrivateKey(key);
+			return X509CertHelper.CopyWithKey(new X509Certificate2(der), key);
 		}
 
 		internal static string ToBase64Lines(byte[] data)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -197,6 +198,50 @@ namespace Alnotor.Common.SSL.SSLConfig
 		}
 
 		/// <summary>
+		/// The certificate with the private key. Mono hands the key to BoringSSL as DER with the leading zero bytes
+		/// that RSAParameters pad D, DP, DQ and InverseQ with; BoringSSL refuses such integers (about one key in
+		/// forty) and the certificate is left without its key. Under Mono the key goes with those bytes trimmed.
+		/// </summary>
+		internal static X509Certificate2 CopyWithKey(X509Certificate2 cert, RSA key)
+		{
+			return cert.CopyWithPrivateKey(Type.GetType("Mono.Runtime") == null ? key : new TrimmedRsa(key.ExportParameters(true)));
+		}
+
+		private sealed class TrimmedRsa : RSA
+		{
+			private RSAParameters parameters;
+
+			internal TrimmedRsa(RSAParameters parameters)
+			{
+				this.parameters = parameters;
+			}
+
+			private static byte[] Trim(byte[] value)
+			{
+				int i = 0;
+				while (value != null && i < value.Length - 1 && value[i] == 0)
+					i++;
+				return value == null ? null : value.Skip(i).ToArray();
+			}
+
+			public override RSAParameters ExportParameters(bool includePrivateParameters)
+			{
+				var p = new RSAParameters { Modulus = Trim(parameters.Modulus), Exponent = Trim(parameters.Exponent) };
+				if (includePrivateParameters)
+				{
+					p.D = Trim(parameters.D); p.P = Trim(parameters.P); p.Q = Trim(parameters.Q);
+					p.DP = Trim(parameters.DP); p.DQ = Trim(parameters.DQ); p.InverseQ = Trim(parameters.InverseQ);
+				}
+				return p;
+			}
+
+			public override void ImportParameters(RSAParameters parameters)
+			{
+				this.parameters = parameters;
+			}
+		}
+
+		/// <summary>
 		/// Find and return loaded certificate by certificate hash (famous thumbprint).The certificate open flag must be at least ReadOnly.
 		/// </summary>
 		/// <param name="storeName">Certificate storage name. Usually "MY"</param>
@@ -300,7 +345,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 			try
 			{
 				var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = cert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore | CspProviderFlags.UseExistingKey });
-				return cert.CopyWithPrivateKey(key);
+				return CopyWithKey(cert, key);
 			}
 			catch (CryptographicException)
 			{
