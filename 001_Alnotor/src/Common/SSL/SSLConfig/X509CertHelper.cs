@@ -218,10 +218,12 @@ namespace Alnotor.Common.SSL.SSLConfig
 
 			private static byte[] Trim(byte[] value)
 			{
+				if (value == null)
+					return null;
 				int i = 0;
-				while (value != null && i < value.Length - 1 && value[i] == 0)
+				while (i < value.Length - 1 && value[i] == 0)
 					i++;
-				return value == null ? null : value.Skip(i).ToArray();
+				return value.Skip(i).ToArray();
 			}
 
 			public override RSAParameters ExportParameters(bool includePrivateParameters)
