@@ -102,7 +102,8 @@ namespace Alnotor.Tests.Misc
                 Assert.True(sender.GetNextPeriod(started) > TimeSpan.FromDays(6));
                 sender.StoreLastSendDate(cfg.Storage, DateTime.Now.AddDays(-8));
                 Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(uploads, "upload-2.stat"))));
-                Assert.True(sender.GetNextPeriod(sender.GetLastSendDate(cfg.Storage)) > TimeSpan.FromDays(6));
+                // the timer stores the new date once the server has answered
+                Assert.True(ProgramRunner.WaitFor(() => sender.GetNextPeriod(sender.GetLastSendDate(cfg.Storage)) > TimeSpan.FromDays(6)));
                 Assert.False(new PeriodicSender("http://127.0.0.1:1/statistics", TimeSpan.FromDays(7)).Send(cfg.Storage));
             }
         }
