@@ -1743,12 +1743,14 @@ namespace Alnotor.ZalvaVik
             foreach (DocumentTableInfo ti in env.Tables)
             {
                 string file = string.Empty;
+                this.lastTableName = string.Empty;
                 while (GetTableFilename(ti.Name, out file) )
                 {
                     if (!string.IsNullOrEmpty(file))
                         allTableFiles.Add(file.ToLower());
                 }
             }
+            this.lastTableName = string.Empty;
             return allTableFiles;
         }
 
@@ -2499,7 +2501,7 @@ namespace Alnotor.ZalvaVik
                             User user = new User();
                             try
                             {
-                                FillObjectByTemplates(user, schema, pt);
+                                FillObjectByTemplates(user, schema, ConvertValues(pt));
                             }
                             catch (Exception ex)
                             {

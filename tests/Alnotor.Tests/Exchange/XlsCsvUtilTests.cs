@@ -68,6 +68,35 @@ namespace Alnotor.Tests.Exchange
             Assert.DoesNotContain("\"Milk\"", Products);
         }
 
+        /// <summary>Users and the database's only table from .xls files: users keep their fields (raw cells were not converted),
+        /// the table file fills the table and is not read as a document too (it was: exit code 1).</summary>
+        [Fact]
+        public void UploadFillsUsersAndTheOnlyTableFromXls()
+        {
+            Config("xls");
+            File.WriteAllText(Path.Combine(Data, "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"receipt\", \"Name\": \"Receipt\"}], " +
+                "\"Tables\": [{\"Name\": \"Prices\", \"Uni\": \"prices\", \"Fields\": [{\"FieldName\": \"code\"}, {\"FieldName\": \"price\"}]}]}");
+            var files = new[] { ("users", new[] { "Id", "Name", "GroupName" }, new[] { "u7", "Ann", "Clerks" }), ("Prices", new[] { "code", "price" }, new[] { "P1", "10" }) };
+            foreach (var (name, header, row) in files)
+            {
+                var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+                ISheet sheet = wb.CreateSheet(name);
+                for (int j = 0; j < header.Length; j++)
+                {
+                    (sheet.GetRow(0) ?? sheet.CreateRow(0)).CreateCell(j).SetCellValue(header[j]);
+                    (sheet.GetRow(1) ?? sheet.CreateRow(1)).CreateCell(j).SetCellValue(row[j]);
+                }
+                using (var f = File.Create(Path.Combine(UploadDir, name + ".xls")))
+                    wb.Write(f);
+            }
+            var run = Run("upload closeerr");
+            Assert.True(run.Code == 0, run.Output);
+            string users = File.ReadAllText(Path.Combine(Data, "users.json"));
+            Assert.Contains("\"Ann\"", users);
+            Assert.Contains("\"Clerks\"", users);
+            Assert.Contains("\"P1\"", File.ReadAllText(Path.Combine(Data, "Tables", "Prices.json")));
+        }
+
         [Fact]
         public void DownloadWritesFinishedDocumentAsXlsxAndCsv()
         {
