@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Threading;
 using Alnotor.Barcoding;
 using Alnotor.CompactForms;
+using Alnotor.Diagnostics;
 using Alnotor.Warehouse.Compact;
 using Xunit;
 
@@ -9,8 +11,8 @@ namespace Alnotor.Tests.Handheld
 {
     /// <summary>
     /// The client shell as its user starts it (Start.Main /id db1): the database of the platform list opens, the user logs in
-    /// with the barcode read by the device's scanner (the adapter chosen by the setting), the only warehouse is taken and the
-    /// main form shows the next label with its type.
+    /// with the barcode read by the device's scanner (the adapter chosen by the setting), the only warehouse is taken (its name
+    /// from the file), the group's OnStart operation runs under 029's profiler and the main form shows the next label with its type.
     /// </summary>
     [Collection("Handheld device")]
     public class ClientShellTests
@@ -26,8 +28,12 @@ namespace Alnotor.Tests.Handheld
             File.WriteAllText(Path.Combine(db, "Alnotor.Warehouse.Environment.xml"), "<Environment type=\"Alnotor.Warehouse.Environment\"><Users>"
                 + "<User><Id>u1</Id><Name>Ivan</Name><Password>1</Password><Barcode>2000000000015</Barcode><GroupName>Store</GroupName><WarehouseIdsString>main</WarehouseIdsString></User>"
                 + "<User><Id>u2</Id><Name>Olga</Name><Password>2</Password><Barcode>2000000000022</Barcode><GroupName>Store</GroupName><WarehouseIdsString>main</WarehouseIdsString></User>"
-                + "</Users><Groups><UserGroup><Id>g1</Id><Name>Store</Name><DocumentTypeNames><String>Receipt</String></DocumentTypeNames></UserGroup></Groups>"
-                + "<DocumentTypes><DocumentType><Uni>r</Uni><Name>Receipt</Name></DocumentType></DocumentTypes></Environment>");
+                + "</Users><Groups><UserGroup><Id>g1</Id><Name>Store</Name><OnStartHandlerName>Greet</OnStartHandlerName><DocumentTypeNames><String>Receipt</String></DocumentTypeNames></UserGroup></Groups>"
+                + "<DocumentTypes><DocumentType><Uni>r</Uni><Name>Receipt</Name></DocumentType></DocumentTypes>"
+                + "<Warehouses><Warehouse><Id>main</Id><Name>Main store</Name></Warehouse></Warehouses>"
+                + "<Operations><Operation><Name>Greet</Name><Actions><Action><Id>greet1</Id><Name>Greeting</Name></Action></Actions></Operation></Operations></Environment>");
+            string csv = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExternalInterface).Assembly.CodeBase).LocalPath), "ActionDiagnostics.csv");
+            File.Delete(csv);
             System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", dir);
             System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", "HHT");
             CommonDevice.DeviceName = "PitechLPT20MobileComputer";
@@ -42,6 +48,8 @@ namespace Alnotor.Tests.Handheld
                 Assert.True(ProgramRunner.WaitFor(() => FormStack.Current is MainForm && FormStack.Current.Visible));
                 Assert.Equal("Olga", MainApp.CurrentUser.Name);
                 Assert.Equal("main", MainApp.CurrentWarehouse.Id);
+                Assert.Equal("Main store", MainApp.CurrentWarehouse.Name);
+                Assert.Contains(File.ReadAllLines(csv), line => line.Contains(";greet1;Greeting;Action;"));
                 MainForm main = (MainForm)FormStack.Current;
                 Assert.True(ProgramRunner.WaitFor(() => Present("0104600000000005", PT.Barcode.DecoderTypes.CODE128)));
                 Assert.True(ProgramRunner.WaitFor(() => main.LastScan != null));

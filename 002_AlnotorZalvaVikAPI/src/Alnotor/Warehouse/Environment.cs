@@ -7,7 +7,8 @@ namespace Alnotor.Warehouse
     /// <summary>
     /// Конфигурация базы: таблицы, типы документов, операции, склады, схема товаров
     /// (файлы environment.json и productschema.json). Текущая конфигурация сервера - Instance;
-    /// конфигурация, загруженная из папки базы (Alnotor.Warehouse.Environment.xml), - отдельный объект
+    /// конфигурация, загруженная из папки базы (Alnotor.Warehouse.Environment.xml), - отдельный объект,
+    /// а операции и склады файла читаются в Operations и Warehouses (их читают клиент и User.GetWarehouse)
     /// </summary>
     public class Environment
     {

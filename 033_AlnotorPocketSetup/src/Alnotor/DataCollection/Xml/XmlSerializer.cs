@@ -14,7 +14,8 @@ namespace Alnotor.DataCollection.Xml
     /// <summary>
     /// Сериализатор объектов в XML, не требующий знать тип заранее: корневой элемент называется по типу объекта
     /// (атрибут type хранит полное имя типа). Пишутся открытые свойства с get и set, открытые поля и
-    /// свойства-списки только для чтения (они заполняются на месте). [XmlIgnore] и [NonSerialized] пропускаются.
+    /// свойства-списки только для чтения (они заполняются на месте; при чтении - и статические, если элемент назван
+    /// по ним, как операции и склады Alnotor.Warehouse.Environment). [XmlIgnore] и [NonSerialized] пропускаются.
     /// Элементы списка называются по типу элемента; значение другого типа, чем объявлен, получает атрибут type.
     /// IXmlSelfSerializable пишет себя сам (WriteObjectData) и читается своим конструктором (schema, formatter).
     /// </summary>
@@ -313,8 +314,13 @@ namespace Alnotor.DataCollection.Xml
             foreach (XElement child in element.Elements())
             {
                 MemberInfo m;
-                if (!members.TryGetValue(XmlConvert.DecodeName(child.Name.LocalName), out m))
-                    continue;
+                string name = XmlConvert.DecodeName(child.Name.LocalName);
+                if (!members.TryGetValue(name, out m))
+                {
+                    m = type.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+                    if (m == null || CanSet(m))
+                        continue;
+                }
                 Type memberType = MemberType(m);
                 if (!CanSet(m))
                 {
