@@ -7,6 +7,7 @@ using System.Text;
 using System.Web.Services;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
+using Alnotor.Licensing;
 using Alnotor.Printing.Labels;
 using Alnotor.Warehouse;
 using Alnotor.WindowsPrintingLblLabels;
@@ -40,8 +41,7 @@ namespace Alnotor.ZalvaVik.DataService
             {
                 Directory.CreateDirectory(instance.Folders.MainLogFolder);
                 Log.Initialize(Path.Combine(instance.Folders.MainLogFolder, "dataserver.log"));
-                StorageManager.Open(instance.Folder);
-                BaseRuntimeContext.Current.AppInstance = instance;
+                StorageManager.Open(instance.Folder, instance);
                 _instance = instance;
             }
             Log.Write(String.Format("Сервер данных базы данных '{0}' инициализирован", instance.Name));
@@ -386,7 +386,8 @@ namespace Alnotor.ZalvaVik.DataService
         }
 
         /// <summary>
-        /// Файл лицензии с устройства: в папку лицензий базы
+        /// Файл лицензии с устройства: в папку лицензий базы; коннекторы базы (AfterLicenseUpload) получают его
+        /// для каждого устройства лицензии
         /// </summary>
         [WebMethod]
         public void AddLicense(string fileName, byte[] content)
@@ -394,7 +395,10 @@ namespace Alnotor.ZalvaVik.DataService
             CheckInitialized();
             string folder = _instance.Folders.LicenseFolder;
             Directory.CreateDirectory(folder);
-            File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(fileName)), content);
+            string path = Path.Combine(folder, Path.GetFileName(fileName));
+            File.WriteAllBytes(path, content);
+            foreach (DeviceLicensingInfo device in LicenseManager.GetLicensingInfo(path).Devices)
+                BaseRuntimeContext.Current.PluginManager.FireEvent(EventType.AfterLicenseUpload, null, Path.GetFileName(path), device.DeviceId);
         }
 
         private static DeviceInfo ReadDeviceInfo(string deviceInfo)

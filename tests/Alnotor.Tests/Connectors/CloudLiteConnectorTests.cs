@@ -43,11 +43,12 @@ namespace Alnotor.Tests.Connectors
             return result.Result;
         }
 
-        // Opens the database (the connector registers it with the relay), then a device registers through the host scripts' calls.
+        // The data server opens the database as the server manager has it do (the connector registers it with the relay),
+        // then a device registers through the host scripts' calls.
         // Returns the device's relay client (with the common key) and the server's public key.
         static CloudService OpenWithDevice(string air, string dir, out string serverPublic)
         {
-            StorageManager.Open(dir);
+            new ZalvaVik.DataService.DataStorage().InitializeService(new AppInstance { Name = "Shop", Folder = dir }.Serialize());
             var connector = BaseRuntimeContext.Current.PluginManager.Connectors.Single();
             Assert.True(connector.Initialized);
             string settingsFile = Path.Combine(dir, "CloudLite.json");
@@ -122,7 +123,8 @@ namespace Alnotor.Tests.Connectors
             }
         }
 
-        [Fact] // 028-2 a saved document to its device, 028-7 a licence to a device, 028-8 a device's document imported, 028-9 deleted documents and unregistering, 028-10 connection barcodes
+        [Fact] // 028-2 a saved document to its device, 028-7 a licence added through the data server to its device, 028-8 a device's document imported,
+               // 028-9 deleted documents and unregistering, 028-10 connection barcodes
         public void Documents_and_licences_go_both_ways_with_the_device()
         {
             using (var relay = new StubServer("CloudRelay"))
@@ -136,14 +138,13 @@ namespace Alnotor.Tests.Connectors
                 {
                     StorageManager.Instance.DocumentStorage.SetDocumentsInternal(new[] {
                         new Document { Id = "d1", Name = "Order 1", DocumentTypeName = "Order", Appointment = "dev1" } }, false, null);
-                    Directory.CreateDirectory(Main.AppInstance.Folders.LicenseFolder);
-                    File.WriteAllText(Path.Combine(Main.AppInstance.Folders.LicenseFolder, "license_dev1.xml"), "<License />");
-                    BaseRuntimeContext.Current.PluginManager.FireEvent(EventType.AfterLicenseUpload, null, "license_dev1.xml", "dev1");
+                    string licence = "<License><Device Id=\"dev1\" /></License>";
+                    new ZalvaVik.DataService.DataStorage().AddLicense("license_dev1.xml", System.Text.Encoding.UTF8.GetBytes(licence));
                     Assert.True(ProgramRunner.WaitFor(() => device.GetToDeviceContentList("dev1").Count(f => f.FileName == "Order_d1.zip.enc" || f.FileName == "license_dev1.zip.enc") == 2));
                     var sent = (Document)new XmlSerializer().DeserializeFile(Received(device, "dev1", serverPublic, "Order_d1.zip.enc").Single());
                     Assert.Equal("Order 1", sent.Name);
                     Assert.True(DocumentStorage.Documents.FindById("d1").InProcess);
-                    Assert.Equal("<License />", File.ReadAllText(Received(device, "dev1", serverPublic, "license_dev1.zip.enc").Single()));
+                    Assert.Equal(licence, File.ReadAllText(Received(device, "dev1", serverPublic, "license_dev1.zip.enc").Single()));
 
                     string outgoing = ProgramRunner.TempDir();
                     var done = new Document { Id = "d2", Name = "Order 2", DocumentTypeName = "Order", UserId = "u1" };

@@ -43,8 +43,9 @@ namespace Alnotor.Tests.Server
                 string docFile = Path.Combine(root, "d1.xml");
                 File.WriteAllText(docFile, sc.ToXml(new Document { Id = "d1", Name = "Counted on dev1", DocumentTypeName = "First order" }));
                 Assert.True(uploader.SendDocument(docFile));
-                Assert.True(uploader.AddLicense("dev1.lic", "licence of dev1"));
-                Assert.Equal("licence of dev1", File.ReadAllText(Path.Combine(app.Folders.LicenseFolder, "dev1.lic")));
+                string licence = "<License><Device Id=\"dev1\" /></License>";
+                Assert.True(uploader.AddLicense("dev1.lic", licence));
+                Assert.Equal(licence, File.ReadAllText(Path.Combine(app.Folders.LicenseFolder, "dev1.lic")));
 
                 string userId;
                 AppInstanceInfo info = ServerSynchronizer.Download(sc, app, device, sync, out userId);
@@ -52,7 +53,7 @@ namespace Alnotor.Tests.Server
                 Assert.Equal(db.Id, info.Id);
                 Assert.Equal("localhost:" + MainServerSettings.Current.Port, info.MSServerAddress); // this machine's main server
                 Assert.Contains("First order", File.ReadAllText(Path.Combine(device, "Alnotor.Warehouse.Environment.xml")));
-                Assert.Equal("licence of dev1", File.ReadAllText(Path.Combine(device, "dev1.lic")));
+                Assert.Equal(licence, File.ReadAllText(Path.Combine(device, "dev1.lic")));
                 Assert.Contains("Nut M6", File.ReadAllText(Path.Combine(device, "products.json")));
                 Assert.Contains("Counted on dev1", File.ReadAllText(Path.Combine(device, "d1.xml")));
                 Assert.True(File.Exists(Path.Combine(device, "Alnotor.Warehouse.PalletsBook.xml")));

@@ -35,9 +35,10 @@ namespace Alnotor.Warehouse
         public DocumentStorage DocumentStorage { get; private set; }
 
         /// <summary>
-        /// Открывает базу в папке (создаёт папку, если её нет) и загружает все данные
+        /// Открывает базу в папке (создаёт папку, если её нет) и загружает все данные; коннекторы базы
+        /// запускаются для instance (без него - для базы с именем папки)
         /// </summary>
-        public static StorageManager Open(string folder)
+        public static StorageManager Open(string folder, Infrastructure.AppInstance instance = null)
         {
             folder = Path.GetFullPath(folder);
             Directory.CreateDirectory(folder);
@@ -49,7 +50,7 @@ namespace Alnotor.Warehouse
             DocumentStorage.Load();
             ProductsBook.Load();
             BaseRuntimeContext.Current = new BaseRuntimeContext();
-            BaseRuntimeContext.Current.AppInstance = new Infrastructure.AppInstance { Id = Path.GetFileName(folder), Name = Path.GetFileName(folder), Folder = folder };
+            BaseRuntimeContext.Current.AppInstance = instance ?? new Infrastructure.AppInstance { Id = Path.GetFileName(folder), Name = Path.GetFileName(folder), Folder = folder };
             BaseRuntimeContext.Current.PluginManager.Start();
             return Instance;
         }
