@@ -124,7 +124,7 @@ namespace Alnotor.Tests.Connectors
         }
 
         [Fact] // 028-2 a saved document to its device, 028-7 a licence added through the data server to its device, 028-8 a device's document imported,
-               // 028-9 deleted documents and unregistering, 028-10 connection barcodes
+               // 028-9 deleted documents and unregistering, 028-10 the database's connection barcodes
         public void Documents_and_licences_go_both_ways_with_the_device()
         {
             using (var relay = new StubServer("CloudRelay"))
@@ -163,11 +163,11 @@ namespace Alnotor.Tests.Connectors
                     Assert.Equal("dev1", deleted.Single().GetField("deviceId"));
                     Assert.Equal(true, Invoke(connector, "ВосстановитьДокументы", "FilesInfo", new[] { (Guid)deleted.Single().GetField("id") }));
 
-                    var barcodeConverter = (IConnectionBarcodeConverter)connector;
-                    var converted = MSConnectionString.Parse(barcodeConverter.ConvertBarcode("http://pc:8700/ZalvaVik/DataStorage.asmx?id=db1"));
+                    var barcode = Main.AppInstance.ConnectionBarcode; // as BaseInfo gives them
+                    var converted = MSConnectionString.Parse(barcode.GetQRConnectionString(true));
                     Assert.Equal(air, converted.GateUrl);
                     Assert.Equal(64, converted.GateConnectionId.Length);
-                    Assert.Contains("?tempuid=", barcodeConverter.AddAdditionalConnectionString(new List<string>()).Single());
+                    Assert.Contains("?tempuid=", barcode.GetAllConnectionStrings().Last());
 
                     Assert.Equal(true, Invoke(connector, "УдалитьУстройство", "DeviceId", "dev1"));
                     Assert.Null(DeviceStorage.Devices.FindByDeviceId("dev1"));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using Alnotor.Warehouse;
 
 namespace Alnotor.Infrastructure
 {
@@ -18,7 +19,27 @@ namespace Alnotor.Infrastructure
             _instance = instance;
         }
 
+        /// <summary>
+        /// Строки подключения с преобразователями коннекторов базы (ConnectionBarcode) и их дополнительными строками.
+        /// </summary>
         public string[] GetAllConnectionStrings()
+        {
+            List<string> result = new List<string>();
+            foreach (string address in GetAddresses())
+                result.Add(Convert(address));
+            foreach (IConnectionBarcodeConverter converter in ConnectionBarcode.GetConverters(_instance.Id))
+                result = converter.AddAdditionalConnectionString(result);
+            return result.ToArray();
+        }
+
+        string Convert(string connectionString)
+        {
+            foreach (IConnectionBarcodeConverter converter in ConnectionBarcode.GetConverters(_instance.Id))
+                connectionString = converter.ConvertBarcode(connectionString);
+            return connectionString;
+        }
+
+        string[] GetAddresses()
         {
             List<string> result = new List<string>();
             AppInstanceSettings s = _instance.CacheSettings;
@@ -56,14 +77,14 @@ namespace Alnotor.Infrastructure
         }
 
         /// <summary>
-        /// Строка для QR-кода: первый адрес, с Id базы (withId).
+        /// Строка для QR-кода: первый адрес, с Id базы (withId), с преобразователями коннекторов базы.
         /// </summary>
         public string GetQRConnectionString(bool withId)
         {
-            string[] all = GetAllConnectionStrings();
+            string[] all = GetAddresses();
             if (all.Length == 0)
                 return "";
-            return withId ? all[0] + "?id=" + Uri.EscapeDataString(_instance.Id) : all[0];
+            return Convert(withId ? all[0] + "?id=" + Uri.EscapeDataString(_instance.Id) : all[0]);
         }
     }
 }

@@ -31,5 +31,17 @@ namespace Alnotor.Infrastructure
                     list.Remove(converterId);
             }
         }
+
+        /// <summary>
+        /// Преобразователи базы (пусто, если их нет)
+        /// </summary>
+        public static List<IConnectionBarcodeConverter> GetConverters(string appInstanceId)
+        {
+            lock (_converters)
+            {
+                Dictionary<string, IConnectionBarcodeConverter> list;
+                return _converters.TryGetValue(appInstanceId, out list) ? new List<IConnectionBarcodeConverter>(list.Values) : new List<IConnectionBarcodeConverter>();
+            }
+        }
     }
 }
