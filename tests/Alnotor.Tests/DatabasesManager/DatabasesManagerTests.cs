@@ -291,7 +291,7 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.NotEmpty(VersionNetFWFromRegistry.GetVersionFromRegistry());
         }
 
-        [Fact]
+        [Fact] // 019-9 / 031-5 from the data server program on its own (api/v1 on 127.0.0.1, the database's users)
         public void ConnectionStringsComeFromTheDatabaseServer()
         {
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -300,25 +300,19 @@ namespace Alnotor.Tests.DatabasesManager
             settings.ServerSettings.DataService.Port = (ushort)port;
             var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", settings)), out _);
             Assert.Equal("http://localhost:" + port, instance.ConnectionString);
-            // a local stand-in of the data server's api/v1/BaseInfo
-            var server = new System.Net.HttpListener();
-            server.Prefixes.Add("http://localhost:" + port + "/");
-            server.Start();
-            server.GetContextAsync().ContinueWith(t =>
-            {
-                byte[] body = System.Text.Encoding.UTF8.GetBytes(t.Result.Request.Url.AbsolutePath == "/api/v1/BaseInfo"
-                    ? "{\"ConnectionQRCode\":\"qr\",\"AllConnectionStrings\":[\"http://shop:" + port + "\"],\"SwaggerAccessStrings\":[\"s\"],\"WebAppAccessStrings\":[\"w\"]}" : "{}");
-                t.Result.Response.OutputStream.Write(body, 0, body.Length);
-                t.Result.Response.Close();
-            });
+            File.WriteAllText(Path.Combine(instance.Folder, "users.json"), "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"admin\",\"Password\":\"secret\",\"GroupName\":\"A\"}],"
+                + "\"Groups\":[{\"Id\":\"g1\",\"Name\":\"A\",\"Role\":\"Administrators\"}]}");
+            var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + Path.Combine(ProgramRunner.Dir, "Alnotor.DataServer.exe") + "\" \"" + instance.Folder + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
             try
             {
+                Assert.StartsWith("Serving", server.StandardOutput.ReadLine());
                 var display = new InstanceDisplay(instance);
                 Assert.True(display.IsServer);
-                Assert.Equal("http://shop:" + port, display.ConnectionString);
-                Assert.Equal(("qr", "w"), (display.QRConnectionString, display.WebAppAccessStrings.Single()));
+                Assert.Equal(instance.ConnectionBarcode.GetAllConnectionStrings(), display.ConnectionStrings);
+                Assert.StartsWith(display.ConnectionString + "?id=", display.QRConnectionString);
             }
-            finally { server.Close(); }
+            finally { server.Kill(); server.WaitForExit(); }
 
             // a remote database: the main server and the database id on it, which StorageConnector also accepts
             var remote = AppInstance.CreateRemoteConnection(_manager, new Uri("http://srv:8080/db-7"), out var remoteSettings, true, true);

@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Server
     /// <summary>
     /// The server manager as its README starts it (Alnotor.ZalvaVik.Server.exe) on 127.0.0.1, in a copy of the built
     /// server folder, over a platform folder with two server-mode databases made for the run, each with a document type
-    /// of its own and a user.
+    /// of its own, a user and an administrator.
     /// </summary>
     public sealed class ServerManagerFixture : IDisposable
     {
@@ -92,7 +92,8 @@ namespace Alnotor.Tests.Server
             new AppDescription().SaveToFolder(inst.Folder);
             File.WriteAllText(Path.Combine(inst.Folder, "environment.json"), "{\"DocumentTypes\":[{\"Uni\":\"t\",\"Name\":\"" + name + " order\"}]}");
             File.WriteAllText(Path.Combine(inst.Folder, "users.json"),
-                "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"viewer\",\"Password\":\"pw\",\"GroupName\":\"V\"}],\"Groups\":[{\"Id\":\"g1\",\"Name\":\"V\",\"Role\":\"HttpFullUser\"}]}");
+                "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"viewer\",\"Password\":\"pw\",\"GroupName\":\"V\"},{\"Id\":\"u2\",\"Name\":\"admin\",\"Password\":\"secret\",\"GroupName\":\"A\"}],"
+                + "\"Groups\":[{\"Id\":\"g1\",\"Name\":\"V\",\"Role\":\"HttpFullUser\"},{\"Id\":\"g2\",\"Name\":\"A\",\"Role\":\"Administrators\"}]}");
             return inst;
         }
 

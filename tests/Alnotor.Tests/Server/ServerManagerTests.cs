@@ -66,6 +66,8 @@ namespace Alnotor.Tests.Server
                     storage.SetTemporaryLogLevelDebug();
                     storage.ResetTemporaryLogLevelDebug();
                 }
+                // the databases manager's connection strings and QR text (019-9), asked at ZalvaVik/api/v1 as the database's administrator
+                Assert.Equal(db.ConnectionBarcode.GetQRConnectionString(true), Alnotor.Infrastructure.Helpers.BaseInfoHelper.GetBaseInfo(db).ConnectionQRCode);
                 string api = url.Replace("DataStorage.asmx", "api/v1/");
                 using (var web = new WebClient())
                 {
