@@ -97,7 +97,7 @@ namespace Alnotor
 
         public static bool RunSupportUtility(AppInstance instance, string args)
         {
-            return Run("Alnotor.ZalvaVik.Support.exe", (IdArgs(instance) + " " + args).Trim());
+            return Run("Support.exe", (IdArgs(instance) + " " + args).Trim());
         }
 
         public static bool RunWinClient(AppInstance instance)
@@ -107,12 +107,12 @@ namespace Alnotor
 
         public static bool RunLicenseManager(AppInstance instance)
         {
-            return Run("Alnotor.ZalvaVik.LicenseManager.exe", IdArgs(instance));
+            return Run("Alnotor.LicenseManager.exe", IdArgs(instance));
         }
 
         public static bool RunXlsCsvUtility(AppInstance instance)
         {
-            return Run("Alnotor.ZalvaVik.XlsCsv.exe", IdArgs(instance));
+            return Run("XlsCsvUtil.exe", IdArgs(instance));
         }
 
         public static bool RunDesktopUtility(AppInstance instance)

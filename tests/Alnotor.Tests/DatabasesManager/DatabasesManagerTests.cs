@@ -261,22 +261,21 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.Throws<InvalidOperationException>(() => connector.UploadBase());
         }
 
-        [Fact]
+        [Fact] // 019-11: the launchers start the tools the build lays out in Infrastructure/ of the manager's install folder
         public void RelatedToolsStartFromTheInstallFolderWithTheDatabaseId()
         {
-            string install = Path.Combine(_root, "install");
-            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, install);
+            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.DatabasesManager/bin/Debug")));
             try
             {
-                var instance = new AppInstance { Name = "Shop" };
-                Assert.False(PlatformComponents.RunWinClient(instance));
-                string tool = Path.Combine(FolderInfo.GetPlatformInfrastructureDir(), "Alnotor.ZalvaVik.WinClient.exe");
-                Directory.CreateDirectory(Path.GetDirectoryName(tool));
-                File.WriteAllText(tool, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
-                Assert.True(PlatformComponents.RunWinClient(instance));
-                Assert.True(ProgramRunner.WaitFor(() => File.Exists(tool + ".args") && File.ReadAllText(tool + ".args").Length > 0, 10000));
-                Assert.Equal("/id " + instance.Id, File.ReadAllText(tool + ".args").Trim());
+                var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", new AppInstanceSettings())), out _);
+                Assert.False(PlatformComponents.RunWinClient(instance)); // not part of this code
+                Assert.True(PlatformComponents.RunXlsCsvUtility(instance));
+                // the exchange utility opens the database: its settings are copied into the database's exchange folder
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(instance.Folder, "XlsCsv", "XlsCsvUtil.exe.config")), 60000));
+                // its window stays open: the process whose command line names the database is closed
+                string pid = Directory.GetDirectories("/proc").Select(Path.GetFileName).First(d => d.All(char.IsDigit)
+                    && File.Exists("/proc/" + d + "/cmdline") && File.ReadAllText("/proc/" + d + "/cmdline").Contains("XlsCsvUtil.exe\0/id\0" + instance.Id));
+                System.Diagnostics.Process.GetProcessById(int.Parse(pid)).Kill();
             }
             finally { Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null); }
         }
