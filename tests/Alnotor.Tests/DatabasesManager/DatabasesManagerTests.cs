@@ -261,22 +261,21 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.Throws<InvalidOperationException>(() => connector.UploadBase());
         }
 
-        [Fact]
+        [Fact] // 019-11: the launchers start the tools the build lays out in Infrastructure/ of the manager's install folder
         public void RelatedToolsStartFromTheInstallFolderWithTheDatabaseId()
         {
-            string install = Path.Combine(_root, "install");
-            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, install);
+            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.DatabasesManager/bin/Debug")));
             try
             {
-                var instance = new AppInstance { Name = "Shop" };
-                Assert.False(PlatformComponents.RunWinClient(instance));
-                string tool = Path.Combine(FolderInfo.GetPlatformInfrastructureDir(), "Alnotor.ZalvaVik.WinClient.exe");
-                Directory.CreateDirectory(Path.GetDirectoryName(tool));
-                File.WriteAllText(tool, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
-                Assert.True(PlatformComponents.RunWinClient(instance));
-                Assert.True(ProgramRunner.WaitFor(() => File.Exists(tool + ".args") && File.ReadAllText(tool + ".args").Length > 0, 10000));
-                Assert.Equal("/id " + instance.Id, File.ReadAllText(tool + ".args").Trim());
+                var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", new AppInstanceSettings())), out _);
+                Assert.False(PlatformComponents.RunWinClient(instance)); // not part of this code
+                Assert.True(PlatformComponents.RunXlsCsvUtility(instance));
+                // the exchange utility opens the database: its settings are copied into the database's exchange folder
+                Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(instance.Folder, "XlsCsv", "XlsCsvUtil.exe.config")), 60000));
+                // its window stays open: the process whose command line names the database is closed
+                string pid = Directory.GetDirectories("/proc").Select(Path.GetFileName).First(d => d.All(char.IsDigit)
+                    && File.Exists("/proc/" + d + "/cmdline") && File.ReadAllText("/proc/" + d + "/cmdline").Contains("XlsCsvUtil.exe\0/id\0" + instance.Id));
+                System.Diagnostics.Process.GetProcessById(int.Parse(pid)).Kill();
             }
             finally { Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null); }
         }
@@ -291,7 +290,7 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.NotEmpty(VersionNetFWFromRegistry.GetVersionFromRegistry());
         }
 
-        [Fact]
+        [Fact] // 019-9 / 031-5 from the data server program on its own (api/v1 on 127.0.0.1, the database's users)
         public void ConnectionStringsComeFromTheDatabaseServer()
         {
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -300,25 +299,19 @@ namespace Alnotor.Tests.DatabasesManager
             settings.ServerSettings.DataService.Port = (ushort)port;
             var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", settings)), out _);
             Assert.Equal("http://localhost:" + port, instance.ConnectionString);
-            // a local stand-in of the data server's api/v1/BaseInfo
-            var server = new System.Net.HttpListener();
-            server.Prefixes.Add("http://localhost:" + port + "/");
-            server.Start();
-            server.GetContextAsync().ContinueWith(t =>
-            {
-                byte[] body = System.Text.Encoding.UTF8.GetBytes(t.Result.Request.Url.AbsolutePath == "/api/v1/BaseInfo"
-                    ? "{\"ConnectionQRCode\":\"qr\",\"AllConnectionStrings\":[\"http://shop:" + port + "\"],\"SwaggerAccessStrings\":[\"s\"],\"WebAppAccessStrings\":[\"w\"]}" : "{}");
-                t.Result.Response.OutputStream.Write(body, 0, body.Length);
-                t.Result.Response.Close();
-            });
+            File.WriteAllText(Path.Combine(instance.Folder, "users.json"), "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"admin\",\"Password\":\"secret\",\"GroupName\":\"A\"}],"
+                + "\"Groups\":[{\"Id\":\"g1\",\"Name\":\"A\",\"Role\":\"Administrators\"}]}");
+            var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + Path.Combine(ProgramRunner.Dir, "Alnotor.DataServer.exe") + "\" \"" + instance.Folder + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
             try
             {
+                Assert.StartsWith("Serving", server.StandardOutput.ReadLine());
                 var display = new InstanceDisplay(instance);
                 Assert.True(display.IsServer);
-                Assert.Equal("http://shop:" + port, display.ConnectionString);
-                Assert.Equal(("qr", "w"), (display.QRConnectionString, display.WebAppAccessStrings.Single()));
+                Assert.Equal(instance.ConnectionBarcode.GetAllConnectionStrings(), display.ConnectionStrings);
+                Assert.StartsWith(display.ConnectionString + "?id=", display.QRConnectionString);
             }
-            finally { server.Close(); }
+            finally { server.Kill(); server.WaitForExit(); }
 
             // a remote database: the main server and the database id on it, which StorageConnector also accepts
             var remote = AppInstance.CreateRemoteConnection(_manager, new Uri("http://srv:8080/db-7"), out var remoteSettings, true, true);
