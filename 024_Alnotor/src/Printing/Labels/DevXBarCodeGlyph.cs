@@ -74,6 +74,11 @@ namespace Alnotor.Printing.Labels
 			XRBarCodeGeneratorFactory.Create(Symbology).Draw(g, bounds, Text, data);
 		}
 
+		public override void Render(IPrintingGraphics g)
+		{
+			g.DrawBarcode(this, Text, (RectangleF)Bounds, new BarcodeSettings { Module = Module, ShowCaption = ShowText, Font = Font });
+		}
+
 		public override void SetBindingName(DataBinding dataBinding)
 		{
 			BindingName = dataBinding.BindingName;

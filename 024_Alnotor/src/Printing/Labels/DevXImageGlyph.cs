@@ -68,6 +68,11 @@ namespace Alnotor.Printing.Labels
 			}
 		}
 
+		public override void Render(IPrintingGraphics g)
+		{
+			g.DrawImage(this, Image, (RectangleF)Bounds, Sizing, Borders, new Pen(new SolidBrush(BorderColor), BorderWidth));
+		}
+
 		public override void SetBindingName(DataBinding dataBinding)
 		{
 			BindingName = dataBinding.BindingName;

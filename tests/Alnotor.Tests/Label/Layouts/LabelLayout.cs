@@ -6,7 +6,7 @@ using System.Text;
 namespace Alnotor.Tests.Label
 {
     /// <summary>A label layout made for the run: 2 x 1 inch (200 x 100 design units), a bound text, a
-    /// bound UPC-A barcode, a line and a promo text shown only when ShowPromo is true.</summary>
+    /// bound UPC-A barcode, a line, a promo text shown only when ShowPromo is true and a black picture.</summary>
     static class LabelLayout
     {
         public static readonly string[] Keys = { "ProductName", "Barcode", "ShowPromo" };
@@ -43,6 +43,8 @@ namespace Alnotor.Tests.Label
                 Panel("Promo", 150, 5, 45, 30, "DevXLabelGlyph", "",
                     Soap("<Text>SALE</Text><Style_X_Font>DejaVu Sans, 10pt</Style_X_Font><Style_X_ForeColor>Black</Style_X_ForeColor><Style_X_BackColor>Black</Style_X_BackColor>"),
                     Serialized("GlyphVisible", "ShowPromo")) +
+                Panel("Logo", 160, 70, 25, 22, "DevXImageGlyph", "",
+                    Soap("<Image>iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAAAAABX3VL4AAAAC0lEQVR4nGNgAAEAAAYAAf6MZ8gAAAAASUVORK5CYII=</Image><Sizing>StretchImage</Sizing>")) +
                 "</Panels><PrintingPageInfo><Landscape>false</Landscape><PaperSize><PaperName>Label</PaperName><PaperWidth>200</PaperWidth><PaperHeight>100</PaperHeight></PaperSize></PrintingPageInfo>" +
                 "<BindingCollection><DataBinding><BindingName>ProductName</BindingName><ObjectId>Name</ObjectId><PropertyName>Text</PropertyName></DataBinding>" +
                 "<DataBinding><BindingName>Barcode</BindingName><ObjectId>Code</ObjectId><PropertyName>Text</PropertyName></DataBinding></BindingCollection>" +

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Alnotor.Printing.Labels;
 using Alnotor.Warehouse;
@@ -22,7 +24,7 @@ namespace Alnotor.Tests.Label
         public void LoadsALayoutWithItsGlyphsAndBindings()
         {
             var page = Load();
-            Assert.Equal(new[] { "Name", "Code", "Rule", "Promo" }, page.Panels.Select(p => p.ComponentName));
+            Assert.Equal(new[] { "Name", "Code", "Rule", "Promo", "Logo" }, page.Panels.Select(p => p.ComponentName));
             var name = Assert.IsType<DevXLabelGlyph>(page.Panels[0].Component);
             Assert.Equal("ProductName", name.BindingName);
             Assert.Equal(14f, name.Font.Size);
@@ -156,6 +158,14 @@ namespace Alnotor.Tests.Label
                 g.FinishAndRenderPage(stream);
                 Assert.Contains("^GF", Encoding.ASCII.GetString(stream.ToArray()));
             }
+            // the page the ^GF image is made of: the picture is drawn and the bars decode
+            var drawn = (Bitmap)typeof(ImgPrintingGraphics).GetField("_currentPage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g);
+            Assert.True(LabelLayout.Dark(drawn, new Rectangle(326, 143, 50, 44)) > 1500);   // the picture
+            string file = Path.Combine(ProgramRunner.TempDir(), "page.png");
+            drawn.Save(file, ImageFormat.Png);
+            var zbar = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("zbarimg", "--raw -q " + file) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            Assert.Equal("0012345678905", zbar.StandardOutput.ReadToEnd().Trim());
+            Directory.Delete(Path.GetDirectoryName(file), true);
         }
 
         [Fact] // 024-9
