@@ -135,6 +135,8 @@ namespace Alnotor.Tests.Label
                     Assert.True(storage.PrintLabelTemplate("office", LabelLayout.Xml(), LabelLayout.Keys, new object[] { "Green tea", "01234567890", true }, 1));
                 using (var page = new System.Drawing.Bitmap(Path.Combine(root, "out", "Office-1.png")))
                     Assert.True(LabelLayout.Dark(page, new System.Drawing.Rectangle(300, 540, 160, 60)) > 800);   // the bars
+                using (var image = new System.Drawing.Bitmap(Path.Combine(root, "Install", "Server", "Office.jpg")))   // the server's image of the label
+                    Assert.True(LabelLayout.Dark(image, new System.Drawing.Rectangle(40, 186, 240, 7)) > 50);   // the digits under the bars
             }
             finally
             {

@@ -18,6 +18,10 @@ namespace Alnotor.Printing.Labels
 			sfLeft = new StringFormat(StringFormat.GenericTypographic) { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Near };
 			sfRight = new StringFormat(StringFormat.GenericTypographic) { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Near };
 			sfCenter = new StringFormat(StringFormat.GenericTypographic) { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Near };
+			// libgdiplus lays a line out a little higher than Font.GetHeight, the height of the text box under the
+			// bars: with LineLimit it draws no line there
+			foreach (var sf in new[] { sfLeft, sfRight, sfCenter })
+				sf.FormatFlags &= ~StringFormatFlags.LineLimit;
 		}
 
 		/// <summary>
