@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Alnotor.Common.SSL.Crypto;
@@ -27,6 +28,12 @@ namespace Alnotor.Tests.Cert
         static X509Certificate2 Find(string store, string hash)
         {
             return X509CertHelper.FindCert(store, hash, Machine);
+        }
+
+        // The private key a certificate carries is its own: same modulus as its public key.
+        static void AssertOwnKey(X509Certificate2 cert)
+        {
+            Assert.Equal(((RSA)cert.PublicKey.Key).ExportParameters(false).Modulus, ((RSA)cert.PrivateKey).ExportParameters(false).Modulus);
         }
 
         static void Set(object target, Type type, string field, object value)
@@ -96,7 +103,7 @@ namespace Alnotor.Tests.Cert
             try
             {
                 X509CertHelper.ExportCertToFile("MY", Machine, hash, file, X509ContentType.Pfx, "pw");
-                Assert.True(new X509Certificate2(file, "pw").HasPrivateKey);
+                AssertOwnKey(new X509Certificate2(file, "pw"));
                 Assert.True(X509CertHelper.ReimportCertToLocalMachineStoreFromFileAsNonExportable(file, "pw"));
                 Assert.True(Find("MY", hash).HasPrivateKey);
                 Assert.False(X509CertHelper.ReimportCertToLocalMachineStoreFromFileAsNonExportable(file + ".missing", "pw"));
@@ -134,13 +141,18 @@ namespace Alnotor.Tests.Cert
         [Fact]
         public void SelfSignedCertificateForHostIsIssuedByTestRoot()
         {
+            // From a store without the test root: the first test certificate makes it.
+            foreach (var old in X509CertHelper.FindCertificates("ROOT", Machine, X509FindType.FindBySubjectName, "Don't trust. Use for SSL testing only.") ?? new X509Certificate2Collection())
+                X509CertHelper.DeleteCertificate("ROOT", Machine, old.GetCertHashString());
             var cert = X509CertHelper.CreateSelfSignedSslCert("127.0.0.5", "Description=Test SSL certificate. Not for production. Don't trust.");
             try
             {
                 Assert.Equal("127.0.0.5", X509CertHelper.GetCNValue(cert.Subject));
                 Assert.Equal("Don't trust. Use for SSL testing only.", X509CertHelper.GetCNValue(cert.Issuer));
                 Assert.Equal(cert.Thumbprint, X509CertHelper.FindSelfSignedCertByCN("127.0.0.5").Thumbprint);
-                Assert.True(Find("MY", cert.GetCertHashString()).HasPrivateKey);
+                AssertOwnKey(Find("MY", cert.GetCertHashString()));
+                var root = Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(X509CertHelper.GetObnoRelTempSigningCert());
+                Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(cert).Verify(root.GetPublicKey());
                 Assert.Throws<Exception>(() => X509CertHelper.CreateSelfSignedSslCert("host.test", "no-equals-sign"));
             }
             finally

@@ -332,8 +332,9 @@ namespace Alnotor.Common.SSL.SSLConfig
 			if (Type.GetType("Mono.Runtime") == null || !cert.HasPrivateKey)
 				return;
 			var key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = cert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore });
-			key.PersistKeyInCsp = true;
+			// Under Mono, PersistKeyInCsp saves the key the object holds at that moment: import first.
 			key.ImportParameters(((RSA)cert.PrivateKey).ExportParameters(true));
+			key.PersistKeyInCsp = true;
 		}
 
 		/// <summary>
