@@ -34,6 +34,17 @@ namespace System.Web.Http.SelfHost
                 {
                     app.Use(async (context, next) =>
                     {
+                        // A POST or PUT with neither Content-Length nor a chunked body: Mono's HttpListener has
+                        // answered it (411 Length Required) and closed its response. Starting the body marks the
+                        // OWIN response as sent, so the host does not answer again on the closed response (an
+                        // ObjectDisposedException on a pool thread that ends the process).
+                        if ((context.Request.Method == "POST" || context.Request.Method == "PUT") && !context.Request.Headers.ContainsKey("Content-Length")
+                            && (context.Request.Headers.Get("Transfer-Encoding") ?? "").IndexOf("chunked", StringComparison.OrdinalIgnoreCase) < 0)
+                        {
+                            try { context.Response.Body.Write(new byte[0], 0, 0); }
+                            catch (ObjectDisposedException) { }
+                            return;
+                        }
                         if (context.Request.Headers.ContainsKey("Content-Length")
                             && long.Parse(context.Request.Headers.Get("Content-Length")) > binding.MaxReceivedMessageSize)
                         {

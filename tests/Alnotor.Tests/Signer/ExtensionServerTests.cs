@@ -136,6 +136,13 @@ namespace Alnotor.Tests.Signer
         [Fact]
         public void TaskIsReturnedUntilDeleted()
         {
+            // A POST without a body (no Content-Length) gets its error answer; the server goes on serving.
+            using (var client = new TcpClient("127.0.0.1", new Uri(server.Url).Port))
+            {
+                var request = Encoding.ASCII.GetBytes("POST /api/v1/SignAttached HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                client.GetStream().Write(request, 0, request.Length);
+                Assert.StartsWith("HTTP/1.1 411", new StreamReader(client.GetStream()).ReadLine());
+            }
             string id = (string)Post(server.Url, "SignAttached", server.Thumb, Convert.ToBase64String(Data))["Id"];
 
             var task = Get(server.Url, id);
