@@ -7,6 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace RegAsmStandIn
 {
@@ -40,7 +42,7 @@ namespace RegAsmStandIn
                     foreach (Type t in ComClasses(asm))
                     {
                         string progId = Marshal.GenerateProgIdForType(t);
-                        lines.Add(string.Join("\t", name, progId, t.GUID.ToString("B").ToUpperInvariant(), codebase ? new Uri(path).AbsoluteUri : ""));
+                        lines.Add(string.Join("\t", name, progId, ClassId(t).ToString("B").ToUpperInvariant(), codebase ? new Uri(path).AbsoluteUri : ""));
                     }
                 }
                 File.WriteAllLines(registry, lines);
@@ -52,6 +54,37 @@ namespace RegAsmStandIn
                 Console.Error.WriteLine("RegAsm : error RA0000 : " + ex.Message);
                 return 100;
             }
+        }
+
+        // Name space ID of the CLSIDs made here. .NET does not document its own name space ID nor the exact name it
+        // hashes, so these CLSIDs are made the same way but are not the very values .NET computes.
+        static readonly Guid ClassIdNameSpace = new Guid("5A4F43FA-BCF9-4023-8494-2E1C6E14C5DD");
+
+        /// <summary>
+        /// The class's [Guid], else a name-based GUID as .NET gives a class without one (Mono's Type.GUID is empty
+        /// then): an RFC 4122 name-based UUID, version 3 (MD5), of the class's namespace-qualified name and its
+        /// assembly's identity (name, version, culture, public key token). Each class so has a CLSID of its own, the
+        /// same at each registration, that changes with the assembly's version.
+        /// </summary>
+        static Guid ClassId(Type t)
+        {
+            if (t.GetCustomAttribute<GuidAttribute>(false) != null)
+                return t.GUID;
+            byte[] id;
+            using (var md5 = MD5.Create())
+                id = md5.ComputeHash(NetworkOrder(ClassIdNameSpace.ToByteArray()).Concat(Encoding.UTF8.GetBytes(t.FullName + ", " + t.Assembly.FullName)).ToArray());
+            id[6] = (byte)((id[6] & 0x0F) | 0x30);
+            id[8] = (byte)((id[8] & 0x3F) | 0x80);
+            return new Guid(NetworkOrder(id));
+        }
+
+        // Guid's bytes hold its first three fields least significant byte first; RFC 4122 puts them most significant first.
+        static byte[] NetworkOrder(byte[] guid)
+        {
+            Array.Reverse(guid, 0, 4);
+            Array.Reverse(guid, 4, 2);
+            Array.Reverse(guid, 6, 2);
+            return guid;
         }
 
         static IEnumerable<Type> ComClasses(Assembly asm)
