@@ -27,6 +27,11 @@ namespace Cassini
             _physicalPath = physicalPath;
             _mappedPaths = mappedPaths;
             _notifier = notifier;
+            // Mono's ASP.NET shadow-copies bin, and SQLitePCLRaw under Mono looks for its native library
+            // (runtimes/<rid>/native) beside the copy only: the application's assemblies load from bin itself.
+#pragma warning disable 618
+            AppDomain.CurrentDomain.SetShadowCopyPath(string.Empty);
+#pragma warning restore 618
             _listener = new HttpListener();
             foreach (string prefix in prefixes)
                 _listener.Prefixes.Add(prefix);
