@@ -119,6 +119,7 @@ namespace Alnotor.Tests.Connectors
                 connector.OnErrorBehaviour = "FullTable";
                 Assert.True(false == Need("0", sql));
                 Assert.Single(sql);
+                Assert.Equal(new[] { "Clients" }, BaseRuntimeContext.Current.TablesManager.GetSplitTableNames()); // asked for the devices' common folder
             }
             finally
             {

@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Server
     /// <summary>
     /// The server manager as its README starts it (Alnotor.ZalvaVik.Server.exe) on 127.0.0.1, in a copy of the built
     /// server folder, over a platform folder with two server-mode databases made for the run, each with a document type
-    /// of its own, a user and an administrator.
+    /// of its own, a user, an administrator and a SQL table sliced by region.
     /// </summary>
     public sealed class ServerManagerFixture : IDisposable
     {
@@ -90,7 +90,11 @@ namespace Alnotor.Tests.Server
             settings.ServerSettings.PrintService.Port = (ushort)printPort;
             inst.SaveSettings(settings);
             new AppDescription().SaveToFolder(inst.Folder);
-            File.WriteAllText(Path.Combine(inst.Folder, "environment.json"), "{\"DocumentTypes\":[{\"Uni\":\"t\",\"Name\":\"" + name + " order\"}]}");
+            File.WriteAllText(Path.Combine(inst.Folder, "environment.json"), "{\"DocumentTypes\":[{\"Uni\":\"t\",\"Name\":\"" + name + " order\"}]," +
+                "\"Tables\":[{\"Name\":\"Clients\",\"Uni\":\"clients\",\"IsSQLTable\":true,\"Fields\":[{\"FieldName\":\"region\"}]}]}");
+            // the table slicer gives each device the rows of its region (Item.DeviceId), a device of no region all rows
+            File.WriteAllText(Path.Combine(inst.Folder, "connectors.json"), "[{\"Type\":\"Alnotor.Connectivity.TableSlicerConnector.TableSlicerConnector\",\"Properties\":" +
+                "{\"Id\":\"slicer\",\"Enabled\":\"true\",\"TableName\":\"Clients\",\"TableColumn\":\"region\",\"SliceExpression\":\"Item.DeviceId\",\"OnErrorBehaviour\":\"FullTable\"}}]");
             File.WriteAllText(Path.Combine(inst.Folder, "users.json"),
                 "{\"Users\":[{\"Id\":\"u1\",\"Name\":\"viewer\",\"Password\":\"pw\",\"GroupName\":\"V\"},{\"Id\":\"u2\",\"Name\":\"admin\",\"Password\":\"secret\",\"GroupName\":\"A\"}],"
                 + "\"Groups\":[{\"Id\":\"g1\",\"Name\":\"V\",\"Role\":\"HttpFullUser\"},{\"Id\":\"g2\",\"Name\":\"A\",\"Role\":\"Administrators\"}]}");

@@ -1,10 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
+using Alnotor.Warehouse;
+using Alnotor.Warehouse.SQLite;
 using Alnotor.ZalvaVik.ServerAdmin;
 using Xunit;
 
@@ -78,6 +81,46 @@ namespace Alnotor.Tests.Server
                     Assert.Contains("\"value\":[]", web.DownloadString(api + "Docs"));
                 }
             }
+        }
+
+        [Fact] // 010-2: rows uploaded to a data server are sliced by region; BeginGetTablesZip gives a device its region's
+               // env_Clients.db, a device of no region the whole table's
+        public void DeviceGetsItsRegionsSliceOfATable()
+        {
+            var db = _server.Db1;
+            Assert.True(WaitStatus("GetDataServerStatus", db, WebServerStatus.StatusCode.ConnectionAvailable));
+            string url = "http://127.0.0.1:" + db.GetSettings().ServerSettings.DataService.Port + "/ZalvaVik/";
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("admin:secret")));
+                foreach (string request in new[] { "{\"uid\":\"r1\",\"region\":\"North\"}", "{\"uid\":\"r2\",\"region\":\"South\"}", "EndUpdate" })
+                {
+                    var response = client.PostAsync(url + "api/v1/Tables/clients" + (request == "EndUpdate" ? "/EndUpdate" : ""),
+                        new System.Net.Http.StringContent(request == "EndUpdate" ? "" : request, System.Text.Encoding.UTF8, "application/json")).Result;
+                    Assert.True(response.IsSuccessStatusCode, request + ": " + response.Content.ReadAsStringAsync().Result);
+                }
+            }
+            Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(db.Folder, "Tables", "Clients", "version.txt")), 60000), "table not sliced");
+
+            var serializer = new XmlSerializer();
+            string versions = serializer.Serialize(new InvokeArgs { ["#Table:Clients"] = "" });
+            Func<string, string[]> Regions = device =>
+            {
+                string file = Path.Combine(db.Folder, device + ".zip");
+                using (var storage = new Alnotor.DataStorage { Url = url + "DataStorage.asmx" })
+                using (var web = new WebClient())
+                    web.DownloadFile(url + storage.BeginGetTablesZip(versions, serializer.Serialize(new DeviceInfo { DeviceId = device })), file);
+                using (var zip = ZipFile.OpenRead(file))
+                {
+                    Assert.Equal("env_Clients.db", zip.Entries.Single().Name);
+                    zip.Entries[0].ExtractToFile(file + ".db");
+                }
+                using (var table = new SQLiteTableFile(file + ".db", SQLiteFile.OpenType.ReadOnly, new DocumentTableInfo { Name = "Clients" }))
+                using (var data = new SQLiteTableQueryDataBuilder("Clients", table).MakeQuery(null, null, new DocumentQuery(), 100))
+                    return Enumerable.Range(0, data.RowCount).Select(i => (string)data.GetRow(i).First(v => v.FieldName == "region").Value).OrderBy(r => r).ToArray();
+            };
+            Assert.Equal(new[] { "South" }, Regions("South"));
+            Assert.Equal(new[] { "North", "South" }, Regions("West"));
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace Alnotor.Warehouse
         /// </summary>
         private static void WriteSQLiteTable(DocumentTable table)
         {
-            string path = StorageManager.GetPath(Path.Combine(Folder, SQLite.SQLiteTableFile.GetEnvironmentTableFileName(table.Name)));
+            string path = GetSQLiteTablePath(table.Name);
             string temp = path + "_temp";
             long version = 0;
             if (File.Exists(path))
@@ -100,6 +100,14 @@ namespace Alnotor.Warehouse
         internal static string GetTablePath(string name)
         {
             return StorageManager.GetPath(GetFile(name));
+        }
+
+        /// <summary>
+        /// Файл SQLite SQL-таблицы в папке базы (Tables\env_имя.db)
+        /// </summary>
+        internal static string GetSQLiteTablePath(string name)
+        {
+            return StorageManager.GetPath(Path.Combine(Folder, SQLite.SQLiteTableFile.GetEnvironmentTableFileName(name)));
         }
 
         /// <summary>
@@ -241,13 +249,13 @@ namespace Alnotor.Warehouse
         }
 
         /// <summary>
-        /// Таблицы, которые коннекторы-обменщики нарезают по устройствам
+        /// Таблицы, которые коннекторы-обменщики нарезают по устройствам (их спрашивают за общую папку устройств SHARE)
         /// </summary>
         public List<string> GetSplitTableNames()
         {
             var plugins = BaseRuntimeContext.Current.PluginManager;
             return Environment.Instance.Tables
-                .Where(t => plugins.NeedExchangeTables(t, new DeviceInfo(), string.Empty, new List<string>(), new List<string>(), true) == true)
+                .Where(t => plugins.NeedExchangeTables(t, new DeviceInfo { DeviceId = "SHARE" }, string.Empty, new List<string>(), new List<string>(), true) == true)
                 .Select(t => t.Name).ToList();
         }
 
@@ -262,21 +270,25 @@ namespace Alnotor.Warehouse
 
         /// <summary>
         /// Таблицы, которые нужно выгрузить устройству: в verInfo "#Table:имя" - версия таблицы на устройстве
-        /// (пусто - таблицы нет). Результат - строки "имя*версия" (SQL-таблицы - "файл*версия")
+        /// (пусто - таблицы нет). Результат - строки "имя*версия" (SQL-таблицы - "файл env_имя.db*версия").
+        /// Таблицу, за которую коннектор-обменщик отвечает (true), выгружает он: свой файл (срез) он добавляет сам
         /// </summary>
         public void IntNeedExchangeTables(DeviceInfo deviceInfo, InvokeArgs verInfo, ref List<string> forExchange, ref List<string> forExchangeSQL,
             bool isCheck, ref bool notHistoryVersion, bool onlyChanged)
         {
+            var plugins = BaseRuntimeContext.Current.PluginManager;
             foreach (var info in Environment.Instance.Tables)
             {
                 string key = "#Table:" + info.Name;
                 if (!verInfo.Contains(key))
                     continue;
+                if (plugins.NeedExchangeTables(info, deviceInfo, verInfo.GetString(key), forExchange, forExchangeSQL, isCheck) == true)
+                    continue;
                 string version = GetTableVersion(info.Name);
                 if (verInfo.GetString(key) == version)
                     continue;
                 if (info.IsSQLTable)
-                    forExchangeSQL.Add(TableStorage.GetTablePath(info.Name) + "*" + version);
+                    forExchangeSQL.Add(TableStorage.GetSQLiteTablePath(info.Name) + "*" + version);
                 else
                     forExchange.Add(info.Name + "*" + version);
             }
@@ -324,7 +336,7 @@ namespace Alnotor.Warehouse
             foreach (var item in forExchangeSQL)
             {
                 string[] parts = item.Split('*');
-                string name = Uri.UnescapeDataString(Path.GetFileNameWithoutExtension(parts[0]));
+                string name = SQLite.SQLiteTableFile.RemoveEnvironmentTablePrefix(Uri.UnescapeDataString(Path.GetFileNameWithoutExtension(parts[0])));
                 result[name] = (parts.Length > 1 ? parts[1] : string.Empty) + "*" + (parts.Length > 2 ? parts[2] : "-1");
             }
             return result;
