@@ -31,8 +31,8 @@ namespace Alnotor.ZalvaVik.API.Extensions
             {
                 return null;
             }
-            // The path comes escaped: "(" may stand as "%28".
-            int end = odataPath.IndexOfAny(new[] { '/', '(' }, slash + 1);
+            // The path comes escaped ("(" may stand as "%28") and with its query string.
+            int end = odataPath.IndexOfAny(new[] { '/', '(', '?' }, slash + 1);
             int escaped = odataPath.IndexOf("%28", slash + 1, StringComparison.OrdinalIgnoreCase);
             if (end < 0 || (escaped >= 0 && escaped < end))
             {

@@ -124,7 +124,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("Order X", stored);
             Assert.Contains("\"i1\"", stored);
             Assert.Contains("\"T1\"", stored);
-            Assert.Contains("Order X", Ok(Viewer, HttpMethod.Get, "Docs/order"));
+            Assert.Contains("Order X", Ok(Viewer, HttpMethod.Get, "Docs/order?$top=1"));
             Ok(Viewer, HttpMethod.Delete, "Docs('d1')");
             Assert.False(File.Exists(Path.Combine(_s.Folder, "Documents", "d1.json")));
         }
@@ -180,7 +180,11 @@ namespace Alnotor.Tests.DataServer
         public void Table_rows_and_definitions_are_changed()
         {
             Ok(Admin, HttpMethod.Post, "Tables/clients", "{\"uid\":\"r1\",\"code\":\"C1\"}");
+            Ok(Admin, HttpMethod.Post, "Tables/clients", "{\"uid\":\"r2\",\"code\":\"C2\"}");
             Ok(Admin, HttpMethod.Post, "Tables/clients/EndUpdate");
+            string filtered = Ok(Admin, HttpMethod.Get, "Tables/clients?$filter=code eq 'C2'");
+            Assert.Contains("\"r2\"", filtered);
+            Assert.DoesNotContain("\"r1\"", filtered);
             Ok(Admin, new HttpMethod("PATCH"), "Tables/clients('r1')", "{\"name\":\"First\"}");
             Ok(Admin, HttpMethod.Post, "Tables/clients/EndUpdate");
             string row = Ok(Admin, HttpMethod.Get, "Tables/clients('r1')");
