@@ -162,17 +162,19 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("line5", string.Concat(Directory.GetFiles(Path.Combine(_s.Folder, "Backup"), "*before_trimming*").Select(File.ReadAllText)));
         }
 
-        [Fact] // 002-7, 002-8, 002-9: products by batch and by column schema, the product schema
+        [Fact] // 002-7, 002-8, 002-9: products by batch and by column schema (a barcode column fills the packing's barcodes), the product schema
         public void Products_are_uploaded()
         {
             Ok(Super, HttpMethod.Post, "Products", "{\"id\":\"p1\",\"name\":\"Pen\",\"packings\":[{\"id\":\"pc\",\"name\":\"pc\",\"unitsQuantity\":1,\"barcodes\":[\"123\"]}]}");
             Ok(Super, HttpMethod.Post, "Products/EndUpdate");
             Assert.Contains("\"123\"", Ok(Super, HttpMethod.Get, "Products('p1')"));
             Ok(Super, HttpMethod.Post, "Products/BeginUploadProducts",
-                "{\"lschema\":[\"Product.Id\",\"Product.Name\",\"Packing.Id\",\"Packing.Name\",\"Packing.UnitsQuantity\"],\"rewriteProductsBook\":false,\"useFullTextSearch\":false}");
-            Ok(Super, HttpMethod.Post, "Products/AddProductToUpload", "{\"values\":[\"p2\",\"Paper\",\"box\",\"Box\",\"10\"]}");
+                "{\"lschema\":[\"Product.Id\",\"Product.Name\",\"Packing.Id\",\"Packing.Name\",\"Packing.UnitsQuantity\",\"Packing.Barcode\"],\"rewriteProductsBook\":false,\"useFullTextSearch\":false}");
+            Ok(Super, HttpMethod.Post, "Products/AddProductToUpload", "{\"values\":[\"p2\",\"Paper\",\"box\",\"Box\",\"10\",\"4600000000005\"]}");
             Ok(Super, HttpMethod.Post, "Products/EndUploadProducts");
-            Assert.Contains("\"basePackingId\":\"box\"", Ok(Super, HttpMethod.Get, "Products('p2')"));
+            string paper = Ok(Super, HttpMethod.Get, "Products('p2')");
+            Assert.Contains("\"basePackingId\":\"box\"", paper);
+            Assert.Contains("\"barcodes\":[\"4600000000005\"]", paper);
             Assert.Contains("\"oDataKey\":\"ProductSchema\"", Ok(Super, HttpMethod.Get, "ProductSchema"));
         }
 

@@ -129,7 +129,7 @@ namespace Alnotor.Warehouse
             return _fields[name];
         }
 
-        public void SetField(string name, object value)
+        public virtual void SetField(string name, object value)
         {
             var prop = FindProperty(name);
             if (prop != null && prop.CanWrite)

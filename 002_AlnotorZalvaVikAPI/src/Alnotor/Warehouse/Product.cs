@@ -45,6 +45,17 @@ namespace Alnotor.Warehouse
         public decimal UnitsQuantity { get; set; }
 
         public StringCollection Barcodes { get; set; } = new StringCollection();
+
+        /// <summary>
+        /// Штрихкод, заданный полем Barcode или Barcodes (загрузка товаров, колонка Packing.Barcode), добавляется к штрихкодам упаковки
+        /// </summary>
+        public override void SetField(string name, object value)
+        {
+            if (value is string && (string.Equals(name, "Barcode", StringComparison.OrdinalIgnoreCase) || string.Equals(name, "Barcodes", StringComparison.OrdinalIgnoreCase)))
+                Barcodes.Add((string)value);
+            else
+                base.SetField(name, value);
+        }
     }
 
     public class PackingCollection : Collection<Packing>
