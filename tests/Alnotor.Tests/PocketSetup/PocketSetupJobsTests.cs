@@ -26,7 +26,7 @@ namespace Alnotor.Tests.PocketSetup
 
         // ---- run inside TestHost (the installer's process) ----
 
-        /// <summary>args: mode, path, then the user's actions: "addins", "setup", "adb".</summary>
+        /// <summary>args: mode, path, then the user's actions: "addins", "switch" (to the advanced settings and back), "setup", "adb".</summary>
         public static int Drive(string[] args)
         {
             Log.Initialize(Path.Combine(Path.GetTempPath(), "Alnotor.PocketSetup.log"));
@@ -52,16 +52,27 @@ namespace Alnotor.Tests.PocketSetup
             Pump(() => Get<System.Windows.Forms.Timer>("timer1").Enabled, 30000);
             // A configuration from a data server arrives later: the list is disabled until then.
             Pump(() => Get<ComboBox>("chooseConfigComboBox").Enabled, 30000);
+            // A mouse click reaches what lies on top at the spot in the window, if that is the control.
+            void Click(string name) => (Hit(form, Get<Control>(name)) as Button)?.PerformClick();
+            Console.WriteLine("REACHABLE " + string.Join(" ", new[] { "setupButton", "exitButton", "deviceCodeTextBox", "getDeviceCodeButton", "copyToBufferButton" }
+                .Where(name => Hit(form, Get<Control>(name)) == Get<Control>(name))));
             foreach (string action in args.Skip(2))
             {
                 if (action == "addins")
-                    Get<Button>("addinsButton").PerformClick();
+                    Click("addinsButton");
+                else if (action == "switch")
+                {
+                    Click("advOpsButton");
+                    string shown = Get<Panel>("advPropsPanel").Visible ? "advanced" : "basic";
+                    Click("advOpsButton");
+                    Console.WriteLine("SWITCH " + shown + " " + (Get<Panel>("simplePropsPanel").Visible ? "basic" : "advanced"));
+                }
                 else if (action == "setup")
-                    Get<Button>("setupButton").PerformClick();
+                    Click("setupButton");
                 else if (action == "adb")
                 {
                     Pump(() => Get<Panel>("androidPanel").Visible, 20000);
-                    Get<Button>("buttonInstallAdb").PerformClick();
+                    Click("buttonInstallAdb");
                     Pump(() => !Get<Button>("buttonInstallAdb").Enabled, 5000);
                     Pump(() => Get<Button>("buttonInstallAdb").Enabled, 90000);
                     // Device polling goes on after the install.
@@ -76,6 +87,18 @@ namespace Alnotor.Tests.PocketSetup
             answer.Stop();
             form.Dispose();
             return 0;
+        }
+
+        /// <summary>The topmost visible control at the centre of c, inside the form and every panel on the way; null outside the form.</summary>
+        static Control Hit(Form form, Control c)
+        {
+            var screen = c.PointToScreen(new System.Drawing.Point(c.Width / 2, c.Height / 2));
+            if (!form.ClientRectangle.Contains(form.PointToClient(screen)))
+                return null;
+            Control at = form;
+            for (Control child; (child = at.GetChildAtPoint(at.PointToClient(screen), GetChildAtPointSkip.Invisible)) != null; )
+                at = child;
+            return at;
         }
 
         static string Texts(Control c) => c.Text + " " + string.Join(" ", c.Controls.Cast<Control>().Select(Texts))
@@ -125,8 +148,7 @@ namespace Alnotor.Tests.PocketSetup
             string dir = ProgramRunner.TempDir();
             File.WriteAllText(Path.Combine(dir, "ZalvaVik.exe.config"), "<configuration><appSettings><add key=\"culture\" value=\"ru-RU\" /></appSettings></configuration>");
             Directory.CreateDirectory(Path.Combine(dir, "Presets"));
-            File.WriteAllText(Path.Combine(dir, "Presets", "CK3.config"), "<configuration><appSettings><add key=\"screenMode\" value=\"VGA\" /></appSettings>"
-                + "<network><add key=\"checkConnectionInterval\" value=\"15\" /></network></configuration>");
+            File.WriteAllText(Path.Combine(dir, "Presets", "CK3.config"), "<configuration><appSettings><add key=\"screenMode\" value=\"VGA\" /></appSettings></configuration>");
             File.WriteAllText(Path.Combine(dir, "Presets", "CK3.xml"), "<config installNETResources=\"false\"><modelKeys><key path=\"HKEY_LOCAL_MACHINE\\Ident\" valueName=\"Name\" value=\"CK3\" /></modelKeys>"
                 + "<documentStorage><path selected=\"true\">\\Flash File Store\\Docs</path></documentStorage>"
                 + "<files><file from=\"Fonts\\tahoma.ttf\" to=\"%targetdir%\\tahoma.ttf\" /></files></config>");
@@ -169,7 +191,13 @@ namespace Alnotor.Tests.PocketSetup
         public void ClientIsInstalledOnTheDockedTerminalWithTheFolderConfiguration()
         {
             string dir = Platform(), dev = Device(), db = Database();
-            string output = Run(dir, dev, null, null, "Folder", db, "addins", "setup");
+            // A clean machine: no settings saved by an earlier install (and the preset has no <network>).
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Alnotor", "ClientInstaller", "ZalvaVik.exe.config"));
+            string output = Run(dir, dev, null, null, "Folder", db, "addins", "switch", "setup");
+
+            // Install, Exit and the device code are in sight and on top; the settings switch goes both ways.
+            Assert.Contains("REACHABLE setupButton exitButton deviceCodeTextBox getDeviceCodeButton copyToBufferButton\n", output);
+            Assert.Contains("SWITCH advanced basic", output);
 
             // Model and preset: CK3 detected, its settings and document paths applied.
             Assert.Contains("PRESET CK3", output);
@@ -186,6 +214,7 @@ namespace Alnotor.Tests.PocketSetup
             string settings = File.ReadAllText(Path.Combine(app, "ZalvaVik.exe.config"));
             Assert.Contains("key=\"screenMode\" value=\"VGA\"", settings);
             Assert.Contains("key=\"documentsPath\" value=\"\\Flash File Store\\Docs\"", settings);
+            Assert.Contains("key=\"checkConnectionInterval\" value=\"7\"", settings);
             Assert.Equal("CK3", File.ReadAllText(Path.Combine(app, "ZalvaVik.preset")).Trim());
             Assert.Contains("Anna", File.ReadAllText(Directory.GetFiles(dev, "Alnotor.Warehouse.Environment.xml", SearchOption.AllDirectories).Single()));
             Assert.True(File.Exists(Path.Combine(dev, "Files", "Flash File Store", "Docs", "Products.xml")));
