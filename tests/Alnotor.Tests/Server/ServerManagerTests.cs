@@ -46,6 +46,10 @@ namespace Alnotor.Tests.Server
             Assert.Null(_server.Call("GetServerAppInstanceById", "no-such-id"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
+
+            // 020-9: the statistics of the first timer tick (100 s after the start)
+            string stats = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(_server.Db1.Folder)), "platform", "Stats", "Main.stat");
+            Assert.True(ProgramRunner.WaitFor(() => File.Exists(stats) && new FileInfo(stats).Length > 0, 150000));
         }
 
         [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration,
@@ -125,6 +129,8 @@ namespace Alnotor.Tests.Server
                 string url = "http://127.0.0.1:" + _server.Port + "/zalvavik/" + _server.Db1.Id;
                 Assert.Equal("hello from the data server", web.DownloadString(url + "/www/hello.txt"));
                 Assert.Contains("CheckConnection", web.DownloadString(url + "/DataStorage.asmx?wsdl"));
+                var refused = Assert.Throws<WebException>(() => web.DownloadString(url + "/api/v1/Docs"));   // the data server's 401, for the client to send its credentials
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
                 var missing = Assert.Throws<WebException>(() => web.DownloadString("http://127.0.0.1:" + _server.Port + "/zalvavik/no-such-id/www/hello.txt"));
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
             }
