@@ -21,13 +21,15 @@ namespace Alnotor.ZalvaVik.DataService
     /// проверяет его работу (CheckConnection) и закрывает базу (DisposeService); клиенты (Alnotor.DataStorage)
     /// берут конфигурацию и пользователей базы в XML (GetEnvironment, GetAuthorization) и включают на время
     /// отладочный лог (SetTemporaryLogLevelDebug, ResetTemporaryLogLevelDebug), печатают этикетки на принтеры базы
-    /// (PrintLabelTemplate).
+    /// (PrintLabelTemplate). Уровень лога и журнал запросов (Global) - из настроек сервера базы, которые сохраняет
+    /// Server Admin (&lt;AppId&gt;.config.xml каталога сервера данных базы).
     /// </summary>
     [WebService(Namespace = "http://alnotor.ru/EasyWarehouse")]
     public class DataStorage : WebService
     {
         private static readonly object _lock = new object();
         private static AppInstance _instance;
+        private static ServiceConfigValues _config = new ServiceConfigValues();
         private static readonly CachedDesignPageInfo _layouts = new CachedDesignPageInfo();
 
         [WebMethod]
@@ -39,7 +41,8 @@ namespace Alnotor.ZalvaVik.DataService
             lock (_lock)
             {
                 Directory.CreateDirectory(instance.Folders.MainLogFolder);
-                Log.Initialize(Path.Combine(instance.Folders.MainLogFolder, "dataserver.log"));
+                _config = new AppInstanceDataServiceConfig(instance.AppId, instance.Folders.DataServicePath, FolderInfo.GetPlatformDataServiceDir()).Config;
+                Log.Initialize(Path.Combine(instance.Folders.MainLogFolder, "dataserver.log"), logLevel: _config.LogLevel.ToString());
                 StorageManager.Open(instance.Folder);
                 BaseRuntimeContext.Current.AppInstance = instance;
                 _instance = instance;
@@ -74,11 +77,22 @@ namespace Alnotor.ZalvaVik.DataService
             Log.Initialize(Log.FilePath, true);
         }
 
+        /// <summary>
+        /// Возвращает уровень лога из настроек сервера базы
+        /// </summary>
         [WebMethod]
         public void ResetTemporaryLogLevelDebug()
         {
             CheckInitialized();
-            Log.Initialize(Log.FilePath, false);
+            Log.Initialize(Log.FilePath, logLevel: _config.LogLevel.ToString());
+        }
+
+        /// <summary>
+        /// Журнал запросов из настроек сервера базы
+        /// </summary>
+        internal static LoggerDebugSettings RequestLogSettings
+        {
+            get { return _config.LoggerDebugSettings; }
         }
 
         /// <summary>

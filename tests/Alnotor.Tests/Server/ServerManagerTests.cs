@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net;
 using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
+using Alnotor.ZalvaVik;
 using Alnotor.ZalvaVik.ServerAdmin;
+using Alnotor.ZalvaVik.ServerAdmin.ServerTree;
 using Xunit;
 
 namespace Alnotor.Tests.Server
@@ -82,11 +84,12 @@ namespace Alnotor.Tests.Server
             }
         }
 
-        [Fact]
+        [Fact] // and 003-6/003-8 as MainWindow applies a database's settings: stop, save (log level, request log), start
         public void ServerAdminStopsAndStartsOneDatabasesServers()
         {
             int saved = MainServerSettings.Current.HttpPort;
             MainServerSettings.Current.HttpPort = _server.Port;
+            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetDirectoryName(_server.ServerDir));
             try
             {
                 var manager = new LocalServerManager(false);
@@ -97,8 +100,20 @@ namespace Alnotor.Tests.Server
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStop, 60000));
                 manager.StopDataService(db);
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStart, 30000));
+                var node = new ServerAppTreeNode(db);
+                node.DataConfig.Config.LogLevel = Log.LogType.Debug;
+                node.DataConfig.Config.LoggerDebugSettings.LoggerDebugType = LoggerDebugSettings.DebugType.Custom;
+                node.DataConfig.Config.LoggerDebugSettings.FilterExclude.Add(new LoggerFilterSettings { FilterType = LoggerFilterType.ApiAction, RegEx = "^CheckConnection$" });
+                node.SettingsChanged = true;
+                node.SaveSettings();
                 manager.StartDataService(db);
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsGreenStatus, 60000));
+                var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
+                using (var storage = new Alnotor.DataStorage { Url = list.Single(i => i.Id == db.Id).DataServerUrl })
+                    storage.GetAuthorization(null);
+                string log = File.ReadAllText(Path.Combine(db.Folders.MainLogFolder, "dataserver.log"));
+                Assert.Contains("/ZalvaVik/DataStorage.asmx 127.0.0.1 GetAuthorization 200", log);
+                Assert.DoesNotContain("CheckConnection", log);   // the manager's status checks
 
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetPrintServerStatus(db).IsAllowStop, 60000));
                 manager.StopPrintService(db);
@@ -108,6 +123,8 @@ namespace Alnotor.Tests.Server
             }
             finally
             {
+                File.Delete(Path.Combine(FolderInfo.GetPlatformDataServiceDir(), _server.Db2.AppId + ".config.xml"));
+                Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null);
                 MainServerSettings.Current.HttpPort = saved;
             }
         }
