@@ -8,7 +8,9 @@ using Alnotor.DataCollection.Xml;
 using Alnotor.Infrastructure;
 using Alnotor.Warehouse;
 using Alnotor.Warehouse.SQLite;
+using Alnotor.ZalvaVik;
 using Alnotor.ZalvaVik.ServerAdmin;
+using Alnotor.ZalvaVik.ServerAdmin.ServerTree;
 using Xunit;
 
 namespace Alnotor.Tests.Server
@@ -49,6 +51,10 @@ namespace Alnotor.Tests.Server
             Assert.Null(_server.Call("GetServerAppInstanceById", "no-such-id"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
+
+            // 020-9: the statistics of the first timer tick (100 s after the start)
+            string stats = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(_server.Db1.Folder)), "platform", "Stats", "Main.stat");
+            Assert.True(ProgramRunner.WaitFor(() => File.Exists(stats) && new FileInfo(stats).Length > 0, 150000));
         }
 
         [Fact] // each data server opens its own database: the project's DataStorage client gets that database's configuration,
@@ -123,11 +129,12 @@ namespace Alnotor.Tests.Server
             Assert.Equal(new[] { "North", "South" }, Regions("West"));
         }
 
-        [Fact]
+        [Fact] // and 003-6/003-8 as MainWindow applies a database's settings: stop, save (log level, request log), start
         public void ServerAdminStopsAndStartsOneDatabasesServers()
         {
             int saved = MainServerSettings.Current.HttpPort;
             MainServerSettings.Current.HttpPort = _server.Port;
+            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetDirectoryName(_server.ServerDir));
             try
             {
                 var manager = new LocalServerManager(false);
@@ -138,8 +145,20 @@ namespace Alnotor.Tests.Server
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStop, 60000));
                 manager.StopDataService(db);
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStart, 30000));
+                var node = new ServerAppTreeNode(db);
+                node.DataConfig.Config.LogLevel = Log.LogType.Debug;
+                node.DataConfig.Config.LoggerDebugSettings.LoggerDebugType = LoggerDebugSettings.DebugType.Custom;
+                node.DataConfig.Config.LoggerDebugSettings.FilterExclude.Add(new LoggerFilterSettings { FilterType = LoggerFilterType.ApiAction, RegEx = "^CheckConnection$" });
+                node.SettingsChanged = true;
+                node.SaveSettings();
                 manager.StartDataService(db);
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsGreenStatus, 60000));
+                var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
+                using (var storage = new Alnotor.DataStorage { Url = list.Single(i => i.Id == db.Id).DataServerUrl })
+                    storage.GetAuthorization(null);
+                string log = File.ReadAllText(Path.Combine(db.Folders.MainLogFolder, "dataserver.log"));
+                Assert.Contains("/ZalvaVik/DataStorage.asmx 127.0.0.1 GetAuthorization 200", log);
+                Assert.DoesNotContain("CheckConnection", log);   // the manager's status checks
 
                 Assert.True(ProgramRunner.WaitFor(() => manager.GetPrintServerStatus(db).IsAllowStop, 60000));
                 manager.StopPrintService(db);
@@ -149,6 +168,8 @@ namespace Alnotor.Tests.Server
             }
             finally
             {
+                File.Delete(Path.Combine(FolderInfo.GetPlatformDataServiceDir(), _server.Db2.AppId + ".config.xml"));
+                Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null);
                 MainServerSettings.Current.HttpPort = saved;
             }
         }
@@ -170,6 +191,8 @@ namespace Alnotor.Tests.Server
                 string url = "http://127.0.0.1:" + _server.Port + "/zalvavik/" + _server.Db1.Id;
                 Assert.Equal("hello from the data server", web.DownloadString(url + "/www/hello.txt"));
                 Assert.Contains("CheckConnection", web.DownloadString(url + "/DataStorage.asmx?wsdl"));
+                var refused = Assert.Throws<WebException>(() => web.DownloadString(url + "/api/v1/Docs"));   // the data server's 401, for the client to send its credentials
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
                 var missing = Assert.Throws<WebException>(() => web.DownloadString("http://127.0.0.1:" + _server.Port + "/zalvavik/no-such-id/www/hello.txt"));
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
             }
