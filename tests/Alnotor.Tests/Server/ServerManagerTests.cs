@@ -134,7 +134,7 @@ namespace Alnotor.Tests.Server
         {
             int saved = MainServerSettings.Current.HttpPort;
             MainServerSettings.Current.HttpPort = _server.Port;
-            Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetDirectoryName(_server.ServerDir));
+            System.Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetDirectoryName(_server.ServerDir));
             try
             {
                 var manager = new LocalServerManager(false);
@@ -169,7 +169,7 @@ namespace Alnotor.Tests.Server
             finally
             {
                 File.Delete(Path.Combine(FolderInfo.GetPlatformDataServiceDir(), _server.Db2.AppId + ".config.xml"));
-                Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null);
+                System.Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, null);
                 MainServerSettings.Current.HttpPort = saved;
             }
         }
