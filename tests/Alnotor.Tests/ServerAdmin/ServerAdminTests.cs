@@ -27,6 +27,8 @@ namespace Alnotor.Tests.ServerAdmin
             Directory.CreateDirectory(FolderInfo.GetPlatformDataServiceDir());
             File.WriteAllText(Path.Combine(FolderInfo.GetPlatformDataServiceDir(), "Web.config"), "<configuration />");
             MainServerSettings.Current.Load();
+            // the tree nodes' manager client is made once a process (App starts once): pointed at this fixture's main server
+            ((LocalServerManager)typeof(ServerAppTreeNode).GetField("_srvManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).UpteWebServiceReference();
         }
 
         public void Dispose()
