@@ -137,7 +137,7 @@ namespace Alnotor.ZalvaVik.DataService
                     model = PrinterModelsReader.Read(stream).FirstOrDefault(m => m.Name == printer.PrinterModel);
                 DpiScale dpi = model != null ? model.Dpi : new DpiScale(203, 203);
 
-                DesignPageInfo page = _layouts.GetCachedDesignPageInfo(labelTemplate);
+                DesignPageInfo page = _layouts.GetCachedDesignPageInfo(labelTemplate).Clone();   // данные привязываются к копии, макет в кэше остаётся чистым
                 PrintPageInfo.PrintLblToImage(page, keys, values, (int)dpi.DpiX, (int)dpi.DpiY, printer.ConnectionString);
                 if (model == null)
                 {

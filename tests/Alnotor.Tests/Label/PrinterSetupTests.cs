@@ -137,6 +137,14 @@ namespace Alnotor.Tests.Label
                     Assert.True(LabelLayout.Dark(page, new System.Drawing.Rectangle(300, 540, 160, 60)) > 800);   // the bars
                 using (var image = new System.Drawing.Bitmap(Path.Combine(root, "Install", "Server", "Office.jpg")))   // the server's image of the label
                     Assert.True(LabelLayout.Dark(image, new System.Drawing.Rectangle(40, 186, 240, 7)) > 50);   // the digits under the bars
+                // each print has its own data: a refused print (letters in the code), then one without data as the wizard's Test print
+                using (var storage = new Alnotor.DataStorage { Url = url })
+                {
+                    Assert.False(storage.PrintLabelTemplate("office", LabelLayout.Xml(), LabelLayout.Keys, new object[] { "Oat milk", "O1234567890", true }, 1));
+                    Assert.True(storage.PrintLabelTemplate("office", LabelLayout.Xml(), new string[0], new object[0], 1));
+                }
+                using (var image = new System.Drawing.Bitmap(Path.Combine(root, "Install", "Server", "Office.jpg")))
+                    Assert.Equal(0, LabelLayout.Dark(image, new System.Drawing.Rectangle(40, 82, 280, 111)));   // the bars and digits: the layout has no code of its own
             }
             finally
             {

@@ -47,6 +47,11 @@ namespace Alnotor.Printing.Labels
 			}
 		}
 
+		public override void Render(IPrintingGraphics g)
+		{
+			g.DrawBarcode(this, TextToEncode, (RectangleF)Bounds, new BarcodeSettings { QRVersion = QRCodeSize });
+		}
+
 		public override void SetBindingName(DataBinding dataBinding)
 		{
 			BindingName = dataBinding.BindingName;

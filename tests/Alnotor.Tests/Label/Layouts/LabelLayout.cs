@@ -32,9 +32,12 @@ namespace Alnotor.Tests.Label
                 "<SerializableData>" + serializable + "</SerializableData></GlyphInfo><ComponentName>" + name + "</ComponentName></TransformationPanelInfo>";
         }
 
-        public static string Xml(string fitText = "NotFit")
+        /// <summary>A 80 x 80 QR code of the text.</summary>
+        public static string QrPanel(string text) => Panel("QR", 10, 10, 80, 80, "ZintBarcodeGlyph", "<TextToEncode>" + text + "</TextToEncode>", null);
+
+        public static string Xml(string fitText = "NotFit", string panels = null)
         {
-            return "<?xml version=\"1.0\"?><Alnotor xmlns=\"Alnotor.GlyphDesigner\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Panels>" +
+            return "<?xml version=\"1.0\"?><Alnotor xmlns=\"Alnotor.GlyphDesigner\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Panels>" + (panels ??
                 Panel("Name", 5, 5, 190, 30, "DevXLabelGlyph", "<FitText>" + fitText + "</FitText>",
                     Soap("<Text>name</Text><Style_X_Font>DejaVu Sans, 14pt</Style_X_Font><Style_X_ForeColor>Black</Style_X_ForeColor><Style_X_BackColor>White</Style_X_BackColor><Style_X_TextAlignment>MiddleLeft</Style_X_TextAlignment>")) +
                 Panel("Code", 20, 40, 170, 55, "DevXBarCodeGlyph", "",
@@ -44,7 +47,7 @@ namespace Alnotor.Tests.Label
                     Soap("<Text>SALE</Text><Style_X_Font>DejaVu Sans, 10pt</Style_X_Font><Style_X_ForeColor>Black</Style_X_ForeColor><Style_X_BackColor>Black</Style_X_BackColor>"),
                     Serialized("GlyphVisible", "ShowPromo")) +
                 Panel("Logo", 160, 70, 25, 22, "DevXImageGlyph", "",
-                    Soap("<Image>iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAAAAABX3VL4AAAAC0lEQVR4nGNgAAEAAAYAAf6MZ8gAAAAASUVORK5CYII=</Image><Sizing>StretchImage</Sizing>")) +
+                    Soap("<Image>iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAAAAABX3VL4AAAAC0lEQVR4nGNgAAEAAAYAAf6MZ8gAAAAASUVORK5CYII=</Image><Sizing>StretchImage</Sizing>"))) +
                 "</Panels><PrintingPageInfo><Landscape>false</Landscape><PaperSize><PaperName>Label</PaperName><PaperWidth>200</PaperWidth><PaperHeight>100</PaperHeight></PaperSize></PrintingPageInfo>" +
                 "<BindingCollection><DataBinding><BindingName>ProductName</BindingName><ObjectId>Name</ObjectId><PropertyName>Text</PropertyName></DataBinding>" +
                 "<DataBinding><BindingName>Barcode</BindingName><ObjectId>Code</ObjectId><PropertyName>Text</PropertyName></DataBinding></BindingCollection>" +

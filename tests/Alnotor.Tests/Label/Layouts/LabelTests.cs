@@ -138,11 +138,9 @@ namespace Alnotor.Tests.Label
                 Assert.True(Encode(language, "Rice").Length > 300, language + " " + Encode(language, "Rice").Length);
         }
 
-        [Fact] // 024-8
-        public void DrawsGlyphsThroughThePrintingGraphics()
+        /// <summary>The page drawn glyph by glyph through the printing graphics (as ZPL), and what zbarimg reads on it.</summary>
+        static string DrawGlyphByGlyph(DesignPageInfo page, out Bitmap drawn)
         {
-            var page = Load();
-            page.Bind(LabelLayout.Keys, Data);
             var settings = new PrintLabelSettings { Dpi = new DpiScale(203, 203) };
             settings.Check(page);
             var g = new ImgPrintingGraphicsZPL(new Size(408, 203), settings, 2.03f, 2.03f);
@@ -158,14 +156,26 @@ namespace Alnotor.Tests.Label
                 g.FinishAndRenderPage(stream);
                 Assert.Contains("^GF", Encoding.ASCII.GetString(stream.ToArray()));
             }
-            // the page the ^GF image is made of: the picture is drawn and the bars decode
-            var drawn = (Bitmap)typeof(ImgPrintingGraphics).GetField("_currentPage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g);
-            Assert.True(LabelLayout.Dark(drawn, new Rectangle(326, 143, 50, 44)) > 1500);   // the picture
+            // the page the ^GF image is made of
+            drawn = (Bitmap)typeof(ImgPrintingGraphics).GetField("_currentPage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g);
             string file = Path.Combine(ProgramRunner.TempDir(), "page.png");
             drawn.Save(file, ImageFormat.Png);
             var zbar = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("zbarimg", "--raw -q " + file) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            Assert.Equal("0012345678905", zbar.StandardOutput.ReadToEnd().Trim());
+            string read = zbar.StandardOutput.ReadToEnd().Trim();
             Directory.Delete(Path.GetDirectoryName(file), true);
+            return read;
+        }
+
+        [Fact] // 024-8
+        public void DrawsGlyphsThroughThePrintingGraphics()
+        {
+            var page = Load();
+            page.Bind(LabelLayout.Keys, Data);
+            Bitmap drawn;
+            Assert.Equal("0012345678905", DrawGlyphByGlyph(page, out drawn));   // the bars decode
+            Assert.True(LabelLayout.Dark(drawn, new Rectangle(326, 143, 50, 44)) > 1500);   // the picture
+            // a QR code
+            Assert.Equal("P42 Oat milk", DrawGlyphByGlyph(DesignPageInfoReader.Deserialize(LabelLayout.Xml(panels: LabelLayout.QrPanel("P42 Oat milk"))), out drawn));
         }
 
         [Fact] // 024-9
