@@ -97,6 +97,29 @@ namespace Alnotor.Tests.Exchange
             Assert.Contains("\"P1\"", File.ReadAllText(Path.Combine(Data, "Tables", "Prices.json")));
         }
 
+        /// <summary>A configuration file replaces the database's configuration with its own warehouses and operations
+        /// (they went into the current configuration's lists and were lost); a file without operations has none.</summary>
+        [Fact]
+        public void UploadReplacesTheConfigurationWithItsWarehousesAndOperations()
+        {
+            Config("csv");
+            File.WriteAllText(Path.Combine(Data, "environment.json"), "{\"Warehouses\": [{\"Id\": \"old\", \"Name\": \"Old\"}]}");
+            string xml = "<Environment type=\"Alnotor.Warehouse.Environment\"><DocumentTypes><DocumentType><Uni>r</Uni><Name>Receipt</Name></DocumentType></DocumentTypes>"
+                + "<Warehouses><Warehouse><Id>main</Id><Name>Main store</Name></Warehouse><Warehouse><Id>south</Id><Name>South</Name></Warehouse></Warehouses>"
+                + "<Operations><Operation><Name>Greet</Name></Operation></Operations></Environment>";
+            File.WriteAllText(Path.Combine(UploadDir, "Alnotor.Warehouse.Environment.xml"), xml);
+            var run = Run("upload closeerr");
+            Assert.True(run.Code == 0, run.Output);
+            var env = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Data, "environment.json")));
+            Assert.Equal(new[] { "Main store", "South" }, env["Warehouses"].Select(w => (string)w["Name"]));
+            Assert.Equal("Greet", (string)env["Operations"].Single()["Name"]);
+
+            File.WriteAllText(Path.Combine(_root, "Alnotor.Warehouse.Environment.xml"), xml.Replace("<Operations><Operation><Name>Greet</Name></Operation></Operations>", ""));
+            var loaded = Alnotor.Warehouse.Environment.LoadFromDirectory(_root, null);
+            Assert.Empty(loaded.ConfigurationOperations);
+            Assert.Contains("<Warehouses>", new Alnotor.DataCollection.Xml.XmlSerializer().Serialize(loaded));
+        }
+
         [Fact]
         public void DownloadWritesFinishedDocumentAsXlsxAndCsv()
         {

@@ -62,6 +62,7 @@ namespace Alnotor.Tests.Handheld
                     FormStack.OwnerForm.Invoke(new System.Action(FormStack.OwnerForm.Close));
                 client.Join(20000);
                 CommonDevice.DeviceName = null;
+                Alnotor.Warehouse.Compact.Environment.Current = null;
                 System.Environment.SetEnvironmentVariable("COREDLL_OEMINFO", null);
                 System.Environment.SetEnvironmentVariable("ALNOTOR_PLATFORM_DIR", null);
             }

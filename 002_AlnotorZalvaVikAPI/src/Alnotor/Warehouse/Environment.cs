@@ -7,8 +7,8 @@ namespace Alnotor.Warehouse
     /// <summary>
     /// Конфигурация базы: таблицы, типы документов, операции, склады, схема товаров
     /// (файлы environment.json и productschema.json). Текущая конфигурация сервера - Instance;
-    /// конфигурация, загруженная из папки базы (Alnotor.Warehouse.Environment.xml), - отдельный объект,
-    /// а операции и склады файла читаются в Operations и Warehouses (их читают клиент и User.GetWarehouse)
+    /// конфигурация, загруженная из папки базы (Alnotor.Warehouse.Environment.xml), - отдельный объект
+    /// (его операции и склады - в ConfigurationOperations и ConfigurationWarehouses)
     /// </summary>
     public class Environment
     {
@@ -100,14 +100,43 @@ namespace Alnotor.Warehouse
             get { return _data.DocumentTypes; }
         }
 
+        /// <summary>
+        /// Конфигурация базы, открытой клиентом (Compact.Environment.Current): операции и склады - её, а не Instance
+        /// </summary>
+        internal static Environment Opened { get; set; }
+
+        /// <summary>
+        /// Операции текущей конфигурации (клиента - открытой им базы)
+        /// </summary>
         public static OperationCollection Operations
         {
-            get { return Instance._data.Operations; }
+            get { return (Opened ?? Instance)._data.Operations; }
         }
 
+        /// <summary>
+        /// Склады текущей конфигурации (клиента - открытой им базы)
+        /// </summary>
         public static WarehouseCollection Warehouses
         {
-            get { return Instance._data.Warehouses; }
+            get { return (Opened ?? Instance)._data.Warehouses; }
+        }
+
+        /// <summary>
+        /// Операции этой конфигурации (в файле - Operations)
+        /// </summary>
+        [System.Xml.Serialization.XmlElement("Operations")]
+        public OperationCollection ConfigurationOperations
+        {
+            get { return _data.Operations; }
+        }
+
+        /// <summary>
+        /// Склады этой конфигурации (в файле - Warehouses)
+        /// </summary>
+        [System.Xml.Serialization.XmlElement("Warehouses")]
+        public WarehouseCollection ConfigurationWarehouses
+        {
+            get { return _data.Warehouses; }
         }
 
         public static ProductSchema ProductSchema { get; set; } = new ProductSchema();

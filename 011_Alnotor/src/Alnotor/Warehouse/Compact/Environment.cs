@@ -9,7 +9,11 @@ namespace Alnotor.Warehouse.Compact
         /// <summary>
         /// Конфигурация базы, открытой MainApp.SelectApp
         /// </summary>
-        public static Alnotor.Warehouse.Environment Current { get; set; }
+        public static Alnotor.Warehouse.Environment Current
+        {
+            get { return Alnotor.Warehouse.Environment.Opened; }
+            set { Alnotor.Warehouse.Environment.Opened = value; }
+        }
 
         public static UserCollection Users
         {

@@ -14,8 +14,8 @@ namespace Alnotor.DataCollection.Xml
     /// <summary>
     /// Сериализатор объектов в XML, не требующий знать тип заранее: корневой элемент называется по типу объекта
     /// (атрибут type хранит полное имя типа). Пишутся открытые свойства с get и set, открытые поля и
-    /// свойства-списки только для чтения (они заполняются на месте; при чтении - и статические, если элемент назван
-    /// по ним, как операции и склады Alnotor.Warehouse.Environment). [XmlIgnore] и [NonSerialized] пропускаются.
+    /// свойства-списки только для чтения (они заполняются на месте); элемент называется по члену или по его [XmlElement].
+    /// [XmlIgnore] и [NonSerialized] пропускаются.
     /// Элементы списка называются по типу элемента; значение другого типа, чем объявлен, получает атрибут type.
     /// IXmlSelfSerializable пишет себя сам (WriteObjectData) и читается своим конструктором (schema, formatter).
     /// </summary>
@@ -125,6 +125,12 @@ namespace Alnotor.DataCollection.Xml
             return m.IsDefined(typeof(System.Xml.Serialization.XmlIgnoreAttribute), true) || m.IsDefined(typeof(NonSerializedAttribute), true);
         }
 
+        static string MemberName(MemberInfo m)
+        {
+            var element = (System.Xml.Serialization.XmlElementAttribute)Attribute.GetCustomAttribute(m, typeof(System.Xml.Serialization.XmlElementAttribute));
+            return element != null && !string.IsNullOrEmpty(element.ElementName) ? element.ElementName : m.Name;
+        }
+
         static Type MemberType(MemberInfo m)
         {
             PropertyInfo p = m as PropertyInfo;
@@ -231,7 +237,7 @@ namespace Alnotor.DataCollection.Xml
                     object memberValue = GetMember(m, value);
                     if (memberValue == null)
                         continue;
-                    XElement child = new XElement(XmlConvert.EncodeLocalName(m.Name));
+                    XElement child = new XElement(XmlConvert.EncodeLocalName(MemberName(m)));
                     WriteValue(child, memberValue, MemberType(m));
                     element.Add(child);
                 }
@@ -310,17 +316,12 @@ namespace Alnotor.DataCollection.Xml
                     list.Add(ReadItem(item, itemType));
                 return;
             }
-            Dictionary<string, MemberInfo> members = Members(type).GroupBy(m => m.Name).ToDictionary(g => g.Key, g => g.First());
+            Dictionary<string, MemberInfo> members = Members(type).GroupBy(MemberName).ToDictionary(g => g.Key, g => g.First());
             foreach (XElement child in element.Elements())
             {
                 MemberInfo m;
-                string name = XmlConvert.DecodeName(child.Name.LocalName);
-                if (!members.TryGetValue(name, out m))
-                {
-                    m = type.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
-                    if (m == null || CanSet(m))
-                        continue;
-                }
+                if (!members.TryGetValue(XmlConvert.DecodeName(child.Name.LocalName), out m))
+                    continue;
                 Type memberType = MemberType(m);
                 if (!CanSet(m))
                 {
