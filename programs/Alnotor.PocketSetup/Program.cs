@@ -25,13 +25,11 @@ namespace Alnotor.PocketSetup
             Log.Initialize(Path.Combine(Path.GetTempPath(), "Alnotor.PocketSetup.log"));
             Application.EnableVisualStyles();
             var form = new MainFormAdb(path, mode);
-            // The form starts its work on its first activation. Windows activates a newly shown
-            // window; with no window manager (Xvfb) nothing does, so the start raises it then.
+            // The form starts its work on its first activation (later ones do nothing). Windows activates
+            // a newly shown window; under Mono nothing may (no window manager, or one that makes the form
+            // active without raising Activated), so the start raises it then.
             form.Shown += (s, e) =>
-            {
-                if (Form.ActiveForm != form)
-                    typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
-            };
+                typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
             Application.Run(form);
         }
     }

@@ -269,6 +269,7 @@ namespace Alnotor.Tests.DatabasesManager
             {
                 var instance = AddFromTemplate(new AppDescriptionTemplateReference(Template("1.0", new AppInstanceSettings())), out _);
                 Assert.False(PlatformComponents.RunWinClient(instance)); // not part of this code
+                Assert.True(File.Exists(FolderInfo.GetPlatformServerAdminExe()));   // the Server Admin button's program
                 Assert.True(PlatformComponents.RunXlsCsvUtility(instance));
                 // the exchange utility opens the database: its settings are copied into the database's exchange folder
                 Assert.True(ProgramRunner.WaitFor(() => File.Exists(Path.Combine(instance.Folder, "XlsCsv", "XlsCsvUtil.exe.config")), 60000));

@@ -41,24 +41,32 @@ namespace Alnotor.Tests.PocketSetup
             return dev;
         }
 
-        static bool RunUntil(string dir, string dev, Func<bool> done)
+        static bool RunUntil(string dir, string dev, Func<bool> done, bool windowManager = false)
         {
             var psi = new ProcessStartInfo("mono", "Alnotor.PocketSetup.exe") { UseShellExecute = false, WorkingDirectory = dir };
             psi.EnvironmentVariables["RAPI_DEVICE"] = dev;
             psi.EnvironmentVariables["MONO_PATH"] = ProgramRunner.Dir;
+            // a desktop's window manager (twm) makes the shown window active itself
+            var twm = new ProcessStartInfo("twm") { UseShellExecute = false };
+            twm.EnvironmentVariables["LC_ALL"] = "C";   // no warnings about fonts of other charsets
+            using (var wm = windowManager ? Process.Start(twm) : null)
             using (var p = Process.Start(psi))
             {
                 try { return ProgramRunner.WaitFor(done, 40000); }
-                finally { if (!p.HasExited) p.Kill(); }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                    if (wm != null) wm.Kill();
+                }
             }
         }
 
-        [Fact]
+        [Fact] // under a window manager
         public void DockedTerminalIsFoundAndItsSecurityPolicyOpened()
         {
             string dev = Device();
             string dir = Platform("<preset><modelKeys><key path=\"HKEY_LOCAL_MACHINE\\Ident\" valueName=\"Name\" value=\"CK3\" /></modelKeys></preset>");
-            Assert.True(RunUntil(dir, dev, () => File.ReadAllText(Path.Combine(dev, "Registry.xml")).Contains("00001001")));
+            Assert.True(RunUntil(dir, dev, () => File.ReadAllText(Path.Combine(dev, "Registry.xml")).Contains("00001001"), true));
         }
 
         [Fact]
