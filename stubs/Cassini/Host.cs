@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Web;
 
@@ -27,11 +28,11 @@ namespace Cassini
             _physicalPath = physicalPath;
             _mappedPaths = mappedPaths;
             _notifier = notifier;
-            // Mono's ASP.NET shadow-copies bin, and SQLitePCLRaw under Mono looks for its native library
-            // (runtimes/<rid>/native) beside the copy only: the application's assemblies load from bin itself.
-#pragma warning disable 618
-            AppDomain.CurrentDomain.SetShadowCopyPath(string.Empty);
-#pragma warning restore 618
+            // Mono's ASP.NET shadow-copies bin, each domain into folders of its own: the domains of several servers over one
+            // application must not load the same files of bin (Mono shares an assembly's image by its path between domains,
+            // and does not survive unloading one of them). SQLitePCLRaw under Mono looks for its native library
+            // (runtimes/<rid>/native) beside the loaded copy only: bin's runtimes folder is linked beside each copy.
+            AppDomain.CurrentDomain.AssemblyLoad += OnAssemblyLoad;
             _listener = new HttpListener();
             foreach (string prefix in prefixes)
                 _listener.Prefixes.Add(prefix);
@@ -73,6 +74,23 @@ namespace Cassini
             {
                 // the starting domain is gone
             }
+        }
+
+        [DllImport("libc")]
+        private static extern int symlink(string target, string link);
+
+        private void OnAssemblyLoad(object sender, AssemblyLoadEventArgs args)
+        {
+            if (args.LoadedAssembly.IsDynamic)
+                return;
+            string bin = Path.Combine(_physicalPath, "bin");
+            string location = args.LoadedAssembly.Location;
+            string runtimes = Path.Combine(bin, "runtimes");
+            if (string.IsNullOrEmpty(location) || !File.Exists(Path.Combine(bin, Path.GetFileName(location))) || !Directory.Exists(runtimes))
+                return;
+            string link = Path.Combine(Path.GetDirectoryName(location), "runtimes");
+            if (!Directory.Exists(link))
+                symlink(runtimes, link);
         }
 
         private void Listen()
