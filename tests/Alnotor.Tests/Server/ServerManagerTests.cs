@@ -142,17 +142,30 @@ namespace Alnotor.Tests.Server
                 Assert.True(manager.MainServiceStarted);
 
                 var db = _server.Db2;
-                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStop, 60000));
-                manager.StopDataService(db);
-                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStart, 30000));
                 var node = new ServerAppTreeNode(db);
                 node.DataConfig.Config.LogLevel = Log.LogType.Debug;
                 node.DataConfig.Config.LoggerDebugSettings.LoggerDebugType = LoggerDebugSettings.DebugType.Custom;
                 node.DataConfig.Config.LoggerDebugSettings.FilterExclude.Add(new LoggerFilterSettings { FilterType = LoggerFilterType.ApiAction, RegEx = "^CheckConnection$" });
-                node.SettingsChanged = true;
-                node.SaveSettings();
-                manager.StartDataService(db);
-                Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsGreenStatus, 60000));
+                Func<string> docs = () =>
+                {
+                    using (var web = new WebClient())
+                    {
+                        web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("viewer:pw"));
+                        return web.DownloadString("http://127.0.0.1:" + db.GetSettings().ServerSettings.DataService.Port + "/ZalvaVik/api/v1/Docs");
+                    }
+                };
+                for (int restart = 0; restart < 5; restart++)   // each restart is followed by an OData request, which the restarted server answers
+                {
+                    Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStop, 60000));
+                    docs();
+                    manager.StopDataService(db);
+                    Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsAllowStart, 30000));
+                    node.SettingsChanged = true;
+                    node.SaveSettings();
+                    manager.StartDataService(db);
+                    Assert.True(ProgramRunner.WaitFor(() => manager.GetDataServerStatus(db).IsGreenStatus, 60000));
+                    Assert.Contains("\"value\":", docs());
+                }
                 var list = (AppInstanceInfoList)AppsManager.LoadObjectFromString(_server.Call("GetServerAppInstanceInfos"));
                 using (var storage = new Alnotor.DataStorage { Url = list.Single(i => i.Id == db.Id).DataServerUrl })
                     storage.GetAuthorization(null);
