@@ -114,6 +114,18 @@ namespace Alnotor.Tests.Cert
             }
         }
 
+        // 001-5: whatever key the generator draws, a certificate's PFX reads back with that key.
+        [Fact]
+        public void GeneratedCertificatesReadBackFromTheirPfxWithTheirKeys()
+        {
+            var container = new CspParameters { KeyContainerName = "Alnotor.Tests.pfx", Flags = CspProviderFlags.UseMachineKeyStore };
+            for (int i = 0; i < 300; i++)
+            {
+                var cert = CertificateGenerator.CreateSelfSignedCertificate(new CertificateGenerationRequest { Subject = "pfx.test", KeySize = 512, Parameters = container });
+                Assert.True(new X509Certificate2(cert.Export(X509ContentType.Pfx, ""), "").HasPrivateKey, "key " + i);
+            }
+        }
+
         // 001-6: a CSR (PEM text, as PersistCsrDialog saves it) whose key waits in REQUEST.
         [Fact]
         public void CsrIsMadeWithItsPendingKey()

@@ -21,12 +21,7 @@ namespace Alnotor.Common.SSL.Crypto
         public static X509Certificate2 CreateSelfSignedCertificate(CertificateGenerationRequest request)
         {
             int keySize = request.KeySize > 0 ? request.KeySize : 2048;
-            RSAParameters keyParams;
-            using (var temp = new RSACryptoServiceProvider(keySize))
-            {
-                temp.PersistKeyInCsp = false;
-                keyParams = temp.ExportParameters(true);
-            }
+            RSAParameters keyParams = Utills.NewKey(keySize);
             AsymmetricCipherKeyPair keyPair = DotNetUtilities.GetRsaKeyPair(keyParams);
             var subject = Utills.ParseDN(request.Subject);
             TimeSpan validity = request.ExpirationLength > TimeSpan.Zero ? request.ExpirationLength : TimeSpan.FromDays(365);

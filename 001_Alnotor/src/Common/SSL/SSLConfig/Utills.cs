@@ -34,12 +34,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 		/// </summary>
 		public static X509Certificate2 GeneratePkcs10(string dn, string ekuOids, int bits, bool exportable, out string pkcs10)
 		{
-			RSAParameters keyParams;
-			using (var temp = new RSACryptoServiceProvider(bits))
-			{
-				temp.PersistKeyInCsp = false;
-				keyParams = temp.ExportParameters(true);
-			}
+			RSAParameters keyParams = NewKey(bits);
 			AsymmetricCipherKeyPair keyPair = DotNetUtilities.GetRsaKeyPair(keyParams);
 			X509Name subject = ParseDN(dn);
 
@@ -73,6 +68,25 @@ namespace Alnotor.Common.SSL.SSLConfig
 				store.Close();
 			}
 			return pending;
+		}
+
+		/// <summary>
+		/// A new RSA key of bits bits. Mono writes a key into a PFX with D, P, Q, DP, DQ and InverseQ padded to full
+		/// length, and its PFX import drops a key whose integer so begins with a zero byte (about one key in
+		/// seventy-five): under Mono such a key is drawn again.
+		/// </summary>
+		internal static RSAParameters NewKey(int bits)
+		{
+			while (true)
+			{
+				using (var temp = new RSACryptoServiceProvider(bits))
+				{
+					temp.PersistKeyInCsp = false;
+					RSAParameters p = temp.ExportParameters(true);
+					if (Type.GetType("Mono.Runtime") == null || Array.TrueForAll(new[] { p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }, v => v[0] != 0))
+						return p;
+				}
+			}
 		}
 
 		/// <summary>
