@@ -93,13 +93,14 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-5: back up a certificate with its key, then re-import it from the file.
+        // 001-5: back up a certificate with its key over an older file, then re-import it from the file.
         [Fact]
         public void ExportWithKeyAndReimport()
         {
             var cert = X509CertHelper.CreateSelfSignedSslCert("export.test");
             string hash = cert.GetCertHashString();
             string file = Path.Combine(ProgramRunner.TempDir(), "backup.pfx");
+            File.WriteAllBytes(file, new byte[8192]); // an older, bigger backup under the same name
             try
             {
                 X509CertHelper.ExportCertToFile("MY", Machine, hash, file, X509ContentType.Pfx, "pw");

@@ -490,7 +490,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 				data = cert.Export(exportType, password);
 			}
 
-			using (var file = System.IO.File.OpenWrite(filePath))
+			using (var file = System.IO.File.Create(filePath))
 			{
 				file.Write(data, 0, data.Length);
 			}
