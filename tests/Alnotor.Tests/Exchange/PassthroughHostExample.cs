@@ -30,7 +30,6 @@ namespace Alnotor.Tests.Exchange
                 "<AppInstanceCollection type=\"Alnotor.Infrastructure.AppInstanceCollection\"><AppInstance><Id>db1</Id><Name>Shop</Name><Folder>" + db +
                 "</Folder><AppId>RetailFull</AppId></AppInstance></AppInstanceCollection>");
             File.WriteAllText(Path.Combine(db, "settings.xml"), "<AppInstanceSettings type=\"Alnotor.Infrastructure.AppInstanceSettings\"><Mode>Local</Mode></AppInstanceSettings>");
-            File.WriteAllText(Path.Combine(templates, "Номенклатура.csv"), "Product.Id;Product.Name;Packing.Id");
             File.WriteAllText(Path.Combine(data, "environment.json"), "{\"DocumentTypes\": [{\"Uni\": \"scan\", \"Name\": \"СборШК\"}]}");
             File.WriteAllText(Path.Combine(data, "Documents", "d1.json"),
                 "{\"Id\": \"d1\", \"Name\": \"Scan 1\", \"DocumentTypeName\": \"СборШК\", \"Finished\": true, \"CurrentItems\": " +
@@ -82,40 +81,52 @@ namespace Alnotor.Tests.Exchange
                 Func<string, object> get = name => { object v = null; driver.GetPropVal(props[name], ref v); return v; };
                 Func<string, object> call = name => { object ret = null; Array args = new object[0]; driver.CallAsFunc(methods[name], ref ret, ref args); return get("ResultCode"); };
 
-                // host table -> database products
-                set("FormNumber", 0);
-                Assert.Equal(0, call("BeginAdd"));
-                foreach (var row in new[] { new[] { "P1", "Milk", "pcs" }, new[] { "P2", "Bread", "pcs" } })
+                // host table -> database products; the database's documents -> host rows
+                Func<object> upload = () =>
                 {
-                    for (int j = 0; j < row.Length; j++)
+                    set("FormNumber", 0);
+                    Assert.Equal(0, call("BeginAdd"));
+                    foreach (var row in new[] { new[] { "P1", "Milk", "pcs" }, new[] { "P2", "Bread", "pcs" } })
                     {
-                        set("ReportFieldIndex", j);
-                        set("ReportField", row[j]);
+                        for (int j = 0; j < row.Length; j++)
+                        {
+                            set("ReportFieldIndex", j);
+                            set("ReportField", row[j]);
+                        }
+                        call("SetRecord");
                     }
-                    Assert.Equal(0, call("SetRecord"));
-                }
-                Assert.Equal(0, call("EndAdd"));
+                    return call("EndAdd");
+                };
+                Action report = () =>
+                {
+                    Assert.Equal(0, call("BeginReport"));
+                    int records = Convert.ToInt32(get("ReportRecordCount"));
+                    var lines = new List<string>();
+                    for (int r = 0; r < records; r++)
+                    {
+                        call("GetRecord");
+                        var fields = new List<string>();
+                        int count = Convert.ToInt32(get("ReportFieldCount"));
+                        for (int f = 0; f < count; f++)
+                        {
+                            set("ReportFieldIndex", f);
+                            fields.Add(Convert.ToString(get("ReportField")));
+                        }
+                        lines.Add(string.Join(";", fields));
+                    }
+                    Assert.Equal(new[] { "4600000000011;4;Milk;55;S1" }, lines);
+                };
+
+                // without the product columns template the upload fails; the report after it still answers
+                Assert.Equal(1, upload());
+                Assert.Equal("System.InvalidOperationException: В состоянии прерывания", get("ResultDescription"));
+                report();
+                File.WriteAllText(Path.Combine(templates, "Номенклатура.csv"), "Product.Id;Product.Name;Packing.Id");
+                Assert.Equal(0, upload());
                 string products = File.ReadAllText(Path.Combine(data, "products.json"));
                 Assert.Contains("\"Milk\"", products);
                 Assert.Contains("\"Bread\"", products);
-
-                // database document -> host rows
-                Assert.Equal(0, call("BeginReport"));
-                int records = Convert.ToInt32(get("ReportRecordCount"));
-                var lines = new List<string>();
-                for (int r = 0; r < records; r++)
-                {
-                    call("GetRecord");
-                    var fields = new List<string>();
-                    int count = Convert.ToInt32(get("ReportFieldCount"));
-                    for (int f = 0; f < count; f++)
-                    {
-                        set("ReportFieldIndex", f);
-                        fields.Add(Convert.ToString(get("ReportField")));
-                    }
-                    lines.Add(string.Join(";", fields));
-                }
-                Assert.Equal(new[] { "4600000000011;4;Milk;55;S1" }, lines);
+                report();
             }
             finally
             {

@@ -290,8 +290,8 @@ namespace Alnotor.Mivanix.PassthroughDriver
                         // Needs a prior FormNumber write; otherwise lastTable is null and the call
                         // fails into the catch below.
                         lastTable.Clear();
+                        DataBrocker.Reset(); // before the importer starts reading
                         StartTransferToDevice();
-                        DataBrocker.Reset();
                         break;
                     case "EndAdd":
                         lastTable.TableDone();
@@ -301,6 +301,8 @@ namespace Alnotor.Mivanix.PassthroughDriver
                         // then blocks until the import finishes.
                         DataBrocker.SetDataLine(null);
                         WaitConversionEnd();
+                        if (DataBrocker.Aborted) // the importer failed; its reason is in the log
+                            throw new InvalidOperationException("В состоянии прерывания");
                         break;
                     case "SetRecord":
                         try
@@ -325,6 +327,7 @@ namespace Alnotor.Mivanix.PassthroughDriver
                         }
                         break;
                     case "BeginReport":
+                        DataBrocker.Reset(); // a failed upload leaves the broker aborted
                         TransferDocumentsFromDevice();
                         // Starts at -1 so the first GetRecord moves to row 0.
                         lastRecordIndex = -1;

@@ -93,6 +93,8 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
             abortflag = false;
         }
 
+        public static bool Aborted { get { return abortflag; } }
+
         private static bool abortflag;
         private static IList buffer;
 
