@@ -1782,6 +1782,7 @@ namespace Alnotor.ZalvaVik
                 {
                     if (file.ToLower() == cellsFileName || file.ToLower() == pallFileName || productFileNames.FirstOrDefault(x => x != null && x.FilePath != null && x.FilePath.ToLower() == file.ToLower()) != null
                         || file.ToLower() == userFileName
+                        || Path.GetFileName(file).ToLower() == Synchronizer.environmentFileName.ToLower()
                         )
                     {
                         continue;

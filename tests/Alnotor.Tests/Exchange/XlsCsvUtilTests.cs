@@ -98,11 +98,14 @@ namespace Alnotor.Tests.Exchange
         }
 
         /// <summary>A configuration file replaces the database's configuration with its own warehouses and operations
-        /// (they went into the current configuration's lists and were lost); a file without operations has none.</summary>
+        /// (they went into the current configuration's lists and were lost); a file without operations has none. In the
+        /// XML format the documents beside it are uploaded, and it is not taken for one (that ended the upload with exit code 1).</summary>
         [Fact]
         public void UploadReplacesTheConfigurationWithItsWarehousesAndOperations()
         {
-            Config("csv");
+            Config("xml");
+            foreach (var name in new[] { "Receipt 1", "Receipt 2" })
+                new Alnotor.DataCollection.Xml.XmlSerializer().Serialize(new Alnotor.Warehouse.Document { Name = name, WarehouseId = "south" }, Path.Combine(UploadDir, name + ".xml"));
             File.WriteAllText(Path.Combine(Data, "environment.json"), "{\"Warehouses\": [{\"Id\": \"old\", \"Name\": \"Old\"}]}");
             string xml = "<Environment type=\"Alnotor.Warehouse.Environment\"><DocumentTypes><DocumentType><Uni>r</Uni><Name>Receipt</Name></DocumentType></DocumentTypes>"
                 + "<Warehouses><Warehouse><Id>main</Id><Name>Main store</Name></Warehouse><Warehouse><Id>south</Id><Name>South</Name></Warehouse></Warehouses>"
@@ -113,6 +116,7 @@ namespace Alnotor.Tests.Exchange
             var env = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Data, "environment.json")));
             Assert.Equal(new[] { "Main store", "South" }, env["Warehouses"].Select(w => (string)w["Name"]));
             Assert.Equal("Greet", (string)env["Operations"].Single()["Name"]);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(Data, "Documents")).Length);
 
             File.WriteAllText(Path.Combine(_root, "Alnotor.Warehouse.Environment.xml"), xml.Replace("<Operations><Operation><Name>Greet</Name></Operation></Operations>", ""));
             var loaded = Alnotor.Warehouse.Environment.LoadFromDirectory(_root, null);
