@@ -165,7 +165,25 @@ namespace Alnotor.Common.SSL.SSLConfig
       
       try
       {
-        importedCert = CapiCert.ImportPfxIntoLocalMachineStore(certPathTextBox.Text, pkeyString, exportablePKey, "MY");
+        if (location_TrueLocalMachine_FalseCurrentUser)
+          importedCert = CapiCert.ImportPfxIntoLocalMachineStore(certPathTextBox.Text, pkeyString, exportablePKey, "MY");
+        else
+        {
+          X509KeyStorageFlags flags = X509KeyStorageFlags.UserKeySet | X509KeyStorageFlags.PersistKeySet;
+          if (exportablePKey)
+            flags |= X509KeyStorageFlags.Exportable;
+          importedCert = new X509Certificate2(certPathTextBox.Text, pkeyString, flags);
+          X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+          store.Open(OpenFlags.ReadWrite);
+          try
+          {
+            store.Add(importedCert);
+          }
+          finally
+          {
+            store.Close();
+          }
+        }
 
         // A plain Exception is not caught by the password handling in ImportCert. The outer catch
         // shows it in the message box, so a file with no key is never treated as a password
@@ -304,7 +322,7 @@ namespace Alnotor.Common.SSL.SSLConfig
       this.label1.Name = "label1";
       this.label1.Size = new System.Drawing.Size(195, 13);
       this.label1.TabIndex = 0;
-      this.label1.Text = resources.GetString("pfxBrowsePathButton.Text");
+      this.label1.Text = resources.GetString("label1.Text");
       // 
       // importCertFileDialog
       // 
