@@ -224,7 +224,7 @@ namespace Alnotor.Warehouse
                                     }
                                     catch (Exception e)
                                     {
-                                        throw new Exception(String.Format("Ошибка заполнения поля товара {0} значением {1}!", fieldName, values[index].ToString(), e));
+                                        throw new Exception(String.Format("Ошибка заполнения поля товара {0} значением {1}!", fieldName, values[index].ToString()), e);
                                     }
                                 }
                             }
@@ -246,7 +246,7 @@ namespace Alnotor.Warehouse
                                     }
                                     catch (Exception e)
                                     {
-                                        throw new Exception(String.Format("Ошибка заполнения поля упаковки '{0}' значением '{1}'!", fieldName, values[index].ToString(), e));
+                                        throw new Exception(String.Format("Ошибка заполнения поля упаковки '{0}' значением '{1}'!", fieldName, values[index].ToString()), e);
                                     }
                                 }
                             }
@@ -254,8 +254,6 @@ namespace Alnotor.Warehouse
                     }
 
                     if (String.IsNullOrEmpty(packing.Name)) packing.Name = packingId;
-
-                    autogenPacking = true;
 
                     // Add unit packing, or generate one if needed
                     if (!prodExists)
