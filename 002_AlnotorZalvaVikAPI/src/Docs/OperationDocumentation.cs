@@ -15,7 +15,7 @@ namespace Alnotor.ZalvaVik.API.Docs
         public void Apply(Operation operation, SchemaRegistry schemaRegistry, ApiDescription apiDescription)
         {
 
-            if (apiDescription.RelativePath.EndsWith(apiDescription.ActionDescriptor.ActionName))
+            if (operation.parameters != null && apiDescription.RelativePath.EndsWith(apiDescription.ActionDescriptor.ActionName))
             {
                 foreach (var item in operation.parameters)
                     item.required = false;
