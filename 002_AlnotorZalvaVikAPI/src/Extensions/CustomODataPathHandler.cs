@@ -77,7 +77,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
             var key = odataPath.Substring(fPrnth);
 
             var lPrnth = odataPath.LastIndexOf(')');
-            if (lPrnth > -1)
+            if (lPrnth >= fPrnth)
             {
                 key = odataPath.Substring(fPrnth, lPrnth - fPrnth);
             }
@@ -86,7 +86,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
             key = HttpUtility.UrlDecode(key.Trim('\''));
             key = Uri.EscapeDataString(key);
 
-            return odataPath.Substring(0, fPrnth) + "'" + key + "'" + odataPath.Substring(lPrnth);
+            return odataPath.Substring(0, fPrnth) + "'" + key + "'" + (lPrnth >= fPrnth ? odataPath.Substring(lPrnth) : string.Empty);
         }
     }
 }
