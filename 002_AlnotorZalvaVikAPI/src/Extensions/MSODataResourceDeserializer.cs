@@ -20,7 +20,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
              StringEscapeHandling = StringEscapeHandling.Default
          };
 
-        private Dictionary<Type, List<string>> ignoredProps = new Dictionary<Type, List<string>>();
+        private volatile Dictionary<Type, List<string>> ignoredProps = new Dictionary<Type, List<string>>();
         private readonly object _lock = new object();
 
         public MSODataResourceDeserializer(ODataDeserializerProvider deserializerProvider)
@@ -38,7 +38,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
                     {
                         if (!ignoredProps.ContainsKey(resType))
                         {
-                            ignoredProps.Add(resType, new List<string>());
+                            var propNames = new List<string>();
                             var properties = resType.GetProperties();
                             foreach (var p in properties)
                             {
@@ -51,11 +51,14 @@ namespace Alnotor.ZalvaVik.API.Extensions
                                         if (customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Both
                                             || customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Read)
                                         {
-                                            ignoredProps[resType].Add(p.Name.ToLower());
+                                            propNames.Add(p.Name.ToLower());
                                         }
                                     }
                                 }
                             }
+                            var updated = new Dictionary<Type, List<string>>(ignoredProps);
+                            updated.Add(resType, propNames);
+                            ignoredProps = updated;
                         }
                     };
                 }
