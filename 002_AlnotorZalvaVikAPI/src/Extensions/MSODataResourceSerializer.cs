@@ -95,35 +95,34 @@ namespace Alnotor.ZalvaVik.API.Extensions
 
             if (resType != null)
             {
-                if (!ignoredProps.ContainsKey(resType))
+                List<string> typeIgnored;
+                lock (_lock)
                 {
-                    lock (_lock)
+                    if (!ignoredProps.TryGetValue(resType, out typeIgnored))
                     {
-                        if (!ignoredProps.ContainsKey(resType))
+                        typeIgnored = new List<string>();
+                        var properties = resType.GetProperties();
+                        foreach (var p in properties)
                         {
-                            ignoredProps.Add(resType, new List<string>());
-                            var properties = resType.GetProperties();
-                            foreach (var p in properties)
+                            var customAttributes = p.GetCustomAttributes(typeof(ApiNonSerializableAttribute), true);
+                            if (customAttributes != null)
                             {
-                                var customAttributes = p.GetCustomAttributes(typeof(ApiNonSerializableAttribute), true);
-                                if (customAttributes != null)
+                                foreach (var attr in customAttributes)
                                 {
-                                    foreach (var attr in customAttributes)
+                                    var customAttrib = customAttributes[0] as ApiNonSerializableAttribute;
+                                    if (customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Both
+                                        || customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Write)
                                     {
-                                        var customAttrib = customAttributes[0] as ApiNonSerializableAttribute;
-                                        if (customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Both
-                                            || customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Write)
-                                        {
-                                            ignoredProps[resType].Add(p.Name.ToLower());
-                                        }
+                                        typeIgnored.Add(p.Name.ToLower());
                                     }
                                 }
                             }
                         }
-                    };
-                }
+                        ignoredProps.Add(resType, typeIgnored);
+                    }
+                };
 
-                if (ignoredProps[resType].Contains(name))
+                if (typeIgnored.Contains(name))
                 {
                     return false;
                 }
