@@ -39,6 +39,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
                     }
                     return result;
                 } catch (Exception) {
+                    throw;
                     
                 }
 
