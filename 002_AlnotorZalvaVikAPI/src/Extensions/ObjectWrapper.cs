@@ -118,7 +118,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
             return _dict.Remove(item.Key);
         }
 
-        public int Count => _wrp.Doc!=null ? Keys.Count : _dict.Count;
+        public int Count => _wrp.Doc!=null ? Keys.Count(x=>!string.Equals(x,_id,StringComparison.OrdinalIgnoreCase)) : _dict.Count;
 
         public bool IsReadOnly => false;
 
@@ -145,8 +145,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
                 return true;
             }
 
-            _dict.Remove(key);
-            return true;
+            return _dict.Remove(key);
         }
 
         public bool TryGetValue(string key, out object value)
@@ -156,7 +155,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
             if (_wrp.Doc != null)
             {
                 value = GetField(key);
-                return true;
+                return ContainsKey(key);
             }
 
             if (_dict.ContainsKey(key))
@@ -170,12 +169,12 @@ namespace Alnotor.ZalvaVik.API.Extensions {
 
         public object this[string key] 
         {
-            get => _wrp.Doc != null ? GetField(key) : _dict[Keys.FirstOrDefault(x=>String.Equals(x,key,StringComparison.OrdinalIgnoreCase))];
+            get => _wrp.Doc != null ? GetField(key) : _dict[Keys.FirstOrDefault(x=>String.Equals(x,key,StringComparison.OrdinalIgnoreCase)) ?? key];
             set {
                 if (_wrp.Doc != null)
                     SetField(key, value);
                 else
-                    _dict[key]=value;
+                    _dict[Keys.FirstOrDefault(x=>String.Equals(x,key,StringComparison.OrdinalIgnoreCase)) ?? key]=value;
             }
         }
 
