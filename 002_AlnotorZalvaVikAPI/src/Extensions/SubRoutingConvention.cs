@@ -119,7 +119,8 @@ namespace Alnotor.ZalvaVik.API.Extensions
                     controllerContext.RouteData.Values[ODataRouteConstants.DynamicProperty] = odataPath.Segments[2].Identifier;
                 }
 
-                return GetActionMethodPrefix(controllerContext.Request.Method) + "DynamicProperty";
+                var dynamicPrefix = GetActionMethodPrefix(controllerContext.Request.Method);
+                return dynamicPrefix == null ? null : dynamicPrefix + "DynamicProperty";
             }
             else if (odataPath.PathTemplate == "~/entityset/cast/key/action" &&
                 controllerContext.Request.Method == HttpMethod.Post)
@@ -303,7 +304,8 @@ namespace Alnotor.ZalvaVik.API.Extensions
             {
                 // {action}
                 // action(cast)/key/{navigation}
-                var actionPrefixed = GetActionMethodPrefix(controllerContext.Request.Method) + navigationProperty.Name;
+                var actionMethodPrefix = GetActionMethodPrefix(controllerContext.Request.Method);
+                var actionPrefixed = actionMethodPrefix == null ? null : actionMethodPrefix + navigationProperty.Name;
 
                 if (actionPrefixed != null)
                 {
