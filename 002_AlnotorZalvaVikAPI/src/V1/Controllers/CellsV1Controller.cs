@@ -64,7 +64,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             _scheduler.BeginUpdate(entity.WarehouseId,false);
             _scheduler.Update(entity.WarehouseId, collection);
             
-            return Updated(entity);
+            return Created(entity);
         }
 
         public IHttpActionResult PostList(IEnumerable<CellWrapper> value)
@@ -73,10 +73,14 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            if (value == null)
+            {
+                return BadRequest();
+            }
 
             var cellCollection = new CellCollection();
             var warehouseId = "";
-            value.OrderBy(x => x.WarehouseId);
+            value = value.OrderBy(x => x.WarehouseId);
             foreach (var cellWrapper in value)
             {
                 if (!string.IsNullOrEmpty(warehouseId) && warehouseId != cellWrapper.WarehouseId)
@@ -106,6 +110,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            update.Id = key;
             CellCollection collection = new CellCollection();
             collection.Add(update.GetItem());
 
@@ -120,7 +125,12 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         [SwaggerResponseRemoveDefaults]
         public IHttpActionResult Delete([FromODataUri] string key)
         {
-            string warehouseId = Alnotor.Warehouse.Environment.Warehouses[0]?.Id;
+            var cell = GetAllCells().FirstOrDefault(x => x.Id == key);
+            if (cell == null)
+            {
+                return StatusCode(HttpStatusCode.NoContent);
+            }
+            string warehouseId = cell.WarehouseId;
             IStorageUploadManager<CellCollection> uploadManager = BaseRuntimeContext.Current.CellManager;
             uploadManager.BeginUpload(warehouseId, false, false, false, true);
             BaseRuntimeContext.Current.CellManager.RemoveCellsByIds( new StringCollection(new string[]{key}));
