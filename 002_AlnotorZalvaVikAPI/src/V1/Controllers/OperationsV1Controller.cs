@@ -44,7 +44,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
 
             foreach (var fieldInfo in operation.Parameters)
             {
-                if (entity.Contains(fieldInfo.FieldName))
+                if (entity != null && entity.Contains(fieldInfo.FieldName))
                 {
                     var field = entity.GetField(fieldInfo.FieldName);
 
