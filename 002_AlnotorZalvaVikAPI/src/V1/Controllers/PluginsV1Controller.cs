@@ -96,9 +96,18 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
                 return BadRequest(ModelState);
             }
 
+            if (value == null)
+            {
+                return BadRequest();
+            }
+
             foreach (var objectWrapper in value)
             {
-                Post(key, objectWrapper);
+                var result = Post(key, objectWrapper);
+                if (!(result is Microsoft.AspNet.OData.Results.CreatedODataResult<ObjectWrapper>))
+                {
+                    return result;
+                }
             }
             return Ok();
         }
