@@ -187,8 +187,11 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 throw new Exception("Параметр lschema не может быть пустым");
             }
-            bool rewriteProductsBook = (bool) (parameters["rewriteProductsBook"] ?? false);
-            bool useFullTextSearch = (bool) (parameters["useFullTextSearch"] ?? false);
+            object rewriteValue, fullTextValue;
+            parameters.TryGetValue("rewriteProductsBook", out rewriteValue);
+            parameters.TryGetValue("useFullTextSearch", out fullTextValue);
+            bool rewriteProductsBook = (bool) (rewriteValue ?? false);
+            bool useFullTextSearch = (bool) (fullTextValue ?? false);
             if (!_uploadManager.BeginUploadProducts(lSchema.ToList(), rewriteProductsBook, useFullTextSearch))
             {
                 throw new Exception("Ошибка начала загрузки товаров");
