@@ -49,9 +49,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             var group = Authorization.Groups.FindById(key);
             if (group == null)
             {
-                throw new Exception("Not Found");
+                throw new HttpResponseException(HttpStatusCode.NotFound);
             }
-            return group.Users.AsQueryable();
+            lock (UsersV1Controller._lockUsers)
+                return group.Users.AsQueryable();
         }
 
 
