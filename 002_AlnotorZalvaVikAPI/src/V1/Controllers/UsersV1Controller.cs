@@ -20,12 +20,13 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
     [AuthorizationPermit(RoleUserGroup.Administrator, RoleUserGroup.Observer)]
     public class UsersV1Controller : ODataController
     {
-        static object _lockUsers = new object();
+        internal static readonly object _lockUsers = new object();
 
         [EnableQuery(MaxNodeCount = 1000)]
         public IQueryable<User> Get()
         {
-            return Authorization.Users.ToList().AsQueryable();
+            lock (_lockUsers)
+                return Authorization.Users.ToList().AsQueryable();
         }
 
         [EnableQuery(MaxNodeCount = 1000)]
@@ -101,6 +102,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            if (value == null)
+            {
+                return BadRequest();
+            }
             foreach (var user in value)
             {
                 AddOrUpdate(user);
@@ -159,7 +164,8 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
         [SwaggerResponseRemoveDefaults]
         public IHttpActionResult Delete([FromODataUri] string key)
         {
-            Authorization.Users.Remove(Authorization.Users.FindById(key));
+            lock (_lockUsers)
+                Authorization.Users.Remove(Authorization.Users.FindById(key));
             Authorization.Persist();
             return StatusCode(HttpStatusCode.NoContent);
         }
