@@ -60,6 +60,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            if (value == null)
+            {
+                return BadRequest();
+            }
 
             foreach(var entity in value)
             { 
@@ -92,6 +96,7 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            update.Id = key;
             var toUpdate = Warehouse.Environment.Warehouses.FindById(key);
             if (toUpdate == null)
             {
