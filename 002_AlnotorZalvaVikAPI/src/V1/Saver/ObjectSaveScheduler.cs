@@ -290,6 +290,7 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
         public void EndUpdateById(string id, T entity, bool overwrite)
         {
             object docToSave = null;
+            object docToEnd = null;
             lock (_docLock)
             {
                 var finded = _docs.FirstOrDefault(t => _provider.GetId(t.InnerObject) == id);
@@ -297,16 +298,18 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
                 {
                     if (finded.Changed)
                         docToSave = finded.InnerObject;
+                    docToEnd = finded.InnerObject;
                     _docs.Remove(finded);
                 }
                 else if (entity != null)
                     _provider.EndUpdate(entity, overwrite);
             }
 
-            if (docToSave != null)
+            if (docToEnd != null)
             {
-                Commit((T)docToSave);
-                _provider.EndUpdate((T)docToSave, overwrite);
+                if (docToSave != null)
+                    Commit((T)docToSave);
+                _provider.EndUpdate((T)docToEnd, overwrite);
             }
         }
 
@@ -370,6 +373,7 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
                                 lock (_docLock)
                                     _docs.Remove(processedElement);
                                 processed.Add(processedElement);
+                                i--;
                             }
                             else
                             {
@@ -404,10 +408,17 @@ namespace Alnotor.ZalvaVik.API.V1.Saver
 
             foreach (var itm in processed)
             {
-                // Changed entries are saved before EndUpdate releases them.
-                if (itm.Changed)
-                    Commit(itm.InnerObject);
-                _provider.EndUpdate(itm.InnerObject, false);
+                try
+                {
+                    // Changed entries are saved before EndUpdate releases them.
+                    if (itm.Changed)
+                        Commit(itm.InnerObject);
+                    _provider.EndUpdate(itm.InnerObject, false);
+                }
+                catch (Exception ex)
+                {
+                    Log.Write("ObjectSaveScheduler - ошибка сохранения объекта", ex);
+                }
             }
         }
     }
