@@ -24,14 +24,15 @@ namespace Alnotor.ZalvaVik.API.V1.Saver.Providers
 
         public void EndUpdate(Document obj, bool overwrite)
         {
-            // Exceptions from the holder are ignored, so the write lock is always released.
+            // The write lock is always released, even if the holder throws.
             try
             {
                 _holder.EndUpdate(obj, false);
             }
-            catch
-            { }
-            BaseRuntimeContext.Current.DocumentWriteLocker.WriteUnLock(obj.Id);
+            finally
+            {
+                BaseRuntimeContext.Current.DocumentWriteLocker.WriteUnLock(obj.Id);
+            }
         }
 
         public string GetId(Document obj)
