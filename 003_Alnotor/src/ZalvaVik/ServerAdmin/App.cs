@@ -35,7 +35,7 @@ namespace Alnotor.ZalvaVik.ServerAdmin
 			if (Log.IsEnabled && e.ExceptionObject is Exception)
 				Log.Write("Error:", ((Exception) e.ExceptionObject).ToString());
 
-			MessageBox.Show(e.ToString());
+			MessageBox.Show(e.ExceptionObject.ToString());
 		}
 
 		#endregion
