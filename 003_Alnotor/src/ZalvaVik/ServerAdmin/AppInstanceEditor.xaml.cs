@@ -106,11 +106,11 @@ namespace Alnotor.ZalvaVik.ServerAdmin
 		{
 			if (e.Key != Key.Return)
 				return;
-			if (!_pwdPrintServiceWasChanged)
+			if (!_pwdDataServiceWasChanged)
 				return;
 			MainWnd.SelectedAppTreeNode.DataConfig.ImpersonatePassword = (sender as PasswordBox).Password;
 			MainWnd.SelectedAppSettingsChanged = true;
-			_pwdPrintServiceWasChanged = false;
+			_pwdDataServiceWasChanged = false;
 		}
 
 		private void PasswordBoxPrintServiceUserPass_LostFocus(object sender, RoutedEventArgs e)
