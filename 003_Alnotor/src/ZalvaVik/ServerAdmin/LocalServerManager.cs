@@ -151,9 +151,9 @@ namespace Alnotor.ZalvaVik.ServerAdmin {
             if(WinService.Status == ServiceControllerStatus.ContinuePending || WinService.Status == ServiceControllerStatus.StartPending)
                 WinService.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 1, 0));
 
-            else if(WinService.Status == ServiceControllerStatus.PausePending) {
+            else if(WinService.Status == ServiceControllerStatus.PausePending || WinService.Status == ServiceControllerStatus.Paused) {
                 WinService.WaitForStatus(ServiceControllerStatus.Paused, new TimeSpan(0, 1, 0));
-                WinService.Start();
+                WinService.Continue();
             }
 
             else if(WinService.Status == ServiceControllerStatus.StopPending) {
@@ -242,20 +242,26 @@ namespace Alnotor.ZalvaVik.ServerAdmin {
 
         private ServiceController WinService {
             get {
-                InitializeWinService();
-                return _winService;
+                lock(_lockService) {
+                    InitializeWinService();
+                    return _winService;
+                }
             }
         }
 
 
         private ServiceController GetWinServiceController() {
 
+            ServiceController found = null;
+
             foreach(ServiceController service in ServiceController.GetServices()) {
-                if(service.ServiceName == "Zalvavikserver")
-                    return service;
+                if(found == null && service.ServiceName == "Zalvavikserver")
+                    found = service;
+                else
+                    service.Dispose();
             }
 
-            return null;
+            return found;
         }
     }
 }
