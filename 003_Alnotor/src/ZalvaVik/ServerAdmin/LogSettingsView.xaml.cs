@@ -140,7 +140,6 @@ namespace Alnotor.ZalvaVik.ServerAdmin {
         private void RemoveInclude_Click(object sender, RoutedEventArgs e) {
             if (_selectedInclude != null)
                 _settings.FilterInclude.Remove(_selectedInclude);
-            _settings.LogRequestHeader = false;
             UpdateValues();
         }
 
