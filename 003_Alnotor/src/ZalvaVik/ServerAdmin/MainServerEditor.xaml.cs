@@ -192,8 +192,9 @@ namespace Alnotor.ZalvaVik.ServerAdmin
                     httpsCheck.IsChecked = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
