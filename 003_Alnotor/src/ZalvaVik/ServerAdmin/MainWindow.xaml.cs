@@ -459,6 +459,11 @@ namespace Alnotor.ZalvaVik.ServerAdmin
 		{
 			if (inThread)
 			{
+				if (!Dispatcher.CheckAccess())
+				{
+					this.Dispatcher.Invoke(() => UpdateServerTree(true));
+					return;
+				}
 				if (_pendingThread != null && !_pendingThread.Join(0))
 					return;
 				NoPendingOperation = false;
@@ -516,8 +521,9 @@ namespace Alnotor.ZalvaVik.ServerAdmin
 							}
 							else
 							{
+								var prevMode = selectedNode.Instance.CacheSettings.Mode;
 								selectedNode.UpdateInstance(instance);
-								if (instance.GetSettings().Mode != AppInstanceMode.ProgressFile) UpdateServerTree();
+								if (instance.GetSettings().Mode != prevMode) UpdateServerTree();
 								else
 								{
 									selectedNode.UpdateInstance(instance);

@@ -369,15 +369,17 @@ namespace Alnotor.Infrastructure.Forms
 
         private bool IsLocalMSServerInstalled()
         {
+            bool found = false;
             foreach (var service in ServiceController.GetServices())
             {
                 if (service.ServiceName == "Zalvavikserver")
                 {
-                    return true;
+                    found = true;
                 }
+                service.Dispose();
             }
 
-            return false;
+            return found;
         }
 
         private SettingsWindow CreateSettingsWindow(AppDescription appDescription, AppInstance appInstance, AppInstanceSettings appInstanceSettings, string title)
