@@ -76,6 +76,8 @@ namespace Alnotor.ZalvaVik.ServerAdmin.ServerTree
             _dataConfig = new AppInstanceDataServiceConfig(_inst.AppId, _inst.Folders.DataServicePath, FolderInfo.GetPlatformDataServiceDir());
             _printConfig = new AppInstancePrintServiceConfig(_inst.AppId, _inst.Folders.PrintServicePath, FolderInfo.GetPlatformPrintServiceDir());
 
+            _dataServerPort = null;
+            _printServerPort = null;
             _settingsChanged = false;
 
             OnPropertyChanged("");
@@ -231,6 +233,7 @@ namespace Alnotor.ZalvaVik.ServerAdmin.ServerTree
                 if (!Settings.ServerSettings.DataService.Enabled && _dataServerStatus.Code != WebServerStatus.StatusCode.Err)
                 {
                     _dataServerStatus.Code = WebServerStatus.StatusCode.Err;
+                    OnPropertyChanged("");
                 }
                 else
                 {
