@@ -79,10 +79,15 @@ namespace Alnotor.ZalvaVik.ServerAdmin
             Process[] processlist = Process.GetProcesses();
             Process proc = Process.GetCurrentProcess();
             string appName = typeof(Utils).Assembly.GetName().Name;
+            Process found = null;
             foreach (Process tempProcess in processlist)
             {
                 try
                 {
+                    if (found != null)
+                    {
+                        continue;
+                    }
                     if (tempProcess.MainModule == null)
                     {
                         continue;
@@ -95,15 +100,23 @@ namespace Alnotor.ZalvaVik.ServerAdmin
                     {
                         if (tempProcess.MainModule.ModuleName.IndexOf(appName) >= 0)
                         {
-                            return tempProcess;
+                            found = tempProcess;
                         }
                     }
                 }
                 catch (Exception)
                 {
                 }
+                finally
+                {
+                    if (!ReferenceEquals(tempProcess, found))
+                    {
+                        tempProcess.Dispose();
+                    }
+                }
             }
-            return null;
+            proc.Dispose();
+            return found;
         }
 
         private static void EnumerateProcessWindowHandles(Process proc, EnumThreadDelegate visitFunc)
