@@ -114,12 +114,16 @@ namespace Alnotor.Compact.Core.M3Black {
 
                 if (rc != 4)
                 {
+                    Bluetooth.FindServiceClose(hFind);
+                    Marshal.FreeCoTaskMem(Query.Service);
                     return false;
                 }
                 Bluetooth.FindServiceClose(hFind);
+                Marshal.FreeCoTaskMem(Query.Service);
                 return true;
 
             }
+            Marshal.FreeCoTaskMem(Query.Service);
             return false;
         }
 
