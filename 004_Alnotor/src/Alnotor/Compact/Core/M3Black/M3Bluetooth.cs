@@ -43,7 +43,7 @@ namespace Alnotor.Compact.Core.M3Black {
         }
 
         internal static int GetByteLength(Byte[] btByteArray) {
-            int nLen = 0;
+            int nLen = btByteArray.Length;
             for (int i = 0; i < btByteArray.Length; i++) {
                 if (btByteArray[i] == 0) {
                     nLen = i;
@@ -107,6 +107,9 @@ namespace Alnotor.Compact.Core.M3Black {
                         InternalBluetoothDevice deviceInfo = new InternalBluetoothDevice(strName, pDeviceInfoBuffer.BD_ADDR, Bluetooth);
                         if (onDeviceFound != null) { onDeviceFound(deviceInfo); }
                         result.Add(deviceInfo);
+                        if ((maxDevices > 0 && result.Count >= maxDevices) || (stopEvent != null && stopEvent.WaitOne(0, false))) {
+                            break;
+                        }
                         rc = Bluetooth.FindNextDevice(hFind, ref pDeviceInfoBuffer);
                     } while (rc == 1);
 
