@@ -163,6 +163,8 @@ namespace Alnotor.Warehouse.Compact {
         public override bool IsTurnedOn { get { return isTurnOn; } }
 
         public override void Dispose() {
+            FormControl.GlobalKeyDown -= FormControl_GlobalKeyDown;
+            FormControl.GlobalKeyUp -= FormControl_GlobalKeyUp;
             base.Dispose();
             if (IsNewVersion) {
                 if (_scannerNew != null)
