@@ -388,6 +388,8 @@ namespace Alnotor.RFID
             LoadBannedTags();
             if (_reader != null)
                 _reader.LookupTagsEnd();
+            if (_state == RfidReaderState.ReadingTags)
+                SetState(RfidReaderState.Connected);
             _cmdRead = command;
             readerIsWritingTags = false;
             if (TriggerPressed)
