@@ -72,6 +72,7 @@ namespace Alnotor.ExtensionServer
             catch (Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
         }
 
@@ -95,6 +96,7 @@ namespace Alnotor.ExtensionServer
             catch (Exception ex)
             {
                 Log.Write(ex);
+                throw;
             }
         }
 
