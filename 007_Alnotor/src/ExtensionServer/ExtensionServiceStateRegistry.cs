@@ -33,6 +33,7 @@ namespace Alnotor.ExtensionServer
                         Modify(
                             action: (key, is64) =>
                             {
+                                var created = key == null;
                                 if (key == null)
                                 {
                                     key = Invoke(
@@ -48,6 +49,8 @@ namespace Alnotor.ExtensionServer
                                         });
                                 }
                                 key.SetValue(SERVICE_STATE, _valueTrue, RegistryValueKind.DWord);
+                                if (created)
+                                    key.Dispose();
                             });
                         return true;
                     });
