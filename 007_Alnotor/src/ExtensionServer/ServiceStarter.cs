@@ -113,6 +113,7 @@ namespace Alnotor.ExtensionServer
                             break;
                         }
                         Uncorrect?.Invoke();
+                        continue;
                     }
                     Unknown?.Invoke();
                 }
