@@ -14,13 +14,17 @@ namespace Alnotor.ExtensionServer
     public class SignedEntityStorageFactory
     {
         private static SignedEntityStorage _instance;
+        private static readonly object _instanceLock = new object();
 
         public static ITaskStorageApi<SignedEntity, string> Instance
         {
             get
             {
-                _instance = _instance ?? (_instance = new SignedEntityStorage());
-                return _instance;
+                lock (_instanceLock)
+                {
+                    _instance = _instance ?? (_instance = new SignedEntityStorage());
+                    return _instance;
+                }
             }
         }
     }
