@@ -102,8 +102,15 @@ namespace Alnotor
         /// <returns></returns>
         protected ServiceController GetServiceController()
         {
-            var services = ServiceController.GetServices();
-            return services.FirstOrDefault(s => s.ServiceName == WinServiceName);
+            ServiceController found = null;
+            foreach (var s in ServiceController.GetServices())
+            {
+                if (found == null && s.ServiceName == WinServiceName)
+                    found = s;
+                else
+                    s.Dispose();
+            }
+            return found;
         }
 
         /// <summary>
@@ -152,6 +159,7 @@ namespace Alnotor
             var service = GetServiceController();
             if (service != null)
             {
+                service.Dispose();
                 StdLog("Windows service is already installed");
                 return;
             }
