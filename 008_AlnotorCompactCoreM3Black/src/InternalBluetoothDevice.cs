@@ -194,12 +194,15 @@ namespace Alnotor.Compact.Core.M3Black
 					iResult = Bluetooth.FindNextServiceEx(iServiceHandle, ref ServiceInfo);
 				} while (1 == iResult);
 
+				Bluetooth.FindServiceClose(iServiceHandle);
+				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ServiceQuery.Service);
+
 				if (4 != iResult)
 					return false;
 
-				Bluetooth.FindServiceClose(iServiceHandle);
 				return true;
 			}
+			System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ServiceQuery.Service);
 			return false;
 		}
 
