@@ -47,7 +47,7 @@ namespace Alnotor.Compact.Core.M3Black {
         }
 
         internal static int GetByteLength(byte[] btByteArray) {
-            int index = 0;
+            int index = btByteArray.Length;
             for (int i = 0; i < btByteArray.Length; i++) {
                 if (btByteArray[i] == 0) {
                     index = i;
@@ -138,6 +138,10 @@ namespace Alnotor.Compact.Core.M3Black {
                             }
 
                             list.Add(device);
+
+                            if ((maxDevices > 0 && list.Count >= maxDevices) || (stopEvent != null && stopEvent.WaitOne(0, false))) {
+                                break;
+                            }
 
                             iResult = Bluetooth.FindNextDevice(iDiscoveryHandle, ref btDeviceInformation);
                         }
