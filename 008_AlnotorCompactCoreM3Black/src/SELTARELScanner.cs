@@ -253,6 +253,8 @@ namespace Alnotor.Compact.Core.M3Black
         public override void Dispose()
         {
             base.Dispose();
+            FormControl.GlobalKeyDown -= FormControl_GlobalKeyDown;
+            FormControl.GlobalKeyUp -= FormControl_GlobalKeyUp;
             if (_scannerNew != null)
             {
                 this.TurnOff();
