@@ -92,7 +92,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
             {
                 using (System.Management.ManagementObjectSearcher manObj = new System.Management.ManagementObjectSearcher("select * from Win32_ComputerSystem"))
                 {
-                    foreach (System.Management.ManagementObject managObj in manObj.Get())
+                    using (System.Management.ManagementObjectCollection results = manObj.Get())
+                    foreach (System.Management.ManagementObject managObj in results)
                     {
                         string res = "" + Convert.ToString(Math.Round(Convert.ToDouble(managObj.Properties["TotalPhysicalMemory"].Value) / 1048576.0, 0)) + " MB";
                         data.Add("Value", res);
@@ -114,7 +115,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
                 using (System.Management.ManagementObjectSearcher OS = new System.Management.ManagementObjectSearcher("select * from Win32_OperatingSystem"))
                 {
                     string res = "";
-                    foreach (System.Management.ManagementObject managObj in OS.Get())
+                    using (System.Management.ManagementObjectCollection results = OS.Get())
+                    foreach (System.Management.ManagementObject managObj in results)
                     {
                         if (managObj["Caption"] != null)
                         {
@@ -148,7 +150,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
                 {
                     string res = "";
                     int count = 1;
-                    foreach (System.Management.ManagementObject prop in procObj.Get())
+                    using (System.Management.ManagementObjectCollection results = procObj.Get())
+                    foreach (System.Management.ManagementObject prop in results)
                     {
                         res += "CPU" + (count++) + ": ";
                         res += prop["Name"].ToString();
@@ -207,7 +210,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
             System.Text.StringBuilder builder = new StringBuilder(string.Empty);
             try
             {
-                using (var rk = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,"").OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
+                using (var baseKey = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,""))
+                using (var rk = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\"))
                 {
                     if (rk != null)
                     {
@@ -215,7 +219,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
                         {
                             if (versionKeyName.StartsWith("v"))
                             {
-                                Microsoft.Win32.RegistryKey versionKey = rk.OpenSubKey(versionKeyName);
+                                using (Microsoft.Win32.RegistryKey versionKey = rk.OpenSubKey(versionKeyName))
+                                {
                                 string name = (string)versionKey.GetValue("Version", "");
                                 string sp = versionKey.GetValue("SP", "").ToString();
                                 string install = versionKey.GetValue("Install", "").ToString();
@@ -232,7 +237,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
                                     continue;
                                 foreach (string subKeyName in versionKey.GetSubKeyNames())
                                 {
-                                    Microsoft.Win32.RegistryKey subKey = versionKey.OpenSubKey(subKeyName);
+                                    using (Microsoft.Win32.RegistryKey subKey = versionKey.OpenSubKey(subKeyName))
+                                    {
                                     name = (string)subKey.GetValue("Version", "");
                                     if (name != "")
                                     {
@@ -254,6 +260,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
                                             builder.AppendLine(versionKeyName + "  " + subKeyName + "  " + name);
                                         }
                                     }
+                                    }
+                                }
                                 }
                             }
                         }

@@ -87,7 +87,8 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
             {
                 using (var ramData = new ManagementObjectSearcher("select * from Win32_ComputerSystem"))
                 {
-                    foreach (ManagementObject moram in ramData.Get())
+                    using (ManagementObjectCollection results = ramData.Get())
+                    foreach (ManagementObject moram in results)
                     {
                         double ram = Convert.ToDouble(moram.Properties["TotalPhysicalMemory"].Value);
                         string ramMB = Convert.ToString(Math.Round(ram / 1048576, 0)) + " MB";
@@ -111,7 +112,8 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
                 {
                     string servicePack = "";
 
-                    foreach (ManagementObject managementObject in searcher.Get())
+                    using (ManagementObjectCollection results = searcher.Get())
+                    foreach (ManagementObject managementObject in results)
                     {
                         if (managementObject["Caption"] != null)
                         {
@@ -147,7 +149,8 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
                     string servicePack = "";
 
                     int cpuId = 1;
-                    foreach (ManagementObject managementObject in searcher.Get())
+                    using (ManagementObjectCollection results = searcher.Get())
+                    foreach (ManagementObject managementObject in results)
                     {
                         servicePack = servicePack + "CPU" + cpuId++ + ": ";
                         servicePack += managementObject["Name"].ToString();
