@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Concurrent;
+using System.Threading;
 
 namespace Alnotor.Infrastructure.Statistics.Event
 {
@@ -37,7 +38,7 @@ namespace Alnotor.Infrastructure.Statistics.Event
             if (evnt == null) return false;
             CheckCapacity();
 
-            if (!canAdd)
+            if (!TryReserve())
             {
                 _rejected++;
                 if (_rejected == int.MaxValue)
@@ -48,7 +49,17 @@ namespace Alnotor.Infrastructure.Statistics.Event
             }
 
             _queue.Enqueue(evnt);
-            _realcount++;
+            return true;
+        }
+
+        bool TryReserve()
+        {
+            int current;
+            do
+            {
+                current = _realcount;
+                if (current >= _maxCapacity) return false;
+            } while (Interlocked.CompareExchange(ref _realcount, current + 1, current) != current);
             return true;
         }
 
@@ -69,7 +80,7 @@ namespace Alnotor.Infrastructure.Statistics.Event
                 IEvent evnt;
                 if (_queue.TryDequeue(out evnt))
                 {
-                    _realcount--;
+                    Interlocked.Decrement(ref _realcount);
                     CheckCapacity();
                     yield return evnt;
                     count++;
