@@ -51,14 +51,15 @@ namespace Alnotor.Infrastructure.Statistics.Event
             Dictionary<string, double> dict = new Dictionary<string, double>();
             try
             {
-                Process currentProcess = Process.GetCurrentProcess();
-
-                dict.Add("Process Working memory(MB)", ConvertBytesToMegabytes(currentProcess.WorkingSet64));
-                dict.Add("VirtualMemorySize(MB)", ConvertBytesToMegabytes(currentProcess.VirtualMemorySize64));
-                dict.Add("TotalProcessorTime", currentProcess.TotalProcessorTime.TotalMilliseconds);
-                dict.Add("UserProcessorTime", currentProcess.UserProcessorTime.TotalMilliseconds);
-                dict.Add("PrivateMemorySize64(MB)", ConvertBytesToMegabytes(currentProcess.PrivateMemorySize64));
-                dict.Add("HandleCount", Convert.ToDouble(currentProcess.HandleCount));
+                using (Process currentProcess = Process.GetCurrentProcess())
+                {
+                    dict.Add("Process Working memory(MB)", ConvertBytesToMegabytes(currentProcess.WorkingSet64));
+                    dict.Add("VirtualMemorySize(MB)", ConvertBytesToMegabytes(currentProcess.VirtualMemorySize64));
+                    dict.Add("TotalProcessorTime", currentProcess.TotalProcessorTime.TotalMilliseconds);
+                    dict.Add("UserProcessorTime", currentProcess.UserProcessorTime.TotalMilliseconds);
+                    dict.Add("PrivateMemorySize64(MB)", ConvertBytesToMegabytes(currentProcess.PrivateMemorySize64));
+                    dict.Add("HandleCount", Convert.ToDouble(currentProcess.HandleCount));
+                }
 
                 var c = new Microsoft.VisualBasic.Devices.ComputerInfo();
                 dict.Add("AvailablePhysicalMemory", ConvertBytesToMegabytes(Convert.ToInt64(c.AvailablePhysicalMemory)));
