@@ -76,7 +76,7 @@ namespace Alnotor.Infrastructure.Statistics.Event
             if (keys == null)
                 return false;
 
-            if (keys.Length > 5 && keys.Length == 0)
+            if (keys.Length > 5 || keys.Length == 0)
                 return false;
 
             try
@@ -105,7 +105,7 @@ namespace Alnotor.Infrastructure.Statistics.Event
             if (keys == null)
                 return false;
 
-            if (keys.Length > 5 && keys.Length == 0)
+            if (keys.Length > 5 || keys.Length == 0)
                 return false;
 
             try
