@@ -366,7 +366,7 @@ namespace Alnotor.Infrastructure.Statistics.Processor
                     yield return evnt;
                     count++;
 
-                    if (!_timeStarted || cancelation.Cancel)
+                    if (!Enabled || cancelation.Cancel)
                     {
                         // обработка была принудительно остановлена
                         break;
