@@ -127,7 +127,7 @@ namespace Alnotor.Infrastructure.Statistics.Processor
                     }
                     else
                     {
-                        return result;
+                        continue;
                     }
                 }
                 return result;
