@@ -112,10 +112,12 @@ namespace Alnotor.Infrastructure.Statistics.Sender
                     }
                 }
 
-                HttpWebResponse res = (HttpWebResponse) req.GetResponse();
-                if (res.StatusCode != HttpStatusCode.OK)
+                using (HttpWebResponse res = (HttpWebResponse) req.GetResponse())
                 {
-                    return false;
+                    if (res.StatusCode != HttpStatusCode.OK)
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception)
