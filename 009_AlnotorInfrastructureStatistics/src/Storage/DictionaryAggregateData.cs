@@ -238,7 +238,16 @@ namespace Alnotor.Infrastructure.Statistics.Storage
             bool changeMonth = false;
             string dayStr = date.ToShortDateString();
             int weekInt = System.Threading.Thread.CurrentThread.CurrentCulture.Calendar.GetWeekOfYear(date, System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-            string weekStr = date.ToString("yyyy-W" + weekInt.ToString());
+            DateTime weekDate = date;
+            if (date.Month == 1 && weekInt > 50)
+            {
+                weekDate = date.AddDays(-7);
+            }
+            else if (date.Month == 12 && weekInt == 1)
+            {
+                weekDate = date.AddDays(7);
+            }
+            string weekStr = weekDate.ToString("yyyy-W" + weekInt.ToString());
             string monthStr = date.ToString("MM.yyyy");
             int lastValue = 0;
             int prevAvg = 0;
