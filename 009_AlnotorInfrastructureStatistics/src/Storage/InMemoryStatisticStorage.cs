@@ -95,7 +95,7 @@ namespace Alnotor.Infrastructure.Statistics.Storage
                 if (id == null || id.Value == null) { return id; }
                 if(id.Value is int && (int)id.Value == 0)
                 {
-                    id.Value = incrementCount++;
+                    lock (Rows) { id.Value = incrementCount++; }
                 }
                 lock (Rows)
                 {
