@@ -254,6 +254,7 @@ namespace Alnotor.Infrastructure.Statistics.Storage.SQLite
             }
             Type type = SQLiteTypeHelper.GetRealType(reader.GetDataTypeName(i));
             if (type == typeof(int)) { return reader.GetInt32(i); }
+            if (type == typeof(long)) { return reader.GetInt64(i); }
             if (type == typeof(double)) { return reader.GetDouble(i); }
             if (type == typeof(decimal)) { return reader.GetDecimal(i); }
             if (type == typeof(DateTime)) { return reader.GetDateTime(i); }

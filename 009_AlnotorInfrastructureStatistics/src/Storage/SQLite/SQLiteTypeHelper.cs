@@ -22,11 +22,15 @@ namespace Alnotor.Infrastructure.Statistics.Storage.SQLite
             {
                 return typeof(int);
             }
+            else if (type == "INTEGER")
+            {
+                return typeof(long);
+            }
             else if (type == "REAL")
             {
                 return typeof(double);
             }
-            else if (type == "DECIMAL")
+            else if (type == "DECIMAL" || type == "DECIMAL(10, 5)")
             {
                 return typeof(decimal);
             }
