@@ -478,7 +478,7 @@ namespace Alnotor.Connectivity.TableSlicerConnector
                     isUpdated = true;
 
                     tableSliceInfo = new TableSliceInfo();
-                    tableSliceInfo.LastUpdate = ftime;
+                    tableSliceInfo.LastUpdate = DateTime.MinValue;
 
                     this._tableSliceVersionCache[mainTableFileName] = tableSliceInfo;
                 }
@@ -697,7 +697,10 @@ namespace Alnotor.Connectivity.TableSlicerConnector
                             }
 
                             // сделать убновление
-                            CommitRows(selectedRows, tfc, mainTableFileName, tcoreEnvironmentTableFileName, true);
+                            if (tfc != null)
+                            {
+                                CommitRows(selectedRows, tfc, mainTableFileName, tcoreEnvironmentTableFileName, true);
+                            }
                         }
                     }
                     finally
