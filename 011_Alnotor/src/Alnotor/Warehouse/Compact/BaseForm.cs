@@ -34,6 +34,7 @@ namespace Alnotor.Warehouse.Compact
 		private bool startOnExitHandler;
 
 		private Splash splash;
+		private ManualResetEvent splashReady;
 		private Alnotor.CompactForms.Label waitLabel;
 		/// <summary>
 		/// Required designer variable.
@@ -59,6 +60,7 @@ namespace Alnotor.Warehouse.Compact
 			MainApp.InitPaths();
 			if (MultiUserManager.IsFirstUserLogin)
 			{
+				splashReady = new ManualResetEvent(false);
 				Thread t = new Thread(ShowSplashScreen);
 				NightWatch.AddThreadRef(t);
 				t.Start();
@@ -115,12 +117,13 @@ namespace Alnotor.Warehouse.Compact
 				int screenWidth = 240;
 				int screenHeight = 320;
 
+				int parsedValue;
 				string strScreenWidth = MainApp.Configuration.AppSettings["screenwidth"];
-				if (!string.IsNullOrEmpty(strScreenWidth))
-					int.TryParse(strScreenWidth, out screenWidth);
+				if (!string.IsNullOrEmpty(strScreenWidth) && int.TryParse(strScreenWidth, out parsedValue))
+					screenWidth = parsedValue;
 				string strScreenHeight = MainApp.Configuration.AppSettings["screenheight"];
-				if (!string.IsNullOrEmpty(strScreenHeight))
-					int.TryParse(strScreenHeight, out screenHeight);
+				if (!string.IsNullOrEmpty(strScreenHeight) && int.TryParse(strScreenHeight, out parsedValue))
+					screenHeight = parsedValue;
 				this.Size = new Size(screenWidth, screenHeight);
 			}
 			
@@ -1064,12 +1067,25 @@ namespace Alnotor.Warehouse.Compact
 
 		public void ShowSplashScreen()
 		{
-			splash = new Splash();
-			System.Windows.Forms.Application.Run(splash);
+			Splash s = null;
+			try
+			{
+				s = new Splash();
+				splash = s;
+			}
+			finally
+			{
+				if (splashReady != null)
+					splashReady.Set();
+			}
+			System.Windows.Forms.Application.Run(s);
+			s.Dispose();
 		}
 
 		public void RemoveSplashScreen()
 		{
+			if (splashReady != null)
+				splashReady.WaitOne();
 			if (splash == null)
 			{
 				return;
@@ -1092,8 +1108,8 @@ namespace Alnotor.Warehouse.Compact
 			else
 			{
 				splash.KillMe(this, EventArgs.Empty);
+				splash.Dispose();
 			}
-			splash.Dispose();
 			splash = null;
 		}
 
