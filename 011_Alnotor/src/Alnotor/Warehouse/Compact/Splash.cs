@@ -70,6 +70,7 @@ namespace Alnotor.Warehouse.Compact
 						catch (Exception) { }
 					}
 
+					if (bmp == null)
 					try
 					{
 						bmp = Alnotor.LR.GetImage("logotype.png");
@@ -136,6 +137,10 @@ namespace Alnotor.Warehouse.Compact
 								a0.ReleaseResources();
 							}
 						}
+						else
+						{
+							a0.ReleaseResources();
+						}
 					}
 				}
 			}
@@ -178,6 +183,7 @@ namespace Alnotor.Warehouse.Compact
 						catch (Exception) { }
 					}
 
+					if (bmp == null)
 					try
 					{
 						bmp = Alnotor.LR.GetImage("logotype.png");
@@ -209,10 +215,14 @@ namespace Alnotor.Warehouse.Compact
 			}
 			int w = 240;
 			int h = 320;
-			string s = MainApp.Configuration.AppSettings["screenwidth"];
-			if (!String.IsNullOrEmpty(s)) Int32.TryParse(s, out w);
-			s = MainApp.Configuration.AppSettings["screenheight"];
-			if (!String.IsNullOrEmpty(s)) Int32.TryParse(s, out h);
+			int v;
+			if (MainApp.Configuration != null)
+			{
+				string s = MainApp.Configuration.AppSettings["screenwidth"];
+				if (!String.IsNullOrEmpty(s) && Int32.TryParse(s, out v)) w = v;
+				s = MainApp.Configuration.AppSettings["screenheight"];
+				if (!String.IsNullOrEmpty(s) && Int32.TryParse(s, out v)) h = v;
+			}
 			Size = new Size(w, h);
 			StartPosition = FormStartPosition.CenterScreen;
 			base.OnLoad(e);
@@ -258,6 +268,7 @@ namespace Alnotor.Warehouse.Compact
 							catch (Exception) { }
 						}
 
+						if (bmp == null)
 						try
 						{
 							bmp = Alnotor.LR.GetImage("logotype.png");
