@@ -35,7 +35,10 @@ namespace CommandLine.Utility
 			foreach (string Txt in Args) 
 			{
 				// Look for new parameters (-,/ or --), Look for a value and remove the quotes.
-				Parts = Spliter.Split(Txt, 3);
+				if (Parameter != null && !Regex.IsMatch(Txt, @"^(-{1,2}|/)"))
+					Parts = new string[] { Txt };
+				else
+					Parts = Spliter.Split(Txt, 3);
 				switch (Parts.Length)
 				{
 					case 1:
