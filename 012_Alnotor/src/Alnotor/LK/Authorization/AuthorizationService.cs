@@ -124,7 +124,7 @@ namespace Alnotor.LK.Authorization
             using (var ms = new MemoryStream())
             {
                 var networkStream = client.GetStream();
-                while (networkStream.DataAvailable)
+                do
                 {
                     var length = networkStream.Read(bytes, 0, bytes.Length);
                     if (length <= 0)
@@ -132,7 +132,7 @@ namespace Alnotor.LK.Authorization
                         break;
                     }
                     ms.Write(bytes, 0, length);                    
-                }
+                } while (networkStream.DataAvailable);
                 str = Encoding.UTF8.GetString(ms.ToArray());
             }
             return str;
@@ -235,13 +235,13 @@ namespace Alnotor.LK.Authorization
                 _ = WriteStringAsync(_authTcpClient, RESPONSE_MESSAGE).ContinueWith(t =>
                   {
                       _authTcpClient.Dispose();
-                      _authTcpListener.Stop();
+                      _authTcpListener?.Stop();
                   });
             }
             catch (Exception)
             {
-                _authTcpClient.Dispose();
-                _authTcpListener.Stop();
+                _authTcpClient?.Dispose();
+                _authTcpListener?.Stop();
             }
 
             var match = Regex.Match(response, AUTH_RESPONSE_PATTERN);
