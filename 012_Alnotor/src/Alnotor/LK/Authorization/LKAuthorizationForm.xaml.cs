@@ -22,13 +22,26 @@ namespace Alnotor.LK.Authorization
 
         private async void InitWebView(string link, string userDataPath)
         {
-            var environment = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(
-                null,
-                userDataPath,
-                null
-            );
-            await webView.EnsureCoreWebView2Async(environment);
-            webView.Source = new Uri(link);
+            try
+            {
+                var environment = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(
+                    null,
+                    userDataPath,
+                    null
+                );
+                await webView.EnsureCoreWebView2Async(environment);
+                webView.Source = new Uri(link);
+            }
+            catch (Exception)
+            {
+                try
+                {
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(link) { UseShellExecute = true });
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         private async void ClearBrowserCache()
