@@ -330,14 +330,16 @@ namespace InstallWizard.SampleWizard
 		{
 			if (name == null) {
 				name = MultiLang.TR.Translate("AkUD1Q-62", "Printer");
+				_suffix = 0;
 			}
 
 			foreach (Alnotor.Warehouse.Printer c in printers)
 			{
 				if (c.PrinterName == name)
 				{
+					var baseName = _suffix == 0 ? name : name.Substring(0, name.Length - (" " + _suffix).Length);
 					_suffix++;
-					var name2 = name.Replace(name, name + " " + _suffix);
+					var name2 = baseName + " " + _suffix;
 					return GetPrinterName(printers, name2);
 				}
 			}
@@ -955,9 +957,10 @@ namespace InstallWizard.SampleWizard
 						strContent = sr.ReadToEnd();
 					}
 				}
-				catch (Exception)
+				catch (Exception readEx)
 				{
-					MessageBox.Show(MultiLang.TR.Translate("AkUDng-51", "Error when printing via the server. For details, see the server_errors.log file in the server folder."), MultiLang.TR.Translate("AkUDng-50", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(this, MultiLang.TR.Translate("AkUDmA-49", "Error when printing via the server:") + readEx.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					return;
 				}
 				List<string> setSet = new List<string>();
 
