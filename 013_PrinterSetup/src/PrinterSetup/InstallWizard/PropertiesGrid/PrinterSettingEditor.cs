@@ -115,6 +115,9 @@ namespace PrinterSetup.InstallWizard.PropertiesGrid
             DialogResult result = DialogResult.Cancel;
             IntPtr modeHandle = printerSettings.GetHdevmode(printerSettings.DefaultPageSettings);
             IntPtr pDevMode = NativeMethods.GlobalLock(modeHandle);
+            IntPtr hBuffer = IntPtr.Zero;
+            try
+            {
 
             int sizeNeeded = GetSizeNeeded(printerSettings, Handle);
 
@@ -125,7 +128,7 @@ namespace PrinterSetup.InstallWizard.PropertiesGrid
                       pDevMode, 0);
             }
 
-            IntPtr hBuffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeNeeded);
+            hBuffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeNeeded);
             // The flags add up to 8 | 4 | 2 = 14: start from pDevMode, prompt the user, write into
             // hBuffer.
             long ruleReturn = Alnotor.Warehouse.Design.MessageBoxEx.DocumentProperties(Handle, IntPtr.Zero,
@@ -140,12 +143,15 @@ namespace PrinterSetup.InstallWizard.PropertiesGrid
                 printerSettings.SetHdevmode(hBuffer);
                 printerSettings.DefaultPageSettings.SetHdevmode(hBuffer);
             }
-
+            }
+            finally
+            {
             // GetHdevmode hands ownership of modeHandle to the caller, so it is unlocked and freed
             // here.
             NativeMethods.GlobalUnlock(modeHandle);
             NativeMethods.GlobalFree(modeHandle);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(hBuffer);
+            }
             return result;
         }
     }
