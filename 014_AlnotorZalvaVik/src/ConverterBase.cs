@@ -137,6 +137,7 @@ namespace Alnotor.ZalvaVik
         public string DownloadFolder { get { return this.downloadFolders; } set
             {
                 this.downloadFolders = value;
+                this.additionalDownloadFolders = null;
                 if (string.IsNullOrEmpty(value))
                 {
                     this.downloadFolder = value;
@@ -485,7 +486,7 @@ namespace Alnotor.ZalvaVik
         protected List<string> ReadAndFormatFieldsString(string value)
         {
             if (string.IsNullOrEmpty(value))
-                throw new ArgumentNullException(TR.Translate("AcIcJg-17", "The string with the list of fields cannot be empty."));
+                throw new ArgumentNullException(nameof(value), TR.Translate("AcIcJg-17", "The string with the list of fields cannot be empty."));
             var node = CsvParser.ParseLine(value, TemplateStringSeparator, 0);
 
             if (node == null || node.Count == 0)
@@ -1064,6 +1065,13 @@ namespace Alnotor.ZalvaVik
                     }
                 }
             }
+            catch
+            {
+                DisposeExchanger();
+                if (File.Exists(tmpFileName))
+                    File.Delete(tmpFileName);
+                throw;
+            }
             finally
             {
                 DisposeExchanger();
@@ -1096,6 +1104,8 @@ namespace Alnotor.ZalvaVik
                 bool useTextRows = false;
 
                 DocumentTemplateInfo docTemplate = SelectAndLoadTemplate(obj);
+                if (docTemplate == null)
+                    throw new Exception(string.Format(TR.Translate("AcIcWg-28", "The '{0}' template is missing!"), obj.GetType().Name));
                 if (docTemplate != null)
                     useTextRows = true;
 
@@ -1172,6 +1182,9 @@ namespace Alnotor.ZalvaVik
             }
             catch (Exception)
             {
+                DisposeExchanger();
+                if (File.Exists(tmpFileName))
+                    File.Delete(tmpFileName);
                 throw;
             }
             finally
@@ -1536,7 +1549,7 @@ namespace Alnotor.ZalvaVik
                     initResult = InitReader(reader);
                 }
                 bool overwriteExisting = true;
-                string overwriteSetting = Configuration.AppSettings["overwrite" + this.uploadTableInfo.Name];
+                string overwriteSetting = Configuration != null && Configuration.AppSettings != null ? Configuration.AppSettings["overwrite" + this.uploadTableInfo.Name] : null;
                 if(!string.IsNullOrEmpty(overwriteSetting))
                 {
                     if(!bool.TryParse(overwriteSetting, out overwriteExisting))
@@ -2132,7 +2145,7 @@ namespace Alnotor.ZalvaVik
                 {
                     var fieldName = fieldNames[i];
                     fieldNames[i] = ProductColumnNames.TranslateObsoleteFieldName(fieldNames[i]);
-                    if (csvFieldSize.ContainsKey(fieldName))
+                    if (fieldNames[i] != fieldName && csvFieldSize.ContainsKey(fieldName))
                     {
                         csvFieldSize.Add(fieldNames[i], csvFieldSize[fieldName]);
                         csvFieldSize.Remove(fieldName);
@@ -2637,7 +2650,7 @@ namespace Alnotor.ZalvaVik
                             }
                         }
 
-                        if (pt.Count > barcodeSchemaIndex)
+                        if (barcodeSchemaIndex >= 0 && pt.Count > barcodeSchemaIndex)
                         {
                             string barcode = this.ConvertValues(pt)[barcodeSchemaIndex] as string;
                             if (barcode != null)
@@ -2663,6 +2676,11 @@ namespace Alnotor.ZalvaVik
                         }
                     }
                 }
+            }
+            catch
+            {
+                hasPallets = false;
+                throw;
             }
             finally
             {
@@ -2806,6 +2824,8 @@ namespace Alnotor.ZalvaVik
         {
             DocumentTypeTemplate = new List<KeyValuePair<DocumentType, string>>();
 
+            if (Configuration == null || Configuration.AppSettings == null)
+                return;
             var appsettings = Configuration.AppSettings;
             foreach (var key0 in appsettings.Keys)
             {
@@ -2913,7 +2933,7 @@ namespace Alnotor.ZalvaVik
             }
             try
             {
-                string fileName = null;
+                string fileName = file != "external_data" ? System.IO.Path.GetFileNameWithoutExtension(file) : null;
                 DocumentType docType;
                 if(documentType == null)
                 {
