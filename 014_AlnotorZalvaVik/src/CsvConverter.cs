@@ -181,6 +181,7 @@ namespace Alnotor.ZalvaVik
             int currentItemNumber = -1;
             bool createSections = false;
             bool createdImplicitSection = false;
+            bool skipSection = false;
             if (docTemplate != null && docTemplate.Sections.Count > 0)
             {
                 currentSection = docTemplate.Sections[0];
@@ -200,6 +201,7 @@ namespace Alnotor.ZalvaVik
                 {
                     if (readed.StartsWith("#"))
                     {
+                        skipSection = false;
                         if (readed.Length == 1)
                         {
                             if (currentItemNumber >= 0 && !createdImplicitSection)
@@ -218,6 +220,7 @@ namespace Alnotor.ZalvaVik
                                     docType.Tables.FindByName(name) == null)
                                 {
                                     // Если такой секции нет в докт-тайп, то пропускаем её.
+                                    skipSection = true;
                                     itemsDone++;
                                     continue;
                                 }
@@ -254,6 +257,8 @@ namespace Alnotor.ZalvaVik
                     }
                     else
                     {
+                        if (skipSection)
+                            continue;
                         if (currentSection == null)
                         {
                             //данные без имен, создаем фиктивную таблицу
@@ -366,7 +371,7 @@ namespace Alnotor.ZalvaVik
                     sVal = sVal.Replace("\"", "\"\"");
                 }
 
-                if (fieldInfo.ColumnSize == 0 && sVal.IndexOfAny(dangerousChars) >= 0)
+                if (fieldInfo.ColumnSize == 0 && (sVal.IndexOfAny(dangerousChars) >= 0 || sVal.IndexOf(Separator) >= 0))
                 {
                     sb.Append("\"" + sVal + "\"");
                 }
@@ -635,7 +640,7 @@ namespace Alnotor.ZalvaVik
                                     }
                                     if (foundedValue == null)
                                         foundedValue = "";
-                                    string foundedValueStr = foundedValue.ToString();
+                                    string foundedValueStr = foundedValue.ToString().Replace("\"", "\"\"");
                                     outputLineArray[colsWritten] = "\"" + foundedValueStr + "\"";
                                 }
 
@@ -705,7 +710,7 @@ namespace Alnotor.ZalvaVik
 
                                             }
 
-                                            string foundedValueStr = Convert.ToString(foundedValue);
+                                            string foundedValueStr = Convert.ToString(foundedValue).Replace("\"", "\"\"");
                                             foundedValueStr = "\"" + foundedValueStr + "\"";
                                             outputLineArray[colsWritten] = foundedValueStr;
                                         }
@@ -847,6 +852,8 @@ namespace Alnotor.ZalvaVik
                             if (foundedStr.IndexOf(';') >= 0)
                                 bb = true;
                             if (foundedStr.IndexOf(',') >= 0)
+                                bb = true;
+                            if (foundedStr.IndexOf(Separator) >= 0)
                                 bb = true;
                             if (bb)
                                 foundedStr = "\"" + foundedStr + "\"";
