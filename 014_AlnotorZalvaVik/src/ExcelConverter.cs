@@ -608,7 +608,7 @@ namespace Alnotor.ZalvaVik
                             templates.Add(cell);
                             if (IsCollectionItemTemplate(content))
                             {
-                                addrItemToCell[cell.RowIndex.ToString() + cell.ColumnIndex.ToString()] = cell;
+                                addrItemToCell[cell.RowIndex.ToString() + ":" + cell.ColumnIndex.ToString()] = cell;
                             }
                         }
                     }
@@ -631,7 +631,7 @@ namespace Alnotor.ZalvaVik
                     {
                         foreach (var docSectionItem in section.Items)
                         {
-                            var ndx = docSectionItem.Row.ToString() + docSectionItem.Column.ToString();
+                            var ndx = docSectionItem.Row.ToString() + ":" + docSectionItem.Column.ToString();
                             if(addrItemToCell.ContainsKey(ndx))
                                 addrItemToCell.Remove(ndx);
                         }
@@ -761,7 +761,7 @@ namespace Alnotor.ZalvaVik
             bool isObsolete;
             template = DocumentNames.TranslateObsoleteName(template, out isObsolete);
 
-            switch (cell.CellType)
+            switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
             {
                 case CellType.String:
                     if (!String.IsNullOrEmpty(cell.StringCellValue.Trim()))
@@ -1131,7 +1131,7 @@ namespace Alnotor.ZalvaVik
                         ICell cell = row.GetCell(item.Key);
                         if (cell != null)
                         {
-                            CellType type = cell.CellType;
+                            CellType type = cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType;
                             switch (type)
                             {
                                 case CellType.String:
@@ -1170,8 +1170,8 @@ namespace Alnotor.ZalvaVik
                     CheckDocumentItem(document, docItem, row);
                     document.DeclaredItems.Add(docItem);
 
-                    if (processor != null)
-                        processor.OnPostDocItem(docType, docItem);
+                    if (processor != null && !processor.OnPostDocItem(docType, docItem))
+                        ((IList)document.DeclaredItems).Remove(docItem);
                 }
             }
 
@@ -2279,7 +2279,7 @@ namespace Alnotor.ZalvaVik
                 if (deletedColumn < cols[0])
                     sheet.SetAutoFilter(new CellRangeAddress(0, sheet.LastRowNum, cols[0] - 1, cols[1] - 1));
                 else if (deletedColumn >= cols[0] && deletedColumn <= cols[1])
-                    sheet.SetAutoFilter(new CellRangeAddress(0, sheet.LastRowNum, cols[0], deletedColumn));
+                    sheet.SetAutoFilter(new CellRangeAddress(0, sheet.LastRowNum, cols[0], cols[1] - 1));
 
 
             }
