@@ -239,7 +239,8 @@ namespace Alnotor.ZalvaVik
 				string[] splited = strVal.Split(separator);
 				if (splited != null && splited.Length > index)
 				{
-					Int32.TryParse(splited[index], out res);
+					if (!Int32.TryParse(splited[index], out res))
+						res = -1;
 				}
 			}
 
@@ -300,7 +301,7 @@ namespace Alnotor.ZalvaVik
 			bool rez = false;
 			foreach (string name in names)
 			{
-				if(String.Compare(name, 0, value, 0, value.Length, StringComparison.InvariantCultureIgnoreCase) == 0)
+				if(String.Compare(name, value, StringComparison.InvariantCultureIgnoreCase) == 0)
 				{
 					rez = true;
 					break;
