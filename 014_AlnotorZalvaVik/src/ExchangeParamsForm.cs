@@ -623,23 +623,27 @@ namespace Alnotor.ZalvaVik
 
         private void selectToTerminalButton_Click(object sender, System.EventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
-            dlg.SelectedPath = this.ToTerminalPath;
-            dlg.Description = MultiLang.TR.Translate("AUz_7g-132", "Select a folder for file uploading to the mobile device:");
-            if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            using (System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog())
             {
-                this.ToTerminalPath = dlg.SelectedPath;
+                dlg.SelectedPath = this.ToTerminalPath;
+                dlg.Description = MultiLang.TR.Translate("AUz_7g-132", "Select a folder for file uploading to the mobile device:");
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    this.ToTerminalPath = dlg.SelectedPath;
+                }
             }
         }
 
         private void selectFromTerminalButton_Click(object sender, System.EventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
-            dlg.SelectedPath = this.FromTerminalPath;
-            dlg.Description = MultiLang.TR.Translate("AUz_8Q-133", "Select a folder for file downloading from the mobile device:");
-            if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            using (System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog())
             {
-                this.FromTerminalPath = dlg.SelectedPath;
+                dlg.SelectedPath = this.FromTerminalPath;
+                dlg.Description = MultiLang.TR.Translate("AUz_8Q-133", "Select a folder for file downloading from the mobile device:");
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    this.FromTerminalPath = dlg.SelectedPath;
+                }
             }
         }
 
