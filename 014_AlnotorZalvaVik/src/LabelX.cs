@@ -55,6 +55,7 @@ namespace Alnotor.ZalvaVik
                     strings.Add(new StringToPaint(name, fontToUse));
                 }
                 DrawALineOfText(e, strings);
+                fontBoldFace.Dispose();
             }
             else
             {
