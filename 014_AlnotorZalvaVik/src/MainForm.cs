@@ -388,6 +388,7 @@ namespace Alnotor.ZalvaVik
 				Log.Write(ex);
                 MessageBox.Show(TR.Translate("AU0H5A-141", "Error initializing the program. For details, view log:" ) + Log.FilePath + ", " + ex.Message + " " + ex.StackTrace, "",
 					MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				return false;
 			}
 
 			return true;
@@ -465,6 +466,8 @@ namespace Alnotor.ZalvaVik
 		}
 		protected override void Dispose( bool disposing )
 		{
+			if (disposing && components != null)
+				components.Dispose();
 			base.Dispose( disposing );
 		}
 
