@@ -96,14 +96,11 @@ namespace Alnotor.ZalvaVik
 					lastDataPos = _nCurrentRow;
 					IRow row = _sheet.GetRow(_nCurrentRow);
 
-					if (row == null)
-						return res;
-
 					res = new ArrayList();
 
 					for (int i = _nFirstColumn; i < _nLastColumn; i++)
 					{
-						ICell cell = row.GetCell(i);
+						ICell cell = (row != null) ? row.GetCell(i) : null;
 						if ((cell != null) || includeEmptyCells)
 							res.Add(cell);
 					}
