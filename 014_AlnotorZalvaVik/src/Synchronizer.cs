@@ -443,6 +443,7 @@ namespace Alnotor.ZalvaVik
                                 if (!dataConverter.MoveToTemp(ref fileName))
                                 {
                                     OnProgress(0, String.Format(MultiLang.TR.Translate("AUz6qg-87", "Error moving table: ‘{0}'."), fileName), true);
+                                    dataConverter.ResetUploadProducts();
                                     return;
                                 }
                                 var  fileNamePairNew = new FilePathWithTemplate(fileName,fileNamePair.Template);
@@ -962,6 +963,7 @@ namespace Alnotor.ZalvaVik
                                 OnProgress(0, String.Format(MultiLang.TR.Translate("AUz50Q-67", "Downloading document '{0}' to format '{1}' failed! {2}\r\nFor details, view error log file!"),
                                    doc.Name, this.dataConverter.GetExtension(), ex.Message), true);
                                 hasError = true;
+                                firstException = ex;
                             }
                         }
 
@@ -1166,7 +1168,7 @@ namespace Alnotor.ZalvaVik
 
         private void ExportMessages()
         {
-            if (this._appInstance == null || !this._appInstance.CacheSettings.ServerMode) return;
+            if (this._appInstance == null || this._appInstance.CacheSettings == null || !this._appInstance.CacheSettings.ServerMode) return;
 
             if (String.IsNullOrEmpty(this.DownloadFolder))
                 throw new SyncException(MultiLang.TR.Translate("AUz5tA-66", "Folder for document downloading is not specified."));
