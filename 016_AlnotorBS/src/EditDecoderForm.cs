@@ -102,7 +102,8 @@ namespace Alnotor.BS
         }
 
         /// <summary>
-        /// The range is 0 to 100 unless the property carries PropertyRange.
+        /// The range is 0 to 100, widened to include the current value, unless the property
+        /// carries PropertyRange.
         /// </summary>
         private void CreateNumericBox(PropertyInfo pi)
         {
@@ -126,6 +127,11 @@ namespace Alnotor.BS
             {
                 min = attr.min;
                 max = attr.max;
+            }
+            else if (value != null)
+            {
+                min = Math.Min(min, Convertion.ToDecimal(value));
+                max = Math.Max(max, Convertion.ToDecimal(value));
             }
 
             // Bounds are set before Value, because NumericUpDown rejects a value outside Minimum
@@ -293,7 +299,7 @@ namespace Alnotor.BS
 
             try
             {
-                int v = (int)value;
+                decimal v = Convertion.ToDecimal(value);
                 if (v >= range.min && v <= range.max)
                     return true;
             }
