@@ -90,6 +90,10 @@ namespace Alnotor.BS
                 // Only successful text results reach HandleData.
                 HandleData(tmpReaderData);
             }
+            else if (tmpReaderData.Result != Symbol.Results.CANCELED)
+            {
+                reader.Actions.Read(readerData);
+            }
         }
 
         /// <summary>
@@ -472,7 +476,10 @@ namespace Alnotor.BS
                 {
                     bool bSave = SaveSettings();
                     if (!bSave)
+                    {
+                        e.Cancel = true;
                         return;
+                    }
                 }
             }
             base.OnClosing(e);
