@@ -56,7 +56,7 @@ namespace Alnotor.RFID.ANSI
 		public string AssetId
 		{
 			get { return this[DataIdentifier.ID_11S.IDString]; }
-			set { if (string.IsNullOrEmpty(value)) throw new Exception("AnsiUii.AssetId cannot be null or empty"); if (Optimized) this[DataIdentifier.ID_11S.IDString] = value; }
+			set { if (string.IsNullOrEmpty(value)) throw new Exception("AnsiUii.AssetId cannot be null or empty"); this[DataIdentifier.ID_11S.IDString] = value; }
 		}
 
 		/// <summary>
