@@ -72,7 +72,7 @@ namespace Alnotor.RFID.ANSI
 				if (optimized)
 					return ISO.RelativeOid.GetOid(RootOid.ANSI_MH10_8_2_Optimised, di.RelativeOID);
 				else
-					return ISO.RelativeOid.GetOid(RootOid.ANSI_MH10_8_2, di.RelativeOID);
+					return ISO.RelativeOid.GetOid(RootOid.ANSI_MH10_8_2, EncodeDItoRelativeOID(di.IDString));
 			}
 
 			/// <summary>
