@@ -41,7 +41,7 @@ namespace Alnotor.Barcoding
 				}
 				else if (part.StartsWith("a"))
 				{
-					pattern.Append("\\w");
+					pattern.Append("[A-Za-z]");
 					lengthSpec = part.Substring(1);
 				}
 				else
@@ -595,7 +595,7 @@ namespace Alnotor.Barcoding
 		static DataIdentifier id_5L = new DataIdentifier(175, "5L", "Ship For:  Location code defined by an industry standard or mutually defined", null);
 		static DataIdentifier id_6L = new DataIdentifier(176, "6L", "Route Code assigned by the supplier to designate a specific transportation path", null);
 		static DataIdentifier id_7L = new DataIdentifier(177, "7L", "6 character Department of Defense Activity Code", "an2+an6");
-		static DataIdentifier id_8L = new DataIdentifier(178, "8L ", "Port of Embarkation - mutually defined", null);
+		static DataIdentifier id_8L = new DataIdentifier(178, "8L", "Port of Embarkation - mutually defined", null);
 		static DataIdentifier id_9L = new DataIdentifier(179, "9L", "Port of Debarkation - mutually defined", null);
 		static DataIdentifier id_20L = new DataIdentifier(180, "20L", "First Level (internally assigned)", null);
 		static DataIdentifier id_21L = new DataIdentifier(181, "21L", "Second Level (internally assigned)", null);
