@@ -122,7 +122,7 @@ namespace Alnotor.Core
             /// <exception cref="ArgumentOutOfRangeException"/>
             public static void Throw(string paramName, Object paramValue, string message)
             {
-                throw new ArgumentOutOfRangeException(String.Format("paramName = '{0}'", paramValue), message);
+                throw new ArgumentOutOfRangeException(paramName, paramValue, message);
             }
 
             /// <summary>
