@@ -10,7 +10,9 @@ namespace Alnotor.RFID
         {
             if (fieldConvertion == CustomRfidFieldConvertion.Int)
             {
-                stream.Write((uint)Convert.ToInt64(value), 64);
+                long intValue = Convert.ToInt64(value);
+                stream.Write((uint)(intValue >> 32), 32);
+                stream.Write((uint)intValue, 32);
             }
             else if (fieldConvertion == CustomRfidFieldConvertion.UInt)
             {
@@ -45,7 +47,7 @@ namespace Alnotor.RFID
         {
             if (fieldConvertion == CustomRfidFieldConvertion.Int)
             {
-                stream.Write((uint)Convert.ToInt64(value), lengthInBits);
+                stream.Write(Convert.ToInt64(value), lengthInBits);
             }
             else if (fieldConvertion == CustomRfidFieldConvertion.UInt)
             {
