@@ -172,7 +172,15 @@ namespace Alnotor.RFID.GS1
         /// </summary>
         public static bool operator ==(EpcFilterValue v1, EpcFilterValue v2)
         {
-            return v1.value == v2.value;
+            if (ReferenceEquals(v1, v2))
+            {
+                return true;
+            }
+            if (ReferenceEquals(v1, null) || ReferenceEquals(v2, null))
+            {
+                return false;
+            }
+            return Equals(v1.epcScheme, v2.epcScheme) && v1.value == v2.value;
         }
 
         /// <summary>
@@ -180,7 +188,7 @@ namespace Alnotor.RFID.GS1
         /// </summary>
         public static bool operator !=(EpcFilterValue v1, EpcFilterValue v2)
         {
-            return v1.value != v2.value;
+            return !(v1 == v2);
         }
     }
 }
