@@ -112,7 +112,7 @@ namespace Alnotor.RFID.GS1
             for (int i = _comp.Count - 1; i >= 1; i--)
             {
                 if (gtin.Length < i)
-                    break;
+                    continue;
                 string cp = gtin.Substring(0, i);
                 int result = -1;
                 if (_comp[i].TryGetValue(cp, out result))
