@@ -20,7 +20,7 @@ namespace Alnotor.RFID
             Array.Reverse(b);
             loc192_lower = BitConverter.ToInt32(b, 0);
 
-            b = new byte[4] { 192, 168, 248, 0 };
+            b = new byte[4] { 192, 168, 255, 255 };
             Array.Reverse(b);
             loc192_upper = BitConverter.ToInt32(b, 0);
 
@@ -28,7 +28,7 @@ namespace Alnotor.RFID
             Array.Reverse(b);
             loc172_lower = BitConverter.ToInt32(b, 0);
 
-            b = new byte[4] { 172, 16, 240, 0 };
+            b = new byte[4] { 172, 31, 255, 255 };
             Array.Reverse(b);
             loc172_upper = BitConverter.ToInt32(b, 0);
 
