@@ -144,7 +144,7 @@ namespace Alnotor.RFID.ISO
 
         static void _encodeChar(CharEntry ce, BitStream bs)
         {
-            for (int i = ce.BitEncoding.Length - 1; i >= 0;i-- )
+            for (int i = 0; i < ce.BitEncoding.Length; i++ )
             {
                 if (ce.BitEncoding[i] == '1')
                     bs.Write(true);
