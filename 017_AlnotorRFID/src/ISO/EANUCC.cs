@@ -552,9 +552,14 @@ namespace Alnotor.RFID.ISO
 
         private static void ClearTrailingZeros(PackNodeList list)
         {
-            foreach (PackedEncNode pNode in list)
-                foreach (EncNode node in pNode.Nodes)
+            list.EnumerateAllConstrained((int idx,
+                PackedEncNode pNode,
+                EncNode node,
+                PackedObjectIDTableRowConstarint.ConstraintNode cNode) =>
+            {
+                if (cNode.Charset == PackedObjectIDTableRowConstarint.ConstraintCharset.Numeric)
                     node.Data = ClearTrailingZeros(node.Data);
+            });
         }
 
         private static string ClearTrailingZeros(string s)
@@ -599,6 +604,12 @@ namespace Alnotor.RFID.ISO
             return new PackedEncNode { BaseRow = row, Nodes = enodes };
         }
 
+        private static bool _rewindNotDecoded(BitStream bs, int readOffs)
+        {
+            bs.ReadOffset = readOffs;
+            return false;
+        }
+
         private static bool _decodeBaseTableSecIDs(PackedEncNode node, BitStream bs)
         {
             if (node.Nodes.Count != 1)
@@ -607,19 +618,20 @@ namespace Alnotor.RFID.ISO
             if (aSeq.Length < 2)
                 return false;
             int i2LenBits = EncodeHelper.Instance.GetMinBitLengthForRange(node.BaseRow.Constraint.ConstraintCount);
+            int readOffs = bs.ReadOffset;
             int iCurRow = (int)bs.Read(i2LenBits);
             if (iCurRow < 0)
-                return false;
+                return _rewindNotDecoded(bs, readOffs);
             if (iCurRow >= aSeq.Length)
-                return false;
+                return _rewindNotDecoded(bs, readOffs);
             string baseConstraint = aSeq[iCurRow];
             if (baseConstraint.IndexOf("%x") < 0)
-                return false;
+                return _rewindNotDecoded(bs, readOffs);
             PackedObjectIDTableRowConstarint.ConstraintNodeList constraint = node.BaseRow.Constraint.GetConstraint(iCurRow);
             if (constraint == null)
-                return false;
+                return _rewindNotDecoded(bs, readOffs);
             if (constraint.Count != 1)
-                return false;
+                return _rewindNotDecoded(bs, readOffs);
             PackedObjectIDTableRowConstarint.ConstraintNode constraintNode = constraint[0];
             if (constraintNode.MaxLen != constraintNode.MinLen)
                 throw new Exception("Base table row constraint alternative does not support variable length fields");
