@@ -65,7 +65,9 @@ namespace Alnotor.RFID.ISO {
         /// <param name="bytes">hex-значения ячеек памяти кода, заполненных на предприятии-изготовителе</param>
         /// <param name="throwException">определяет, будет ли выброшено исключение при возникновении ошибки</param>
         public static MemoryBank Decode(byte[] bytes, bool throwException) {
-            return BinaryCoding.Decode_Private(new BitStream(bytes), true);
+            var memoryBank = BinaryCoding.Decode_Private(new BitStream(bytes), throwException);
+            memoryBank.binaryString = HexString.GetBinaryString(bytes);
+            return memoryBank;
         }
 
         /// <summary>
@@ -287,10 +289,10 @@ namespace Alnotor.RFID.ISO {
                      is8bitOnly                  = true;
 
                 foreach (char c in value) {
-                    if (isNumericOnly)            { isNumericOnly            = ((Array.IndexOf (FourBitNumericSet, c) >= 0));               if (isNumericOnly)           continue; }
-                    if (isUpperAlphaOnly)         { isUpperAlphaOnly         = ((c >= fiveBitsMinChar) && (c < fiveBitsMaxChar));           if (isUpperAlphaOnly)        continue; }
-                    if (isUpperAlphaNumericOnly)  { isUpperAlphaNumericOnly  = ((c >= sixBitsMinChar)  && (c < sixBitsMaxChar));            if (isUpperAlphaNumericOnly) continue; }
-                    if (isAsciiOnly)              { isAsciiOnly              = ((c >= asciiMinChar)     && (c < asciiMaxChar));              if (isAsciiOnly)             continue; }
+                    if (isNumericOnly)            { isNumericOnly            = ((Array.IndexOf (FourBitNumericSet, c) >= 0)); }
+                    if (isUpperAlphaOnly)         { isUpperAlphaOnly         = ((c >= fiveBitsMinChar) && (c < fiveBitsMaxChar)); }
+                    if (isUpperAlphaNumericOnly)  { isUpperAlphaNumericOnly  = ((c >= sixBitsMinChar)  && (c < sixBitsMaxChar)); }
+                    if (isAsciiOnly)              { isAsciiOnly              = ((c >= asciiMinChar)     && (c < asciiMaxChar)); }
                     if (is8bitOnly)               { is8bitOnly               = ((c >= ansiMinChar)      && (c <= ansiMaxChar));              if (is8bitOnly)              continue; }
                     break;
                 }
@@ -426,12 +428,10 @@ namespace Alnotor.RFID.ISO {
                 for (i = 0;  i + 6 <= length;  i += 6) {
                     byte b = (byte) bits.Read (6);
 
-                    if (b != 0) {
-                        if ((b & 0x20) != 0)
-                            builder.Append ((char) b);
-                        else
-                            builder.Append ((char) (b | 0x40));
-                    }
+                    if ((b & 0x20) != 0)
+                        builder.Append ((char) b);
+                    else
+                        builder.Append ((char) (b | 0x40));
                 }
 
                 if (i < length)
@@ -550,7 +550,7 @@ namespace Alnotor.RFID.ISO {
                     Alnotor.RFID.ISO.DSFID.DataFormat   dataFormat   = (Alnotor.RFID.ISO.DSFID.DataFormat  ) (byte) bits.Read (5);
 
                     return Decode_Private(bits, throwException, accessMethod, dataFormat);
-                } catch (Exception e) {
+                } catch (Exception e) when (!throwException) {
                     return MemoryBank.FromError (e.Message);
                 }
             }
@@ -570,7 +570,7 @@ namespace Alnotor.RFID.ISO {
                         throw new NotImplementedException(string.Format(SR.dataFormat_not_implemented, dataFormat.ToString()));
 
                     return Decode_NonDirectory(bits, dataFormat, rootOid);
-                } catch (Exception e) {
+                } catch (Exception e) when (!throwException) {
                     return MemoryBank.FromError(e.Message);
                 }
             }
@@ -620,7 +620,8 @@ namespace Alnotor.RFID.ISO {
 
                     if (longEncokeLength) {
                         bits.Read (8);
-                    } else if (dataTag == 0xf) {
+                    }
+                    if (dataTag == 0xf) {
                         if (!bits.Read()) {
                             dataTag = (int) bits.Read (7) + 0x0f;
                         } else {
