@@ -48,7 +48,7 @@ namespace Alnotor.RFID.ISO
 		/// </summary>
 		public DataElement GetElement(RelativeOid oid)
 		{
-			return ((Collection<DataElement>)this)[oid.Oid];
+			return base[oid];
 		}
 
 		/// <summary>
