@@ -121,9 +121,9 @@ namespace Alnotor.RFID.ISO
         {
             get
             {
-                int pow = KIDSize + 1;
+                int pow = KIDSize - 1;
 
-                int bit = -1;
+                int bit = 0;
                 while (pow > 0)
                 {
                     pow = pow >> 1;
