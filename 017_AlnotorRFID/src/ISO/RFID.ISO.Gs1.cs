@@ -159,7 +159,7 @@ namespace Alnotor.RFID.ISO
 			public string CheckAndCut(ref string s)
 			{
 				if (!Exists) return s;
-				if (s.Length < MinLen || s.Length > MaxLen)
+				if (s.Length < MinLen)
 					throw new Exception(string.Format(LR.Get("Invalid string length '{0} ' of data to encode."),s));
 				int len = Math.Min(MaxLen, s.Length);
 				for (int i = 0; i < len; i++)
