@@ -43,7 +43,7 @@ namespace Alnotor.RFID
                 return !range.IsEmpty;
 
             if (_length == -1)
-                return range._length == -1;
+                return range._offset >= _offset;
 
             return Contains(range._offset) && Contains(range._offset + range._length - 1);
         }
@@ -51,7 +51,7 @@ namespace Alnotor.RFID
         public MemoryBankBitRange AlignToBytes()
         {
             int offset = (_offset == -1) ? 0 : _offset - _offset % 8;
-            int length = (_length == -1) ? 0 : _length + 7 - (_length + 7) % 8;
+            int length = (_length == -1) ? 0 : (_length + ((_offset == -1) ? 0 : _offset % 8) + 7) / 8 * 8;
 
             return new MemoryBankBitRange(offset, length);
         }
@@ -59,7 +59,7 @@ namespace Alnotor.RFID
         public MemoryBankBitRange AlignToWords()
         {
             int offset = (_offset == -1) ? 0 : _offset - _offset % 16;
-            int length = (_length == -1) ? 0 : _length + 15 - (_length + 15) % 16;
+            int length = (_length == -1) ? 0 : (_length + ((_offset == -1) ? 0 : _offset % 16) + 15) / 16 * 16;
 
             return new MemoryBankBitRange(offset, length);
         }
