@@ -328,7 +328,7 @@ namespace Alnotor.RFID.PackedObjects {
 					return i * 15 + intVal + minlen;
 			}
 
-			return (int) bs.Read( 6 ) + minlen;
+			return (int) bs.Read( 6 ) + 44 + minlen;
 		}
 
 		/// <summary>
@@ -581,7 +581,7 @@ namespace Alnotor.RFID.PackedObjects {
 			int diff = maxlen - minlen + 1;
 			int bitCount = this.GetMinBitLengthForRange( diff );
 			if ( bitCount <= 0 ) {
-				return 0;
+				return minlen;
 			}
 			return (int) bs.Read( bitCount ) + minlen;
 		}
