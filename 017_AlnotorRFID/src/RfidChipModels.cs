@@ -26,7 +26,7 @@ namespace Alnotor.RFID
         {
             RfidChipModel chip;
 
-            if (lookup.TryGetValue(mdid | tmn, out chip))
+            if (lookup.TryGetValue(MakeKey(mdid, tmn), out chip))
                 return chip;
             else
                 return null;
@@ -34,13 +34,18 @@ namespace Alnotor.RFID
 
         internal static void OptionalAdd(RfidChipModel chip)
         {
-            uint hash = chip.MDID | chip.TMN;
+            uint hash = MakeKey(chip.MDID, chip.TMN);
 
             lock (typeof(RfidChipModel))
             {
                 if (!lookup.ContainsKey(hash))
                     lookup.Add(hash, chip);
             }
+        }
+
+        private static uint MakeKey(uint mdid, uint tmn)
+        {
+            return (mdid << 16) | (tmn & 0xFFFF);
         }
 
         public static RfidChipModel Default96bit { get { return default96bit; } }
