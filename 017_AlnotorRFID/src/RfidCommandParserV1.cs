@@ -232,7 +232,7 @@ namespace Alnotor.RFID
 			CodeItem number = value.FindFirstShallow("digits");
 			if (number != null)
 			{
-				return ParseUint(number.GetCode());
+				return ParseUint(value.GetCode());
 			}
 
 			throw new InvalidProgramException();
