@@ -129,8 +129,7 @@ namespace Alnotor.RFID
 			}
 
 			// where section
-			CodeItem codeWhere = code.Body.FindFirstShallow("where");
-			if (codeWhere != null)
+			foreach (CodeItem codeWhere in code.Body.FindAllShallow("where"))
 			{
 				Parse_Where(result, codeWhere);
 			}
@@ -335,7 +334,7 @@ namespace Alnotor.RFID
 							}
 						}
 
-						return;
+						continue;
 					}
 					else
 					{
@@ -502,7 +501,12 @@ namespace Alnotor.RFID
 			CodeItem intValue = valueCode.FindFirstShallow("digits");
 			if (intValue != null)
 			{
-				return RfidCommandParserV1.ParseUint(intValue.GetCode());
+				string digits = intValue.GetCode();
+				if (valueCode.GetCode().StartsWith("0x"))
+				{
+					digits = Convert.ToUInt64(digits, 16).ToString();
+				}
+				return RfidCommandParserV1.ParseUint(digits);
 			}
 
 			throw new InvalidProgramException();
