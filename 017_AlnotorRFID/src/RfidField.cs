@@ -23,7 +23,10 @@ namespace Alnotor.RFID
 		[System.Obsolete("write offset and possible bigger array it is unclear")]
 		public void Encode(byte[] array, object value, int offset)
 		{
-			this.Encode(array, value, offset);
+			var stream = new BitStream(array);
+			this.Encode(stream, value, offset);
+			var bytes = stream.ToBytesArray();
+			System.Array.Copy(bytes, array, System.Math.Min(bytes.Length, array.Length));
 		}
 
 		public abstract object Decode(BitStream stream);
@@ -140,7 +143,10 @@ namespace Alnotor.RFID
 		{
 			get { return OffsetInBits == UndefinedOffset; }
 			set {
-				OffsetInBits = UndefinedOffset;
+				if (value)
+				{
+					OffsetInBits = UndefinedOffset;
+				}
 			}
 		}
 
@@ -159,8 +165,8 @@ namespace Alnotor.RFID
 				return;
 			}
 
-			int relativeOffset = OffsetInBits - data.MemoryRange.Offset;
-			if (relativeOffset == UndefinedOffset)
+			int relativeOffset = OffsetInBits == UndefinedOffset ? 0 : OffsetInBits - data.MemoryRange.Offset;
+			if (relativeOffset < 0)
 			{
 				return;
 			}
