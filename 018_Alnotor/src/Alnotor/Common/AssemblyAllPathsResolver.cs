@@ -28,7 +28,9 @@ public static string CommonPath
                     _commonPath = "";
                 else
                 {
-                    var iDir = rk.GetValue("InstallDir") as string;
+                    string iDir;
+                    using (rk)
+                        iDir = rk.GetValue("InstallDir") as string;
                     if (string.IsNullOrEmpty(iDir))
                         _commonPath = "";
                     else
@@ -40,7 +42,7 @@ public static string CommonPath
         catch (Exception e)
         {
             LogWrite(MultiLang.TR.Translate("AWXeOQ-8","Ошибка получения InstallDir"), e);
-            return @"c:\program files (x86)\Alnotor soft\zalvavik";
+            return Path.Combine(@"c:\program files (x86)\Alnotor soft\zalvavik", COMMON_DIR_NAME);
         }
     }
 }
@@ -48,6 +50,8 @@ static string[] validExtensions = new string[] { "dll", "exe" };
 
 public static string ProgramFilesDirectoryScanner(string arg)
 {
+    if (CommonPath.Length < COMMON_DIR_NAME.Length)
+        return null;
     return ScanDirectory(CommonPath.Remove(CommonPath.Length - COMMON_DIR_NAME.Length), arg);
 }
 
@@ -85,7 +89,8 @@ public static Assembly CommonPathLoader(object sender, ResolveEventArgs args)
             {
                 LogWrite($"going to load  {sff}");
                 var asasas = Assembly.LoadFrom(sff);
-                loaded.Add(ssss);
+                lock (loaded)
+                    loaded.Add(ssss);
                 return asasas;
             }
             catch (Exception e)
@@ -117,8 +122,9 @@ static void LogWrite(string v, Exception ex)
 
 static void CheckLogAssembly()
 {
-    if ((!gotLog) && (loaded.Contains("Alnotor.Common")))
-        gotLog = true;
+    lock (loaded)
+        if ((!gotLog) && (loaded.Contains("Alnotor.Common")))
+            gotLog = true;
 }
 
 public static Func<string, string> FileFinder = null;
