@@ -82,17 +82,16 @@ namespace Alnotor.Mivanix.PassthroughDriver
             // displaying it.
             progressForm.Show();
             progressForm.Visible = false;
+            // One event serves all transfers; Reset puts it back to unsignalled for this
+            // one.
+            if (endUploadMRE == null)
+                endUploadMRE = new ManualResetEvent(false);
+            else
+                endUploadMRE.Reset();
             var sender = new Thread(() =>
             {
                 try
                 {
-                    // One event serves all transfers; Reset puts it back to unsignalled for this
-                    // one.
-                    if (endUploadMRE == null)
-                        endUploadMRE = new ManualResetEvent(false);
-                    else
-                        endUploadMRE.Reset();
-
                     Log.Write(TR.Translate("AWXfGA-31", "new Thread started"));
                     if (currentTableTransform.MapsTo == MappedEntity.Products)
                     {
@@ -260,7 +259,7 @@ namespace Alnotor.Mivanix.PassthroughDriver
                             fieldIndex = Int32.Parse((string)varPropVal);
                         if (fieldIndex == Int32.MaxValue)
                             throw new InvalidOperationException(String.Format(TR.Translate("AWXlrQ-46", "can not cast {0} to int"), varPropVal));
-                        lastTable.SetNextColumn(fieldIndex);
+                        lastTable?.SetNextColumn(fieldIndex);
                         lastFieldIndex = fieldIndex;
                         break;
                     case "ReportField":
