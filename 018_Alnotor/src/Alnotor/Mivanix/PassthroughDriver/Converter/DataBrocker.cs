@@ -20,6 +20,9 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
                 Log.Write("DATABROCKER:SetDataLine");
                 ProcessWaitTimeout(processingTrigger.WaitOne(WaitOneTimeout), "SetDataLine");
                 buffer = line;
+                // Говорим "Данные можно читать"
+                processingTrigger.Reset();
+                dataTrigger.Set();
             }
             catch (System.Exception ex)
             {
@@ -28,9 +31,6 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
             }
             finally
             {
-                // Говорим "Данные можно читать"
-                processingTrigger.Reset();
-                dataTrigger.Set();
                 Log.Write("DATABROCKER:Exit SetDataLine");
             }
         }
@@ -52,7 +52,7 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
                 Log.Write("DATABROCKER:GetDataLine");
 
                 ProcessWaitTimeout(dataTrigger.WaitOne(WaitOneTimeout), "GETDATALINE");
-                return buffer;
+                return abortflag ? null : buffer;
             }
             catch (System.Exception ex)
             {
@@ -81,9 +81,9 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
 
         public static void Abort()
         {
+            abortflag = true;
             dataTrigger.Set();
             processingTrigger.Set();
-            abortflag = true;
         }
 
         public static void Reset()
