@@ -176,7 +176,7 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
             while ((topla = DataBrocker.GetDataLine()) != null)
             {
                 DocumentItem itm = (DocumentItem)coll.AddNew();
-                for (int i = 0; i < topla.Count; i++)
+                for (int i = 0; i < topla.Count && i < secti.Items.Count; i++)
                 {
                     string docfieldname = secti.Items[i].OriginalNameValue.Replace("{", "").Replace("}", "").Replace("Item.", "");
                     itm.SetField(docfieldname, topla[i]);
@@ -272,7 +272,7 @@ namespace Alnotor.Mivanix.PassthroughDriver.Converter
 
         public bool SendData(object data, params object[] parameters)
         {
-            Log.Write(string.Format(MultiLang.TR.Translate("AWXfpQ-35","SEND DATA:{0}, {1,\",parameters)}"), data,string.Join(",", parameters)));
+            Log.Write(string.Format(MultiLang.TR.Translate("AWXfpQ-35","SEND DATA:{0}, {1}"), data,string.Join(",", parameters)));
             return true;
         }
 
