@@ -14,7 +14,7 @@ namespace Alnotor.Mivanix.PassthroughDriver
 
         internal static void Log(string text, Exception ex)
         {
-            Alnotor.Log.Write(text);
+            Alnotor.Log.Write(text + Environment.NewLine + ex);
         }
     }
 }
