@@ -45,7 +45,7 @@ namespace Alnotor.Mivanix.PassthroughDriver.Transforms
 
         private int getMaxColumn()
         {
-            return fields.Select(fld => fld.ColumnNumber).Max();
+            return fields.Select(fld => fld.ColumnNumber).DefaultIfEmpty(-1).Max();
         }
 
         public static TableTransform Load(string filename)
