@@ -18,8 +18,14 @@ namespace Alnotor.Infrastructure
             try
             {
                 Alnotor.Log.Write(sourceErrorDescription, ex);
-                // Description and message are joined without a separator. If logging throws, no
-                // dialog appears, and every failure is swallowed.
+            }
+            catch
+            {
+            }
+            try
+            {
+                // Description and message are joined without a separator. Failures while logging
+                // or showing the dialog are swallowed.
                 ShowErrorMessage(sourceErrorDescription + ex.Message);
             }
             catch
