@@ -681,7 +681,16 @@ namespace Alnotor.Infrastructure.Forms
                     if (ByTemplate) //Установка по шаблону
                     {
                         ProgressForm.OpenInThread(true);
-                        bool result = SelectedTemplate.InstallByTemplate(newAppInstance, settings, new InstallationProcessCallBack(ProgressForm.InstallationProcessCallBack), out Tic);
+                        bool result;
+                        try
+                        {
+                            result = SelectedTemplate.InstallByTemplate(newAppInstance, settings, new InstallationProcessCallBack(ProgressForm.InstallationProcessCallBack), out Tic);
+                        }
+                        catch
+                        {
+                            ProgressForm.CloseInThread();
+                            throw;
+                        }
 
                         if (!result)
                         {
@@ -1170,9 +1179,14 @@ namespace Alnotor.Infrastructure.Forms
                                 MSServerAddress = _remoteServers[0].Address;
                         }), null);
                     }
-                    catch (Exception)
+                    catch (Exception exThread)
                     {
-
+                        this.Dispatcher.Invoke(new Action(delegate()
+                        {
+                            if (!RemoteServerSearching)
+                                return;
+                            CurrentError = MultiLang.TR.Translate("AVPGCg-14", "Error searching for server.") + exThread.Message;
+                        }), null);
                     }
                     finally
                     {
