@@ -273,7 +273,7 @@ namespace Alnotor.Infrastructure.Forms
             {
                 string result = "";
                 if (!_parameters.TryGetValue(paramName, out result)) return "";
-                return result.Trim();
+                return trimSpaces ? result.Trim() : result;
             }
 
             public void SetParameter(string paramName, string paramValue)
@@ -291,7 +291,7 @@ namespace Alnotor.Infrastructure.Forms
                     return;
                 string templatePath = args[0];
                 int startIndex = 0;
-                if (File.Exists(templatePath) && Path.GetExtension(templatePath) == ".mstmpl")
+                if (File.Exists(templatePath) && string.Equals(Path.GetExtension(templatePath), ".mstmpl", StringComparison.OrdinalIgnoreCase))
                 {
                     startIndex = 1;
                 }
@@ -299,7 +299,7 @@ namespace Alnotor.Infrastructure.Forms
                 {
                     _processCommandLineArg(args[i]);
                 }
-                if (File.Exists(templatePath) && Path.GetExtension(templatePath) == ".mstmpl")
+                if (File.Exists(templatePath) && string.Equals(Path.GetExtension(templatePath), ".mstmpl", StringComparison.OrdinalIgnoreCase))
                 {
                     if (_parameters.ContainsKey(PARAM_INSTANCE_ID))
                     {
@@ -319,7 +319,7 @@ namespace Alnotor.Infrastructure.Forms
 
             private void _processCommandLineArg(string arg)
             {
-                string[] strParts = arg.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] strParts = arg.Split(new char[] { '=' }, StringSplitOptions.None);
 
                 if (strParts == null || strParts.Length < 1)
                     return;
@@ -517,8 +517,9 @@ namespace Alnotor.Infrastructure.Forms
                 return prc;
 
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Write(ex.ToString());
                 return null;
             }
 
@@ -567,7 +568,7 @@ namespace Alnotor.Infrastructure.Forms
                 {
                     throw new Exception(string.Format(MultiLang.TR.Translate(@"AVPGRg-15", "File '{0}' in folder '{1}' not found.  Check driver installation components – you may need to reinstall it."),
                         Path.GetFileName(folder),
-                        Path.GetDirectoryName(folder)));
+                        Path.Combine(FolderInfo.GetPlatformInstallDir(), "Connectivity")));
                 }
             }
 
