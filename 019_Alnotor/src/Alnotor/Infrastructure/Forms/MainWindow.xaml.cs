@@ -509,27 +509,33 @@ namespace Alnotor.Infrastructure.Forms
 
             ProgressForm.OpenInThread(true);
 
-            TemplateInstallCallbacks callbacks = null;
-            if (adtrNew.InstallByTemplate(newInstance, newSettings, ProgressForm.InstallationProcessCallBack, out callbacks))
+            try
             {
-                this.ProcessRequirements(newInstance);
+                TemplateInstallCallbacks callbacks = null;
+                if (adtrNew.InstallByTemplate(newInstance, newSettings, ProgressForm.InstallationProcessCallBack, out callbacks))
+                {
+                    this.ProcessRequirements(newInstance);
 
-                if (customParameters != null)
-                    foreach (var parameter in customParameters.Keys)
-                         newSettings.SetValue(parameter, customParameters[parameter]);
-                manager.AddInstance(newInstance);
-                newInstance.SaveSettings(newSettings);
+                    if (customParameters != null)
+                        foreach (var parameter in customParameters.Keys)
+                             newSettings.SetValue(parameter, customParameters[parameter]);
+                    manager.AddInstance(newInstance);
+                    newInstance.SaveSettings(newSettings);
 
-                if (callbacks != null)
-                    callbacks.OnAfterInstall(newInstance, newSettings, false);
+                    if (callbacks != null)
+                        callbacks.OnAfterInstall(newInstance, newSettings, false);
+                }
+                else
+                {
+                    ProgressForm.CloseInThread();
+                    if (!App.StartupInfo.IsSilentInstallTemplate)
+                        MessageBox.Show(TR.Translate("AVPF3g-9", "Installation overridden by template rules.\r\nFor details, view the log"), TR.Translate("AVPF1Q-6", "Installing ZalvaVik database"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                }
             }
-            else
+            finally
             {
                 ProgressForm.CloseInThread();
-                if (!App.StartupInfo.IsSilentInstallTemplate)
-                    MessageBox.Show(TR.Translate("AVPF3g-9", "Installation overridden by template rules.\r\nFor details, view the log"), TR.Translate("AVPF1Q-6", "Installing ZalvaVik database"), MessageBoxButton.OK, MessageBoxImage.Warning);
             }
-            ProgressForm.CloseInThread();
         }
 
         /// <summary>
@@ -565,7 +571,15 @@ namespace Alnotor.Infrastructure.Forms
                 MessageBox.Show(string.Format(TR.Translate("AVPHKQ-31", "Database with ID '{0}’ not found for disconnection!"), App.StartupInfo.InstanceId), TR.Translate("AVPHAw-27", "Disconnecting ZalvaVik database"), MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            await manager.RemoveInstanceAsync(instanceDefToRemove);
+            try
+            {
+                await manager.RemoveInstanceAsync(instanceDefToRemove);
+            }
+            catch (Exception ex)
+            {
+                Log.Write(TR.Translate("AVPG_g-25", "Error disconnecting ZalvaVik database"), ex);
+                MessageBox.Show(TR.Translate("AVPHAQ-26", "Error disconnecting the database:") + ex.Message, TR.Translate("AVPHAw-27", "Disconnecting ZalvaVik database"), MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         /// <summary>
@@ -1458,7 +1472,8 @@ namespace Alnotor.Infrastructure.Forms
                 //Looking for Requirements utility in installation folder
                 var root = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 appToRun = Path.Combine(root, "Alnotor.Requirements.exe");
-                Process.Start(appToRun, parameters).WaitForExit(REQUIRMENTS_WAIT_TIMEOUT);
+                using (var process = Process.Start(appToRun, parameters))
+                    process.WaitForExit(REQUIRMENTS_WAIT_TIMEOUT);
             }
             catch (Exception ex)
             {
@@ -1511,7 +1526,10 @@ namespace Alnotor.Infrastructure.Forms
                 return;
             var installExePath = this.SelectedInstance.Instance.Folders.FavoriteClientInstallExePath;
             if (string.IsNullOrEmpty(installExePath))
+            {
                 MessageBox.Show(TR.Translate("AVPIJw-67", "Mobile device client installer not installed!"), TR.Translate("AVPGjQ-19", "Error"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             App.OpenPage(installExePath, string.Format("/id {0}", this.SelectedInstance.Instance.Id));
         }
 
@@ -1844,13 +1862,18 @@ namespace Alnotor.Infrastructure.Forms
                 Height = 150,
                 Fill = drawingBrush
             };
-            var memoryStream = new MemoryStream();
-            renderer.WriteToStream(qrCode.Matrix, Gma.QrCodeNet.Encoding.Windows.Render.ImageFormatEnum.PNG, memoryStream, new Point(96, 96));
-            var bitmap = new System.Drawing.Bitmap(
-                System.Drawing.Image.FromStream(memoryStream), new System.Drawing.Size(new System.Drawing.Point(200, 200)));
-            var tempFilePath = Path.Combine(Path.GetTempPath(), SelectedInstance.Instance.AppId + ".png");
-            bitmap.Save(tempFilePath, System.Drawing.Imaging.ImageFormat.Png);
-            Process.Start(new ProcessStartInfo(tempFilePath));
+            using (var memoryStream = new MemoryStream())
+            {
+                renderer.WriteToStream(qrCode.Matrix, Gma.QrCodeNet.Encoding.Windows.Render.ImageFormatEnum.PNG, memoryStream, new Point(96, 96));
+                using (var image = System.Drawing.Image.FromStream(memoryStream))
+                using (var bitmap = new System.Drawing.Bitmap(
+                    image, new System.Drawing.Size(new System.Drawing.Point(200, 200))))
+                {
+                    var tempFilePath = Path.Combine(Path.GetTempPath(), SelectedInstance.Instance.AppId + ".png");
+                    bitmap.Save(tempFilePath, System.Drawing.Imaging.ImageFormat.Png);
+                    Process.Start(new ProcessStartInfo(tempFilePath))?.Dispose();
+                }
+            }
         }
 
         private void DisableInstanceUpdate(object obj)
