@@ -38,6 +38,7 @@ namespace Alnotor.Infrastructure.Forms
         public static void OpenInThread(bool hiddenWhileZero = true)
         {
             CloseInThread();
+            ManualResetEvent formReady = new ManualResetEvent(false);
             Thread newWindowThread = new Thread(
                 () =>
                 {
@@ -45,6 +46,8 @@ namespace Alnotor.Infrastructure.Forms
                     {
                         ProgressForm form = new ProgressForm();
                         current = form;
+                        formReady.Set();
+                        form.Closed += (s, e) => form.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
                         if (hiddenWhileZero) form.Visibility = System.Windows.Visibility.Hidden;
                         form.Show();
 
@@ -56,13 +59,14 @@ namespace Alnotor.Infrastructure.Forms
                         }
                         System.Windows.Threading.Dispatcher.Run();
                     }
-                    catch { }
+                    catch { formReady.Set(); }
                 }
             );
             newWindowThread.SetApartmentState(ApartmentState.STA);
             newWindowThread.Priority = ThreadPriority.AboveNormal;
             newWindowThread.IsBackground = true;
             newWindowThread.Start();
+            formReady.WaitOne();
         }
 
         public static void CloseInThread()
@@ -84,14 +88,15 @@ namespace Alnotor.Infrastructure.Forms
 
         public static void InstallationProcessCallBack(int percent)
         {
-            if (current == null) return;
-            current.Dispatcher.BeginInvoke(new Action(() =>
+            ProgressForm form = current;
+            if (form == null) return;
+            form.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (current == null) return;
-                if (percent > 0 && current.Visibility != System.Windows.Visibility.Visible)
-                    current.Visibility = System.Windows.Visibility.Visible;
-                current.OnTop();
-                current.progressBar.Value = percent;
+                if (current != form) return;
+                if (percent > 0 && form.Visibility != System.Windows.Visibility.Visible)
+                    form.Visibility = System.Windows.Visibility.Visible;
+                form.OnTop();
+                form.progressBar.Value = percent;
             }));
         }
 
