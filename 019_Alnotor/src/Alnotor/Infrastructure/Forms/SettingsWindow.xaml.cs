@@ -140,7 +140,11 @@ namespace Alnotor.Infrastructure.Forms
 		{
 			// The port is accepted if it is unchanged, or if GetNextFreePort returns the same
 			// number. Any other result is reported as busy.
-			ushort num = ushort.Parse((string)value);
+			ushort num;
+			if (!ushort.TryParse((string)value, out num))
+			{
+				return new ValidationResult(false, null);
+			}
 			if (Settings.ServerSettings.DataService.Port != num && num != Settings.ServerSettings.GetNextFreePort(num))
 			{
 				return new ValidationResult(false, MultiLang.TR.Translate("AVPIyA-92", "Port busy!"));
@@ -153,7 +157,12 @@ namespace Alnotor.Infrastructure.Forms
 		private ValidationResult OnValidatePrintServerPort(object value, CultureInfo cultureInfo)
 		{
 			// Unlike the data port, this one gets no busy check.
-			Settings.ServerSettings.PrintService.Port = ushort.Parse((string)value);
+			ushort port;
+			if (!ushort.TryParse((string)value, out port))
+			{
+				return new ValidationResult(false, null);
+			}
+			Settings.ServerSettings.PrintService.Port = port;
 			OnPropertyChanged("IsCorrectData");
 			return new ValidationResult(true, null);
 		}
