@@ -90,9 +90,9 @@ namespace Alnotor.Infrastructure.Forms
         {
             try
             {
-                var searcher = new ManagementClass("Win32_ComputerSystem");
-                    
-                foreach (var obj in searcher.GetInstances())
+                using (var searcher = new ManagementClass("Win32_ComputerSystem"))
+                using (var instances = searcher.GetInstances())
+                foreach (var obj in instances)
                 {
                     decimal bytes = (decimal)Convert.ToUInt64((obj["TotalPhysicalMemory"]));
                     decimal mem = bytes/(1024*1024*1024);
@@ -227,8 +227,11 @@ namespace Alnotor.Infrastructure.Forms
                     encoder.Frames.Add(BitmapFrame.Create(src));
                     encoder.Save(ms);
                     bmp = new System.Drawing.Bitmap(ms);
+                    using (bmp)
+                    {
+                        System.Windows.Forms.Clipboard.SetImage(bmp);
+                    }
                 }
-                System.Windows.Forms.Clipboard.SetImage(bmp);
             }
             catch (Exception ex)
             {
