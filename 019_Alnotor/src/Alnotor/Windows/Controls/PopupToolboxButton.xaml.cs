@@ -72,6 +72,7 @@ namespace Alnotor.Windows.Controls
 				cm.Items.Add(o);
 			}
 			ContextMenu = cm;
+			cm.Closed += ContextMenu_Closed;
 
 			ContextMenu.IsOpen = false;
 			ContextMenu.PlacementTarget = null;
