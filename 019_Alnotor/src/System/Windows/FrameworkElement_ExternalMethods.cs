@@ -83,6 +83,8 @@ namespace System.Windows {
       }
       else if (element is Panel) {
         foreach (var child in (element as Panel).Children) {
+          if (child is TChild)
+            return child as TChild;
           if (child is FrameworkElement) {
             var item = FindChild<TChild>(child as FrameworkElement);
             if (item != null) return item;
