@@ -554,12 +554,20 @@ namespace Alnotor.ZalvaVik.ManagerService
                         throw;
                     }
 
-                    var serviceU = new UpdateServiceWebClient(
-                      _dataServer.Protocol,
-                      "localhost",
-                      _dataServer.Port);
-                    serviceU.Timeout = _waitServiceRespondTimeout;
-                    serviceU.InitializeService(instXml);
+                    try
+                    {
+                        var serviceU = new UpdateServiceWebClient(
+                          _dataServer.Protocol,
+                          "localhost",
+                          _dataServer.Port);
+                        serviceU.Timeout = _waitServiceRespondTimeout;
+                        serviceU.InitializeService(instXml);
+                    }
+                    catch
+                    {
+                        _dataServer.Stop(); //Неудачный запуск
+                        throw;
+                    }
 
                     _dataServerStarted = true;
                     string okMsg = String.Format("Сервер данных базы данных '{0}' запущен", Instance.Name);
