@@ -106,8 +106,15 @@ namespace Alnotor.ZalvaVik.ManagerService
                         }
                         catch
                         {
-                            Response.StatusCode = (int)((HttpWebResponse)(web.Response)).StatusCode;
-                            Response.StatusDescription = ((HttpWebResponse)(web.Response)).StatusDescription;
+                            var webResponse = web.Response as HttpWebResponse;
+                            if (webResponse == null)
+                            {
+                                Response.StatusCode = (int)HttpStatusCode.BadGateway;
+                                Response.End();
+                                return;
+                            }
+                            Response.StatusCode = (int)webResponse.StatusCode;
+                            Response.StatusDescription = webResponse.StatusDescription;
                             Response.End();
                             return;
                         }
@@ -203,10 +210,12 @@ namespace Alnotor.ZalvaVik.ManagerService
 
             if (original.HttpMethod != "GET" && original.HttpMethod != "HEAD")
             {
-                var clientStream = request.GetRequestStream();
-                original.InputStream.Position = 0;
-                CopyTo(original.InputStream, clientStream);
-                clientStream.Close();
+                using (var clientStream = request.GetRequestStream())
+                {
+                    original.InputStream.Position = 0;
+                    CopyTo(original.InputStream, clientStream);
+                    clientStream.Close();
+                }
             }
 
             return (HttpWebResponse)request.GetResponse();
@@ -247,8 +256,14 @@ namespace Alnotor.ZalvaVik.ManagerService
             //special case for Content-Type because Header.Add doesn't like it
             response.ContentType = serverResponse.ContentType;
 
-            CopyTo(stream, response.OutputStream);
-            stream.Close();
+            try
+            {
+                CopyTo(stream, response.OutputStream);
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             response.End();
         }
