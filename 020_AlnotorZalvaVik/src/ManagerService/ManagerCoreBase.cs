@@ -141,7 +141,7 @@ namespace Alnotor.ZalvaVik.ManagerService
 			{
 				try
 				{
-					UriBuilder url = new UriBuilder(uri.Scheme, uri.Host, (int)InstanceSettings.ServerSettings.PrintService.Port, "/ZalvaVik/PrintingService.asmx");
+					UriBuilder url = new UriBuilder(InstanceSettings.ServerSettings.PrintService.UseHttps ? "https" : "http", uri.Host, (int)InstanceSettings.ServerSettings.PrintService.Port, "/ZalvaVik/PrintingService.asmx");
 
 					instInfo.PrintServerUrl = url.ToString();
 					instInfo.IsPrintServerEnabled = true;
@@ -491,7 +491,10 @@ namespace Alnotor.ZalvaVik.ManagerService
 							{
 								if (!TryUpdateAppInstance(appInstances[j]))
 								{
-									notStartedAppInstances.Add(appInstances[j]);
+									lock (notStartedAppInstances)
+									{
+										notStartedAppInstances.Add(appInstances[j]);
+									}
 								}
 							}
 							finally
@@ -601,7 +604,11 @@ namespace Alnotor.ZalvaVik.ManagerService
 
 		private bool TryUpdateAppInstance(AppInstance inst)
 		{
-			AppInstanceServerNode inst_node = _instances.FindById(inst.Id);
+			AppInstanceServerNode inst_node;
+			lock (baseListLock)
+			{
+				inst_node = _instances.FindById(inst.Id);
+			}
 
 			if (inst_node == null)
 				return TryAddInstanceNode(inst);
