@@ -195,13 +195,15 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
             StringBuilder sb = new StringBuilder(string.Empty);
             try
             {
-                using (RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\"))
+                using (RegistryKey baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
+                using (RegistryKey key = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\"))
                 {
                     foreach (var keyName in key.GetSubKeyNames())
                     {
                         if (keyName.StartsWith("v"))
                         {
-                            RegistryKey currentKey = key.OpenSubKey(keyName);
+                            using (RegistryKey currentKey = key.OpenSubKey(keyName))
+                            {
                             string name = (string)currentKey.GetValue("Version", "");
                             string sp = currentKey.GetValue("SP", "").ToString();
                             string install = currentKey.GetValue("Install", "").ToString();
@@ -218,7 +220,8 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
                             {
                                 foreach (string subKeyName in currentKey.GetSubKeyNames())
                                 {
-                                    RegistryKey subKey = currentKey.OpenSubKey(subKeyName);
+                                    using (RegistryKey subKey = currentKey.OpenSubKey(subKeyName))
+                                    {
                                     name = (string)subKey.GetValue("Version", "");
                                     if (name != "")
                                         sp = subKey.GetValue("SP", "").ToString();
@@ -233,7 +236,9 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
                                     {
                                         sb.AppendLine(keyName + "  " + subKeyName + "  " + name);
                                     }
+                                    }
                                 }
+                            }
                             }
                         }
                     }
