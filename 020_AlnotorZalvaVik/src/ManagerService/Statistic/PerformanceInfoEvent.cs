@@ -57,13 +57,15 @@ namespace Alnotor.ZalvaVik.ManagerService.Statistic
             var dictonary = new Dictionary<string, double>();
             try
             {
-                var proc = Process.GetCurrentProcess();
-                dictonary.Add("Process Working memory(MB)", ConvertBytesToMegabytes(proc.WorkingSet64));
-                dictonary.Add("VirtualMemorySize(MB)", ConvertBytesToMegabytes(proc.VirtualMemorySize64));
-                dictonary.Add("TotalProcessorTime", proc.TotalProcessorTime.TotalMilliseconds);
-                dictonary.Add("UserProcessorTime", proc.UserProcessorTime.TotalMilliseconds);
-                dictonary.Add("PrivateMemorySize64(MB)", ConvertBytesToMegabytes(proc.PrivateMemorySize64));
-                dictonary.Add("HandleCount", Convert.ToDouble(proc.HandleCount));
+                using (var proc = Process.GetCurrentProcess())
+                {
+                    dictonary.Add("Process Working memory(MB)", ConvertBytesToMegabytes(proc.WorkingSet64));
+                    dictonary.Add("VirtualMemorySize(MB)", ConvertBytesToMegabytes(proc.VirtualMemorySize64));
+                    dictonary.Add("TotalProcessorTime", proc.TotalProcessorTime.TotalMilliseconds);
+                    dictonary.Add("UserProcessorTime", proc.UserProcessorTime.TotalMilliseconds);
+                    dictonary.Add("PrivateMemorySize64(MB)", ConvertBytesToMegabytes(proc.PrivateMemorySize64));
+                    dictonary.Add("HandleCount", Convert.ToDouble(proc.HandleCount));
+                }
 
                 ComputerInfo info = new ComputerInfo();
                 dictonary.Add("AvailablePhysicalMemory", ConvertBytesToMegabytes(Convert.ToInt64(info.AvailablePhysicalMemory)));
