@@ -20,7 +20,7 @@ namespace Alnotor.Data
 		/// </summary>
 		private Hashtable sessionObjects = Hashtable.Synchronized(new Hashtable (StringComparer.InvariantCultureIgnoreCase));
 		
-		private static Session activeSession;
+		private static Session activeSession = new Session();
 		
 		public static Session ActiveSession
 		{
@@ -188,7 +188,7 @@ namespace Alnotor.Data
 				object value = FindTemplateValue("{"+m.Value+"}");
 				// Missing or empty values count as 0. If every operand was missing, empty or
 				// DateTime.MinValue, the result is "".
-				if (value != null && value != (object)"")
+				if (value != null && !"".Equals(value))
 				{
 					if (value is DateTime)
 					{
@@ -211,7 +211,7 @@ namespace Alnotor.Data
 					repstr = ((DateTime)value).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
 				else
 					repstr = value.ToString();
-				pattern = pattern.Replace(m.Value, repstr);
+				pattern = Regex.Replace(pattern, @"(?<![\w.])" + Regex.Escape(m.Value) + @"(?![\w.])", delegate(Match r) { return repstr; });
 			}
 			if (!somefound)
 				return "";// nothing found
@@ -366,14 +366,14 @@ namespace Alnotor.Data
 				
 				if (valuename.IndexOfAny(new char[] {'+', '-', '/', '*', '^'}) >= 0)
 				{
-					result = CalcValue(name);
-					// A null result, or one equal to the input text, means the expression could
+					result = CalcValue(valuename);
+					// A null or text result means the expression could
 					// not be computed. The name is then resolved as a path.
-					if (result != null && result.ToString() != name)
+					if (result != null && !(result is string))
 					{
 						if (result is Decimal)
 							result = Convert.ToDouble(result);
-						return result;
+						return format != string.Empty ? Format(result, format) : result;
 					}
 
 					result = null;// не смогли вычислить, считаем это объектом/свойством
