@@ -136,8 +136,10 @@ namespace Alnotor.PocketSetup
 				command = "dpm set-active-admin " + packageName + "/alnotor.warehouse.compact.AdminReceiver";
 				adbClient.ExecuteRemoteCommand(command, device, receiver);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Log.Write(ex, Log.LogType.Error);
+				throw;
 			}
 		}
 
@@ -241,12 +243,16 @@ namespace Alnotor.PocketSetup
 				{
 					using (var prog = new ProgressClass(this))
 					using (var stream = new FileStream(fileName, FileMode.Open))
-						sync.Push(stream, remoteFile, 777, File.GetLastWriteTime(fileName), prog, cancel);
+						sync.Push(stream, remoteFile, 511, File.GetLastWriteTime(fileName), prog, cancel);
 
 					result = remoteFile;
 				}
 				catch (Exception)
 				{
+				}
+				finally
+				{
+					sync.Dispose();
 				}
 			}
 			return result;
@@ -270,6 +276,7 @@ namespace Alnotor.PocketSetup
 
 			CancellationTokenSource cts = new CancellationTokenSource();
 
+			using (sync)
 			using (var prog = new ProgressClass(this))
 			using (var stream = new FileStream(localFileName, FileMode.Create))
 				sync.Pull(remoteFileName, stream, prog, cts.Token);
@@ -280,6 +287,9 @@ namespace Alnotor.PocketSetup
 			if (device == null)
 				throw new Exception(MultiLang.TR.Translate("AmyMDQ-283", "The device is not connected."));
 
+			if (!overwrite && DeviceFileExists(remoteFileName))
+				return;
+
 			var sync =
 				new SyncService(new AdbSocketWithEncoding(AdbClient.Instance.EndPoint, System.Text.Encoding.UTF8), device);
 
@@ -289,9 +299,10 @@ namespace Alnotor.PocketSetup
 			var tmpRemotePath = LinuxPath.Combine(LinuxPath.GetDirectoryName(remoteFileName), tmpRemoteFile);
 
 			// copy to the device to temp file
+			using (sync)
 			using (var prog = new ProgressClass(this))
 			using (var stream = new FileStream(localFileName, FileMode.Open))
-				sync.Push(stream, tmpRemotePath, 777, File.GetLastWriteTime(localFileName), prog, CancellationToken.None);
+				sync.Push(stream, tmpRemotePath, 511, File.GetLastWriteTime(localFileName), prog, CancellationToken.None);
 
 			// file move to the destination is more atomic, especially if we operate with agent
 			tmpRemotePath = LinuxPath.Quote(tmpRemotePath);
@@ -319,7 +330,7 @@ namespace Alnotor.PocketSetup
 				throw new Exception(MultiLang.TR.Translate("AmyMDQ-283", "The device is not connected."));
 
 			var res = new Receiver();
-			var command = "rm -r " + LinuxPath.Quote(path);
+			var command = (recursive ? "rm -r " : "rmdir ") + LinuxPath.Quote(path);
 
 			device.ExecuteShellCommand(command, res);
 		}
@@ -431,13 +442,14 @@ namespace Alnotor.PocketSetup
 			if (device == null)
 				throw new Exception(MultiLang.TR.Translate("AmyMDQ-283", "The device is not connected."));
 
-			var syncService = new SyncService(device);
-			var files = syncService.GetDirectoryListing(path);
+			IEnumerable<FileStatistics> files;
+			using (var syncService = new SyncService(device))
+				files = syncService.GetDirectoryListing(path);
 
 			if (files == null)
 				return new string[] { };
 
-			pattern = pattern.Replace("*", ".*");
+			pattern = "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
 			var result = new List<string>();
 
 			foreach (var item in files)
@@ -445,7 +457,7 @@ namespace Alnotor.PocketSetup
 				if (item.Path == "." || item.Path == "..")
 					continue;
 
-				var dir = LinuxPath.GetDirectoryName(item.Path);
+				var dir = LinuxPath.GetFileName(item.Path);
 
 				if (((int)item.FileMode & DirectoryBit) == DirectoryBit && Regex.IsMatch(dir, pattern))
 					result.Add(dir);
@@ -459,13 +471,14 @@ namespace Alnotor.PocketSetup
 			if (device == null)
 				throw new Exception(MultiLang.TR.Translate("AmyMDQ-283", "The device is not connected."));
 
-			var syncService = new SyncService(device);
-			var files = syncService.GetDirectoryListing(path);
+			IEnumerable<FileStatistics> files;
+			using (var syncService = new SyncService(device))
+				files = syncService.GetDirectoryListing(path);
 
 			if (files == null)
 				return new string[] { };
 
-			pattern = pattern.Replace("*", ".*");
+			pattern = "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
 			var result = new List<string>();
 
 			foreach (var item in files)
@@ -531,8 +544,10 @@ namespace Alnotor.PocketSetup
 							pm.InstallRemotePackage(remoteFile, reinstall);
 						}
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						Log.Write(ex, Log.LogType.Error);
+						return false;
 					}
 				}
 				SetKioskMode(packageName);
