@@ -184,7 +184,7 @@ namespace Alnotor.ZalvaVik
 			{
 				if (_uploadConvertArchiveFolder == null)
 				{
-					_uploadConvertArchiveFolder = DirectorySwitcher(UploadArchiveFolder, "Archive", "Архив");
+					_uploadConvertArchiveFolder = DirectorySwitcher(UploadConvertFolder, "Archive", "Архив");
 				}
 				return _uploadConvertArchiveFolder;
 			}
