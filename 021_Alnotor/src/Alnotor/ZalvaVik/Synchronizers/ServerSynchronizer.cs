@@ -27,6 +27,8 @@ namespace Alnotor.ZalvaVik.Synchronizers
         /// </summary>
         static Synchronizer synchr;
         static string extractFolder;
+        [ThreadStatic]
+        static bool lastDownloadFailed;
 
         #region Download  ----------------------------------------------------
 
@@ -44,7 +46,7 @@ namespace Alnotor.ZalvaVik.Synchronizers
             synchr = synchronizer;
 
             //1. Preparing
-            EraseDir(defaultFolder, new string[] { "Archive" });
+            if (Directory.Exists(defaultFolder)) EraseDir(defaultFolder, new string[] { "Archive" });
 
             //Identification
             userId = null;
@@ -108,10 +110,10 @@ namespace Alnotor.ZalvaVik.Synchronizers
 
 
             // Получаем идентификатор пользователя с сервера (запросом настроек или из пакета обмена)
-            if (exInfo != null)
+            if (exInfo != null && exInfo.Device != null)
             {
                 // Device info, including the user id, is reused from the last package. Without a
-                // package a fresh DeviceInfo is built and userId stays null.
+                // package or its device, a fresh DeviceInfo is built and userId stays null.
                 deviceInfo = exInfo.Device;
                 userId = (exInfo.Device != null) ? exInfo.Device.UserId : null;
             }
@@ -263,15 +265,18 @@ namespace Alnotor.ZalvaVik.Synchronizers
                 int progressStep = 5;
                 try
                 {
+                    // Documents that failed in this run stay pending on the server and are not fetched again each round.
+                    HashSet<string> failedDownload = new HashSet<string>();
                     while (docs_need_down_cn_limit > 0)
                     {
                         docs_need_down_cn_limit--;
                         StringCollection docIds = (StringCollection)sc.FromXml(dataStorage.GetDocumentIdsForProcessing(appInstanceInfo, false));
-                        if ((docIds == null) || (docIds.Count == 0)) break;
+                        if ((docIds == null) || (docIds.Count == 0) || docIds.All(failedDownload.Contains)) break;
 
                         List<string> successDownload = new List<string>();
                         foreach (string id in docIds)
                         {
+                            if (failedDownload.Contains(id)) continue;
                             // An exception from a server call skips to the next id.
                             // DownloadAndUnzip itself only logs and never throws.
                             try
@@ -286,12 +291,14 @@ namespace Alnotor.ZalvaVik.Synchronizers
 
                                 string uri = dataStorage.BeginGetDocumentInZip(appInstanceInfo, id);
                                 DownloadAndUnzip(dataStorage, uri, defaultFolder);
-                                successDownload.Add(id);
+                                if (!lastDownloadFailed) successDownload.Add(id);
+                                else failedDownload.Add(id);
                                 dataStorage.EndGetDocumentInZip(appInstanceInfo, id);
                                 dataStorage.SubmitDocuments(successDownload.ToArray(), appInstanceInfo);
                             }
                             catch (Exception e)
                             {
+                                failedDownload.Add(id);
                                 Log.Write("Download Docs", e);
                                 continue;
                             }
@@ -367,6 +374,7 @@ namespace Alnotor.ZalvaVik.Synchronizers
         /// <param name="defaultFolder"></param>
         private static void DownloadAndUnzip(DataStorage DataStorage, string uril, string defaultFolder)
         {
+            lastDownloadFailed = false;
             // Empty names, such as one left by a trailing newline in the table list, are ignored.
             if (string.IsNullOrEmpty(uril)) return;
 
@@ -399,6 +407,7 @@ namespace Alnotor.ZalvaVik.Synchronizers
                 }
                 catch (Exception e)
                 {
+                    lastDownloadFailed = true;
                     Log.Write(e.Message);
                 }
             }
@@ -500,6 +509,11 @@ namespace Alnotor.ZalvaVik.Synchronizers
                 {
                     string dirPath = Path.Combine(defaultFolder, dirName);
                     if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
+                }
+                if (zipentry.IsDirectory)
+                {
+                    Directory.CreateDirectory(fileName);
+                    continue;
                 }
 
                 // Copies through a 48 KB buffer. Existing files are overwritten, and others can
