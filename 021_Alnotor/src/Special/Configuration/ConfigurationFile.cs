@@ -199,20 +199,15 @@ namespace Special.Configuration
 
         /// <summary>
         /// Checks whether table contains value w/specified key.
-        /// For backward compatibility only, as key is case sensitive now.
+        /// For backward compatibility only; keys are matched with the table's comparer.
         /// </summary>
         /// <param name="key">Key</param>
         /// <returns>True if it is in collection; false otherwise</returns>
         public bool Contains(string key)
         {
-            // This compares with == (ordinal, case-sensitive), unlike the indexer's ignore-case
-            // lookup. "port" is not found when the stored key is "Port".
-            foreach(string s in Keys)
-            {
-                if (s == key)
-                    return true;
-            }
-            return false;
+            // This uses the table's comparer, like the indexer's lookup. "port" is found when the
+            // stored key is "Port".
+            return key != null && base.ContainsKey(key);
         }
     }
 }
