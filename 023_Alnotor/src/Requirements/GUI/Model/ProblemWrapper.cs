@@ -171,6 +171,7 @@ namespace Alnotor.Requirements.GUI.Model
 			this.CheckResult = null;
 			this.Working = false;
 			OnPropertyChanged(() => this.Working);
+			OnPropertyChanged(() => this.TextResult);
 		}
 	}
 }
