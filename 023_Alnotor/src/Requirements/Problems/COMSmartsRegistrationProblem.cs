@@ -29,6 +29,8 @@ namespace Alnotor.Requirements.Problems
                 testResult.ProcessMessage(MultiLang.TR.Translate("AV4Pmg-127", "ZalvaVik COM component is not registered in the system yet!"), CheckResult.MessageType.Warning, true);
                 return testResult;
             }
+            if (onlyCheck)
+                return testResult;
             try
             {
                 string platformInstallDir = FolderInfo.GetPlatformInstallDir();
@@ -133,12 +135,20 @@ namespace Alnotor.Requirements.Problems
                 if (!proc.WaitForExit(60 * 1000))
                 {
                     res.ProcessMessage(MultiLang.TR.Translate("AV4Psg-128", "Registration timeout:") + dll, CheckResult.MessageType.Warning, false);
+                    proc.Kill();
+                    return false;
                 }
+                if (proc.ExitCode != 0)
+                    return false;
             }
             catch (Exception ex)
             {
                 res.ProcessMessage(MultiLang.TR.Translate("AV4PtQ-129", "Failed to register the library:") + dll + " - " + ex.Message, CheckResult.MessageType.Error, false);
                 return false;
+            }
+            finally
+            {
+                proc.Dispose();
             }
             return true;
         }
