@@ -80,6 +80,8 @@ namespace Alnotor.Requirements.Problems
                                         res.ClearAll();
                                         res.ResultVerdict = CheckResult.DiagnosticsVerdict.Fixed;
                                     }
+                                    else
+                                        res.ProcessMessage(TR.Translate("AV4RWg-169", "HTTPS certificate not set up. Add certificate in the settings!"), CheckResult.MessageType.Warning, true);
                                 }));
                             t.SetApartmentState(System.Threading.ApartmentState.STA);
                             t.Start();
@@ -93,6 +95,8 @@ namespace Alnotor.Requirements.Problems
                                 res.ClearAll();
                                 res.ResultVerdict = CheckResult.DiagnosticsVerdict.Fixed;
                             }
+                            else
+                                res.ProcessMessage(TR.Translate("AV4RWg-169", "HTTPS certificate not set up. Add certificate in the settings!"), CheckResult.MessageType.Warning, true);
                         }
                     }
                 }
@@ -165,7 +169,7 @@ namespace Alnotor.Requirements.Problems
                         OnError();
                     }
                     log("OnError done");
-                    result = true;
+                    result = false;
                 }
                 catch (Exception ex)
                 {
