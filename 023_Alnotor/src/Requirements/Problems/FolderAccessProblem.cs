@@ -50,6 +50,9 @@ namespace Alnotor.Requirements.Problems
 		[DllImport("authz.dll", EntryPoint = "AuthzFreeContext", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true)]
 		private static extern bool AuthzFreeContext(IntPtr hAuthzCLientContext);
 
+		[DllImport("authz.dll", EntryPoint = "AuthzFreeHandle", ExactSpelling = true, SetLastError = true)]
+		private static extern bool AuthzFreeHandle(IntPtr hAccessCheckResults);
+
 		public FolderAccessProblem(string[] paths) : this(paths, true, true, false, int.MaxValue, false)
 		{
 		}
@@ -217,10 +220,10 @@ namespace Alnotor.Requirements.Problems
 			Marshal.StructureToPtr(request, pRequest, false);
 			pReply = Marshal.AllocHGlobal(Marshal.SizeOf<FolderAccessProblem.AUTHZ_ACCESS_REPLY>(accessReply));
 			Marshal.StructureToPtr(accessReply, pReply, false);
-			FileInfo cFileInfo = new FileInfo(folder);
-			byte[] secDesc = cFileInfo.GetAccessControl().GetSecurityDescriptorBinaryForm();
 			try
 			{
+				FileInfo cFileInfo = new FileInfo(folder);
+				byte[] secDesc = cFileInfo.GetAccessControl().GetSecurityDescriptorBinaryForm();
 				if (!FolderAccessProblem.AuthzInitializeResourceManager(1, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, "", out hAuthzResourceManager))
 				{
 					throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -258,6 +261,10 @@ namespace Alnotor.Requirements.Problems
 					if (pRequest != IntPtr.Zero)
 					{
 						Marshal.FreeHGlobal(pRequest);
+					}
+					if (phAccessCheckResults != IntPtr.Zero)
+					{
+						FolderAccessProblem.AuthzFreeHandle(phAccessCheckResults);
 					}
 					if (hAuthzClientContext != IntPtr.Zero && !FolderAccessProblem.AuthzFreeContext(hAuthzClientContext))
 					{
@@ -316,6 +323,7 @@ namespace Alnotor.Requirements.Problems
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 				if (withFiles)
 				{
@@ -347,22 +355,43 @@ namespace Alnotor.Requirements.Problems
 
 		private static void ChangeAllowFolderAccessRecursive(string folder, bool withFiles, int maxNodeCount)
 		{
-			FolderAccessProblem.ChangeAllowFolderAccess(folder, withFiles, maxNodeCount);
-			string[] subFolders = System.IO.Directory.GetDirectories(folder);
+			// A folder that cannot be granted does not stop the others; the first failure is reported at the end.
+			Exception firstError = null;
+			try
+			{
+				FolderAccessProblem.ChangeAllowFolderAccess(folder, withFiles, maxNodeCount);
+			}
+			catch (Exception ex)
+			{
+				firstError = ex;
+			}
+			string[] subFolders = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetDirectories(folder) : new string[0];
 			if (subFolders.Length > maxNodeCount)
 			{
-				return;
+				subFolders = new string[0];
 			}
 			foreach (string path in subFolders)
 			{
-				if (System.IO.Path.IsPathRooted(path))
+				try
 				{
-					FolderAccessProblem.ChangeAllowFolderAccessRecursive(path, withFiles, maxNodeCount);
+					if (System.IO.Path.IsPathRooted(path))
+					{
+						FolderAccessProblem.ChangeAllowFolderAccessRecursive(path, withFiles, maxNodeCount);
+					}
+					else
+					{
+						FolderAccessProblem.ChangeAllowFolderAccessRecursive(System.IO.Path.Combine(folder, path), withFiles, maxNodeCount);
+					}
 				}
-				else
+				catch (Exception ex)
 				{
-					FolderAccessProblem.ChangeAllowFolderAccessRecursive(System.IO.Path.Combine(folder, path), withFiles, maxNodeCount);
+					if (firstError == null)
+						firstError = ex;
 				}
+			}
+			if (firstError != null)
+			{
+				throw firstError;
 			}
 		}
 
