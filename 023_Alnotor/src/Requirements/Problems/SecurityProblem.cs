@@ -94,7 +94,7 @@ namespace Alnotor.Requirements.Problems
 			var dInfo = new DirectoryInfo(path);
 			var dSecurity = dInfo.GetAccessControl();
 			dSecurity.GetAccessRules(true, true, typeof(NTAccount));
-			dSecurity.AddAccessRule(new FileSystemAccessRule("NETWORK SERVICE", FileSystemRights.Write, AccessControlType.Deny));
+			dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null), FileSystemRights.Write, AccessControlType.Deny));
 			dInfo.SetAccessControl(dSecurity);
 		}
 
