@@ -92,6 +92,10 @@ namespace Alnotor.Requirements.Problems
 			catch
 			{
 			}
+			finally
+			{
+				sc.Dispose();
+			}
 		}
 
 		private void ChangeAccount(string serviceName)
@@ -139,6 +143,10 @@ namespace Alnotor.Requirements.Problems
 			}
 			catch
 			{
+			}
+			finally
+			{
+				sc.Dispose();
 			}
 		}
 
