@@ -258,6 +258,7 @@ namespace Alnotor.Warehouse.SupportHelpers
 
 			breaked = false;
 			if (ProcessingBegan != null) ProcessingBegan(folder, new EventArgs());
+			string tempFile = null;
 
 			if (Directory.Exists(folder))
 			{
@@ -273,7 +274,7 @@ namespace Alnotor.Warehouse.SupportHelpers
 						string[] files = GetFilteredFiles(folder);
 						if (files != null)
 						{
-							string tempFile = Path.GetTempFileName();
+							tempFile = Path.GetTempFileName();
 							if (!breaked)
 							{
 								using (FileStream fs = new FileStream(tempFile, FileMode.Create, FileAccess.Write)) 
@@ -326,6 +327,17 @@ namespace Alnotor.Warehouse.SupportHelpers
 				{
                     Log.Write(string.Format(TR.Translate("AV47hg-394", "Error while compressing folder {0}."), folder), ex, LogType.Error);
 					if (ProcessingError != null) ProcessingError(folder, new EventArgs());
+				}
+				finally
+				{
+					try
+					{
+						if (tempFile != null && File.Exists(tempFile)) File.Delete(tempFile);
+					}
+					catch (Exception ex)
+					{
+						Log.Write(ex, LogType.Error);
+					}
 				}
 			}
 			
@@ -507,8 +519,8 @@ namespace Alnotor.Warehouse.SupportHelpers
 			ZipEntry zipEntry = new ZipEntry(zipEntryName);
 			zipEntry.Size = streamData.Length;
 			zipEntry.DateTime = zipDate;
-			zipOutput.PutNextEntry(zipEntry);
 			zipEntry.IsUnicodeText = true;
+			zipOutput.PutNextEntry(zipEntry);
 			ICSharpCode.SharpZipLib.Core.StreamUtils.Copy(streamData, zipOutput, buffer);
 			zipOutput.CloseEntry();
 		}
