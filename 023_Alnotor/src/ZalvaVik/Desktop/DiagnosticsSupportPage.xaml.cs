@@ -69,6 +69,7 @@ namespace Alnotor.ZalvaVik.Desktop
         private void Model_FixExecutionCompleted(object sender, EventArgs e)
         {
             Processing = false;
+            canGo = true;
 
             OnPropertiesChanged?.Invoke();
             CommandManager.InvalidateRequerySuggested();
