@@ -355,6 +355,7 @@ namespace Alnotor.ZalvaVik.Desktop
                         catch (Exception ex)
                         {
                             Error = true;
+                            res = false;
                             Log.Write($"An error occurred during the formation of the archive. Message: {ex.Message}", Log.LogType.Error);
                         }
                         finally
