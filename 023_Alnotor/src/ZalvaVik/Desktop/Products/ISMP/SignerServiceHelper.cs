@@ -33,15 +33,16 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
 
 		private static bool StartService() {
 			try {
-				var p = Process.Start( new ProcessStartInfo( "net", "start ZalvavikServiceEx" ) {
+				using(var p = Process.Start( new ProcessStartInfo( "net", "start ZalvavikServiceEx" ) {
 					Verb = "runas",
 					UseShellExecute = true,
 					CreateNoWindow = true,
 					WindowStyle = ProcessWindowStyle.Hidden
-				} );
-				p.WaitForExit( 15000 );
-				if(p.ExitCode == 0) {
-					return GetServiceState() == "Running";
+				} )) {
+					p.WaitForExit( 15000 );
+					if(p.ExitCode == 0) {
+						return GetServiceState() == "Running";
+					}
 				}
 			} catch(Exception ex) {
 				Log.Write( TR.Translate( "AmiW2Q-208", "ExtensionServer service start failed." ), ex );
@@ -54,17 +55,18 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
 			try {
 				string signServiceInstallerExePath = Path.Combine( PlatformRegistry.GetPlatformInstallDir(), @"Server\SignService\Alnotor.ExtensionServer.exe" );
 				if(File.Exists( signServiceInstallerExePath )) {
-					var p = Process.Start( new ProcessStartInfo( signServiceInstallerExePath, @" /install /start" ) {
+					using(var p = Process.Start( new ProcessStartInfo( signServiceInstallerExePath, @" /install /start" ) {
 						Verb = "runas",
 						CreateNoWindow = true,
 						WindowStyle = ProcessWindowStyle.Hidden,
 						UseShellExecute = true
-					} );
-					p.WaitForExit( 15000 );
+					} )) {
+						p.WaitForExit( 15000 );
 
-					if(p.ExitCode == 0) {
-						diagnostics = TR.Translate( "AV4Pfw-124", "Corrected" );
-						return true;
+						if(p.ExitCode == 0) {
+							diagnostics = TR.Translate( "AV4Pfw-124", "Corrected" );
+							return true;
+						}
 					}
 				} else {
 					Log.Write( TR.Translate( "AmiW4A-209", "The signing service could not be installed. File not found" ) + "'" + signServiceInstallerExePath + "'" );
@@ -78,8 +80,8 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
 		}
 
 		public static string GetServiceState() {
-			var q = new ManagementObjectSearcher( "root\\cimv2", "select * from Win32_Service where Name='ZalvavikServiceEx'" );
-			var rc = q.Get();
+			using(var q = new ManagementObjectSearcher( "root\\cimv2", "select * from Win32_Service where Name='ZalvavikServiceEx'" ))
+			using(var rc = q.Get()) {
 			if(rc != null && rc.Count > 0) {
 
 				foreach(ManagementBaseObject service in rc) {
@@ -92,6 +94,7 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
 					}
 
 				}
+			}
 			}
 			return null;
 		}
