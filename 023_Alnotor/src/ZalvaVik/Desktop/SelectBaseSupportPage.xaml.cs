@@ -224,6 +224,8 @@ namespace Alnotor.ZalvaVik.Desktop
 		/// <returns></returns>
 		public bool DoSomethingBeforeForward()
 		{
+			if (SelectedInstance == null)
+				return false;
 			App.Instance = null;
 			App.ArgumentsAppInstanceId = SelectedInstance.Instance.Id;
 			var temp = App.Instance;
