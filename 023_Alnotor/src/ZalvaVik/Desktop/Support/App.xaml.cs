@@ -79,7 +79,8 @@ namespace Alnotor.ZalvaVik.Desktop.Support
                 var dataCfg = new AppInstanceDataServiceConfig(inst.AppId, inst.Folders.DataServicePath, FolderInfo.GetPlatformDataServiceDir());
                 Log.Initialize(inst.Folders.GetMainLogFilePath(FolderInfo.LogFunction.Support), showLogExceptions: true, logLevel: dataCfg.Config.LogLevel.ToString(), debuggerLog: false);
             }
-            Log.Initialize(FolderInfo.GetLogFilePath(FolderInfo.LevelType.Program, FolderInfo.LogFunction.Support), showLogExceptions: true, logLevel: "Debug", debuggerLog: false);
+            else
+                Log.Initialize(FolderInfo.GetLogFilePath(FolderInfo.LevelType.Program, FolderInfo.LogFunction.Support), showLogExceptions: true, logLevel: "Debug", debuggerLog: false);
         }
         public bool IsShuttingDown { get; set; }
 
@@ -111,6 +112,7 @@ namespace Alnotor.ZalvaVik.Desktop.Support
                 if (IsShuttingDown)
                     return;
                 Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
+                Application.Current.Shutdown();
             }
 
         }
@@ -568,7 +570,7 @@ namespace Alnotor.ZalvaVik.Desktop.Support
                         else
                         {
                             // Если инстанс нет, пробуем задействовать res из бинарника самого суппорта.
-                            var file = System.Reflection.Assembly.GetEntryAssembly().Location;
+                            var file = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
                             var file2 = System.IO.Path.Combine(file, "appres.resources");
                             Log.Write("init Resource manager from " + file);
                             if (System.IO.File.Exists(file2))
