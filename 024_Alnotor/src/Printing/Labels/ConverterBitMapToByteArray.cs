@@ -206,6 +206,7 @@ namespace Alnotor.Printing.Labels
                 panel.GlyphInfo.Glyph.Render(graphics, new SizeF(source_dpi.X, source_dpi.Y));
                 if (panel.RotationAngle != 0)
                     graphics.ResetTransform();
+                graphics.Dispose();
 
                 return GetBitmapArray(bitmap, out strideWidth, out heightImage);
             }
