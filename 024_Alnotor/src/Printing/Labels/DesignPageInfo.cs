@@ -225,7 +225,7 @@ namespace Alnotor.Printing.Labels
         {
             get
             {
-                if (!string.IsNullOrEmpty(_name) && _name.Equals(_defaultName))
+                if (Name.Equals(_defaultName))
                 {
                     return true;
                 }
