@@ -109,7 +109,7 @@ namespace Alnotor.Printing.Labels
 
         public override Glyph Clone()
         {
-            return new DevXLabelGlyph() { FitText = FitText, Multiline = Multiline, MinSizeFont = MinSizeFont, MaxSizeFont = MaxSizeFont, Text = Text, TextAlignment = TextAlignment, WordWrap = WordWrap };
+            return new DevXLabelGlyph() { FitText = FitText, Multiline = Multiline, MinSizeFont = MinSizeFont, MaxSizeFont = MaxSizeFont, Text = Text, TextAlignment = TextAlignment, WordWrap = WordWrap, BackColor = BackColor, ForeColor = ForeColor, Borders = Borders, BorderWidth = BorderWidth, BorderColor = BorderColor, Font = Font, WordWrapEntirely = WordWrapEntirely };
         }
         internal StringFormat CreateStringFormat(Graphics g, Font font, SizeF sizeF)
         {
@@ -130,12 +130,16 @@ namespace Alnotor.Printing.Labels
         void DecreaseFont(Graphics g, Font font, SizeF size, string text)
         {
             float fontSize = font.Size;
-            Font changeFont;
+            Font changeFont = null;
             SizeF sizef;
             StringFormat sf;
             do
             {
                 fontSize -= 0.5F;
+                if (changeFont != null)
+                {
+                    changeFont.Dispose();
+                }
                 if (fontSize < minSizeFont)
                 {
                     Font = new Font(font.Name, minSizeFont, font.Style);
@@ -277,7 +281,7 @@ namespace Alnotor.Printing.Labels
             {
                 return;
             }
-            System.Drawing.Pen pen = new System.Drawing.Pen(Color.Black, borderWidthX);
+            System.Drawing.Pen pen = new System.Drawing.Pen(BorderColor.A == 0 ? Color.Black : BorderColor, borderWidthX);
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
             pen.Alignment = System.Drawing.Drawing2D.PenAlignment.Center;
             if ((Borders & BorderSide.Top) == BorderSide.Top)
@@ -298,6 +302,7 @@ namespace Alnotor.Printing.Labels
                 float x = size.Width - (borderWidthX / 2);
                 g.DrawLine(pen, x, 0, x, size.Height);
             }
+            pen.Dispose();
         }
         protected RectangleF ApplyPadding(RectangleF rect)
         {
@@ -336,12 +341,13 @@ namespace Alnotor.Printing.Labels
             System.Drawing.Brush brush = new SolidBrush(ForeColor);
             if (TextAlignment >= TextAlignment.TopJustify)
             {
-                JustifiedStringPainter.DrawString(text, gr, Font, brush, riha, stringFormat);
+                JustifiedStringPainter.DrawString(text, gr, Font, brush, r, stringFormat);
             }
             else
             {
                 gr.DrawString(text, Font, brush, r, stringFormat);
             }
+            brush.Dispose();
         }
         public MeasureStringData MeasureStringData { get; set; }
 
@@ -391,6 +397,7 @@ namespace Alnotor.Printing.Labels
             {
                 SolidBrush brush = new SolidBrush(BackColor);
                 g.FillRectangle(brush, 0, 0, width, height);
+                brush.Dispose();
             }
             StringFormat sf = CreateStringFormat(g, Font, new SizeF(newbounds.Width, newbounds.Height));
             DrawContent(g, new RectangleF(0, 0, width, height), sf);
@@ -415,7 +422,7 @@ namespace Alnotor.Printing.Labels
                 MinFontSize = MinSizeFont,
                 MaxFontSize = MaxSizeFont
             };
-            g.DrawText(this, Text, System.Drawing.Color.Black, Font, (RectangleF)Bounds, textFormat, fitOpt, BackColor, Borders, new Pen(new SolidBrush(Color.Black), (float)BorderWidth));
+            g.DrawText(this, Text, ForeColor, Font, (RectangleF)Bounds, textFormat, fitOpt, BackColor, Borders, new Pen(new SolidBrush(BorderColor), (float)BorderWidth));
 
         }
         public override void SetBindingName(DataBinding dataBinding)
