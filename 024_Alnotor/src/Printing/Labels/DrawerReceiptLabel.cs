@@ -62,6 +62,8 @@ namespace Alnotor.Printing.Labels
 				catch (Exception ex)
 				{
 					Log.Write(String.Format("Print buffer {0} size {1} maxPixels {2}", imgNumber, img.Width*img.Height, maxPixels), ex);
+					graphics.Dispose();
+					img.Dispose();
 					throw;
 				}
 				graphics.Dispose();
@@ -190,6 +192,7 @@ namespace Alnotor.Printing.Labels
 			{
 				if (positionY >= maxHeight)
 				{
+					graphics.Dispose();
 					return img;
 				}
 				var s = sections[i];
@@ -206,11 +209,13 @@ namespace Alnotor.Printing.Labels
 						positionY += s.Height;
 						if (positionY >= maxHeight)
 						{
+							graphics.Dispose();
 							return img;
 						}
 					}
 				}
 			}
+			graphics.Dispose();
 			return img;
 		}
 	}
