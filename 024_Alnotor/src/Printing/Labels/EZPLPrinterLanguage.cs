@@ -47,7 +47,7 @@ namespace Alnotor.Printing.Labels
                 }
                 else
                 {
-                    int offset = printLabelSettings.GapLength;
+                    int offset = gapLength;
                     int heightEx = height + offset;
                     int blackLine = offset - 1;
                     writer.WriteLine(string.Format("^Q{0},{1},{2}+", heightEx, offset, blackLine));     // for black mark label
@@ -103,7 +103,7 @@ namespace Alnotor.Printing.Labels
         {
             string text = string.Format("R{0},{1},{2},{3},{4},{4}",
                 rect.X, rect.Y, rect.Width + rect.X, rect.Height + rect.Y, thickness);
-            writer.Write(text);
+            writer.WriteLine(text);
         }
 
         private PrintLabelSettings printLabelSettings;
