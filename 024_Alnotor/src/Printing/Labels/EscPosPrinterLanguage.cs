@@ -107,7 +107,7 @@ namespace Alnotor.Printing.Labels
         {
             if (this.useTemplate)
             {
-                this.bw.Write(new byte[] { 0x1d, 0x3a, 0x1d, 0x5e, 0x01, 0x00, 0x00 });
+                this.bw.Write(new byte[] { 0x1d, 0x3a, 0x1d, 0x5e, (byte)this.copies, 0x00, 0x00 });
             }
             else
             {
