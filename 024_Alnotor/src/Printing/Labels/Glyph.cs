@@ -132,7 +132,7 @@ namespace Alnotor.Printing.Labels
             int height = (int)Math.Ceiling(rectanglePanel.Height * coefficientY);
 
             int x = 0;
-            int y = (int)Math.Ceiling(rectanglePanel.X * coefficientY);
+            int y = (int)Math.Ceiling(rectanglePanel.X * coefficientX);
             x = (int)Math.Ceiling(rectanglePanel.Y * coefficientY);
             Rectangle rect = new Rectangle(y, x, width, height);
             return rect;
