@@ -89,7 +89,7 @@ namespace Alnotor.Printing.Labels
 			// Millimetres to pixels at 25.4 mm per inch, truncated: 100 mm at 203 DPI is 799.2, so
 			// 799, which SetBounds widens to 800.
 			var widthInPx = (int)Math.Floor(widthInMM * printDpi.DpiX / 25.4f);
-			var heightInPx = (int)Math.Floor(heightInMM * printDpi.DpiX / 25.4f);
+			var heightInPx = (int)Math.Floor(heightInMM * printDpi.DpiY / 25.4f);
 
 			SetBounds(widthInPx, heightInPx);
 			SetCoefficient();
@@ -106,7 +106,9 @@ namespace Alnotor.Printing.Labels
 
 		public ImgPrintingGraphics(Size sizeInPoints, PrintLabelSettings printLabelSettings, float coefficientX, float coefficientY) : this(sizeInPoints, printLabelSettings)
 		{
-			SetCoefficient();
+			this.coefficientX = coefficientX;
+			this.coefficientY = coefficientY;
+			DpiFactor = new SizeF(coefficientX, coefficientY);
 		}
 
 		public float CoefficientX
@@ -141,7 +143,8 @@ namespace Alnotor.Printing.Labels
 		{
 			if (UseNativeDraw)
 			{
-				_g.DrawLine(pen.GetPen(), start, end);
+				using (var p = pen.GetPen())
+					_g.DrawLine(p, start, end);
 			}
 		}
 
@@ -152,14 +155,15 @@ namespace Alnotor.Printing.Labels
 				float draftThickness = pen.Thickness;
 				RectangleF pRectangle = new RectangleF(draftThickness, draftThickness, rect.Width - 2 * draftThickness, rect.Height - 2 * draftThickness);
 
-				_g.DrawEllipse(pen.GetPen(), pRectangle);
-
 				// Both Transparent and Empty mean no fill.
 				if (!backcolor.Equals(Color.Transparent) && !backcolor.Equals(Color.Empty))
 				{
-					Brush b = new SolidBrush(backcolor);
-					_g.FillEllipse(b, pRectangle);
+					using (Brush b = new SolidBrush(backcolor))
+						_g.FillEllipse(b, pRectangle);
 				}
+
+				using (var p = pen.GetPen())
+					_g.DrawEllipse(p, pRectangle);
 			}
 		}
 
@@ -168,11 +172,12 @@ namespace Alnotor.Printing.Labels
 			// Filling before the outline keeps the outline visible on top.
 			if (!backcolor.Equals(Color.Transparent) && !backcolor.Equals(Color.Empty))
 			{
-				Brush b = new SolidBrush(backcolor);
-				_g.FillRectangle(b, rect);
+				using (Brush b = new SolidBrush(backcolor))
+					_g.FillRectangle(b, rect);
 			}
 
-			_g.DrawRectangle(pen.GetPen(), rect.X, rect.Y, rect.Width, rect.Height);
+			using (var p = pen.GetPen())
+				_g.DrawRectangle(p, rect.X, rect.Y, rect.Width, rect.Height);
 		}
 
 		Point GetPanelLocation()
@@ -338,6 +343,7 @@ namespace Alnotor.Printing.Labels
 				m.Translate(shift_x, shift_y, MatrixOrder.Append);
 
 				_g.Transform = m;
+				m.Dispose();
 			}
 			_g.TranslateTransform(x1, y1);
 
@@ -345,23 +351,22 @@ namespace Alnotor.Printing.Labels
 		}
 
 		/// <summary>
-		/// -1 marks a bound not yet set; any point with X or Y equal to 0 always becomes the left
-		/// or top.
+		/// NaN marks a bound not yet set.
 		/// </summary>
 		RectangleF CalcRectangle(PointF[] pnts)
 		{
 			//тут важна точность загонки
-			float left = -1;
-			float right = -1;
-			float top = -1;
-			float bottom = -1;
+			float left = float.NaN;
+			float right = float.NaN;
+			float top = float.NaN;
+			float bottom = float.NaN;
 
 			foreach (PointF pp in pnts)
 			{
-				if (pp.X == 0 || left == -1 || pp.X < left) left = pp.X;
-				if (right == -1 || pp.X > right) right = pp.X;
-				if (pp.Y == 0 || top == -1 || pp.Y < top) top = pp.Y;
-				if (bottom == -1 || pp.Y > bottom) bottom = pp.Y;
+				if (float.IsNaN(left) || pp.X < left) left = pp.X;
+				if (float.IsNaN(right) || pp.X > right) right = pp.X;
+				if (float.IsNaN(top) || pp.Y < top) top = pp.Y;
+				if (float.IsNaN(bottom) || pp.Y > bottom) bottom = pp.Y;
 			}
 
 			return new RectangleF(left, top, right - left, bottom - top);
@@ -373,7 +378,7 @@ namespace Alnotor.Printing.Labels
 			_curAngle = angle;
 
 			// Starts from a copy of the page matrix, so later transforms never alter _mainMatrix.
-			_g.Transform = _mainMatrix.Clone();
+			_g.Transform = _mainMatrix;
 			if (angle == 0f)
 			{
 				_g.TranslateTransform(clip.X, clip.Y);
@@ -413,6 +418,7 @@ namespace Alnotor.Printing.Labels
 
 			// This replaces the page matrix, so the DPI scale is applied again below.
 			_g.Transform = m;
+			m.Dispose();
 
 			_g.TranslateTransform(x1, y1);
 			_g.ScaleTransform(this.DpiFactor.Width, this.DpiFactor.Height);
@@ -423,7 +429,7 @@ namespace Alnotor.Printing.Labels
 			_curAngle = 0;
 			_curClip = RectangleF.Empty;
 			_g.ResetClip();
-			_g.Transform = _mainMatrix.Clone();
+			_g.Transform = _mainMatrix;
 		}
 
 		public void SetSourceDpi(DpiScale sourceDpi)
@@ -499,7 +505,8 @@ namespace Alnotor.Printing.Labels
 		public virtual void FinishAndRenderPage(Stream stream)
 		{
 			EndPage();
-			_currentPage.Save(@"c:\Temp\lbl.jpg", ImageFormat.Jpeg);
+			if (CanSaveImage)
+				_currentPage.Save(stream, ImageFormat.Jpeg);
 			flBeginPage = false;
 		}
 
@@ -511,6 +518,9 @@ namespace Alnotor.Printing.Labels
 		public void PrintImage(Bitmap image, Stream stream, bool checkTopShift)
 		{
 			_checkTopShift = checkTopShift;
+			EndPage();
+			if (_currentPage != null && _currentPage != image)
+				_currentPage.Dispose();
 			// The bitmap is now owned here: BeginPage or Dispose will dispose it.
 			_currentPage = image;
 			FinishAndRenderPage(stream);
