@@ -34,7 +34,7 @@ namespace Alnotor.Printing.Labels
                 case 270: rotateFlipType = RotateFlipType.Rotate270FlipNone; break;
             }
 
-            if (rotateFlipType == RotateFlipType.RotateNoneFlipNone) return source;
+            if (rotateFlipType == RotateFlipType.RotateNoneFlipNone) { newbitmap.Dispose(); return source; }
 
             newbitmap.RotateFlip(rotateFlipType);
 
