@@ -157,7 +157,7 @@ namespace Alnotor.Printing.Labels
 		private int GetBottomField(byte[] rgbValues, int Height, int Stride, int rightField)
 		{
 			int num = Height - 1;
-			for (int i = rgbValues.Length; i <= 0; i--)
+			for (int i = rgbValues.Length - 1; i >= 0; i--)
 			{
 				if (i % Stride <= rightField)
 				{
@@ -287,13 +287,21 @@ namespace Alnotor.Printing.Labels
 					{
 						graphics.ResetTransform();
 					}
+					graphics.Dispose();
 					int num2;
 					int num3;
 					// num2 is a width in bytes, trimmed only at the right.
 					byte[] bitmapArray = GetBitmapArray(bitmap, out num2, out num3, true);
 					Paint(x, y, bitmapArray, num2, num3);
 					string fileName = "D:\\СмартБазы\\PrintXaml\\LabelTemplates\\ComponentInfo" + current.ComponentName + ".jpg";
-					bitmap.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+					try
+					{
+						bitmap.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+					}
+					catch (Exception)
+					{
+						// The image copy is optional; the printer text does not depend on it.
+					}
 				}
 			}
 			return Finish();
@@ -352,6 +360,7 @@ namespace Alnotor.Printing.Labels
 						graphics.ResetTransform();
 					}
 				}
+				graphics.Dispose();
 				int num6;
 				int num7;
 				byte[] bitmapArray = GetBitmapArray(bitmap, out num6, out num7, true);
@@ -359,7 +368,14 @@ namespace Alnotor.Printing.Labels
 				Paint(0, 0, bitmapArray, num6, num7);
 
 				string filename = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(PrintAsImageBase).Assembly.Location), "ComponentInfo.jpg");
-				bitmap.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+				try
+				{
+					bitmap.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+				}
+				catch (Exception)
+				{
+					// The image copy is optional; the printer text does not depend on it.
+				}
 			}
 			return Finish();
 		}
