@@ -244,7 +244,7 @@ namespace Alnotor.Printing.Labels
         {
             if (paperSize != null)
             {
-                return new PaperSizeInfo(paperSize);
+                return new PaperSizeInfo(paperSize) { paperName = paperName, paperWidth = paperWidth, paperHeight = paperHeight };
             }
             else
             {
