@@ -53,6 +53,7 @@ namespace Alnotor.Printing.Labels
 			{
 				g.DrawRectangle(pen, w, w, width - 2 * w, height - 2 * w);
 			}
+			pen.Dispose();
 		}
 
 		public override void SetBindingName(DataBinding dataBinding)
