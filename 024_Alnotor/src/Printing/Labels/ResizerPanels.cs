@@ -104,6 +104,13 @@ namespace Alnotor.Printing.Labels
                 panel.Recalc();
                 rect = panel.Rect;
             }
+
+            if (rect.Left < 0)
+            {
+                panel.Panel.SetLocation(0, rect.Top);
+                panel.Recalc();
+                rect = panel.Rect;
+            }
             
                      
         }
@@ -302,7 +309,7 @@ namespace Alnotor.Printing.Labels
 
             if (square == square2)
             {
-                if (square == panelRect.Height * panelRect.Height)
+                if (square == panelRect.Width * panelRect.Height)
                     return square2;
             }
 
@@ -358,7 +365,7 @@ namespace Alnotor.Printing.Labels
 
             if (square == square2)
             {
-                if (square == panelRect.Height * panelRect.Height)
+                if (square == panelRect.Width * panelRect.Height)
                    return;
             }
 
@@ -568,6 +575,7 @@ namespace Alnotor.Printing.Labels
             var p = panel.Panel;
             panel.Width = width - 1;
             p.SetLocation(left, panel.Panel.Location.Y);
+            panel.Recalc();
         }
 
         void ShifLeft(CloneTransformHostPanel panel, ref Rectangle intersectRect)
@@ -719,13 +727,13 @@ namespace Alnotor.Printing.Labels
         {
             get
             {
-                return new Rectangle(Location, Panel.Bounds.Size);
+                return new Rectangle(Location, Size);
             }
         }
 
         internal bool Intersect (CloneTransformHostPanel panel)
         {
-            return Rectangle.Intersect(this.Rect, panel.Rect) != Rectangle.Empty ? true : false;
+            return this.Rect.IntersectsWith(panel.Rect);
           
         }
 
@@ -858,6 +866,7 @@ namespace Alnotor.Printing.Labels
                 if (borderColor != value)
                 {
                     borderColor = value;
+                    pen = null;
                 }
             }
         }
@@ -874,6 +883,7 @@ namespace Alnotor.Printing.Labels
                 if (borderWidth != value)
                 {
                     borderWidth = value;
+                    pen = null;
                 }
             }
         }
@@ -890,6 +900,7 @@ namespace Alnotor.Printing.Labels
                 if (brushColor != value)
                 {
                     brushColor = value;
+                    brush = null;
                 }
             }
         }
