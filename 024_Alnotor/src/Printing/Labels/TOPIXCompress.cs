@@ -49,8 +49,8 @@ namespace Alnotor.Printing.Labels
 
             line = new byte[8, 9, 9];
             // Keeps room for one worst-case row: the data bytes plus mask bytes. For width 100,
-            // the reserve is 100 + 12×3 = 136, so the limit is 65399.
-            maxSizeBuffer = ResultBufferSize - (width + (width / 8) * 3);
+            // the reserve is 100 + 13×3 = 139, so the limit is 65396.
+            maxSizeBuffer = ResultBufferSize - (width + ((width + 7) / 8) * 3);
             this.endCompress = endCompress;
             
         }
