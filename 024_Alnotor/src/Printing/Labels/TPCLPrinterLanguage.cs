@@ -180,7 +180,7 @@ namespace Alnotor.Printing.Labels
             {
                 // Continuous cut
                 bw.Write(new byte[] { 0x1B, (byte)'3', 0x00 });
-                bw.Write(0x0A);
+                bw.Write((byte)0x0A);
 
                 // Auto offset enabled
                 this.WriteCommandESC("M;A");
@@ -293,13 +293,13 @@ namespace Alnotor.Printing.Labels
 
                     // Feed to avoid cut, adjusting to the layout of the printer
                     this.SetLFHeight(lineFeedDots);
-                    bw.Write(0x0A);
+                    bw.Write((byte)0x0A);
                     this.SetLFHeight(0);
                 }
                 else
                 {
                     this.SetLFHeight(0);
-                    bw.Write(0x0A);
+                    bw.Write((byte)0x0A);
                 }
 
                 this.WriteCommandESC("M;A");
