@@ -123,7 +123,7 @@ namespace Alnotor.Printing.Labels
         {
             string text = string.Format("BOX {0},{1},{2},{3},{4}", 
                 rect.X, rect.Y, rect.Width+rect.X, rect.Height+rect.Y, thickness);
-            writer.Write(text);
+            writer.WriteLine(text);
         }
 
         private PrintLabelSettings printLabelSettings;
@@ -176,7 +176,7 @@ namespace Alnotor.Printing.Labels
         {
             string text = string.Format("ELLIPSE {0},{1},{2},{3},{4}", 
                 rect.X, rect.Y, rect.Width, rect.Height, thickness);
-            writer.Write(text);
+            writer.WriteLine(text);
         }
     }
 }
