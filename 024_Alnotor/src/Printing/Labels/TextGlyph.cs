@@ -100,8 +100,8 @@ namespace Alnotor.Printing.Labels
 
 			if(BackColor != Color.Transparent)
 			{
-				SolidBrush brush = new SolidBrush(BackColor);
-				g.FillRectangle(brush, 0, 0, imgWidth, imgHeight);
+				using (SolidBrush brush = new SolidBrush(BackColor))
+					g.FillRectangle(brush, 0, 0, imgWidth, imgHeight);
 			}
 
 			// imgSize already holds whole numbers, so rounding leaves the box at imgWidth ×
@@ -145,10 +145,12 @@ namespace Alnotor.Printing.Labels
 		            r2 = rect;
 		            r2.Offset(1, 0);
 		            g.DrawString(Text, Font, br, r2, format);
+		            br.Dispose();
 		        }
 
 		        // Drawn last so it sits over the glow outline.
-		        g.DrawString(Text, Font, new SolidBrush(ForeColor), rect, format);
+		        using (SolidBrush foreBrush = new SolidBrush(ForeColor))
+		            g.DrawString(Text, Font, foreBrush, rect, format);
 
 		    }
 		}
