@@ -184,7 +184,7 @@ namespace Alnotor.Printing.Labels
                 {
                     int sl = Char2Int(text[ai.ai.Length]);
                     result = string.Format("({0}){1}", ai.ai, text.Substring(ai.ai.Length, sl));
-                    from += sl;
+                    from += ai.ai.Length + sl;
                 }
                 else
                 {
@@ -299,7 +299,7 @@ namespace Alnotor.Printing.Labels
         protected internal override string MakeDisplayText(string text)
         {
             // Text that already holds brackets is treated as formatted and is not parsed again.
-            if (!string.IsNullOrEmpty(text) && !text.Contains("("))//we can show human readable text
+            if (decodeText && !string.IsNullOrEmpty(text) && !text.Contains("("))//we can show human readable text
             {
                 var bdata = new Alnotor.Barcoding.BarcodeData(text);
                 // Parsed GS1 data supplies the caption. If nothing is recognised, the local
