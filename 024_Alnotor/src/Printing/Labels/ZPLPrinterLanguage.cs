@@ -32,7 +32,7 @@ namespace Alnotor.Printing.Labels
             isHexBitmapPrint = printLabelSettings.IsHexBitmapPrint;
 
             double width = Math.Ceiling(printLabelSettings.SizeLabel.Value.Width * printLabelSettings.Dpi.DpiX / MmInInch);
-            double height = Math.Ceiling(printLabelSettings.SizeLabel.Value.Height * printLabelSettings.Dpi.DpiX / MmInInch);
+            double height = Math.Ceiling(printLabelSettings.SizeLabel.Value.Height * printLabelSettings.Dpi.DpiY / MmInInch);
 
             if (heightLabel > 0)
             {
@@ -59,7 +59,7 @@ namespace Alnotor.Printing.Labels
                 {
                     if (printLabelSettings.LabelTop.Value != 0)
                     {
-                        labelTop = Math.Ceiling((double)(printLabelSettings.LabelTop.Value * printLabelSettings.Dpi.DpiX / MmInInch));
+                        labelTop = Math.Ceiling((double)(printLabelSettings.LabelTop.Value * printLabelSettings.Dpi.DpiY / MmInInch));
                     }
                 }
             }
@@ -165,7 +165,8 @@ namespace Alnotor.Printing.Labels
 
         public override void DrawLine(int thickness, Point start, Point end)
         {
-            writer.Write(string.Format("^FO{0},{1},", start.X, start.Y));
+            bool diagonal = start.X != end.X && start.Y != end.Y;
+            writer.Write(string.Format("^FO{0},{1},", start.X, diagonal ? Math.Min(start.Y, end.Y) : start.Y));
             if (start.X == end.X)
             {
                 writer.Write(string.Format("^GB{0},{1},{2}", 0, end.Y - start.Y, thickness));
@@ -186,7 +187,7 @@ namespace Alnotor.Printing.Labels
                 // GD - Graphic Diagonal Line
                 // Width, Height, Thickness, Color, Oriented?
                 string text = string.Format("^GD{0},{1},{2},,{3}",
-                    end.X - start.X, end.Y - start.Y, thickness, direction);
+                    end.X - start.X, Math.Abs(end.Y - start.Y), thickness, direction);
                 writer.Write(text);
             }
             writer.Write("^FS");
@@ -316,7 +317,7 @@ namespace Alnotor.Printing.Labels
 
         public override void DrawEllipse(int thickness, Rectangle rect)
         {
-            writer.Write(string.Format("^FO{0},{1}^GE,{2},{3},{4},B^FS", 
+            writer.Write(string.Format("^FO{0},{1}^GE{2},{3},{4},B^FS", 
                 rect.X, rect.Y, rect.Width, rect.Height, thickness)); //Thickness
         }
     }
