@@ -13,10 +13,8 @@ namespace Alnotor.Warehouse
             {
                 try
                 {
-                    using (var stream = new MemoryStream(bytes, writable: false))
-                    {
-                        return new System.Drawing.Bitmap(stream);
-                    }
+                    var stream = new MemoryStream(bytes, writable: false);
+                    return new System.Drawing.Bitmap(stream);
                 }
                 catch (Exception ex)
                 {
