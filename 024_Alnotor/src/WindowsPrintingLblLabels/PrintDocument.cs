@@ -152,8 +152,10 @@ namespace Alnotor.WindowsPrintingLblLabels
 
             if (designPageInfo.RotateLbl != 0)
             {
-                var l = DrawImage(g, designPageInfo, imageSize, dpiFactor);
-                g.DrawImage(l, new Point(0, 0));
+                using (var l = DrawImage(g, designPageInfo, imageSize, dpiFactor))
+                {
+                    g.DrawImage(l, new Point(0, 0));
+                }
             }
             else
             {
