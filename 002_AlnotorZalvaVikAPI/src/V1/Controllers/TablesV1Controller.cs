@@ -64,6 +64,10 @@ namespace Alnotor.ZalvaVik.API.V1.Controllers
             {
                 return BadRequest(ModelState);
             }
+            if (value == null)
+            {
+                return BadRequest();
+            }
 
             _scheduler.BeginUpdate(key, false);
             _scheduler.Update(key, value);
