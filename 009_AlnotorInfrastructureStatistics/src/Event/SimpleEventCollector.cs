@@ -32,9 +32,19 @@ namespace Alnotor.Infrastructure.Statistics.Event
         public bool AddEvent(IEvent evnt)
         {
             if (evnt == null) return false;
+            bool added = false;
+            lock (_queue)
+            {
+                if (_realcount < _maxCapacity)
+                {
+                    _queue.Enqueue(evnt);
+                    _realcount++;
+                    added = true;
+                }
+            }
             CheckCapacity();
 
-            if (!canAdd)
+            if (!added)
             {
                 _rejected++;
                 if (_rejected == int.MaxValue)
@@ -42,12 +52,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
                     _rejected = 0;
                 }
                 return false;
-            }
-
-            lock (_queue)
-            {
-                _queue.Enqueue(evnt);
-                _realcount++;
             }
             return true;
         }
