@@ -44,7 +44,7 @@ namespace Alnotor.ZalvaVik
         public static string TranslateObsoleteFieldName(string value)
         {
             if (string.IsNullOrEmpty(value))
-                throw new ArgumentNullException("Название поля не должно быть пустым.");
+                throw new ArgumentNullException(nameof(value), "Название поля не должно быть пустым.");
 
             foreach (var item in Mapping)
             {
