@@ -84,7 +84,7 @@ namespace Alnotor.ZalvaVik
         {
             if (string.IsNullOrEmpty(valueIn))
             { 
-                throw new ArgumentNullException(MultiLang.TR.Translate("AcIdwQ-205", "The field name must not be empty."));
+                throw new ArgumentNullException(nameof(valueIn), MultiLang.TR.Translate("AcIdwQ-205", "The field name must not be empty."));
             }
 
             String retVal = valueIn.TrimBracesAndQuotes();
