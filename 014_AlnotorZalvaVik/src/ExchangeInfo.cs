@@ -47,7 +47,7 @@ namespace Alnotor.ZalvaVik
 		public ExchangeInfo(string filename)
 		{
 			if (string.IsNullOrEmpty(filename))
-				throw new ArgumentNullException(MultiLang.TR.Translate("AcIeFg-216", "The file name of the status of the exchange can not be empty"));
+				throw new ArgumentNullException(nameof(filename), MultiLang.TR.Translate("AcIeFg-216", "The file name of the status of the exchange can not be empty"));
 
 			this.filename = filename;
 		}
