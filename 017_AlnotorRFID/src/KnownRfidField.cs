@@ -84,7 +84,7 @@ namespace Alnotor.RFID
             {
                 if (value != null && value.GetType().IsPrimitive)
                 {
-                    stream.Write((uint)Convert.ToInt64(value), LengthInBits);
+                    stream.Write(Convert.ToInt64(value), LengthInBits);
                 }
                 else { throw new NotSupportedException(); }
             }
