@@ -29,10 +29,8 @@ namespace Alnotor.Printing.Labels
 
 		static Image FromBytes(byte[] bytes)
 		{
-			using (var stream = new MemoryStream(bytes))
-			{
-				return new Bitmap(stream);
-			}
+			var stream = new MemoryStream(bytes);
+			return new Bitmap(stream);
 		}
 
 		public override bool OverwriteGraphics
