@@ -47,6 +47,7 @@ namespace Alnotor.Printing.Labels
             {
                 g.DrawEllipse(p, rect.X, rect.Y, rect.Width, rect.Height);
             }
+            p.Dispose();
         }
         public override void SetBindingName(DataBinding dataBinding)
         {
