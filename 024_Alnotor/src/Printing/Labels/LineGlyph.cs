@@ -87,6 +87,7 @@ namespace Alnotor.Printing.Labels
 			// Only the horizontal factor is applied, for vertical and diagonal lines too.
 			pen.Width = pen.Width * coefficientX;
 			g.DrawLine(pen, p0, p1);
+			pen.Dispose();
 		}
 
 		public override void Render(IPrintingGraphics g)
