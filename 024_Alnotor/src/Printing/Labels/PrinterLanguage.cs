@@ -40,7 +40,7 @@ namespace Alnotor.Printing.Labels
             {
                 if (printLabelSettings.LabelTop.Value != 0)
                 {
-                    labelTopInDots = (int)Math.Ceiling((double)(printLabelSettings.LabelTop.Value * printLabelSettings.Dpi.DpiX / MmInInch));
+                    labelTopInDots = (int)Math.Ceiling((double)(printLabelSettings.LabelTop.Value * printLabelSettings.Dpi.DpiY / MmInInch));
                 }
             }
             isReceiptLbl = printLabelSettings.IsReceiptLbl;
