@@ -141,8 +141,9 @@ namespace Alnotor.Infrastructure.Forms
                 }
                 return instance;
             }
-            catch
+            catch (Exception ex)
             {
+                Log.Write(ex.ToString());
                 return null;
             }
         }
