@@ -105,6 +105,7 @@ namespace Alnotor.Tests.DataServer
             scheduler.EndUpdate("clients", false);
             scheduler.BeginUpdate("clients", false);
             scheduler.Update("clients", new[] { NewRow("r1", "name", "First") });
+            scheduler.Commit("clients"); // as the Docs controller does: a commit, then the end, still ends the session
             scheduler.EndUpdate("clients", false);
             provider.Remove("clients", new[] { "r2" });
 

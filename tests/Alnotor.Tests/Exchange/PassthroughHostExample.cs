@@ -117,6 +117,8 @@ namespace Alnotor.Tests.Exchange
                     Assert.Equal(new[] { "4600000000011;4;Milk;55;S1" }, lines);
                 };
 
+                // a report before any upload reads each field by its index (it read column 0 for every field)
+                report();
                 // without the product columns template the upload fails; the report after it still answers
                 Assert.Equal(1, upload());
                 Assert.Equal("System.InvalidOperationException: В состоянии прерывания", get("ResultDescription"));

@@ -66,6 +66,16 @@ namespace Alnotor.Tests.Exchange
             Assert.True(run.Code == 0, run.Output);
             Assert.Contains("\"Tea\"", Products);
             Assert.DoesNotContain("\"Milk\"", Products);
+
+            // a row never written (a blank row) does not end the import: the product after it is uploaded, the blank row is reported
+            string[] last = { "X2", "Coffee", "box" };
+            for (int j = 0; j < last.Length; j++)
+                (sheet.GetRow(3) ?? sheet.CreateRow(3)).CreateCell(j).SetCellValue(last[j]);
+            using (var f = File.Create(Path.Combine(UploadDir, "products.xlsx")))
+                wb.Write(f);
+            run = Run("upload closeerr");
+            Assert.Contains("1 lines of the source file were not processed", run.Output);
+            Assert.Contains("\"Coffee\"", Products);
         }
 
         /// <summary>Users and the database's only table from .xls files: users keep their fields (raw cells were not converted),

@@ -22,6 +22,8 @@ namespace Alnotor.Tests.Handheld
             Assert.True(args.NotTopMost);
             Assert.False(args.RandomDeviceId);
             Assert.Equal("", args.WorkingDocumentsFolder);
+            // a value after its switch is taken whole, a drive path too
+            Assert.Equal(@"C:\Docs\In", new ZalvaVikArguments(new[] { "-WorkingDocumentsFolder", @"C:\Docs\In" }).WorkingDocumentsFolder);
         }
     }
 }

@@ -55,6 +55,11 @@ namespace Alnotor.Tests.Handheld
                 form.Key(Keys.Space, true);
                 form.Key(Keys.Space, false);
                 Assert.Equal(2, tags.Count); // a tag is handed on once per command
+                form.Key(Keys.Space, true);
+                reader.ReadTags((RfidReadCommand)RfidCommand.Parse("READ tid")); // a new command while the trigger is held reads at once
+                Assert.Equal(RfidReaderState.ReadingTags, reader.State);
+                Assert.Equal(4, tags.Count);
+                form.Key(Keys.Space, false);
 
                 reader.TurnOff();
                 Assert.False(form.Key(Keys.Space, true).Handled); // the reader no longer takes the key

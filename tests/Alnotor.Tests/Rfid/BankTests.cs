@@ -50,7 +50,7 @@ namespace Alnotor.Tests.Rfid
         [Fact]
         public void UserBank_LibraryItemRoundTrip()
         {
-            var item = new LibraryItem { PrimaryItemIdentifier = "1234567", ISIL = "DE-1", Title = "Faust", SetSize = 2, SetIndex = 1 };
+            var item = new LibraryItem { PrimaryItemIdentifier = "1234567", ISIL = "DE-1", Title = "Faust", ShelfLocation = "12AB", SetSize = 2, SetIndex = 1 };
             string hex = HexString.GetBinaryString(item.ToUSER_BANK().Encode());
 
             LibraryItem read = new Api().CreateLibraryItem(new Api().DecodeUSER(hex));
@@ -58,6 +58,7 @@ namespace Alnotor.Tests.Rfid
             Assert.Equal("DE-1", read.ISIL);
             Assert.Equal("Faust", read.Title);
             Assert.Equal(2u, read.SetSize);
+            Assert.Equal("12AB", read.ShelfLocation); // digits, then capitals: encoding threw
         }
     }
 }

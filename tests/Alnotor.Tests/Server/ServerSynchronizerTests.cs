@@ -48,6 +48,7 @@ namespace Alnotor.Tests.Server
                 Assert.Equal(licence, File.ReadAllText(Path.Combine(app.Folders.LicenseFolder, "dev1.lic")));
 
                 string userId;
+                Directory.Delete(device, true); // a first download makes its folder
                 AppInstanceInfo info = ServerSynchronizer.Download(sc, app, device, sync, out userId);
                 Assert.Equal("u1", userId);
                 Assert.Equal(db.Id, info.Id);
