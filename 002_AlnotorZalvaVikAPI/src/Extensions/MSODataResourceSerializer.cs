@@ -15,7 +15,7 @@ namespace Alnotor.ZalvaVik.API.Extensions
     /// </summary>
     public class MSODataResourceSerializer : ODataResourceSerializer
     {
-        private Dictionary<Type, List<string>> ignoredProps = new Dictionary<Type, List<string>>();
+        private volatile Dictionary<Type, List<string>> ignoredProps = new Dictionary<Type, List<string>>();
         private readonly object _lock = new object();
         public MSODataResourceSerializer(ODataSerializerProvider serializerProvider) : base(serializerProvider)
         {
@@ -95,34 +95,38 @@ namespace Alnotor.ZalvaVik.API.Extensions
 
             if (resType != null)
             {
-                List<string> typeIgnored;
-                lock (_lock)
+                if (!ignoredProps.ContainsKey(resType))
                 {
-                    if (!ignoredProps.TryGetValue(resType, out typeIgnored))
+                    lock (_lock)
                     {
-                        typeIgnored = new List<string>();
-                        var properties = resType.GetProperties();
-                        foreach (var p in properties)
+                        if (!ignoredProps.ContainsKey(resType))
                         {
-                            var customAttributes = p.GetCustomAttributes(typeof(ApiNonSerializableAttribute), true);
-                            if (customAttributes != null)
+                            var propNames = new List<string>();
+                            var properties = resType.GetProperties();
+                            foreach (var p in properties)
                             {
-                                foreach (var attr in customAttributes)
+                                var customAttributes = p.GetCustomAttributes(typeof(ApiNonSerializableAttribute), true);
+                                if (customAttributes != null)
                                 {
-                                    var customAttrib = customAttributes[0] as ApiNonSerializableAttribute;
-                                    if (customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Both
-                                        || customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Write)
+                                    foreach (var attr in customAttributes)
                                     {
-                                        typeIgnored.Add(p.Name.ToLower());
+                                        var customAttrib = customAttributes[0] as ApiNonSerializableAttribute;
+                                        if (customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Both
+                                            || customAttrib != null && customAttrib.NonSerializableType == ApiNonSerializableAttribute.ApiNonSerializableType.Write)
+                                        {
+                                            propNames.Add(p.Name.ToLower());
+                                        }
                                     }
                                 }
                             }
+                            var updated = new Dictionary<Type, List<string>>(ignoredProps);
+                            updated.Add(resType, propNames);
+                            ignoredProps = updated;
                         }
-                        ignoredProps.Add(resType, typeIgnored);
-                    }
-                };
+                    };
+                }
 
-                if (typeIgnored.Contains(name))
+                if (ignoredProps[resType].Contains(name))
                 {
                     return false;
                 }
