@@ -539,6 +539,13 @@ namespace Alnotor.ZalvaVik.ManagerService
                         service.Timeout = _waitServiceRespondTimeout;
 
                         service.InitializeService(instXml);
+
+                        var serviceU = new UpdateServiceWebClient(
+                          _dataServer.Protocol,
+                          "localhost",
+                          _dataServer.Port);
+                        serviceU.Timeout = _waitServiceRespondTimeout;
+                        serviceU.InitializeService(instXml);
                     }
                     catch (Exception ex)
                     {
@@ -550,21 +557,6 @@ namespace Alnotor.ZalvaVik.ManagerService
                                 Log.Write(String.Format("Недостаточно прав для запуска сервера данных '{0}'. Проверьте права доступа к ASP.Net приложениям в настройках IIS.", Instance.Name), Log.LogType.Error);
                             }
                         }
-                        _dataServer.Stop(); //Неудачный запуск
-                        throw;
-                    }
-
-                    try
-                    {
-                        var serviceU = new UpdateServiceWebClient(
-                          _dataServer.Protocol,
-                          "localhost",
-                          _dataServer.Port);
-                        serviceU.Timeout = _waitServiceRespondTimeout;
-                        serviceU.InitializeService(instXml);
-                    }
-                    catch
-                    {
                         _dataServer.Stop(); //Неудачный запуск
                         throw;
                     }
