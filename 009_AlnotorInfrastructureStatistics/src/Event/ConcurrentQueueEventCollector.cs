@@ -28,16 +28,12 @@ namespace Alnotor.Infrastructure.Statistics.Event
             set
             {
                 _maxCapacity = value;
-                CheckCapacity();
             }
         }
 
-        volatile bool canAdd = true;
         public bool AddEvent(IEvent evnt)
         {
             if (evnt == null) return false;
-            CheckCapacity();
-
             if (!TryReserve())
             {
                 _rejected++;
@@ -81,7 +77,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
                 if (_queue.TryDequeue(out evnt))
                 {
                     Interlocked.Decrement(ref _realcount);
-                    CheckCapacity();
                     yield return evnt;
                     count++;
                 }
@@ -91,18 +86,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
         public int GetRejectedCount()
         {
             return _rejected;
-        }
-
-        void CheckCapacity()
-        {
-            if (_realcount >= MaxCapacity)
-            {
-                canAdd = false;
-            }
-            else
-            {
-                canAdd = true;
-            }
         }
     }
 }

@@ -25,10 +25,8 @@ namespace Alnotor.Infrastructure.Statistics.Event
             set
             {
                 _maxCapacity = value;
-                CheckCapacity();
             }
         }
-        volatile bool canAdd = true;
         public bool AddEvent(IEvent evnt)
         {
             if (evnt == null) return false;
@@ -42,8 +40,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
                     added = true;
                 }
             }
-            CheckCapacity();
-
             if (!added)
             {
                 _rejected++;
@@ -74,7 +70,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
                     evnt = _queue.Dequeue();
                     _realcount--;
                 }
-                CheckCapacity();
                 yield return evnt;
                 count++;
             }
@@ -83,18 +78,6 @@ namespace Alnotor.Infrastructure.Statistics.Event
         public int GetRejectedCount()
         {
             return _rejected;
-        }
-
-        void CheckCapacity()
-        {
-            if (_realcount >= MaxCapacity)
-            {
-                canAdd = false;
-            }
-            else
-            {
-                canAdd = true;
-            }
         }
     }
 }
