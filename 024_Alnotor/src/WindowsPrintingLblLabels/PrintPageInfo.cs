@@ -314,6 +314,7 @@ namespace Alnotor.WindowsPrintingLblLabels
                     }
 
                     printImage.Save($"{fileName}_{image}.png", ImageFormat.Png);
+                    printImage.Dispose();
                     
                     if (!moreImages)
                         break;
