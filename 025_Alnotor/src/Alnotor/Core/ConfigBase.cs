@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Alnotor.Core.Rfid.Helpers;
@@ -36,7 +37,7 @@ namespace Alnotor.Core
     public event EventHandler Reloaded;
 
     private static object syncRoot = new object();
-    private static T _instance = null;
+    private static volatile T _instance = null;
     private static object lockObject = new object();
 
     #region Properties
@@ -64,9 +65,10 @@ namespace Alnotor.Core
           {
             if (_instance == null)
             {
-              _instance = new T();
-              _instance.Init();
-              _instance.AutoReload = true;
+              var instance = new T();
+              instance.Init();
+              instance.AutoReload = true;
+              _instance = instance;
             }
           }
         }
@@ -218,7 +220,7 @@ namespace Alnotor.Core
       if (GetType() != deserialized.GetType()) return;
       var baseProps = deserialized.GetType()
         .GetProperties(BindingFlags.Instance | BindingFlags.Public)
-          .Where(p => p.CanWrite)
+          .Where(p => p.CanWrite && !Attribute.IsDefined(p, typeof(JsonIgnoreAttribute)))
           .ToList();
 
       foreach (var prop in baseProps)
