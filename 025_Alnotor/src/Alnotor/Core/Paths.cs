@@ -26,7 +26,7 @@ namespace Alnotor.Core
     public static string GetApplicationDataProgramPath(string programName)
     {
       var result = Path.Combine(ToApplicationDataCompany, programName);
-      CreateFolderIfNotExist(result);
+      Directory.CreateDirectory(result);
 
       return result;
     }
