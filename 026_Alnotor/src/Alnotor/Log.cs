@@ -126,15 +126,8 @@ namespace Alnotor
         /// </summary>
         public static void WriteStack(string strMessage)
         {
-            try
-            {
-                throw new Exception();
-            }
-            catch (Exception ex)
-            {
-                string strStack = "\n" + GetStackTrace(ex, 0);
-                Log.Write(strStack);
-            }
+            string strStack = "\n" + "[STACK TRACE]\r\n" + new System.Diagnostics.StackTrace(1, true).ToString() + "[STACK TRACE]\r\n";
+            Log.Write(strMessage + strStack);
         }
 
         /// <summary>
@@ -299,7 +292,7 @@ namespace Alnotor
         {
             if (obj == null)
             {
-                additionText = string.Format("{0} == null!", objName);
+                additionText = string.Format("{0} {1} == null!", additionText, objName);
                 Alnotor.Log.Write(additionText);
                 return true;
             }
