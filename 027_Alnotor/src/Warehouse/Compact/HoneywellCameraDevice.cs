@@ -46,6 +46,8 @@ namespace Alnotor.Warehouse.Compact
         private Picture _picture;
 
 		private object				_objCameraName;
+		private GrabberCallback		_grabberCallback;
+		private IntPtr				_hLog = IntPtr.Zero;
 
 		[DllImport("SampleGrabberFilter.dll", EntryPoint="DllRegisterServer", PreserveSig=false)]
 		private static extern int DllRegisterServer();
@@ -82,7 +84,11 @@ namespace Alnotor.Warehouse.Compact
             
 			IntPtr hFindHandle		= NativeMethods.FindFirstDevice(NativeMethods.DeviceSearchType.ByGuid, lpData, ref devInfo);
 			if (hFindHandle == IntPtr.Zero || hFindHandle == new IntPtr(-1))
-			    throw new Exception("FindFirstDevice error: " + NativeMethods.GetLastError());
+			{
+				int nError			= NativeMethods.GetLastError();
+				Marshal.FreeHGlobal(lpData);
+			    throw new Exception("FindFirstDevice error: " + nError);
+			}
 
 			NativeMethods.FindClose(hFindHandle);
 			Marshal.FreeHGlobal(lpData);
@@ -214,6 +220,7 @@ namespace Alnotor.Warehouse.Compact
 				Marshal.ThrowExceptionForHR(hr);
 			
 			mediaType		= (AMMediaType)Marshal.PtrToStructure(lpData, typeof(AMMediaType));
+			Marshal.FreeCoTaskMem(lpData);
 			return mediaType;
 		}//GetCurrentMediaType
         
@@ -463,6 +470,7 @@ namespace Alnotor.Warehouse.Compact
 				Log.Write("Can' create directshow log file");
 			else
 			{
+				_hLog	= hLog;
 				hr		= _graph.SetLogFile(hLog);
 				if (hr != 0)
 					throw new COMException("_graph.SetLogFile", hr);
@@ -484,7 +492,8 @@ namespace Alnotor.Warehouse.Compact
 			if (hr != 0)
 				throw new COMException("_graph.AddFilter(Sample Grabber)", hr);
 
-			IntPtr pCallback	= Marshal.GetFunctionPointerForDelegate(new GrabberCallback(OnFrame));
+			_grabberCallback	= new GrabberCallback(OnFrame);
+			IntPtr pCallback	= Marshal.GetFunctionPointerForDelegate(_grabberCallback);
 			if (pCallback == IntPtr.Zero)
 				throw new Exception("GetFunctionPointerForDelegate");
 
@@ -593,6 +602,41 @@ namespace Alnotor.Warehouse.Compact
 					Marshal.ThrowExceptionForHR(hr);
 			}//if
 	        
+			if (_mediaControl != null)
+				_mediaControl.StopWhenReady();
+
+			RemoveFilters();
+
+			ReleaseComObject(_cameraControl);
+			ReleaseComObject(_videoControl);
+			ReleaseComObject(_videoFilter);
+			ReleaseComObject(_videoWindow);
+			ReleaseComObject(_rendererFilter);
+			ReleaseComObject(_grabber);
+			ReleaseComObject(_grabberFilter);
+			ReleaseComObject(_capture);
+			ReleaseComObject(_mediaEvent);
+			ReleaseComObject(_mediaControl);
+			ReleaseComObject(_graph);
+
+			_cameraControl	= null;
+			_videoControl	= null;
+			_videoFilter	= null;
+			_videoWindow	= null;
+			_rendererFilter	= null;
+			_grabber		= null;
+			_grabberFilter	= null;
+			_capture		= null;
+			_mediaEvent		= null;
+			_mediaControl	= null;
+			_graph			= null;
+
+			if (_hLog != IntPtr.Zero)
+			{
+				NativeMethods.CloseHandle(_hLog);
+				_hLog		= IntPtr.Zero;
+			}//if
+
 			if (_picFlash != null)
 			{
 				_picFlash.Click -= _picFlash_Click;
