@@ -460,7 +460,14 @@ namespace Alnotor.Connectivity.CloudLite
 
             _exchService.Stop();
 
-            await _exchService.UnicornExchangeService.Stop();
+            try
+            {
+                await _exchService.UnicornExchangeService.Stop();
+            }
+            catch (Exception ex)
+            {
+                Log.Write("Failed to stop Internet exchange service", ex, LogType.Error);
+            }
         }
 
         private void _exchService_OnNewDocument(object sender, OnNewDocumentEventArgs ea)
