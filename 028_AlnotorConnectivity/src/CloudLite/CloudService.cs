@@ -545,23 +545,27 @@ namespace Alnotor.Connectivity.CloudLite
         public async Task PostDeviceInfoAsync(Alnotor.Warehouse.DeviceInfo deviceInfo)
         {
             var baseAddress = this.CombineUri("DeviceInfo");
-            HttpClient httpClient = new HttpClient();
-            httpClient.BaseAddress = baseAddress;
-            httpClient.DefaultRequestHeaders.Add("Token", this.Token);
-            var content = new StringContent(SerializeToString(deviceInfo), Encoding.UTF8, "application/json");
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, baseAddress) { Content = content };
-            var response = await httpClient.SendAsync(request);
-            if (response.StatusCode != HttpStatusCode.OK)
+            using (HttpClient httpClient = new HttpClient())
             {
-                throw new CloudException(string.Format("Response has status code {0}", response.StatusCode));
+                httpClient.BaseAddress = baseAddress;
+                httpClient.DefaultRequestHeaders.Add("Token", this.Token);
+                var content = new StringContent(SerializeToString(deviceInfo), Encoding.UTF8, "application/json");
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, baseAddress) { Content = content };
+                using (var response = await httpClient.SendAsync(request))
+                {
+                    if (response.StatusCode != HttpStatusCode.OK)
+                    {
+                        throw new CloudException(string.Format("Response has status code {0}", response.StatusCode));
+                    }
+                }
             }
         }
 
         public async Task<List<Alnotor.Warehouse.DeviceInfo>> GetDeviceInfoListAsync()
         {
             var GetUri = this.CombineUri("DeviceInfo");
-            HttpClient httpClient = new HttpClient() { DefaultRequestHeaders = { { "Token", this.Token } } };
-            var response = await httpClient.GetAsync(GetUri);
+            using (HttpClient httpClient = new HttpClient() { DefaultRequestHeaders = { { "Token", this.Token } } })
+            using (var response = await httpClient.GetAsync(GetUri))
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 var result = await response.Content.ReadAsStringAsync();
