@@ -103,7 +103,7 @@ namespace Alnotor.Connectivity.Security
 
         public static void ECCGenKey(string privKeyFile, int key_size)
         {
-            using (FileStream pemStream = File.OpenWrite(privKeyFile))
+            using (FileStream pemStream = File.Create(privKeyFile))
             using (var streamWriter = new StreamWriter(pemStream, Encoding.ASCII))
                 ECCGenKeyInternal(streamWriter, key_size);
         }
@@ -132,7 +132,7 @@ namespace Alnotor.Connectivity.Security
         public static void ExportPublic(string privKeyFile, string pubKeyFile)
         {
             using (FileStream pemStream = File.OpenRead(privKeyFile))
-            using (FileStream pubStream = File.OpenWrite(pubKeyFile))
+            using (FileStream pubStream = File.Create(pubKeyFile))
             using (StreamReader pemReader = new StreamReader(pemStream, Encoding.ASCII))
             using (StreamWriter outputStream = new StreamWriter(pubStream, Encoding.ASCII))
                 ExportPublic(pemReader, outputStream);
