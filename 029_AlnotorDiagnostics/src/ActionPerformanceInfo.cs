@@ -80,7 +80,7 @@ namespace Alnotor.Diagnostics
             if (_callCount == 0)
             {
                 TimeFirstCall = _lastTime;
-                SelfTimeFirstCall = TotalTimeInnerMethods;
+                SelfTimeFirstCall = _lastTime - TotalTimeInnerMethods;
             }
 
             _callCount++;
