@@ -9,6 +9,7 @@ namespace Alnotor.Diagnostics
         static string _indexFileName;
 
         StreamReader _sr;
+        int _wraps;
 
         public static ProductIndexData Instance
         {
@@ -38,27 +39,37 @@ namespace Alnotor.Diagnostics
 
         public string GetNextBarcode()
         {
-            var line = GetNextNonEmptyLine();
-            var lineArray = line.Split('\t');
-
-            if (lineArray.Length != 2)
+            var startWraps = _wraps;
+            while (_wraps - startWraps < 2)
             {
-                return GetNextBarcode();
+                var line = GetNextNonEmptyLine();
+                if (line == null)
+                {
+                    return "";
+                }
+                var lineArray = line.Split('\t');
+
+                if (lineArray.Length != 2)
+                {
+                    continue;
+                }
+
+                var barcodesArray = lineArray[0].Split('|');
+                if (barcodesArray.Length <= 1)
+                {
+                    continue;
+                }
+
+                var barcode = barcodesArray[barcodesArray.Length - 1];
+                if (!IsValidBarcode(barcode))
+                {
+                    continue;
+                }
+
+                return barcode;
             }
 
-            var barcodesArray = lineArray[0].Split('|');
-            if (barcodesArray.Length <= 1)
-            {
-                return GetNextBarcode();
-            }
-
-            var barcode = barcodesArray[barcodesArray.Length - 1];
-            if (!IsValidBarcode(barcode))
-            {
-                return GetNextBarcode();
-            }
-
-            return barcode;
+            return "";
         }
 
         public bool Exists
@@ -103,6 +114,7 @@ namespace Alnotor.Diagnostics
             {
                 _sr.Close();
                 _sr = null;
+                _wraps++;
                 line = GetStreamReader().ReadLine();
             }
 
@@ -112,14 +124,15 @@ namespace Alnotor.Diagnostics
         private string GetNextNonEmptyLine()
         {
             var line = "";
+            var startWraps = _wraps;
 
             do
             {
                 line = GetNextLine();
             }
-            while (String.IsNullOrEmpty(line));
+            while (String.IsNullOrEmpty(line) && _wraps - startWraps < 2);
 
-            return line;
+            return String.IsNullOrEmpty(line) ? null : line;
         }
     }
 }
