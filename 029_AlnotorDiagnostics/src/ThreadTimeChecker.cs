@@ -37,33 +37,36 @@ namespace Alnotor.Diagnostics
 
         private void Timer_Tick(object state)
         {
-            if (callsCount > 0)
-            {
-                callsCount = 0;
-                return;
-            }
-
             lock (lockObject)
             {
+                if (callsCount > 0)
+                {
+                    callsCount = 0;
+                    return;
+                }
+
                 if (timer != null)
                 {
                     timer.Dispose();
                     timer = null;
                 }
-
-                action.Invoke();
             }
+
+            action.Invoke();
         }
 
         internal void Add()
         {
-            if (timer == null)
+            lock (lockObject)
             {
-                CreateTimer();
-            }
-            else
-            {
-                callsCount++;
+                if (timer == null)
+                {
+                    CreateTimer();
+                }
+                else
+                {
+                    callsCount++;
+                }
             }
         }
 
