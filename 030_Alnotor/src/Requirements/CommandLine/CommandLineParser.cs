@@ -70,7 +70,7 @@ namespace Alnotor.Requirements.CommandLine {
                             var spl1 = currArg.StartsWith("/");
                             string key = currArg.Substring(spl1?1:0, spl1? idx-1 : idx);
                             string value = currArg.Substring(idx+1, currArg.Length - idx-1);
-                            param.Params.Add(key, value);
+                            param.Params[key] = value;
                             if(key == "setfirewallrule") {
                                 param.StartupType = StartupType.SetFirewallRule;
                             }
