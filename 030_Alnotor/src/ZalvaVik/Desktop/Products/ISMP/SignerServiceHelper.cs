@@ -78,8 +78,8 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
         }
     
         public static string GetServiceState() {
-            ManagementObjectSearcher objectQuery = new ManagementObjectSearcher("root\\cimv2", "select * from Win32_Service where Name='ZalvavikServiceEx'");
-            ManagementObjectCollection resultCollection = objectQuery.Get();
+            using (ManagementObjectSearcher objectQuery = new ManagementObjectSearcher("root\\cimv2", "select * from Win32_Service where Name='ZalvavikServiceEx'"))
+            using (ManagementObjectCollection resultCollection = objectQuery.Get()) {
             if(resultCollection != null && resultCollection.Count > 0) {
                 foreach (ManagementObject mgmtObject in resultCollection) {
                     foreach (PropertyData Property in mgmtObject.Properties) {
@@ -88,6 +88,7 @@ namespace Alnotor.ZalvaVik.Desktop.Products.ISMP {
                         }
                     }
                 }
+            }
             }
             return null;
         }
