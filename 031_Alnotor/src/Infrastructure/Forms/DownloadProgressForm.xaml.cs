@@ -71,8 +71,9 @@ namespace Alnotor.Infrastructure.Forms
         private WebClient _wc = new WebClient();
         protected virtual void _downloadFile(string url, string destFile, DownloadFileType fileType)
         {
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+            System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls12;
 
+            this._wc?.Dispose();
             this._wc = new System.Net.WebClient();
             this._wc.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 8.0; Windows NT 5.1; Trident/4.0; .NET CLR 1.1.4322; .NET CLR 2.0.50727; .NET CLR 3.0.4506.2152; .NET CLR 3.5.30729)");
             this._wc.DownloadFileCompleted += wc_DownloadFileCompleted;
@@ -83,6 +84,7 @@ namespace Alnotor.Infrastructure.Forms
 
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            (sender as WebClient)?.Dispose();
             if (!e.Cancelled && e.Error != null)
             {
                 MessageBox.Show(
