@@ -271,7 +271,9 @@ namespace Alnotor.Infrastructure.Forms.ViewModels
         /// </summary>
         private void ShowDownloadPath()
         {
-            Process.Start(PathForManualDownload);
+            string path = PathForManualDownload;
+            if (!string.IsNullOrEmpty(path))
+                Process.Start(path);
         }
 
 
