@@ -89,9 +89,9 @@ namespace Alnotor.PocketSetup
 		{
 			try
 			{
-				RemoteDevice.DeviceRegistryKey keyApp = rapi.DeviceRegistryLocalMachine.OpenSubKey(
-					@"SOFTWARE\Apps\Alnotor ZalvaVik");
-
+				using (RemoteDevice.DeviceRegistryKey keyApp = rapi.DeviceRegistryLocalMachine.OpenSubKey(
+					@"SOFTWARE\Apps\Alnotor ZalvaVik"))
+				{
 				if (keyApp == null)
 				{
 					return "";
@@ -116,6 +116,7 @@ namespace Alnotor.PocketSetup
 				// Can be null when InstallDir is not a string. Callers below check for both null
 				// and empty.
 				return remoteAppPath;
+				}
 			}
 			catch
 			{
@@ -329,8 +330,6 @@ namespace Alnotor.PocketSetup
 					byte[] fileContent = new byte[fileStream.Length];
 					fileStream.Read(fileContent, 0, (int)fileStream.Length);
 					fileStream.Close();
-
-					string tempPath = Path.GetTempFileName();
 
 					using (FileStream tempFile = new FileStream(testItsUtilsPath, FileMode.Create))
 					{
@@ -925,7 +924,8 @@ namespace Alnotor.PocketSetup
 
 						// A CreateSubKey exception is not caught here. It goes to the per-key
 						// catch below, with the same result as a null key.
-						RemoteDevice.DeviceRegistryKey theKey = rootKey.CreateSubKey(keyPath);
+						using (RemoteDevice.DeviceRegistryKey theKey = rootKey.CreateSubKey(keyPath))
+						{
 						if (theKey == null)
 						{
 							throw new ApplicationException(string.Format(TR.Translate("AQn2eg-101", "Failed to create a registry key: '{0}'."), keyName));
@@ -1001,6 +1001,7 @@ namespace Alnotor.PocketSetup
 							{
 								theKey.SetValue(name, o);
 							}
+						}
 						}
 					}
 					catch (Exception exReg)
@@ -1433,6 +1434,10 @@ namespace Alnotor.PocketSetup
 					DateTime end = DateTime.Now;
 
 					double timeTotal = (end - start).TotalMilliseconds;
+					if (timeTotal <= 0)
+					{
+						return true;
+					}
 					if (bytesInSec == 0)
 					{
 						bytesInSec = (int)(new FileInfo(from).Length / timeTotal * 1000);
@@ -1441,7 +1446,7 @@ namespace Alnotor.PocketSetup
 					{
 						// Only the first rate is a direct measurement. For example, 200 000 bytes
 						// copied in 400 ms gives 500 000 bytes per second.
-						bytesInSec = (bytesInSec + (int)(new FileInfo(from).Length / timeTotal) * 1000) / 2;
+						bytesInSec = (bytesInSec + (int)(new FileInfo(from).Length / timeTotal * 1000)) / 2;
 					}
 
 					return true;
