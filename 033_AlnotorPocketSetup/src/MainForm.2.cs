@@ -47,6 +47,10 @@ namespace Alnotor.PocketSetup
 					AppsManager manager = new AppsManager();
 					AppInstance instance = manager.FindById(_strPath);
 					this.selectedInstance = instance;
+					if (instance == null)
+					{
+						return;
+					}
 					AppInstanceSettings settings = instance.GetSettings();
 					if (!settings.ServerMode)
 					{
@@ -274,6 +278,7 @@ namespace Alnotor.PocketSetup
 			cSect["domain"] = this.domainTextBox.Text;
 			cSect["proxy"] = this.proxyTextBox.Text;
 			cSect["checkConnectionInterval"] = this.checkConnectionBox.Text;
+			cSect["beginCheckConnectionDelay"] = this.delayConnectionBox.Value.ToString();
 
 			if (this.gzipBox.Checked)
 			{
