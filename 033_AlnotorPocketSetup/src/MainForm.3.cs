@@ -167,6 +167,7 @@ namespace Alnotor.PocketSetup
 				Process p1 = Process.Start(info);
 				p1.WaitForExit();
 				int res = p1.ExitCode;
+				p1.Dispose();
 
 				// Exit code 1 from the ActiveSync installer is the only value accepted as success.
 				if (res != 1)
@@ -217,14 +218,19 @@ namespace Alnotor.PocketSetup
 
 				ProcessForm progressForm = new ProcessForm();
 				progressForm.Show();
+				try
+				{
 				// Применяем общую конфигурацию
 				SetupCommonConfigXml(rapi, strRemoteAppPath, strLocalDBPath, strRemoteDBpath, progressForm);
 
 				LoadConfigXml(strPresetPath, rapi, strRemoteAppPath, strLocalDBPath, strRemoteDBpath, progressForm);
 
 				SetupCommonAddins(rapi, strRemoteAppPath, strLocalDBPath, strRemoteDBpath, progressForm);
-
+				}
+				finally
+				{
 				progressForm.Close();
+				}
 
 				// 12. Обновление кода устройства
 				UpdateDeviceCode(false);
@@ -284,7 +290,7 @@ namespace Alnotor.PocketSetup
 
 						if (excType == typeof(System.Runtime.InteropServices.COMException))
 						{
-							var extExc = (System.Runtime.InteropServices.ExternalException)exc;
+							var extExc = (System.Runtime.InteropServices.ExternalException)exc.GetBaseException();
 							// Соединение разорвано (устройство уже перезагружается)
 							if (extExc.ErrorCode != unchecked((int)0x80072745))
 							{
@@ -530,7 +536,7 @@ namespace Alnotor.PocketSetup
 			}
 			catch (Exception exc)
 			{
-				String strText = String.Format(TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") + exc.Message);
+				String strText = TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") + exc.Message;
 				MessageBox.Show(strText, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
 			}
@@ -859,11 +865,11 @@ namespace Alnotor.PocketSetup
 							if (!string.IsNullOrEmpty(strValue))
 							{
 								string newValue = strValue.Replace(strFrom, strTo);
-								newData.Add(name, newValue);
+								newData.Add(newName, newValue);
 							}
 							else
 							{
-								newData.Add(name, data.Value);
+								newData.Add(newName, data.Value);
 							}
 
 							// foreach captured the original dictionary when the loop began, so
