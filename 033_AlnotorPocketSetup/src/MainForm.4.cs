@@ -421,6 +421,7 @@ namespace Alnotor.PocketSetup
                         else
                         {
                             LoadCurrentEnvironment(app.Folders.MainDataFolder, app.Folders.MainBackupFolder);
+                            CheckSetupAvaibility();
                         }
                         break;
                 }
@@ -1032,16 +1033,16 @@ namespace Alnotor.PocketSetup
             openUrl("http://www.alnotor.ru/support/2837/", sender);
         }
 
+        private readonly ToolTip linkToolTip = new ToolTip();
+
         private void MarketpictureBox_MouseHover(object sender, EventArgs e)
         {
-            var tt = new ToolTip();
-            tt.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.Market));
+            linkToolTip.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.Market));
         }
 
         private void APKpictureBox_MouseHover(object sender, EventArgs e)
         {
-            var tt = new ToolTip();
-            tt.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.APK));
+            linkToolTip.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.APK));
         }
 
         protected override void Dispose(bool disposing)
@@ -1049,6 +1050,10 @@ namespace Alnotor.PocketSetup
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                linkToolTip.Dispose();
             }
             base.Dispose(disposing);
         }
