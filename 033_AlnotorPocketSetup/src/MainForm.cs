@@ -424,6 +424,10 @@ namespace Alnotor.PocketSetup
             {
                 return "";
             }
+            finally
+            {
+                key.Close();
+            }
         }
 
         /// <summary>
@@ -1048,6 +1052,8 @@ namespace Alnotor.PocketSetup
                 }
                 if (key != null)
                 {
+                    try
+                    {
                     // Without valueName, the key merely existing counts as a match.
                     if (valueName != null)
                     {
@@ -1067,7 +1073,7 @@ namespace Alnotor.PocketSetup
                         catch
                         {
                         }
-                        if (regValue == "")
+                        if (String.IsNullOrEmpty(regValue))
                         {
                             return compareTypeNot;
                         }
@@ -1077,6 +1083,11 @@ namespace Alnotor.PocketSetup
                     else
                     {
                         return !compareTypeNot;
+                    }
+                    }
+                    finally
+                    {
+                        key.Close();
                     }
                 }
             }
