@@ -366,7 +366,7 @@ namespace Alnotor.PocketSetup
                         // applies to the outer exception object.
                         if (ex.GetBaseException().GetType() == typeof(COMException))
                         {
-                            var ecx = (ExternalException)ex;
+                            var ecx = (ExternalException)ex.GetBaseException();
 
                             // Only this one COM error code goes unreported. Any other COM failure
                             // still shows the manual-reboot message.
@@ -585,7 +585,7 @@ namespace Alnotor.PocketSetup
             localDBPath = "";
             try
             {
-                var selectedConfigItem = (ConfigItem)chooseConfigComboBox.SelectedItem;
+                var selectedConfigItem = chooseConfigComboBox.SelectedItem as ConfigItem;
                 var configPath = Path.Combine(strRemoteAppPath, "Configuration");
 
                 var whDocsPath = whdocsBox.Text;
@@ -600,7 +600,7 @@ namespace Alnotor.PocketSetup
                 if (!rapi.DeviceFileExists(configPath))
                     configPath = whDocsPath;
 
-                if (selectedConfigItem.Text == _strNoConfiguration)
+                if (selectedConfigItem == null || selectedConfigItem.Text == _strNoConfiguration)
                     return true;
 
                 // AppId copies per-application files under a server-id folder. LocalServer copies
