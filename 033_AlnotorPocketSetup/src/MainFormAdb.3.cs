@@ -171,6 +171,7 @@ namespace Alnotor.PocketSetup
                 // The same list serves as source and target names, so every file keeps its name in
                 // the cab. Files are stored uncompressed.
                 cab.PackFiles(tmpPath, files, files, Microsoft.Deployment.Compression.CompressionLevel.None, null);
+                Directory.Delete(tmpPath, true);
 
                 string cabOutputIni = Path.Combine(Application.StartupPath, "install20." + to + ".ini");
                 string cabOutputInf = Path.Combine(Application.StartupPath, "install20." + strFrom + ".ini");
@@ -432,6 +433,10 @@ namespace Alnotor.PocketSetup
         	// функция должна фильтровать и рекурсивно перебирать
         	//  файлы в папке... вызывается с корневым cabOutputDir
         	//  дальше вызывается сама для дочерних директорий
+            foreach (string subDir in Directory.GetDirectories(cabOutputDir))
+            {
+                CheckExtractedFiles(sizes, badFiles, goodFiles, subDir);
+            }
             string[] files = Directory.GetFiles(cabOutputDir,"*.*");
             foreach(string fullfn in files)
             {
@@ -491,7 +496,7 @@ namespace Alnotor.PocketSetup
                 Type excType = e.GetBaseException().GetType();
                 if (excType == typeof(COMException))
                 {
-                    ExternalException reboot_exception = (ExternalException)e;
+                    ExternalException reboot_exception = (ExternalException)e.GetBaseException();
                     if (reboot_exception.ErrorCode != -2147014843)
                     {
                         MessageBox.Show(MultiLang.TR.Translate("AQn0sg-79","Failed to automatically reboot the mobile device. Do it manually."),
@@ -540,7 +545,6 @@ namespace Alnotor.PocketSetup
                     byte[] data = new byte[stream.Length];
                     stream.Read(data, 0, (int)stream.Length);
                     stream.Close();
-                    string tempPath = Path.GetTempFileName();
                     using (FileStream fs = new FileStream(srcFile, FileMode.Create))
                     {
                         fs.Write(data, 0, data.Length);
@@ -747,6 +751,8 @@ namespace Alnotor.PocketSetup
                             throw new ApplicationException(String.Format(MultiLang.TR.Translate("AQn2eg-101","Failed to create a registry key: '{0}'."), fullKey)); 
                         }
 
+                        try
+                        {
                         foreach (XmlElement valueNode in keyNode.ChildNodes)
                         {
                             XmlAttribute nameAttr = valueNode.Attributes["name"];
@@ -824,7 +830,11 @@ namespace Alnotor.PocketSetup
                             }
                         }
 
-                        subKey.Dispose();
+                        }
+                        finally
+                        {
+                            subKey.Dispose();
+                        }
                     }
                     catch (Exception e)
                     {
@@ -1009,6 +1019,8 @@ namespace Alnotor.PocketSetup
                             throw new ApplicationException(String.Format(MultiLang.TR.Translate("AQn2eg-101", "Failed to create a registry key: '{0}'."), fullKey));
                         }
 
+                        try
+                        {
                         foreach (XmlElement valueNode in keyNode.ChildNodes)
                         {
                             XmlAttribute nameAttr = valueNode.Attributes["name"];
@@ -1070,6 +1082,11 @@ namespace Alnotor.PocketSetup
                             }
                         }
 
+                        }
+                        finally
+                        {
+                            subKey.Dispose();
+                        }
                     }
                     catch (Exception e)
                     {
