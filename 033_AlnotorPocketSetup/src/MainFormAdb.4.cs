@@ -68,7 +68,7 @@ namespace Alnotor.PocketSetup
 								if (from.StartsWith("device:"))
 								{
 									from = from.ToLower().Replace("%targetdir%", remoteAppPath);
-									from = from.Replace("{%install root%}", remoteAppPath);
+									from = from.Replace("{%install root%}", remoteAppPath).Replace("%install root%", remoteAppPath);
 									string fn = from.Replace("device:", "");
 									if (form != null)
 									{
@@ -180,10 +180,12 @@ namespace Alnotor.PocketSetup
 
 			var psi = new ProcessStartInfo(activeSyncPath, args);
 			psi.WorkingDirectory = appPath;
-			var p = Process.Start(psi);
-			// Blocks the calling thread until the installer exits.
-			p.WaitForExit();
-			return p.ExitCode;
+			using (var p = Process.Start(psi))
+			{
+				// Blocks the calling thread until the installer exits.
+				p.WaitForExit();
+				return p.ExitCode;
+			}
 		}
 
 		/// <summary>
@@ -249,9 +251,11 @@ namespace Alnotor.PocketSetup
 
 				var psi = new ProcessStartInfo(activeSyncPath, ds);
 				psi.WorkingDirectory = appPath;
-				var p = Process.Start(psi);
-				p.WaitForExit();
-				return p.ExitCode;
+				using (var p = Process.Start(psi))
+				{
+					p.WaitForExit();
+					return p.ExitCode;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -310,7 +314,7 @@ namespace Alnotor.PocketSetup
 						}
 						else
 						{
-							bytesInSec = (bytesInSec + (int)(new FileInfo(from).Length / tt) * 1000) / 2;
+							bytesInSec = (bytesInSec + (int)(new FileInfo(from).Length / tt * 1000)) / 2;
 						}
 						return true;
 					}
