@@ -276,7 +276,7 @@ namespace Alnotor.PocketSetup
 
 		private void linkLabel4_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			openUrl("http://www.vendor.example/support/2593/", linkLabel3);
+			openUrl("http://www.vendor.example/support/2593/", sender);
 		}
 
 		private void APKpicture_Click(object sender, EventArgs e)
@@ -300,15 +300,17 @@ namespace Alnotor.PocketSetup
 		}
 		#endregion
 
+		private ToolTip pictureToolTip;
+
 		private void MarketpictureBox_MouseHover(object sender, EventArgs e)
 		{
-			var ToolT = new ToolTip();
+			var ToolT = pictureToolTip ?? (pictureToolTip = new ToolTip());
 			ToolT.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.Market));
 		}
 
 		private void APKpictureBox_MouseHover(object sender, EventArgs e)
 		{
-			var ToolT = new ToolTip();
+			var ToolT = pictureToolTip ?? (pictureToolTip = new ToolTip());
 			ToolT.SetToolTip(sender as PictureBox, GetDynamicLink(DynamicLink.APK));
 		}
 		private string TryFindBaseClientInstall(out string packageName)
@@ -561,8 +563,9 @@ namespace Alnotor.PocketSetup
 								}
 							}
 						}
-						catch (Exception)
+						catch (Exception ex)
 						{
+							Log.Write(ex);
 						}
 						finally
 						{
@@ -583,6 +586,9 @@ namespace Alnotor.PocketSetup
 						}
 						if (File.Exists(tempPath))
 							File.Delete(tempPath);
+						var tempDir = Path.ChangeExtension(tempPath, null);
+						if (Directory.Exists(tempDir))
+							Directory.Delete(tempDir);
 					}
 					Invoke(new System.Action(() =>
 					{
