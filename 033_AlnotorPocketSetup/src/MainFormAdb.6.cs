@@ -39,6 +39,7 @@ namespace Alnotor.PocketSetup
             var backgroundThread = new Thread(new ThreadStart(() =>
             {
                 string attachmentPath;
+                Exception installError = null;
                 var downloadUrl = TryFindBaseClientInstall(out attachmentPath);
                 if (!string.IsNullOrEmpty(downloadUrl))
                 {
@@ -103,8 +104,10 @@ namespace Alnotor.PocketSetup
                             // wait still ends.
                             eventM = new ManualResetEventSlim(false);
                             eventM.Reset();
+                            var cancelRegistration = cancel.Token.Register(downloadClient.CancelAsync);
                             downloadClient.DownloadFileAsync(new Uri(downloadUrl), tmpFilePath);
                             eventM.Wait();
+                            cancelRegistration.Dispose();
                             downloadClient.Dispose();
                             downloadClient = null;
                             eventM = null;
@@ -233,8 +236,9 @@ namespace Alnotor.PocketSetup
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        installError = ex;
                     }
                     finally
                     {
@@ -278,12 +282,16 @@ namespace Alnotor.PocketSetup
                     Invoke(new Action(() =>
                     {
                         buttonInstallAdb.Enabled = true;
-                        // Any exception swallowed above also ends here with clientInstalled false.
+                        // Any exception caught above also ends here with clientInstalled false.
                         if (!clientInstalled)
                         {
                             downloadBaseClient_DownloadFileCompleted(null, new AsyncCompletedEventArgs(null, false, null));
 
-                            if (string.IsNullOrEmpty(packageNameApk))
+                            if (installError != null)
+                            {
+                                MessageBox.Show(this, installError.Message, TR.Translate("AQoJWw-160", "Install Android client"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }
+                            else if (string.IsNullOrEmpty(packageNameApk) && !cancelled)
                             {
                                 MessageBox.Show(this, TR.Translate("AQoJbA-168", "Android client not installed. Failed to retrieve information from the APK file. The file may be corrupt."), TR.Translate("AQoJWw-160", "Install Android client"), MessageBoxButtons.OK);
                             }
