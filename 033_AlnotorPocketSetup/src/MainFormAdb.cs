@@ -1057,9 +1057,13 @@ namespace Alnotor.PocketSetup
                     catch
                     {
                     }
+                    finally
+                    {
+                        valOpenedKey.Close();
+                    }
 
                     // An empty value never matches, whatever the compare type.
-                    if (compareValue == "")
+                    if (string.IsNullOrEmpty(compareValue))
                         return reverse;
 
                     compareValue = compareValue.ToUpper();
@@ -1067,7 +1071,10 @@ namespace Alnotor.PocketSetup
                     return Compare(compareValue, value, compareType) ^ reverse;
                 }
                 else //Нам существование ключа достаточно
+                {
+                    valOpenedKey.Close();
                     return !reverse;
+                }
             }
         }
 
@@ -1790,7 +1797,7 @@ namespace Alnotor.PocketSetup
 
             // место на карточке (path documents)
             whdocsBox.Text = config.AppSettings["documentsPath"];
-            defaultPathButton.Checked = true;
+            defaultPathButton.Checked = string.IsNullOrEmpty(whdocsBox.Text);
 
 
             // версия платформы
