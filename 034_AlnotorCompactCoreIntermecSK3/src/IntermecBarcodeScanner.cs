@@ -43,6 +43,12 @@ namespace Alnotor.Compact.Core.Intermec.SK3
             catch (Exception ex)
             {
                 Log.Write("IntermecBarcodeScanner", ex);
+                if (barcodeReader != null)
+                {
+                    barcodeReader.BarcodeRead -= barcodeReader_BarcodeRead;
+                    barcodeReader.Dispose();
+                    barcodeReader = null;
+                }
                 // Callers see only this message. The cause is in the log.
                 throw new Exception("IntermecBarcodeScanner construction error");
             }
