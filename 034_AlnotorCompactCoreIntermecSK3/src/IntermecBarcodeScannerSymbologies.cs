@@ -91,11 +91,12 @@ namespace Alnotor.Compact.Core.Intermec.SK3
 
 
         /// <summary>
-        /// Dispose does not suppress finalization, so this also runs after an explicit Dispose. By
-        /// then defaultSym is null and nothing is written.
+        /// Dispose does not suppress finalization, so this also runs after an explicit Dispose. The
+        /// reader may already be finalized here, so defaultSym is cleared first and nothing is written.
         /// </summary>
         ~IntermecBarcodeScannerSymbologies()
         {
+            defaultSym = null;
             Dispose();
         }
 
