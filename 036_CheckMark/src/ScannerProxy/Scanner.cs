@@ -18,9 +18,12 @@ namespace ScannerProxy
             {
                 _scanner = Utils.LoadClassFromLib("\\Windows\\Scanner\\ScannerProxy.dll", "Scanner") as iBarScan;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("Scanner library could not be loaded.", ex);
             }
+            if (_scanner == null)
+                throw new InvalidOperationException("Scanner library could not be loaded.");
         }
 
         public void EnableDecoder(SCANTYPES type)
