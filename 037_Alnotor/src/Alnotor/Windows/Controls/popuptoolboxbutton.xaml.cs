@@ -91,6 +91,7 @@ namespace Alnotor.Windows.Controls
 
 
             this.ContextMenu = newContext;
+            this.ContextMenu.Closed += ContextMenu_Closed;
             this.ContextMenu.IsOpen = false;
             this.ContextMenu.PlacementTarget = null;
 
