@@ -41,6 +41,8 @@ namespace Special.Configuration
         }
         foreach (XmlNode child in node.ChildNodes)
         {
+          if (child.NodeType != XmlNodeType.Element)
+            continue;
           ConfigurationSettingsSection section;
           if (child.Name == "appSettings")
           {
