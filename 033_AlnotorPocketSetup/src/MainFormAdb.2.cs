@@ -571,8 +571,8 @@ namespace Alnotor.PocketSetup
             }
             catch (Exception ex)
             {
-                string msg = String.Format(MultiLang.TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") +
-                                           ex.Message);
+                string msg = MultiLang.TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") +
+                                           ex.Message;
                 MessageBox.Show(msg, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
@@ -749,8 +749,8 @@ namespace Alnotor.PocketSetup
             }
             catch (Exception ex)
             {
-                string msg = String.Format(MultiLang.TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") +
-                                           ex.Message);
+                string msg = MultiLang.TR.Translate("AQn1AQ-84", "Error copying configuration to the mobile device:") +
+                                           ex.Message;
                 MessageBox.Show(msg, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
