@@ -127,11 +127,11 @@ namespace Alnotor.PocketSetup
                             if (!string.IsNullOrEmpty(regvalstr))
                             {
                                 string regvalstrOut = regvalstr.Replace(strFrom, strTo);
-                                regkeys.Add(strIn, regvalstrOut);
+                                regkeys.Add(strOut, regvalstrOut);
                             }
                             else
                             {
-                                regkeys.Add(strIn, entry.Value);
+                                regkeys.Add(strOut, entry.Value);
                             }
                             rk.Data = regkeys;
                         }
