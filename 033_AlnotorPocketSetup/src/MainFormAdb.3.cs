@@ -341,7 +341,8 @@ namespace Alnotor.PocketSetup
         {
             try
             {
-                RemoteDevice.DeviceRegistryKey apk = rapi.DeviceRegistryLocalMachine.OpenSubKey(@"SOFTWARE\Apps\Alnotor ZalvaVik");
+                using (RemoteDevice.DeviceRegistryKey apk = rapi.DeviceRegistryLocalMachine.OpenSubKey(@"SOFTWARE\Apps\Alnotor ZalvaVik"))
+                {
                 if (apk == null)
                 {
                     return "";
@@ -358,6 +359,7 @@ namespace Alnotor.PocketSetup
                     s = apk.GetValue("InstallDir", "") as string;//Старый Clever2. Только для совместимости
                 }
                 return s;
+                }
             }
             catch
             {
