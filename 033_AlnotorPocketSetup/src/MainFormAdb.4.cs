@@ -674,6 +674,7 @@ namespace Alnotor.PocketSetup
 						{
 							ChooseDefaultConfig();
 						}
+						CheckSetupAvaibility();
 						break;
 				}
 			}
