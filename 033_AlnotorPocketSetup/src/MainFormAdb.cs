@@ -1151,6 +1151,11 @@ namespace Alnotor.PocketSetup
 
                 AppInstance appInstance = appsManager.FindById(_strPath);
                 selectedInstance = appInstance;
+                if (appInstance == null)
+                {
+                    chooseConfigComboBox.SelectedIndex = 0;
+                    return;
+                }
                 var settings = appInstance.GetSettings();
 
                 // Server-mode instances are configured from the data server address rather than
