@@ -431,6 +431,10 @@ namespace Alnotor.PocketSetup
             {
                 return "";
             }
+            finally
+            {
+                key.Close();
+            }
         }
 
         /// <summary>
