@@ -104,12 +104,12 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("Receipt 1 X1", File.ReadAllText(Path.Combine(xlsCsv, "С терминала", "plugin.txt")));
         }
 
-        /// <summary>021-1: a .config's appSettings read, changed and saved as 014 keeps its options; other sections stay.</summary>
+        /// <summary>021-1: a .config's appSettings read, changed and saved as 014 keeps its options; other sections and a comment stay.</summary>
         [Fact]
         public void ConfigurationFileSavesAppSettings()
         {
             string file = Path.Combine(ProgramRunner.TempDir(), "XlsCsvUtil.exe.config");
-            File.WriteAllText(file, "<configuration><startup /><appSettings><add key=\"exchangeformat\" value=\"csv\" />" +
+            File.WriteAllText(file, "<configuration><!-- exchange settings --><startup /><appSettings><add key=\"exchangeformat\" value=\"csv\" />" +
                 "<add key=\"overwriteUsers\" value=\"False\" /></appSettings></configuration>");
             var cf = new Special.Configuration.ConfigurationFile(file);
             Assert.Equal("csv", cf.AppSettings["ExchangeFormat"]);

@@ -70,10 +70,13 @@ namespace Alnotor.Tests.PocketSetup
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Alnotor", "ClientInstaller");
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, "ZalvaVik.exe.config");
-            File.WriteAllText(file, "<configuration><appSettings /></configuration>");
+            File.WriteAllText(file, "<configuration><appSettings><add key=\"documentsPath\" value=\"\\SD Card\\Docs\" /></appSettings></configuration>");
             string dev = Device("X");
+            Directory.CreateDirectory(Path.Combine(dev, "Files", "SD Card"));
             using (var form = NewForm(dev))
             {
+                Call(form, "FillConfigs");
+                Control<ComboBox>(form, "whdocsBox").Items.Add("\\SD Card\\Docs"); // as a preset's <documentStorage> lists it
                 Call(form, "LoadAppSettings", file, true);
                 Control<ComboBox>(form, "webServiceUrlTextBox").Text = "127.0.0.1:8080";
                 Control<TextBox>(form, "checkConnectionBox").Text = "30";
@@ -84,6 +87,7 @@ namespace Alnotor.Tests.PocketSetup
             string saved = File.ReadAllText(file);
             Assert.Contains("http://127.0.0.1:8080/ZalvaVik/DataStorage.asmx", saved);
             Assert.Matches("key=\"kiosk\" value=\"(true|True|1)\"", saved);
+            Assert.Contains("key=\"documentsPath\" value=\"\\SD Card\\Docs\"", saved); // the loaded path is kept
         }
     }
 }
