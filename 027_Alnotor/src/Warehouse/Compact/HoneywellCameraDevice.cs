@@ -606,30 +606,7 @@ namespace Alnotor.Warehouse.Compact
 				_mediaControl.StopWhenReady();
 
 			RemoveFilters();
-
-			ReleaseComObject(_cameraControl);
-			ReleaseComObject(_videoControl);
-			ReleaseComObject(_videoFilter);
-			ReleaseComObject(_videoWindow);
-			ReleaseComObject(_rendererFilter);
-			ReleaseComObject(_grabber);
-			ReleaseComObject(_grabberFilter);
-			ReleaseComObject(_capture);
-			ReleaseComObject(_mediaEvent);
-			ReleaseComObject(_mediaControl);
-			ReleaseComObject(_graph);
-
-			_cameraControl	= null;
-			_videoControl	= null;
-			_videoFilter	= null;
-			_videoWindow	= null;
-			_rendererFilter	= null;
-			_grabber		= null;
-			_grabberFilter	= null;
-			_capture		= null;
-			_mediaEvent		= null;
-			_mediaControl	= null;
-			_graph			= null;
+			ReleaseGraph();
 
 			if (_hLog != IntPtr.Zero)
 			{
@@ -902,7 +879,17 @@ namespace Alnotor.Warehouse.Compact
 
 			RemoveFilters();
 			FreeMediaType(_mediaTypeStill);
+			ReleaseGraph();
 
+			hr					= DllUnregisterServer();
+			if (hr != 0)
+				Log.Write("Dispose.DllUnregisterServer", new COMException("Dispose._mediaEvent.SetNotifyWindow(null)", hr));
+            
+			NativeMethods.CoUninitialize();
+		}//Dispose
+
+		private void ReleaseGraph()
+		{
 			ReleaseComObject(_cameraControl);
 			ReleaseComObject(_videoControl);
 			ReleaseComObject(_videoFilter);
@@ -915,12 +902,18 @@ namespace Alnotor.Warehouse.Compact
 			ReleaseComObject(_mediaControl);
 			ReleaseComObject(_graph);
 
-			hr					= DllUnregisterServer();
-			if (hr != 0)
-				Log.Write("Dispose.DllUnregisterServer", new COMException("Dispose._mediaEvent.SetNotifyWindow(null)", hr));
-            
-			NativeMethods.CoUninitialize();
-		}//Dispose
+			_cameraControl	= null;
+			_videoControl	= null;
+			_videoFilter	= null;
+			_videoWindow	= null;
+			_rendererFilter	= null;
+			_grabber		= null;
+			_grabberFilter	= null;
+			_capture		= null;
+			_mediaEvent		= null;
+			_mediaControl	= null;
+			_graph			= null;
+		}//ReleaseGraph
 
 		private void ReleaseComObject(object objObject)
 		{
