@@ -57,17 +57,7 @@ namespace Alnotor.Diagnostics
 
         internal void Add()
         {
-            lock (lockObject)
-            {
-                if (timer == null)
-                {
-                    CreateTimer();
-                }
-                else
-                {
-                    callsCount++;
-                }
-            }
+            CreateTimer();
         }
 
         internal bool IsIdle
