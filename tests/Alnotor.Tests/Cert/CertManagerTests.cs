@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Cert
 {
-    /// <summary>001: the certificate manager's jobs on the machine stores (Mono's, under /usr/share/.mono).</summary>
+    /// <summary>001: the certificate manager on the machine stores (Mono's, under /usr/share/.mono).</summary>
     public class CertManagerTests
     {
         const StoreLocation Machine = StoreLocation.LocalMachine;
@@ -43,7 +43,7 @@ namespace Alnotor.Tests.Cert
             if (member is TextBox box) box.Text = (string)value; else ((RadioButton)member).Checked = (bool)value;
         }
 
-        // 001-3: the wizard asks again on a wrong password, then imports into MY with the key.
+        // The wizard asks again on a wrong password, then imports into MY with the key.
         [Fact]
         public void ImportWizardRejectsWrongPasswordThenImportsPfx()
         {
@@ -71,7 +71,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-4: the selection dialog lists MY certificates with a key and the pending requests.
+        // The selection dialog lists MY certificates with a key and the pending requests.
         [Fact]
         public void SelectionDialogListsCertificatesWithKeysAndPendingRequests()
         {
@@ -93,7 +93,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-5: back up a certificate with its key over an older file, then re-import it from the file.
+        // Back up a certificate with its key over an older file, then re-import it from the file.
         [Fact]
         public void ExportWithKeyAndReimport()
         {
@@ -115,7 +115,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-5: whatever key the generator draws, a certificate's PFX reads back with that key.
+        // Whatever key the generator draws, a certificate's PFX reads back with that key.
         [Fact]
         public void GeneratedCertificatesReadBackFromTheirPfxWithTheirKeys()
         {
@@ -127,7 +127,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-6: a CSR (PEM text, as PersistCsrDialog saves it) whose key waits in REQUEST.
+        // A CSR (PEM text, as PersistCsrDialog saves it) whose key waits in REQUEST.
         [Fact]
         public void CsrIsMadeWithItsPendingKey()
         {
@@ -150,7 +150,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-7: a self-signed test certificate for a host, issued by the local test root, found again by its CN.
+        // A self-signed test certificate for a host, issued by the local test root, found again by its CN.
         [Fact]
         public void SelfSignedCertificateForHostIsIssuedByTestRoot()
         {
@@ -174,7 +174,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-8 and 001-10: a CA certificate from a store signs the CSR; the PEM answer merges with the pending key into MY.
+        // A CA certificate from a store signs the CSR; the PEM answer merges with the pending key into MY.
         [Fact]
         public void SignedCsrMergesWithItsPendingRequest()
         {
@@ -198,7 +198,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-10: a request whose signature does not match its key is refused.
+        // A request whose signature does not match its key is refused.
         [Fact]
         public void SignRefusesTamperedCsr()
         {
@@ -210,7 +210,7 @@ namespace Alnotor.Tests.Cert
             Assert.ThrowsAny<Exception>(() => Alnotor.Common.SSL.SSLConfig.Signer.Sign(Convert.ToBase64String(der), 30, root.GetCertHashString(), "ROOT", out string _));
         }
 
-        // 001-9: renewing makes a new request with the old certificate's subject and key size.
+        // Renewing makes a new request with the old certificate's subject and key size.
         [Fact]
         public void RenewalRequestKeepsSubject()
         {
@@ -231,7 +231,7 @@ namespace Alnotor.Tests.Cert
             }
         }
 
-        // 001-2: without a window, a localhost certificate signed by the test root is made (once) and bound to the port.
+        // Without a window, a localhost certificate signed by the test root is made (once) and bound to the port.
         [Fact]
         public void GenerateCertificateIfNotExistBindsLocalhostCertificate()
         {

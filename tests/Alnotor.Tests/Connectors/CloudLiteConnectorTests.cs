@@ -79,7 +79,7 @@ namespace Alnotor.Tests.Connectors
             return Directory.GetFiles(folder).ToList();
         }
 
-        [Fact] // 028-1 register and ping, 028-9 device registration calls, 028-3..6 configuration, products, tables and books to all devices
+        [Fact] // Register and ping, device registration calls, configuration, products, tables and books to all devices
         public void Database_registers_and_publishes_its_data_to_registered_devices()
         {
             using (var relay = new StubServer("CloudRelay"))
@@ -123,8 +123,8 @@ namespace Alnotor.Tests.Connectors
             }
         }
 
-        [Fact] // 028-2 a saved document to its device, 028-7 a licence added through the data server to its device, 028-8 a device's document imported,
-               // 028-9 deleted documents and unregistering, 028-10 the database's connection barcodes
+        [Fact] // A saved document to its device, a licence added through the data server to its device, a device's document imported,
+               // deleted documents and unregistering, the database's connection barcodes
         public void Documents_and_licences_go_both_ways_with_the_device()
         {
             using (var relay = new StubServer("CloudRelay"))
@@ -179,7 +179,7 @@ namespace Alnotor.Tests.Connectors
             }
         }
 
-        [Fact] // 028-12 the crypto helpers: each side's key agreement opens what the other encrypted
+        [Fact] // The crypto helpers: each side's key agreement opens what the other encrypted
         public void Files_encrypted_for_a_device_open_with_its_key_only()
         {
             string server = SecurityHelper.ECCGenKey(256), device = SecurityHelper.ECCGenKey(256), stranger = SecurityHelper.ECCGenKey(256);

@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Connectors
 {
     public class CloudServiceRelayTests
     {
-        [Fact] // 028-1, 028-2 at the relay client: register, ping, a device's content sent in parts, read back by the device with its key; a bad token is refused
+        [Fact] // At the relay client: register, ping, a device's content sent in parts, read back by the device with its key; a bad token is refused
         public void Server_registers_and_device_content_goes_encrypted_in_parts()
         {
             using (var relay = new StubServer("CloudRelay"))

@@ -57,7 +57,7 @@ namespace Alnotor.Tests.Connectors
             manager.EndUpload("Clients", true, false);
         }
 
-        [Fact] // 010-1: rows uploaded to the data server over HTTP are sliced into one file per region, version.txt follows the table
+        [Fact] // Rows uploaded to the data server over HTTP are sliced into one file per region, version.txt follows the table
         public void Uploaded_table_is_sliced_per_value()
         {
             string dir = MakeDatabase("Item.DeviceId");
@@ -95,7 +95,7 @@ namespace Alnotor.Tests.Connectors
                 Assert.Equal(new[] { "C1", "C3" }, Enumerable.Range(0, data.RowCount).Select(i => data.GetRow(i).First(v => v.FieldName == "code").Value));
         }
 
-        [Fact] // 010-2: a device gets the slice its SliceExpression names; a failing expression follows OnErrorBehaviour
+        [Fact] // A device gets the slice its SliceExpression names; a failing expression follows OnErrorBehaviour
         public void Device_gets_its_slice()
         {
             string dir = MakeDatabase("Item.DeviceId");
@@ -127,7 +127,7 @@ namespace Alnotor.Tests.Connectors
             }
         }
 
-        [Fact] // 010-3: a disabled connector leaves uploads alone; enabled again it re-slices the changed table
+        [Fact] // A disabled connector leaves uploads alone; enabled again it re-slices the changed table
         public void Disabled_connector_does_not_slice()
         {
             string dir = MakeDatabase("Item.DeviceId");
@@ -142,7 +142,7 @@ namespace Alnotor.Tests.Connectors
             connector.Deinitialize();
         }
 
-        [Fact] // 032-1: the settings grid edits the connector's settings, OnErrorBehaviour through the Panel assembly's converter and editor
+        [Fact] // The settings grid edits the connector's settings, OnErrorBehaviour through the Panel assembly's converter and editor
         public void Settings_grid_edits_the_connector()
         {
             var r = ProgramRunner.Run(Path.Combine(ProgramRunner.Dir, "Alnotor.TableSlicerSettings.exe"), "TableColumn=region OnErrorBehaviour=fulltable /print");

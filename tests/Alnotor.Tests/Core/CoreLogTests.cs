@@ -6,7 +6,7 @@ namespace Alnotor.Tests.Core
 {
     public class CoreLogTests
     {
-        [Fact] // 025-3: text and an exception with its inner exception go to the log file
+        [Fact] // Text and an exception with its inner exception go to the log file
         public void Log_writes_text_and_exception_tree()
         {
             string file = Path.Combine(ProgramRunner.TempDir(), "app.log");

@@ -34,7 +34,7 @@ namespace Alnotor.Tests.DataServer
                 "\"DocumentTypes\":[{\"Uni\":\"order\",\"Name\":\"Order\"}]," +
                 "\"Operations\":[{\"Uni\":\"greet\",\"Name\":\"Greet\",\"ServerHosted\":true,\"Shared\":true,\"Parameters\":[{\"FieldName\":\"name\"}]," +
                 "\"Returns\":[{\"FieldName\":\"text\",\"ValueTemplate\":\"'Hello, ' + name\"}]}],\"Warehouses\":[{\"Id\":\"w1\",\"Name\":\"Main\"}]}");
-            // 002-20: this assembly's NotesApiPlugin is a plug-in of the database
+            // This assembly's NotesApiPlugin is a plug-in of the database
             Directory.CreateDirectory(Path.Combine(Folder, "Plugins"));
             File.Copy(typeof(NotesApiPlugin).Assembly.Location, Path.Combine(Folder, "Plugins", "Notes.dll"));
             int port = 18000 + new Random().Next(1000);
@@ -71,7 +71,7 @@ namespace Alnotor.Tests.DataServer
         }
     }
 
-    /// <summary>Jobs 002-1..17 over HTTP: each answer is computed from the database folder.</summary>
+    /// <summary>The data server's API over HTTP: each answer is computed from the database folder.</summary>
     public class DataServerHttpTests : IClassFixture<DataServerFixture>
     {
         const string Admin = "admin:secret", Viewer = "viewer:pw", Super = "super:sp";
@@ -89,14 +89,14 @@ namespace Alnotor.Tests.DataServer
             return r.Body;
         }
 
-        [Fact] // 002-19: a shared server operation computes its returns from the parameters; without them it fails
+        [Fact] // A shared server operation computes its returns from the parameters; without them it fails
         public void Operation_is_invoked()
         {
             Assert.Contains("Hello, Ann", Ok(Admin, HttpMethod.Post, "Operations/greet", "{\"name\":\"Ann\"}"));
             Assert.Equal(HttpStatusCode.BadRequest, _s.Send(Admin, HttpMethod.Post, "Operations/greet", "{}").Code);
         }
 
-        [Fact] // 002-1, 002-12: the model holds the database's document types and tables
+        [Fact] // The model holds the database's document types and tables
         public void Metadata_and_document_types_come_from_the_database()
         {
             string metadata = Ok(null, HttpMethod.Get, "$metadata");
@@ -105,13 +105,13 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("\"uni\":\"order\"", Ok(Super, HttpMethod.Get, "DocTypes"));
         }
 
-        [Fact] // 002-2
+        [Fact]
         public void Base_info_gives_the_configuration_version()
         {
             Assert.Contains("\"configurationVersion\":", Ok(Admin, HttpMethod.Get, "BaseInfo"));
         }
 
-        [Fact] // 002-3, 002-4: create, read by type, change, add lines and a table, delete
+        [Fact] // Create, read by type, change, add lines and a table, delete
         public void Documents_are_created_read_changed_and_deleted()
         {
             Ok(Viewer, HttpMethod.Put, "Docs('d1')", "{\"id\":\"d1\",\"name\":\"Order 1\",\"documentTypeName\":\"Order\",\"qty\":5}");
@@ -129,7 +129,7 @@ namespace Alnotor.Tests.DataServer
             Assert.False(File.Exists(Path.Combine(_s.Folder, "Documents", "d1.json")));
         }
 
-        [Fact] // 002-5
+        [Fact]
         public void Documents_are_blocked_and_unblocked()
         {
             Ok(Viewer, HttpMethod.Put, "Docs('d5')", "{\"id\":\"d5\",\"name\":\"B\"}");
@@ -137,7 +137,7 @@ namespace Alnotor.Tests.DataServer
             Ok(Viewer, HttpMethod.Post, "Docs('d5')/Unblock");
         }
 
-        [Fact] // 002-6: no licence for the document's device, so an exchange read (exchtype, connectiontoken) gets it trimmed as demo
+        [Fact] // No licence for the document's device, so an exchange read (exchtype, connectiontoken) gets it trimmed as demo
         public void Documents_of_an_unlicensed_device_are_trimmed_to_three_lines()
         {
             Ok(Viewer, HttpMethod.Put, "Docs('d6')", "{\"id\":\"d6\",\"name\":\"D6\",\"deviceId\":\"dev-6\"}");
@@ -162,7 +162,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("line5", string.Concat(Directory.GetFiles(Path.Combine(_s.Folder, "Backup"), "*before_trimming*").Select(File.ReadAllText)));
         }
 
-        [Fact] // 002-7, 002-8, 002-9: products by batch and by column schema (a barcode column fills the packing's barcodes), the product schema
+        [Fact] // Products by batch and by column schema (a barcode column fills the packing's barcodes), the product schema
         public void Products_are_uploaded()
         {
             Ok(Super, HttpMethod.Post, "Products", "{\"id\":\"p1\",\"name\":\"Pen\",\"packings\":[{\"id\":\"pc\",\"name\":\"pc\",\"unitsQuantity\":1,\"barcodes\":[\"123\"]}]}");
@@ -178,7 +178,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("\"oDataKey\":\"ProductSchema\"", Ok(Super, HttpMethod.Get, "ProductSchema"));
         }
 
-        [Fact] // 002-10, 002-11: rows of a reference table; a new table definition
+        [Fact] // Rows of a reference table; a new table definition
         public void Table_rows_and_definitions_are_changed()
         {
             Ok(Admin, HttpMethod.Post, "Tables/clients", "{\"uid\":\"r1\",\"code\":\"C1\"}");
@@ -198,7 +198,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("EntitySet Name=\"Tables/goods\"", Ok(null, HttpMethod.Get, "$metadata"));
         }
 
-        [Fact] // 002-13
+        [Fact]
         public void Warehouses_and_cells_are_stored()
         {
             Ok(Super, HttpMethod.Post, "Warehouses", "{\"id\":\"w2\",\"name\":\"Second\"}");
@@ -208,7 +208,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("C-1", File.ReadAllText(Path.Combine(_s.Folder, "environment.json")));
         }
 
-        [Fact] // 002-14, and the principals: a new user of a group gets in, others get 401
+        [Fact] // Users, and the principals: a new user of a group gets in, others get 401
         public void Users_join_groups_and_roles_are_checked()
         {
             Ok(Admin, HttpMethod.Post, "Users", "{\"id\":\"u9\",\"name\":\"bob\",\"password\":\"b\",\"groupName\":\"Viewers\"}");
@@ -219,7 +219,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Equal(HttpStatusCode.Unauthorized, _s.Send(null, HttpMethod.Get, "Docs").Code);
         }
 
-        [Fact] // 002-15: a patched device is persisted
+        [Fact] // A patched device is persisted
         public void Devices_are_registered_and_patched()
         {
             Ok(Admin, HttpMethod.Post, "Devices", "{\"deviceId\":\"dev1\",\"name\":\"Term 1\"}");
@@ -227,7 +227,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("Term One", File.ReadAllText(Path.Combine(_s.Folder, "devices.json")));
         }
 
-        [Fact] // 002-20
+        [Fact]
         public void Plugin_groups_are_served()
         {
             Assert.Contains("\"notes\"", Ok(Admin, HttpMethod.Get, "Plugins"));
@@ -235,7 +235,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Contains("\"hi\"", Ok(Admin, HttpMethod.Get, "Plugins/notes('n1')"));
         }
 
-        [Fact] // 002-16, 002-17, 002-18
+        [Fact]
         public void Licences_messages_and_settings_are_listed()
         {
             Ok(Super, HttpMethod.Get, "Licenses");

@@ -11,7 +11,7 @@ using Environment = Alnotor.Warehouse.Environment;
 
 namespace Alnotor.Tests.DataServer
 {
-    /// <summary>Jobs 002-3..17 below the controllers: the API's save providers over a database folder.</summary>
+    /// <summary>The data server's API below the controllers: the API's save providers over a database folder.</summary>
     public class DataServerStorageTests
     {
         static string NewDatabase()
@@ -31,7 +31,7 @@ namespace Alnotor.Tests.DataServer
             return row;
         }
 
-        [Fact] // 002-3, 002-4: a document and its lines are saved to the folder, reloaded, deleted
+        [Fact] // A document and its lines are saved to the folder, reloaded, deleted
         public void Documents_are_saved_merged_and_deleted()
         {
             string dir = NewDatabase();
@@ -56,7 +56,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Empty(DocumentStorage.Documents);
         }
 
-        [Fact] // 002-5: Block holds the document's write lock until Unblock
+        [Fact] // Block holds the document's write lock until Unblock
         public void Block_holds_the_write_lock_until_unblock()
         {
             NewDatabase();
@@ -69,7 +69,7 @@ namespace Alnotor.Tests.DataServer
             BaseRuntimeContext.Current.DocumentWriteLocker.WriteLock("d1", 50);
         }
 
-        [Fact] // 002-7, 002-8: products by batch session and by column schema, then removed
+        [Fact] // Products by batch session and by column schema, then removed
         public void Products_are_uploaded_by_session_and_by_schema()
         {
             string dir = NewDatabase();
@@ -94,7 +94,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Null(ProductsBook.Products.FindById("p2"));
         }
 
-        [Fact] // 002-10: rows of a reference table: upload, change of some fields, delete; unknown table refused
+        [Fact] // Rows of a reference table: upload, change of some fields, delete; unknown table refused
         public void Table_rows_are_uploaded_changed_and_removed()
         {
             string dir = NewDatabase();
@@ -117,7 +117,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Throws<Exception>(() => provider.GetRowsQueryable("nosuch"));
         }
 
-        [Fact] // 002-13: cells of a warehouse by upload session, then removed by id
+        [Fact] // Cells of a warehouse by upload session, then removed by id
         public void Cells_are_uploaded_to_a_warehouse_and_removed()
         {
             string dir = NewDatabase();
@@ -131,7 +131,7 @@ namespace Alnotor.Tests.DataServer
             Assert.Equal("C-1", Assert.Single(BaseRuntimeContext.Current.CellManager.GetCells("w1")).Barcode);
         }
 
-        [Fact] // 002-11, 002-14, 002-17: table definitions, users and messages persist in the folder
+        [Fact] // Table definitions, users and messages persist in the folder
         public void Definitions_users_and_messages_persist()
         {
             string dir = NewDatabase();

@@ -13,7 +13,7 @@ namespace Alnotor.Tests.DataServer
 {
     public class SubRouteParsingTests
     {
-        [Theory] // 002-3, 002-10: "Docs/{type}" and "Tables/{table}" reach the controllers as a cast named by the sub-route
+        [Theory] // "Docs/{type}" and "Tables/{table}" reach the controllers as a cast named by the sub-route
         [InlineData("Docs/order", "~/entityset/cast")]
         [InlineData("Docs/order%28%27d1%27%29", "~/entityset/cast/key")]
         public void Sub_routes_are_read_as_casts(string path, string template)

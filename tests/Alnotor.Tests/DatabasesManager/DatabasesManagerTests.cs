@@ -261,7 +261,7 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.Throws<InvalidOperationException>(() => connector.UploadBase());
         }
 
-        [Fact] // 019-11: the launchers start the tools the build lays out in Infrastructure/ of the manager's install folder
+        [Fact] // The launchers start the tools the build lays out in Infrastructure/ of the manager's install folder
         public void RelatedToolsStartFromTheInstallFolderWithTheDatabaseId()
         {
             Environment.SetEnvironmentVariable(FolderInfo.INSTALL_DIR_VARIABLE, Path.GetFullPath(Path.Combine(ProgramRunner.Dir, "../../../../programs/Alnotor.DatabasesManager/bin/Debug")));
@@ -291,7 +291,7 @@ namespace Alnotor.Tests.DatabasesManager
             Assert.NotEmpty(VersionNetFWFromRegistry.GetVersionFromRegistry());
         }
 
-        [Fact] // 019-9 / 031-5 from the data server program on its own (api/v1 on 127.0.0.1, the database's users)
+        [Fact] // The connection strings from the data server program on its own (api/v1 on 127.0.0.1, the database's users)
         public void ConnectionStringsComeFromTheDatabaseServer()
         {
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

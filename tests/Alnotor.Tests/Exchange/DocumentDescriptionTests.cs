@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Exchange
 {
-    /// <summary>021-8: a document's header as flat XML attributes through the project's serializer, and back.</summary>
+    /// <summary>A document's header as flat XML attributes through the project's serializer, and back.</summary>
     public class DocumentDescriptionTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Exchange
 {
-    /// <summary>014 job 10 (CSV lines, ExchangeInfo, header aliases), the CSV file provider; 021 job 2 (session templates with arithmetic).</summary>
+    /// <summary>014's CSV lines, ExchangeInfo and header aliases, the CSV file provider; 021's session templates with arithmetic.</summary>
     public class ExchangeHelpersTests : IDisposable
     {
         readonly string _dir = Path.Combine(Path.GetTempPath(), "exch-" + Guid.NewGuid().ToString("N"));

@@ -6,7 +6,7 @@ using Xunit;
 namespace Alnotor.Tests.Exchange
 {
     /// <summary>
-    /// 014 and 021 jobs beyond upload/download: conversion plug-ins compiled at run time, .config settings, folders.
+    /// 014 and 021 beyond upload/download: conversion plug-ins compiled at run time, .config settings, folders.
     /// </summary>
     public class ExchangeJobsTests
     {
@@ -58,7 +58,7 @@ namespace Alnotor.Tests.Exchange
             timer.Dispose();
         }
 
-        /// <summary>014-5: the exchange settings dialog, its format changed to xlsx and OK pressed, saves the database's .config.</summary>
+        /// <summary>The exchange settings dialog, its format changed to xlsx and OK pressed, saves the database's .config.</summary>
         [Fact]
         public void ExchangeSettingsDialogSavesFormat()
         {
@@ -73,7 +73,7 @@ namespace Alnotor.Tests.Exchange
             Assert.Equal("xlsx", new Special.Configuration.ConfigurationFile(config).AppSettings["exchangeformat"]);
         }
 
-        /// <summary>014-8: a &lt;DocType&gt;.cs in the download templates folder is compiled and exports the document itself.</summary>
+        /// <summary>A &lt;DocType&gt;.cs in the download templates folder is compiled and exports the document itself.</summary>
         [Fact]
         public void DownloadCompilesDocumentTypePlugin()
         {
@@ -104,7 +104,7 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("Receipt 1 X1", File.ReadAllText(Path.Combine(xlsCsv, "С терминала", "plugin.txt")));
         }
 
-        /// <summary>021-1: a .config's appSettings read, changed and saved as 014 keeps its options; other sections and a comment stay.</summary>
+        /// <summary>A .config's appSettings read, changed and saved as 014 keeps its options; other sections and a comment stay.</summary>
         [Fact]
         public void ConfigurationFileSavesAppSettings()
         {
@@ -125,7 +125,7 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Contains("<startup", File.ReadAllText(file));
         }
 
-        /// <summary>021-7: the synchronizer's folder tree under the user's local data folder.</summary>
+        /// <summary>The synchronizer's folder tree under the user's local data folder.</summary>
         [Fact]
         public void SyncFoldersCreatesFolderTree()
         {
@@ -146,7 +146,7 @@ public class ReceiptExport : IDocumentExportProcessor
                 System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", old);
             }
         }
-            /// <summary>014-11: the database's settings are read (documents kept when set) and its exchange folder tree made.</summary>
+            /// <summary>The database's settings are read (documents kept when set) and its exchange folder tree made.</summary>
         [Fact]
         public void SettingsKeepDocumentsAndMakeFolderTree()
         {
@@ -162,7 +162,7 @@ public class ReceiptExport : IDocumentExportProcessor
             foreach (string dir in new[] { "На терминал/Архив", "С терминала/Архив", "Templates/Upload", "Templates/Download" })
                 Assert.True(Directory.Exists(Path.Combine(db, "XlsCsv", dir)), dir);
         }
-            /// <summary>021-9: a duration as Russian text, zero days/hours/minutes left out.</summary>
+            /// <summary>A duration as Russian text, zero days/hours/minutes left out.</summary>
         [Fact]
         public void TimeSpanAsHumanReadableText()
         {
@@ -170,7 +170,7 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("2 ч.,3 мин.,00.000 c.", Alnotor.ZalvaVik.TimeSpanHelper.ToHRString(new System.TimeSpan(2, 3, 0)));
         }
 
-        /// <summary>014-4: the "Mobile device ID" item shows the code of the handheld docked through ActiveSync (the RAPI stand-in's
+        /// <summary>The "Mobile device ID" item shows the code of the handheld docked through ActiveSync (the RAPI stand-in's
         /// device folder, its registry holding the code the handheld program wrote).</summary>
         [Fact]
         public void DeviceIdOfDockedHandheldIsShown()
@@ -198,7 +198,7 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal("DEV-0777", shown);
         }
 
-        /// <summary>014-6: the menu items open the upload, download and licence folders in the file manager (the explorer.exe
+        /// <summary>The menu items open the upload, download and licence folders in the file manager (the explorer.exe
         /// stand-in on PATH logs each folder it shows).</summary>
         [Fact]
         public void FolderItemsOpenFoldersInExplorer()
@@ -224,7 +224,7 @@ public class ReceiptExport : IDocumentExportProcessor
             Assert.Equal(new[] { "Licenses", "На терминал", "С терминала" }, File.ReadAllLines(log).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal).ToArray());
         }
 
-        /// <summary>014-7: the main window's About item shows the utility's name; OK closes it.</summary>
+        /// <summary>The main window's About item shows the utility's name; OK closes it.</summary>
         [Fact]
         public void AboutBoxShowsNameAndVersion()
         {

@@ -158,7 +158,7 @@ namespace Alnotor.Tests.Exchange
             Assert.False(File.Exists(Path.Combine(Data, "Documents", "d1.json")));
         }
 
-        /// <summary>`full`: upload, then download (they ran together on one synchronizer and raced: mended); both done, exit 0.</summary>
+        /// <summary>`full`: upload, then download (one after the other on one synchronizer); both done, exit 0.</summary>
         [Fact]
         public void FullExchangeUploadsProductsAndDownloadsDocuments()
         {

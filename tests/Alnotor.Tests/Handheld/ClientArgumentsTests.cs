@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Handheld
 {
-    /// <summary>011 job 2: the client's command-line options.</summary>
+    /// <summary>011: the client's command-line options.</summary>
     public class ClientArgumentsTests
     {
         [Fact]

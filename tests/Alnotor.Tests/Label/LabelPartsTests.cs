@@ -11,7 +11,7 @@ namespace Alnotor.Tests.Label
     /// <summary>024: printer models, 1-D barcodes and pictures.</summary>
     public class LabelPartsTests
     {
-        [Fact] // 024-10
+        [Fact]
         public void ReadsThePrinterModelsAndMatchesABluetoothPrinter()
         {
             using (var stream = typeof(PrinterSetting).Assembly.GetManifestResourceStream(PrinterModelsReader.ResourceName))
@@ -30,7 +30,7 @@ namespace Alnotor.Tests.Label
             Assert.False(model.CheckBthInfo(1664, 9, 4, 10));
         }
 
-        [Fact] // 024-11
+        [Fact]
         public void DrawsUpcABarsWithTheCheckDigit()
         {
             var generator = new XRUPCAGenerator();
@@ -55,7 +55,7 @@ namespace Alnotor.Tests.Label
             Assert.Equal("1011" + "0100001" + "01" + "0100011", string.Concat(suppData.Pattern.Cast<bool>().Select(b => b ? '1' : '0')));
         }
 
-        [Fact] // 024-12
+        [Fact]
         public void TurnsAStoredPictureIntoAnImage()
         {
             using (var bmp = new Bitmap(7, 5))

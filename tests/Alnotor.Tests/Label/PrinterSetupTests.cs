@@ -28,7 +28,7 @@ namespace Alnotor.Tests.Label
             typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", Private).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(item, null) });
         }
 
-        [Fact] // 013-1..7
+        [Fact]
         public void WizardAddsAStationaryPrinterAndPrintsATestLabel()
         {
             string root = ProgramRunner.TempDir();
@@ -127,7 +127,7 @@ namespace Alnotor.Tests.Label
                 wizard.buttonCancel.PerformClick();   // Finish: the device prints itself, nothing is saved
                 Assert.Single(new StorageConnector(instance.Id).GetPrintersBook().Printers);
 
-                // 024-6: a printer whose model is not in the list prints through its Windows driver (here: the page as an image)
+                // A printer whose model is not in the list prints through its Windows driver (here: the page as an image)
                 var book = new StorageConnector(instance.Id).GetPrintersBook();
                 book.Printers.Add(new Printer { Id = "office", PrinterName = "Office", ConnectionString = "Office", PrinterModel = "Other" });
                 new StorageConnector(instance.Id).SetPrintersBook(book);

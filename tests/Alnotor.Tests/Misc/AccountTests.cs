@@ -119,7 +119,7 @@ namespace Alnotor.Tests.Misc
             Assert.Equal("User 9", anonymous.UserName);
         }
 
-        // 012-1: Authorize's loopback listener (its steps less the WebView2 window, which Mono cannot show) takes the browser's
+        // Authorize's loopback listener (its steps less the WebView2 window, which Mono cannot show) takes the browser's
         // redirect; GetUserInformation answers the browser and parses the user
         [Fact]
         public async Task LoopbackListenerTakesTheRedirectAndAnswersTheBrowser()

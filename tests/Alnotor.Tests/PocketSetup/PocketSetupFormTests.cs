@@ -7,7 +7,7 @@ using Xunit;
 namespace Alnotor.Tests.PocketSetup
 {
     /// <summary>
-    /// 033 installer jobs driven through the form's own methods (MainFormAdb, Common mode) against a docked
+    /// The 033 installer driven through the form's own methods (MainFormAdb, Common mode) against a docked
     /// stand-in terminal (RAPI_DEVICE).
     /// </summary>
     public class PocketSetupFormTests

@@ -16,7 +16,7 @@ using Xunit;
 namespace Alnotor.Tests.PocketSetup
 {
     /// <summary>
-    /// 033 installer jobs as its user runs them: the window in a program folder of its own (TestHost copied there,
+    /// The 033 installer as its user runs it: the window in a program folder of its own (TestHost copied there,
     /// as Application.StartupPath comes from the command line), the user's clicks, and every message box answered
     /// Yes/OK and written out. Docked terminal: RAPI_DEVICE folder; Android terminal: ADB_DEVICE folder.
     /// </summary>

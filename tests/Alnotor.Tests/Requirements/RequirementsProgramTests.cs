@@ -64,7 +64,7 @@ namespace Alnotor.Tests.Requirements
             Assert.Contains("Alnotor.Requirements /c port=<port> app=<app guid>", cert.Output);
         }
 
-        // 030-2: /r checks and fixes the main server and each local server base; the fixes stay (RunProblems checks them again).
+        // /r checks and fixes the main server and each local server base; the fixes stay (RunProblems checks them again).
         [Fact]
         public void ConsoleRunFixesFirewallAndUrlAclForMainServerAndBase()
         {
@@ -99,7 +99,7 @@ namespace Alnotor.Tests.Requirements
             finally { ClearEnvironment(); }
         }
 
-        // 030-3: /c /s app= port= makes a localhost certificate through 001's CertMainModule and binds it to the port.
+        // /c /s app= port= makes a localhost certificate through 001's CertMainModule and binds it to the port.
         [Fact]
         public void CertificateSwitchBindsACertificateToThePort()
         {
@@ -116,7 +116,7 @@ namespace Alnotor.Tests.Requirements
             finally { ClearEnvironment(); }
         }
 
-        // 030-4: firewall-rule switches; /set_folder_rights without sddl= prints the usage.
+        // Firewall-rule switches; /set_folder_rights without sddl= prints the usage.
         [Fact]
         public void FirewallRuleSwitchesAddAndRemoveTheRule()
         {

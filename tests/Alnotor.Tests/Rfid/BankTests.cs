@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Rfid
 {
-    /// <summary>017 jobs 4-6: whole banks encoded and decoded.</summary>
+    /// <summary>017: whole banks encoded and decoded.</summary>
     public class BankTests
     {
         [Fact]

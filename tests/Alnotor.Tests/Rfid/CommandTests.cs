@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Rfid
 {
-    /// <summary>017 jobs 9-12: command text to commands and reader access specs.</summary>
+    /// <summary>017: command text to commands and reader access specs.</summary>
     public class CommandTests
     {
         [Fact]

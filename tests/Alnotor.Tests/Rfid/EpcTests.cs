@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Rfid
 {
-    /// <summary>017 jobs 1-3, 13: EPCs from GS1 numbers and barcodes, to hex and URIs and back.</summary>
+    /// <summary>017: EPCs from GS1 numbers and barcodes, to hex and URIs and back.</summary>
     public class EpcTests
     {
         // no fields of library types: 005's register test loads this assembly's types without the library

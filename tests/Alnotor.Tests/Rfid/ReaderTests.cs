@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Rfid
 {
-    /// <summary>017 jobs 11-12 and 006: access specs of parsed commands, run by the stand-in reader device.</summary>
+    /// <summary>017 and 006: access specs of parsed commands, run by the stand-in reader device.</summary>
     public class ReaderTests
     {
         private static VirtualRfidReaderDevice DeviceWithTwoTags()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Rfid
 {
-    /// <summary>017 jobs 7-8: ISO UIIs (ANSI MH10.8.2 data identifiers, EAN.UCC packed objects) encoded and decoded.</summary>
+    /// <summary>017: ISO UIIs (ANSI MH10.8.2 data identifiers, EAN.UCC packed objects) encoded and decoded.</summary>
     public class UiiTests
     {
         [Fact]

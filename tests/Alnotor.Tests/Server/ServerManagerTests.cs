@@ -52,7 +52,7 @@ namespace Alnotor.Tests.Server
             Assert.Equal(File.ReadAllBytes(Path.Combine(_server.Db1.Folder, "AppDescription.xml")),
                 Convert.FromBase64String(_server.Call("GetServerAppDescriptionFileById", _server.Db1.Id)));
 
-            // 020-9: the statistics of the first timer tick (100 s after the start)
+            // The statistics of the first timer tick (100 s after the start)
             string stats = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(_server.Db1.Folder)), "platform", "Stats", "Main.stat");
             Assert.True(ProgramRunner.WaitFor(() => File.Exists(stats) && new FileInfo(stats).Length > 0, 150000));
         }
@@ -75,7 +75,7 @@ namespace Alnotor.Tests.Server
                     storage.SetTemporaryLogLevelDebug();
                     storage.ResetTemporaryLogLevelDebug();
                 }
-                // the databases manager's connection strings and QR text (019-9), asked at ZalvaVik/api/v1 as the database's administrator
+                // the databases manager's connection strings and QR text, asked at ZalvaVik/api/v1 as the database's administrator
                 Assert.Equal(db.ConnectionBarcode.GetQRConnectionString(true), Alnotor.Infrastructure.Helpers.BaseInfoHelper.GetBaseInfo(db).ConnectionQRCode);
                 string api = url.Replace("DataStorage.asmx", "api/v1/");
                 using (var web = new WebClient())
@@ -89,7 +89,7 @@ namespace Alnotor.Tests.Server
             }
         }
 
-        [Fact] // 010-2: rows uploaded to a data server are sliced by region; BeginGetTablesZip gives a device its region's
+        [Fact] // Rows uploaded to a data server are sliced by region; BeginGetTablesZip gives a device its region's
                // env_Clients.db, a device of no region the whole table's
         public void DeviceGetsItsRegionsSliceOfATable()
         {
@@ -129,7 +129,7 @@ namespace Alnotor.Tests.Server
             Assert.Equal(new[] { "North", "South" }, Regions("West"));
         }
 
-        [Fact] // and 003-6/003-8 as MainWindow applies a database's settings: stop, save (log level, request log), start
+        [Fact] // As ServerAdmin's MainWindow applies a database's settings: stop, save (log level, request log), start
         public void ServerAdminStopsAndStartsOneDatabasesServers()
         {
             int saved = MainServerSettings.Current.HttpPort;

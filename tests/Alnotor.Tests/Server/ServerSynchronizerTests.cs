@@ -18,7 +18,7 @@ namespace Alnotor.Tests.Server
             _server = server;
         }
 
-        [Fact] // 021-5 pushes a device document and a licence to the server, 021-4 pulls the database into a device folder
+        [Fact] // Pushes a device document and a licence to the server, pulls the database into a device folder
         public void DeviceFolderPushesToAndPullsFromTheDataServer()
         {
             var db = _server.Db1;

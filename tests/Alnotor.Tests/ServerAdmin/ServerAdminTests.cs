@@ -48,7 +48,7 @@ namespace Alnotor.Tests.ServerAdmin
             return inst;
         }
 
-        // 003-1 and 003-5: MainWindow's tree (GetServerApps) and a node's status through WebServiceCheckConnectionHelper and the SOAP client
+        // MainWindow's tree (GetServerApps) and a node's status through WebServiceCheckConnectionHelper and the SOAP client
         [Fact]
         public void TreeListsTheServerDatabasesAndTheirStatusTurnsGreen()
         {
@@ -70,7 +70,7 @@ namespace Alnotor.Tests.ServerAdmin
             ManagerService.CreateManagerService(_server.Db1.GetSettings().MSServerAddress).Ping();
         }
 
-        // 003-9: MainServerEditor.OpenMainLog_Click opens the newest mainserver*.log of the platform's log folder
+        // MainServerEditor.OpenMainLog_Click opens the newest mainserver*.log of the platform's log folder
         [Fact]
         public void MainServerLogIsWhereTheAdminOpensIt()
         {
@@ -78,7 +78,7 @@ namespace Alnotor.Tests.ServerAdmin
             Assert.NotEmpty(Directory.GetFiles(FolderInfo.GetPlatformLogsDir(), "mainserver*.log"));
         }
 
-        // 003-3: MainServerEditor's apply: the settings file, the main server's firewall rule, the SOAP client pointed at the new port
+        // MainServerEditor's apply: the settings file, the main server's firewall rule, the SOAP client pointed at the new port
         [Fact]
         public void MainServerSettingsApplyOpensThePortAndRepointsTheClient()
         {
@@ -103,7 +103,7 @@ namespace Alnotor.Tests.ServerAdmin
             }
         }
 
-        // 003-6 and 003-8: AppInstanceEditor edits a port, the log level and a request-log filter; apply saves them, undo drops unsaved ones
+        // AppInstanceEditor edits a port, the log level and a request-log filter; apply saves them, undo drops unsaved ones
         [Fact]
         public void DatabaseServerSettingsAreSavedAndUndone()
         {
@@ -128,7 +128,7 @@ namespace Alnotor.Tests.ServerAdmin
             Assert.False(node.SettingsChanged);
         }
 
-        // 003-7: bind the data server to the database folder (a copy of the installed one) and unbind it
+        // Bind the data server to the database folder (a copy of the installed one) and unbind it
         [Fact]
         public void DataServerIsBoundToTheDatabaseFolderAndUnbound()
         {

@@ -168,7 +168,7 @@ namespace Alnotor.Tests.Signer
             if (code == 3) Assert.Contains(thumb, (string)task["Error"]["Description"]);
         }
 
-        /// <summary>007-5: no arguments = the Windows service; mono-service is its host. taskLifetime=BeforeGetCompleteResult from App.config.</summary>
+        /// <summary>No arguments = the Windows service; mono-service is its host. taskLifetime=BeforeGetCompleteResult from App.config.</summary>
         [Fact]
         public void WithoutArgumentsRunsAsServiceThatForgetsATaskOnceItsResultIsRead()
         {
@@ -191,7 +191,7 @@ namespace Alnotor.Tests.Signer
             Directory.Delete(dir, true);
         }
 
-        /// <summary>007-4: the service commands go to the service manager (Windows' SCM; Mono's ServiceController has none).</summary>
+        /// <summary>The service commands go to the service manager (Windows' SCM; Mono's ServiceController has none).</summary>
         [Theory]
         [InlineData("install", "WinServiceInstaller.InstallService")]
         [InlineData("/uninstall", "WinServiceInstaller.UninstallService")]

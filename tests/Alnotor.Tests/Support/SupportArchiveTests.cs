@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Support
 {
-    /// <summary>023-2: MSSupportHelper packs a database's files into a zip, leaving out its backups.</summary>
+    /// <summary>MSSupportHelper packs a database's files into a zip, leaving out its backups.</summary>
     public class SupportArchiveTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Support
 {
-    /// <summary>023-1: the wizard's diagnostics for one database (DiagnosticsSupportPage: 023's problems of the main server and of
+    /// <summary>The wizard's diagnostics for one database (DiagnosticsSupportPage: 023's problems of the main server and of
     /// that database, each fixed as ProblemsViewModel's fix command does, then the verdict the page hands on), on a platform
     /// folder and firewall rule table made for the run.</summary>
     public class SupportDiagnosticsTests

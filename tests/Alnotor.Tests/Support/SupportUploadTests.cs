@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Alnotor.Tests.Support
 {
-    /// <summary>023-3: QServerHelper sends a ticket's files in parts to the support server stand-in and commits or cancels.</summary>
+    /// <summary>QServerHelper sends a ticket's files in parts to the support server stand-in and commits or cancels.</summary>
     public class SupportUploadTests
     {
         static string Upload(StubServer server, string file)

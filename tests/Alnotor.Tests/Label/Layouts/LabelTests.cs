@@ -20,7 +20,7 @@ namespace Alnotor.Tests.Label
 
         static DesignPageInfo Load() => DesignPageInfoReader.Deserialize(LabelLayout.Xml());
 
-        [Fact] // 024-1
+        [Fact]
         public void LoadsALayoutWithItsGlyphsAndBindings()
         {
             var page = Load();
@@ -33,7 +33,7 @@ namespace Alnotor.Tests.Label
             Assert.Equal(new Size(200, 100), page.PrintingPageInfo.GetRealSize());
         }
 
-        [Fact] // 024-2, and a layout with a bad value is refused
+        [Fact] // A layout with a bad value is refused
         public void CachesGoodLayoutsAndRefusesABadOne()
         {
             var cache = new CachedDesignPageInfo();
@@ -44,7 +44,7 @@ namespace Alnotor.Tests.Label
             Assert.Throws<InvalidOperationException>(() => cache.GetCachedDesignPageInfo(bad));
         }
 
-        [Fact] // 024-3
+        [Fact]
         public void BindsDataAndEvaluatesVisibility()
         {
             var page = Load();
@@ -55,7 +55,7 @@ namespace Alnotor.Tests.Label
             Assert.False(page.Panels[3].Component.Visible);
         }
 
-        [Fact] // 024-4
+        [Fact]
         public void ResizesALayoutToTheLabel()
         {
             var page = ResizerPanels.Resize(Load(), new Size(300, 150));
@@ -63,7 +63,7 @@ namespace Alnotor.Tests.Label
             Assert.True(page.Panels[0].Bounds.Right > 195);
         }
 
-        [Fact] // 024-5
+        [Fact]
         public void RendersABoundLabelToAnImageFile()
         {
             using (var bmp = PrintPageInfo.DrawLblToImage(Load(), LabelLayout.Keys, Data, 203, 203))
@@ -78,7 +78,7 @@ namespace Alnotor.Tests.Label
             Assert.True(new FileInfo(file + ".jpg").Length > 1000);
         }
 
-        [Fact] // 024-6: under Mono the page is drawn into an image; the printer is a queue of the CUPS stand-in
+        [Fact] // Under Mono the page is drawn into an image; the printer is a queue of the CUPS stand-in
         public void PrintsABoundLabelOnAWindowsPrinter()
         {
             string root = ProgramRunner.TempDir();
@@ -122,7 +122,7 @@ namespace Alnotor.Tests.Label
             }
         }
 
-        [Fact] // 024-7
+        [Fact]
         public void EncodesTheBoundLabelAsZplAndCpcl()
         {
             string zpl = Encoding.ASCII.GetString(Encode(PrinterLanguageType.ZPL, "Rice"));
@@ -166,7 +166,7 @@ namespace Alnotor.Tests.Label
             return read;
         }
 
-        [Fact] // 024-8
+        [Fact]
         public void DrawsGlyphsThroughThePrintingGraphics()
         {
             var page = Load();
@@ -178,7 +178,7 @@ namespace Alnotor.Tests.Label
             Assert.Equal("P42 Oat milk", DrawGlyphByGlyph(DesignPageInfoReader.Deserialize(LabelLayout.Xml(panels: LabelLayout.QrPanel("P42 Oat milk"))), out drawn));
         }
 
-        [Fact] // 024-9
+        [Fact]
         public void MakesACpclProgramOfTheWholeLabel()
         {
             var cpcl = new PrintAsImageCpCl(Load(), 203, 203, 203);
