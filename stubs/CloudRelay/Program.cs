@@ -358,8 +358,7 @@ namespace CloudRelay
                     }
                     if (method == "POST")
                     {
-                        var parts = ReadParts(request, body);
-                        StoreFile(request, files, file, parts["file"]);
+                        StoreFile(request, files, file, ReadParts(request, body)["file"]);
                         Reply(context, 200, "");
                         return;
                     }

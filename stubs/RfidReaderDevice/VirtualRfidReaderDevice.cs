@@ -37,8 +37,7 @@ namespace RfidReaderDevice
         /// <summary>Bank contents of the n-th tag, as hex.</summary>
         public string GetBank(int index, RfidBankId bank)
         {
-            BitStream bits = field[index].Banks[(int)bank];
-            return HexString.GetBinaryString(bits.ToBytesArray());
+            return HexString.GetBinaryString(field[index].Banks[(int)bank].ToBytesArray());
         }
 
         public void SetTransmitPower(int power)

@@ -118,7 +118,7 @@ namespace SharpAdbClient
         // Copies the stream to the file (source given) or the file to the stream (target given).
         private static void Copy(Stream source, string path, Stream target, IProgress<int> progress, CancellationToken cancellationToken)
         {
-            using (Stream file = source != null ? File.Create(path) : (Stream)File.OpenRead(path))
+            using (Stream file = source != null ? File.Create(path) : File.OpenRead(path))
             {
                 Stream from = source ?? file;
                 Stream to = target ?? file;

@@ -11,8 +11,7 @@ namespace SystemNet
         /// <summary>Reads the device information.</summary>
         public bool GetDeviceInfo()
         {
-            string id = File.ReadAllText("/etc/machine-id").Trim();
-            _guid = new Guid(id);
+            _guid = new Guid(File.ReadAllText("/etc/machine-id").Trim());
             return true;
         }
 
