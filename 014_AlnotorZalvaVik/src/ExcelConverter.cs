@@ -1171,7 +1171,7 @@ namespace Alnotor.ZalvaVik
                     document.DeclaredItems.Add(docItem);
 
                     if (processor != null && !processor.OnPostDocItem(docType, docItem))
-                        ((IList)document.DeclaredItems).Remove(docItem);
+                        document.DeclaredItems.Remove(docItem);
                 }
             }
 

@@ -57,8 +57,7 @@ public static class CheckUpdate
         var description = ParseNewer(File.ReadAllText(versionFile), currentVersion);
         if (description != null && !string.IsNullOrEmpty(description.FilePath))
         {
-            var relative = Path.Combine(Path.GetFileName(path.TrimEnd('/', '\\')), product ?? "", description.FilePath);
-            description.FilePath = relative;
+            description.FilePath = Path.Combine(Path.GetFileName(path.TrimEnd('/', '\\')), product ?? "", description.FilePath);
         }
         return description;
     }

@@ -17,9 +17,6 @@ namespace Alnotor
         static Version _msiVersion;
 
         /// <summary>
-        /// Версия установленной платформы: значение Version ключа платформы в реестре,
-        /// иначе версия библиотеки инфраструктуры.
-        /// <summary>
         /// Версия платформы, в которой работает процесс сервера.
         /// </summary>
         public static Version GetServerVersionFromServerProcess()
@@ -27,6 +24,9 @@ namespace Alnotor
             return typeof(PlatformComponents).Assembly.GetName().Version;
         }
 
+        /// <summary>
+        /// Версия установленной платформы: значение Version ключа платформы в реестре,
+        /// иначе версия библиотеки инфраструктуры.
         /// </summary>
         public static Version GetMsiPlatformVersion(bool useCache)
         {

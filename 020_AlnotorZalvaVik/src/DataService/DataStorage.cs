@@ -135,7 +135,7 @@ namespace Alnotor.ZalvaVik.DataService
                 PrinterSetting model;
                 using (Stream stream = typeof(PrinterSetting).Assembly.GetManifestResourceStream(PrinterModelsReader.ResourceName))
                     model = PrinterModelsReader.Read(stream).FirstOrDefault(m => m.Name == printer.PrinterModel);
-                DpiScale dpi = model != null ? model.Dpi : new DpiScale(203, 203);
+                DpiScale dpi = model != null ? model.Dpi : DpiScale.PrintDefault;
 
                 DesignPageInfo page = _layouts.GetCachedDesignPageInfo(labelTemplate).Clone();   // данные привязываются к копии, макет в кэше остаётся чистым
                 PrintPageInfo.PrintLblToImage(page, keys, values, (int)dpi.DpiX, (int)dpi.DpiY, printer.ConnectionString);

@@ -52,7 +52,7 @@ namespace Alnotor.Requirements {
                     case StartupType.SetFirewallRule:
                         string port;
                         if (!param.Params.TryGetValue("port", out port)) {
-                            Console.WriteLine(MultiLang.TR.Translate((object)"ARv_ag-28", "Invalid number of parameters!"));
+                            Console.WriteLine(MultiLang.TR.Translate("ARv_ag-28", "Invalid number of parameters!"));
                             return 1;
                         }
                         FirewallManager.AllowPort(param.Params["setfirewallrule"], port);

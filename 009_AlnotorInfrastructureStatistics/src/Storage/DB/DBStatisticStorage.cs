@@ -92,8 +92,7 @@ namespace Alnotor.Infrastructure.Statistics.Storage.DB
             {
                 return null;
             }
-            object value = data.Fields.FirstOrDefault(f => f.Key == "Value").Value;
-            return value?.ToString();
+            return data.Fields.FirstOrDefault(f => f.Key == "Value").Value?.ToString();
         }
 
         public void Dispose()

@@ -15,8 +15,7 @@ namespace Alnotor.CompactForms
         {
             get
             {
-                Size size = TextRenderer.MeasureText(Text, Font, new Size(Width, int.MaxValue), TextFormatFlags.WordBreak);
-                return size.Height;
+                return TextRenderer.MeasureText(Text, Font, new Size(Width, int.MaxValue), TextFormatFlags.WordBreak).Height;
             }
         }
     }

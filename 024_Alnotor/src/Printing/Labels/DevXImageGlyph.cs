@@ -29,8 +29,7 @@ namespace Alnotor.Printing.Labels
 
 		static Image FromBytes(byte[] bytes)
 		{
-			var stream = new MemoryStream(bytes);
-			return new Bitmap(stream);
+			return new Bitmap(new MemoryStream(bytes));
 		}
 
 		public override bool OverwriteGraphics

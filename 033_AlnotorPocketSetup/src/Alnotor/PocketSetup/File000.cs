@@ -71,38 +71,38 @@ namespace Alnotor.PocketSetup
             unsupported = ZString(b, u16(92), u16(94));
 
             Strings = new List<CabCEString>();
-            int o2 = u32(60);
+            int offset = u32(60);
             for (int i = 0; i < u16(48); i++)
             {
-                int len = u16(o2 + 2);
-                Strings.Add(new CabCEString { Id = u16(o2), Data = ZString(b, o2 + 4, len) });
-                o2 += 4 + len;
+                int len = u16(offset + 2);
+                Strings.Add(new CabCEString { Id = u16(offset), Data = ZString(b, offset + 4, len) });
+                offset += 4 + len;
             }
             ReadRaw(b, u32(64), u16(50), 4, 2, dirs);
             ReadRaw(b, u32(68), u16(52), 12, 10, files);
             ReadRaw(b, u32(72), u16(54), 8, 6, hives);
 
             Keys = new List<CabCERegKey>();
-            o2 = u32(76);
+            offset = u32(76);
             for (int i = 0; i < u16(56); i++)
             {
-                var k = new CabCERegKey { Id = u16(o2), Hive = u16(o2 + 2), Substitution = u16(o2 + 4), Flags = BitConverter.ToUInt32(b, o2 + 6) };
-                int len = u16(o2 + 10);
-                k.Data = ReadValue(b, o2 + 12, len, k.Flags);
+                var k = new CabCERegKey { Id = u16(offset), Hive = u16(offset + 2), Substitution = u16(offset + 4), Flags = BitConverter.ToUInt32(b, offset + 6) };
+                int len = u16(offset + 10);
+                k.Data = ReadValue(b, offset + 12, len, k.Flags);
                 Keys.Add(k);
-                o2 += 12 + len;
+                offset += 12 + len;
             }
 
             Links = new List<CabCELink>();
-            o2 = u32(80);
+            offset = u32(80);
             for (int i = 0; i < u16(58); i++)
             {
-                var l = new CabCELink { Id = u16(o2), Unknown = u16(o2 + 2), BaseDir = u16(o2 + 4), Target = u16(o2 + 6), Type = u16(o2 + 8) };
-                int n = u16(o2 + 10);
+                var l = new CabCELink { Id = u16(offset), Unknown = u16(offset + 2), BaseDir = u16(offset + 4), Target = u16(offset + 6), Type = u16(offset + 8) };
+                int n = u16(offset + 10);
                 l.Spec = new ushort[n];
-                for (int j = 0; j < n; j++) l.Spec[j] = u16(o2 + 12 + j * 2);
+                for (int j = 0; j < n; j++) l.Spec[j] = u16(offset + 12 + j * 2);
                 Links.Add(l);
-                o2 += 12 + n * 2;
+                offset += 12 + n * 2;
             }
         }
 

@@ -44,11 +44,11 @@ namespace Alnotor.Common.SSL.SSLConfig
 					certInfo.Subject = request.Subject;
 					certInfo.SubjectPublicKeyInfo = request.SubjectPublicKeyInfo;
 					uint size = 0u;
-					VerifySuccess("Getting signed certificate size", Win32API.All.CryptSignAndEncodeCertificate(hCryptProv, keySpec, 65537u, X509_CERT_TO_BE_SIGNED, &certInfo, &certInfo.SignatureAlgorithm, null, null, &size));
+					VerifySuccess("Getting signed certificate size", Win32API.All.CryptSignAndEncodeCertificate(hCryptProv, keySpec, X509_AND_PKCS7_ASN_ENCODING, X509_CERT_TO_BE_SIGNED, &certInfo, &certInfo.SignatureAlgorithm, null, null, &size));
 					byte[] result = new byte[size];
 					fixed (byte* pResult = result)
 					{
-						VerifySuccess("Signing certificate", Win32API.All.CryptSignAndEncodeCertificate(hCryptProv, keySpec, 65537u, X509_CERT_TO_BE_SIGNED, &certInfo, &certInfo.SignatureAlgorithm, null, pResult, &size));
+						VerifySuccess("Signing certificate", Win32API.All.CryptSignAndEncodeCertificate(hCryptProv, keySpec, X509_AND_PKCS7_ASN_ENCODING, X509_CERT_TO_BE_SIGNED, &certInfo, &certInfo.SignatureAlgorithm, null, pResult, &size));
 					}
 					if (size != result.Length)
 					{

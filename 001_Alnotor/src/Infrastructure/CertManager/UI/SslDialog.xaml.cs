@@ -252,8 +252,8 @@ namespace Alnotor.Infrastructure.CertManager.UI
         /// </summary>
         void Create_Click(object sender, RoutedEventArgs e)
         {
-            // GenerateNew has already set CertificateHash; this only shows the result from the MY
-            // store.
+            // GenerateCertificatePossiblyKillingOldRoot has already set CertificateHash; this only
+            // shows the result from the MY store.
             X509Certificate cert = GenerateCertificatePossiblyKillingOldRoot();
             if (cert != null)
                 DisplayCert("MY", StoreLocation.LocalMachine, cert.GetCertHashString());

@@ -77,7 +77,7 @@ namespace Alnotor.Warehouse.Compact
         public static IDataStorageService DataStorageService { get; set; }
 
         /// <summary>
-        /// Диагностика действий (029)
+        /// Диагностика действий (Alnotor.Diagnostics)
         /// </summary>
         public static Debugger Debugger { get; set; }
 
