@@ -43,7 +43,7 @@ namespace Alnotor.Infrastructure.CertManager
                         {
                             // Any failure here ends the loop and returns null. That includes a
                             // missing root, because Remove is then given null.
-                            X509Certificate2 rootCertViaSubject = X509CertHelper.FindCert("ROOT", StoreLocation.LocalMachine, X509FindType.FindBySubjectName, "Don't trust. Use for SSL testing only.");
+                            X509Certificate2 rootCertViaSubject = X509CertHelper.FindCert("ROOT", StoreLocation.LocalMachine, X509FindType.FindBySubjectName, X509CertHelper.obnorelSelfSigningCertCN);
                             store = X509CertHelper.GetStore("ROOT", StoreLocation.LocalMachine, false);
                             store.Open(OpenFlags.ReadWrite);
                             store.Remove(rootCertViaSubject);
@@ -84,7 +84,7 @@ namespace Alnotor.Infrastructure.CertManager
                 {
                     // The search string must match the CN given in CreateCertificateAuthority.
                     // Otherwise a new root would be added on every run.
-                    var rootCert = X509CertHelper.FindCert("ROOT", StoreLocation.LocalMachine, X509FindType.FindBySubjectName, "Don't trust. Use for SSL testing only.");
+                    var rootCert = X509CertHelper.FindCert("ROOT", StoreLocation.LocalMachine, X509FindType.FindBySubjectName, X509CertHelper.obnorelSelfSigningCertCN);
 
                     if (rootCert == null)
                     {
@@ -162,8 +162,6 @@ namespace Alnotor.Infrastructure.CertManager
                 KeyNumber = (int)AT_SPEC.AT_SIGNATURE,
                 Flags = CspProviderFlags.UseMachineKeyStore,
             };
-
-            var oids = new OidCollection();
 
             X509ExtensionCollection extensions = new X509ExtensionCollection();
 
