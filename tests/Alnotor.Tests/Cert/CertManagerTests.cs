@@ -38,8 +38,7 @@ namespace Alnotor.Tests.Cert
 
         static void Set(object target, Type type, string field, object value)
         {
-            var f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-            var member = f.GetValue(target);
+            var member = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
             if (member is TextBox box) box.Text = (string)value; else ((RadioButton)member).Checked = (bool)value;
         }
 

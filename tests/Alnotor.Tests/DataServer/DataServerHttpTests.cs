@@ -75,16 +75,16 @@ namespace Alnotor.Tests.DataServer
     public class DataServerHttpTests : IClassFixture<DataServerFixture>
     {
         const string Admin = "admin:secret", Viewer = "viewer:pw", Super = "super:sp";
-        readonly DataServerFixture _s;
+        readonly DataServerFixture _server;
 
         public DataServerHttpTests(DataServerFixture server)
         {
-            _s = server;
+            _server = server;
         }
 
         string Ok(string user, HttpMethod method, string path, string json = null)
         {
-            var r = _s.Send(user, method, path, json);
+            var r = _server.Send(user, method, path, json);
             Assert.True((int)r.Code < 300, method + " " + path + ": " + r.Code + " " + r.Body);
             return r.Body;
         }
@@ -93,7 +93,7 @@ namespace Alnotor.Tests.DataServer
         public void Operation_is_invoked()
         {
             Assert.Contains("Hello, Ann", Ok(Admin, HttpMethod.Post, "Operations/greet", "{\"name\":\"Ann\"}"));
-            Assert.Equal(HttpStatusCode.BadRequest, _s.Send(Admin, HttpMethod.Post, "Operations/greet", "{}").Code);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Send(Admin, HttpMethod.Post, "Operations/greet", "{}").Code);
         }
 
         [Fact] // The model holds the database's document types and tables
@@ -120,13 +120,13 @@ namespace Alnotor.Tests.DataServer
             Ok(Viewer, HttpMethod.Post, "Docs('d1')/DeclaredItems", "{\"uid\":\"i1\",\"product\":\"p1\"}");
             Ok(Viewer, HttpMethod.Put, "Docs('d1')/Tables", "{\"name\":\"T1\"}");
             Ok(Viewer, HttpMethod.Post, "Docs('d1')/EndUpdate");
-            string stored = File.ReadAllText(Path.Combine(_s.Folder, "Documents", "d1.json"));
+            string stored = File.ReadAllText(Path.Combine(_server.Folder, "Documents", "d1.json"));
             Assert.Contains("Order X", stored);
             Assert.Contains("\"i1\"", stored);
             Assert.Contains("\"T1\"", stored);
             Assert.Contains("Order X", Ok(Viewer, HttpMethod.Get, "Docs/order?$top=1"));
             Ok(Viewer, HttpMethod.Delete, "Docs('d1')");
-            Assert.False(File.Exists(Path.Combine(_s.Folder, "Documents", "d1.json")));
+            Assert.False(File.Exists(Path.Combine(_server.Folder, "Documents", "d1.json")));
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace Alnotor.Tests.DataServer
 
             using (var client = new HttpClient())
             {
-                var request = new HttpRequestMessage(HttpMethod.Get, _s.Root + "Docs('d6')?$expand=DeclaredItems");
+                var request = new HttpRequestMessage(HttpMethod.Get, _server.Root + "Docs('d6')?$expand=DeclaredItems");
                 request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(Viewer)));
                 request.Headers.Add("exchtype", "1C");
                 request.Headers.Add("connectiontoken", "2026-01-01");
@@ -157,9 +157,9 @@ namespace Alnotor.Tests.DataServer
                 Assert.DoesNotContain("line4", served);
                 Assert.Contains("\"LicenseStatus\":\"Demo\"", served);
             }
-            string stored = File.ReadAllText(Path.Combine(_s.Folder, "Documents", "d6.json"));
+            string stored = File.ReadAllText(Path.Combine(_server.Folder, "Documents", "d6.json"));
             Assert.DoesNotContain("line4", stored);
-            Assert.Contains("line5", string.Concat(Directory.GetFiles(Path.Combine(_s.Folder, "Backup"), "*before_trimming*").Select(File.ReadAllText)));
+            Assert.Contains("line5", string.Concat(Directory.GetFiles(Path.Combine(_server.Folder, "Backup"), "*before_trimming*").Select(File.ReadAllText)));
         }
 
         [Fact] // Products by batch and by column schema (a barcode column fills the packing's barcodes), the product schema
@@ -205,7 +205,7 @@ namespace Alnotor.Tests.DataServer
             Ok(Admin, HttpMethod.Post, "Cells", "{\"id\":\"c1\",\"warehouseId\":\"w2\",\"barcode\":\"C-1\"}");
             Ok(Admin, HttpMethod.Post, "Cells/EndUpdate", "{\"warehouseId\":\"w2\"}");
             Assert.Contains("\"barcode\":\"C-1\"", Ok(Admin, HttpMethod.Get, "Cells"));
-            Assert.Contains("C-1", File.ReadAllText(Path.Combine(_s.Folder, "environment.json")));
+            Assert.Contains("C-1", File.ReadAllText(Path.Combine(_server.Folder, "environment.json")));
         }
 
         [Fact] // Users, and the principals: a new user of a group gets in, others get 401
@@ -214,9 +214,9 @@ namespace Alnotor.Tests.DataServer
             Ok(Admin, HttpMethod.Post, "Users", "{\"id\":\"u9\",\"name\":\"bob\",\"password\":\"b\",\"groupName\":\"Viewers\"}");
             Assert.Contains("\"bob\"", Ok(Admin, HttpMethod.Get, "UserGroups('g2')/Users"));
             Ok("bob:b", HttpMethod.Get, "Docs");
-            Assert.Equal(HttpStatusCode.Unauthorized, _s.Send("bob:wrong", HttpMethod.Get, "Docs").Code);
-            Assert.Equal(HttpStatusCode.Unauthorized, _s.Send(Viewer, HttpMethod.Get, "Users").Code);
-            Assert.Equal(HttpStatusCode.Unauthorized, _s.Send(null, HttpMethod.Get, "Docs").Code);
+            Assert.Equal(HttpStatusCode.Unauthorized, _server.Send("bob:wrong", HttpMethod.Get, "Docs").Code);
+            Assert.Equal(HttpStatusCode.Unauthorized, _server.Send(Viewer, HttpMethod.Get, "Users").Code);
+            Assert.Equal(HttpStatusCode.Unauthorized, _server.Send(null, HttpMethod.Get, "Docs").Code);
         }
 
         [Fact] // A patched device is persisted
@@ -224,7 +224,7 @@ namespace Alnotor.Tests.DataServer
         {
             Ok(Admin, HttpMethod.Post, "Devices", "{\"deviceId\":\"dev1\",\"name\":\"Term 1\"}");
             Ok(Admin, new HttpMethod("PATCH"), "Devices('dev1')", "{\"name\":\"Term One\"}");
-            Assert.Contains("Term One", File.ReadAllText(Path.Combine(_s.Folder, "devices.json")));
+            Assert.Contains("Term One", File.ReadAllText(Path.Combine(_server.Folder, "devices.json")));
         }
 
         [Fact]

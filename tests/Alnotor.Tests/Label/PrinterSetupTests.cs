@@ -15,9 +15,9 @@ namespace Alnotor.Tests.Label
     /// ZPL and CPCL bytes written in place of the printer's port; a printer of no listed model prints through PrintDocument.</summary>
     public class PrinterSetupTests
     {
-        const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        const BindingFlags InstanceMembers = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, Private).GetValue(o);
+        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, InstanceMembers).GetValue(o);
 
         static void Edit(PropertyGrid grid, string label, object value)
         {
@@ -25,7 +25,7 @@ namespace Alnotor.Tests.Label
             while (top.Parent != null) top = top.Parent;
             GridItem item = top.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == label);
             item.PropertyDescriptor.SetValue(grid.SelectedObject, value);
-            typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", Private).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(item, null) });
+            typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", InstanceMembers).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(item, null) });
         }
 
         [Fact]

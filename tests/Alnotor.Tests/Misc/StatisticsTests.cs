@@ -82,8 +82,7 @@ namespace Alnotor.Tests.Misc
             string uploads = Path.Combine(_dir, "uploads");
             using (var server = new StubServer("StatisticsServer", "\"" + uploads + "\""))
             {
-                int port = server.Port;
-                var sender = new PeriodicSender("http://127.0.0.1:" + port + "/statistics", TimeSpan.FromDays(7));
+                var sender = new PeriodicSender("http://127.0.0.1:" + server.Port + "/statistics", TimeSpan.FromDays(7));
                 var (file, cfg) = Configure(sender);
                 Statistic.Instance.Init(cfg);
                 cfg.Storage.Open(true);

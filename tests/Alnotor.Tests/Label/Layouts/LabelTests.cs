@@ -148,7 +148,7 @@ namespace Alnotor.Tests.Label
             foreach (var panel in page.Panels)
             {
                 g.SetClipAndRotation(panel);
-                panel.Component.Render((IPrintingGraphics)g);
+                panel.Component.Render(g);
                 g.ResetTransform();
             }
             using (var stream = new MemoryStream())
