@@ -21,7 +21,7 @@ namespace Win32API
     public static extern unsafe bool CertGetCertificateContextProperty2(CERT_CONTEXT* pCertContext, uint dwPropId, [In, Out] byte[] pbData, ref uint dwDataLen);
 
     [DllImport("advapi32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public static extern unsafe bool CryptAcquireContextW(uint* phProv, ushort* szContainer, ushort* szProvider, uint dwProvType, uint dwFlags);
+    public static extern unsafe bool CryptAcquireContextW(IntPtr* phProv, ushort* szContainer, ushort* szProvider, uint dwProvType, uint dwFlags);
 
     [DllImport("crypt32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     public static extern unsafe CERT_CONTEXT* CertCreateSelfSignCertificate(uint hProv, CRYPT_OBJID_BLOB* pSubjectIssuerBlob, uint dwFlags, _CRYPT_KEY_PROV_INFO* pKeyProvInfo, CRYPT_ALGORITHM_IDENTIFIER* pSignatureAlgorithm, SYSTEMTIME* pStartTime, SYSTEMTIME* pEndTime, _CERT_EXTENSIONS* pExtensions);
@@ -53,7 +53,7 @@ namespace Win32API
     /// Releases a provider handle obtained from any CryptAcquireContext variant here.
     /// </summary>
     [DllImport("advapi32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public static extern int CryptReleaseContext(uint hProv, uint dwFlags);
+    public static extern int CryptReleaseContext(IntPtr hProv, uint dwFlags);
 
     [DllImport("advapi32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
     public static extern unsafe int CryptGenRandom(uint hProv, uint dwLen, byte* pbBuffer);
@@ -75,7 +75,7 @@ namespace Win32API
     public static extern unsafe int CryptDecodeObjectEx(uint dwCertEncodingType, void* lpszStructType, byte* pbEncoded, uint cbEncoded, uint dwFlags, _CRYPT_DECODE_PARA* pDecodePara, void* pvStructInfo, uint* pcbStructInfo);
 
     [DllImport("crypt32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public static extern unsafe int CryptSignAndEncodeCertificate(uint hCryptProv, uint dwKeySpec, uint dwCertEncodingType, IntPtr structType, void* pvStructInfo, CRYPT_ALGORITHM_IDENTIFIER* pSignatureAlgorithm, void* pvHashAuxInfo, byte* pbEncoded, uint* pcbEncoded);
+    public static extern unsafe int CryptSignAndEncodeCertificate(IntPtr hCryptProv, uint dwKeySpec, uint dwCertEncodingType, IntPtr structType, void* pvStructInfo, CRYPT_ALGORITHM_IDENTIFIER* pSignatureAlgorithm, void* pvHashAuxInfo, byte* pbEncoded, uint* pcbEncoded);
 
     /// <summary>
     /// Pass IntPtr.Zero as pPrevCertCntxt to start a search. A non-null previous context is freed

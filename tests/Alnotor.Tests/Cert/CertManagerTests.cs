@@ -107,6 +107,7 @@ namespace Alnotor.Tests.Cert
                 Assert.True(X509CertHelper.ReimportCertToLocalMachineStoreFromFileAsNonExportable(file, "pw"));
                 Assert.True(Find("MY", hash).HasPrivateKey);
                 Assert.False(X509CertHelper.ReimportCertToLocalMachineStoreFromFileAsNonExportable(file + ".missing", "pw"));
+                Assert.False(X509CertHelper.IsKeyExportable("MY", Machine, "00"));
             }
             finally
             {

@@ -19,7 +19,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 		/// the signing certificate's subject, valid from a day ago for days days, and signs it
 		/// (SHA-256 with RSA) with the provider's key of type keySpec. Windows only.
 		/// </summary>
-		private unsafe static byte[] PrepareAndSignCertificate(Win32API.CERT_REQUEST_INFO request, int days, Win32API.CERT_INFO* issuer, uint hCryptProv, uint keySpec)
+		private unsafe static byte[] PrepareAndSignCertificate(Win32API.CERT_REQUEST_INFO request, int days, Win32API.CERT_INFO* issuer, IntPtr hCryptProv, uint keySpec)
 		{
 			byte[] serial = new byte[SerialNumberBufSize];
 			using (var rng = new RNGCryptoServiceProvider())

@@ -92,7 +92,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 			{
 				return ManagedSign(csr, days, signingCertHash, signingCertStoreName, out certName);
 			}
-			uint hCryptProv = 0u;
+			IntPtr hCryptProv = IntPtr.Zero;
 			byte[] result;
 			Win32API.CERT_CONTEXT* ptr = null;
 			Win32API.CERT_REQUEST_INFO cERT_REQUEST_INFO = default(Win32API.CERT_REQUEST_INFO);
@@ -109,7 +109,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 				{
 					Marshal.FreeCoTaskMem(zero);
 				}
-				if (hCryptProv != 0)
+				if (hCryptProv != IntPtr.Zero)
 				{
 					Win32API.All.CryptReleaseContext(hCryptProv, 0u);
 				}
@@ -272,10 +272,10 @@ namespace Alnotor.Common.SSL.SSLConfig
 			return result;
 		}
 
-		private unsafe static Win32API.CERT_CONTEXT* FindSigningCert(byte[] signingCertHash, string signingCertStoreName, out uint hCryptProv, out uint keyType)
+		private unsafe static Win32API.CERT_CONTEXT* FindSigningCert(byte[] signingCertHash, string signingCertStoreName, out IntPtr hCryptProv, out uint keyType)
 		{
 			Win32API.CERT_CONTEXT* ptr = (Win32API.CERT_CONTEXT*)(void*)IntPtr.Zero;
-			hCryptProv = 0u;
+			hCryptProv = IntPtr.Zero;
 			// The default is AT_KEYEXCHANGE (1), replaced below by the provider info's key spec.
 			keyType = 1u;
 			// 163840 = CERT_SYSTEM_STORE_LOCAL_MACHINE (131072) | CERT_STORE_READONLY_FLAG
@@ -298,7 +298,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 					VerifySuccess(TR.Translate("Ammp5g-477", "Getting key provider info"), Win32API.All.CertGetCertificateContextProperty(ptr, 2u, intPtr2.ToPointer(), &pcbData));
 					Win32API._CRYPT_KEY_PROV_INFO _CRYPT_KEY_PROV_INFO = (Win32API._CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure(intPtr2, typeof(Win32API._CRYPT_KEY_PROV_INFO));
 					keyType = _CRYPT_KEY_PROV_INFO.dwKeySpec;
-					uint pHCryptProv = 0u;
+					IntPtr pHCryptProv = IntPtr.Zero;
 					// 32 is CRYPT_MACHINE_KEYSET, so the machine's key container is opened rather
 					// than the user's. The caller owns the returned context and must release it.
 					VerifySuccess(TR.Translate("Ammp5g-476", "Aquiring provider context"), Win32API.All.CryptAcquireContextW(&pHCryptProv, _CRYPT_KEY_PROV_INFO.pwszContainerName, _CRYPT_KEY_PROV_INFO.pwszProvName, _CRYPT_KEY_PROV_INFO.dwProvType, 32u));

@@ -404,6 +404,7 @@ namespace Alnotor.Common.SSL.SSLConfig
 			X509Certificate2 cert;
 			using (FindCertByHash(storeName, storeScope, out cert, certHash))
 			{
+				if (cert == null) return false;
 				return IsKeyExportable(GetPrivateKeyAsync(cert));
 			}
 		}
@@ -522,7 +523,7 @@ namespace Alnotor.Common.SSL.SSLConfig
             X509Store store = GetStore(storeName, storeScope, false);
             try
             {
-                store.Remove(x509);
+                if (store != null) store.Remove(x509);
             }
             finally
             {
