@@ -187,7 +187,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
 
                 var prop = _wrp.Doc.GetType().GetProperties().FirstOrDefault(x => String.Equals(x.Name, nameField, StringComparison.OrdinalIgnoreCase));
 
-                if (prop != null && prop.SetMethod != null)
+                if (prop != null && prop.SetMethod != null && !(value is IList))
                 {
                     var typ = prop.PropertyType;
                     // if type of property is genericstructure and this type is Nullable<T> that use NullableConverter type for convert
@@ -201,7 +201,7 @@ namespace Alnotor.ZalvaVik.API.Extensions {
                         typ = new NullableConverter(prop.PropertyType).UnderlyingType;
                     }
                     // Convert
-                    prop.SetValue(_wrp.Doc, Convert.ChangeType(value, typ), null);
+                    prop.SetValue(_wrp.Doc, typ.IsEnum ? Enum.Parse(typ, value.ToString()) : typ == typeof(Guid) ? new Guid(value.ToString()) : Convert.ChangeType(value, typ), null);
                     return;
                 }
                 if (prop != null && prop.PropertyType.GetInterfaces().Contains(typeof(IList)))

@@ -231,8 +231,11 @@ namespace Alnotor.Tests.DataServer
         public void Plugin_groups_are_served()
         {
             Assert.Contains("\"notes\"", Ok(Admin, HttpMethod.Get, "Plugins"));
-            Ok(Admin, HttpMethod.Post, "Plugins/notes", "{\"id\":\"n1\",\"text\":\"hi\"}");
-            Assert.Contains("\"hi\"", Ok(Admin, HttpMethod.Get, "Plugins/notes('n1')"));
+            Ok(Admin, HttpMethod.Post, "Plugins/notes", "{\"id\":\"n1\",\"text\":\"hi\",\"author\":\"" + Guid.Empty + "\",\"tags@odata.type\":\"#Collection(String)\",\"tags\":[\"a\",\"b\"]}");
+            string note = Ok(Admin, HttpMethod.Get, "Plugins/notes('n1')");
+            Assert.Contains("\"hi\"", note);
+            Assert.Contains(Guid.Empty.ToString(), note);
+            Assert.Contains("[\"a\",\"b\"]", note.Replace(" ", "").Replace("\r", "").Replace("\n", ""));
         }
 
         [Fact]
@@ -254,6 +257,8 @@ namespace Alnotor.Tests.DataServer
         {
             public string Id { get; set; }
             public string Text { get; set; }
+            public Guid Author { get; set; }
+            public List<string> Tags { get; set; } = new List<string>();
         }
 
         class Notes : IApiGroup
