@@ -152,7 +152,7 @@ namespace Alnotor
         public Type TypeOfService { get; private set; }
 
         /// <summary>
-        /// Установка сервиса. Ошибки игнорируются.
+        /// Установка сервиса. Ошибки записываются в лог.
         /// </summary>
         public void InstallService()
         {
@@ -178,9 +178,11 @@ namespace Alnotor
                         return;
                     }
                 }
+                StdLog("Windows service could not be installed");
             }
-            catch
+            catch (Exception ex)
             {
+                StdLog("Windows service could not be installed", ex);
             }
             finally
             {
