@@ -124,7 +124,12 @@ namespace Alnotor.ZalvaVik
             bool result = false;
 
             if (writer == null)
+            {
                 writer = new StreamWriter(fileStream, this.Encoding);
+                // Appending to existing rows: CloseExchange trims the last separator, so one goes before the first new row.
+                if (fileStream.Length > 0)
+                    writer.Write(writer.NewLine);
+            }
 
             string strValue = value as string;
             if (!string.IsNullOrEmpty(strValue))

@@ -69,6 +69,14 @@ namespace Alnotor.Tests.Exchange
                 Assert.Null(reader.RetrieveData());
                 reader.CloseExchange();
             }
+            foreach (string row in new[] { "", "e;f" }) // a later session appends after the last row, one that writes nothing leaves the file as it was
+                using (var writer = new CsvDataProvider())
+                {
+                    writer.InitExchange(file, ExchangeDirection.To);
+                    writer.SendData(row);
+                    writer.CloseExchange();
+                }
+            Assert.Equal(string.Join(System.Environment.NewLine, "a;b", "c;d", "e;f"), File.ReadAllText(file));
         }
 
         [Fact]
@@ -80,6 +88,7 @@ namespace Alnotor.Tests.Exchange
             Assert.Equal(7.5, s.CalcValue("Qty*Price"));
             Assert.Equal(-1.0, s.CalcValue("(Qty-Price)*-2"));
             Assert.Equal("3*", s.CalcValue("Qty*"));
+            Assert.Equal(8.5, s.CalcValue("Qty*2+Price"));
             s.Remove("Qty");
             s.Remove("Price");
         }

@@ -180,10 +180,9 @@ namespace Alnotor.Data
 			
 			for(Match m = regex.Match(valuename); m.Success; m = m.NextMatch())
 			{
-				// The scan stops at the first token not starting with a letter. In "Qty*2+Tax",
-				// "Tax" is left unreplaced.
+				// Tokens not starting with a letter, such as numbers, are skipped.
 				if (m.Value.Length <= 0 || !Char.IsLetter(m.Value[0]))
-					break;
+					continue;
 				
 				object value = FindTemplateValue("{"+m.Value+"}");
 				// Missing or empty values count as 0. If every operand was missing, empty or

@@ -409,6 +409,7 @@ namespace Alnotor.ZalvaVik.Synchronizers
                 {
                     lastDownloadFailed = true;
                     Log.Write(e.Message);
+                    synchr?.OnProgress(0, e.Message, true);
                 }
             }
         }
