@@ -134,7 +134,7 @@ namespace Alnotor.RFID
 			var lengthBinding = this.bindings["LengthInBits"];
 			var fromBitBinding = this.bindings["FromBit"];
 
-			var bankId = this.BankId == RfidBankId.None ? "tagid" : this.BankId.ToString();
+			var bankId = this.BankId == RfidBankId.None ? "tagid" : RfidTagBankId_ExternalMethods.ToString(this.BankId);
 
 			if (this.LengthInBits == 0 && lengthBinding == null)
 			{

@@ -64,7 +64,7 @@ namespace Alnotor.RFID
             };
         static readonly RfidFieldCustomDecodeHandler uiiDecodeDelegate = (stream) =>
             {
-                return KnownRfidFields.Uii.Decode(stream);
+                return RfidTag.EPCUII_BANK.Decode(stream.ReadToEnd()).EPCUII;
             };
 
         static readonly KnownRfidField epc = new KnownRfidField(

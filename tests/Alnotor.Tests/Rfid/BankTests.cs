@@ -22,6 +22,8 @@ namespace Alnotor.Tests.Rfid
 
             read.Decode(new RfidBankData(RfidBankId.EPC, "22EF" + hex.Substring(4)));
             Assert.False(read.Identity.IsValid);
+
+            Assert.Equal("urn:epc:id:sgtin:4601234.567890.1234", ((Epc)KnownRfidFields.Epc.Decode(KnownRfidFields.Epc.Encode(tag.Identity))).URI);
         }
 
         [Fact]

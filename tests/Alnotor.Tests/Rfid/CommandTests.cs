@@ -13,7 +13,7 @@ namespace Alnotor.Tests.Rfid
         public void ReadCommand_ParsesIntoReadsAndPrefilters()
         {
             var cmd = (RfidReadCommand)RfidCommand.Parse("READ epc, x = tid(0, 4) WHERE tid(0,1) == \"E2\"");
-            Assert.Equal("READ epc, x = (hex)TID(0,32) WHERE TID(0,8) == \"E2\"", cmd.ToString());
+            Assert.Equal("READ epc, x = (hex)tid(0,32) WHERE tid(0,8) == \"E2\"", cmd.ToString());
             var spec = new Command(cmd);
             Assert.Equal(new[] { RfidBankId.EPC, RfidBankId.TID }, spec.Reads.Select(r => r.BankId).ToArray());
             PreFilter tid = spec.Prefilters.Single(p => p.BankId == RfidBankId.TID);

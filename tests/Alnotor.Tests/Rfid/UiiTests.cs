@@ -14,6 +14,9 @@ namespace Alnotor.Tests.Rfid
             Uii uii = new Api().UIIfromDI("25S", "UN043325579ABC123");
             var read = Assert.IsType<AnsiUii>(Uii.Decode(uii.BinaryString, true));
             Assert.Equal("UN043325579ABC123", read["25S"]);
+
+            Assert.True(Alnotor.Barcoding.DataIdentifier.GetByIdString("7Q").IsValid("12345678EA"));
+            Assert.False(Alnotor.Barcoding.DataIdentifier.GetByIdString("7Q").IsValid("12345678EA, 3 boxes"));
         }
 
         [Fact]

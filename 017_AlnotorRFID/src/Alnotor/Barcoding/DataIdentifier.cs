@@ -83,7 +83,7 @@ namespace Alnotor.Barcoding
 				pattern.Append('}');
 			}
 
-			regex = new Regex(pattern.ToString());
+			regex = new Regex("^" + pattern + "$");
 		}
 
 		public static IEnumerable<DataIdentifier> All { get { return all_byOid.Values; } }
