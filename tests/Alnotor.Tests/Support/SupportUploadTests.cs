@@ -57,6 +57,13 @@ namespace Alnotor.Tests.Support
             var uploads = Directory.GetDirectories(folder);
             Assert.Equal(2, uploads.Length);
             Assert.All(uploads, d => Assert.Equal(new[] { "cancelled" }, Directory.GetFileSystemEntries(d).Select(Path.GetFileName).ToArray()));
+
+            // a commit that fails gives no ticket
+            EventHandler noServer = (s, e) => Environment.SetEnvironmentVariable("ALNOTOR_SUPPORT_UPLOAD_URL", "http://127.0.0.1:1/api/Support/Upload/");
+            QServerHelper.UploadFileComplete += noServer;
+            using (var server = new StubServer("SupportServer", "\"" + folder + "\""))
+                try { Assert.Equal("", Upload(server, MakeFile(500))); }
+                finally { QServerHelper.UploadFileComplete -= noServer; }
         }
     }
 }

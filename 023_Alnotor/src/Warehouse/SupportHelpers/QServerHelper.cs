@@ -122,6 +122,7 @@ namespace Alnotor.Warehouse.SupportHelpers
             catch (Exception ex)
             {
                 Log.Write(MultiLang.TR.Translate("AV43NQ-282", "Error while sending files to quality server"), ex, Log.LogType.Error);
+                throw;
             }
         }
 
@@ -310,8 +311,8 @@ namespace Alnotor.Warehouse.SupportHelpers
                                 if (!breaked)
                                 {
                                     client.UploadDataAsync(new Uri(url), fileBuffer);
+                                    uploadComplete.WaitOne();
                                 }
-                                uploadComplete.WaitOne();
                             }
                         }
 
