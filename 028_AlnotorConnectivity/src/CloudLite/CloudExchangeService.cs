@@ -777,7 +777,7 @@ namespace Alnotor.Connectivity.CloudLite
                 CloudLiteSettings settings = LoadSettingsFromFile(GetSettingsFileName());
 
                 bool bSettingsFileExisted = settings != null;
-                Settings = DecryptSettings(settings);
+                Settings = settings != null && settings.DataBaseID != Main.AppInstance.Id ? settings : DecryptSettings(settings);
 
                 if(string.IsNullOrEmpty(Settings.DataBaseID) || Settings.DataBaseID != Main.AppInstance.Id)
                 {

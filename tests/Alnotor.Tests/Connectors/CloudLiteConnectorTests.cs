@@ -52,7 +52,7 @@ namespace Alnotor.Tests.Connectors
             var connector = BaseRuntimeContext.Current.PluginManager.Connectors.Single();
             Assert.True(connector.Initialized);
             string settingsFile = Path.Combine(dir, "CloudLite.json");
-            Assert.True(ProgramRunner.WaitFor(() => File.Exists(settingsFile) && JObject.Parse(File.ReadAllText(settingsFile))["Token"].Type == JTokenType.String));
+            Assert.True(ProgramRunner.WaitFor(() => File.Exists(settingsFile) && JObject.Parse(File.ReadAllText(settingsFile))["Token"]?.Type == JTokenType.String));
             Assert.DoesNotContain("PRIVATE", File.ReadAllText(settingsFile));
 
             string check = (string)Invoke(connector, "ПроверитьСоединение");
@@ -86,6 +86,8 @@ namespace Alnotor.Tests.Connectors
             {
                 string air = "http://127.0.0.1:" + relay.Port;
                 string dir = CreateDatabase(air);
+                // settings brought from another PC, whose keys this one cannot decrypt, are set aside
+                File.WriteAllText(Path.Combine(dir, "CloudLite.json"), "{\"DataBaseID\":\"other\",\"ServerToken\":\"AAAA\"}");
                 string serverPublic;
                 var device = OpenWithDevice(air, dir, out serverPublic);
                 var connector = BaseRuntimeContext.Current.PluginManager.Connectors.Single();
