@@ -62,7 +62,7 @@ namespace Alnotor.Infrastructure.Forms
         {
             string destFilename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), DownloadedFileName);
             if (string.IsNullOrEmpty(ServerPath))
-                ServerPath = @"http://downloads.example/downloads/ZalvaVik.msi";
+                ServerPath = @"https://downloads.example/downloads/ZalvaVik.msi";
 
             _downloadFile(ServerPath, destFilename, DownloadFileType.ZalvaVikPlatform);
             return destFilename;
