@@ -794,11 +794,9 @@ namespace Alnotor.PocketSetup
 				}
 			}
 
-			// After a load the default-path option is selected whatever documentsPath holds, so
-			// SaveAppSettings writes an empty documentsPath unless the user picks the custom-path
-			// option again.
+			// The default-path option is selected only when no documentsPath is stored.
 			this.whdocsBox.Text = config.AppSettings["documentsPath"];
-			this.defaultPathButton.Checked = true;
+			this.defaultPathButton.Checked = string.IsNullOrEmpty(this.whdocsBox.Text);
 
 			if (!string.IsNullOrEmpty(config.AppSettings["osVersion"]))
 			{

@@ -310,7 +310,7 @@ namespace Alnotor.PocketSetup
 			try
 			{
 				// На новых трудноперезаписуемых устройствах папка Windows отсутствует а ItsUtils запускается из корня, правим путь.
-				if (dev.DeviceFileExists(itsUtilsPath))
+				if (!dev.DeviceFileExists(itsUtilsPath))
 				{
 					itsUtilsPath = @"\ItsUtils.dll";
 				}
