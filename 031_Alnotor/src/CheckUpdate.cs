@@ -12,7 +12,7 @@ public static class CheckUpdate
     /// <summary>
     /// Address of the vendor's update server.
     /// </summary>
-    public const string PATH_SERVER = "http://downloads.example/downloads/";
+    public const string PATH_SERVER = "https://downloads.example/downloads/";
 
     private const string VERSION_FILE_NAME = "version.json";
 

@@ -15,7 +15,7 @@ namespace Alnotor.Infrastructure.Forms
     /// </summary>
     public partial class UpdateRequestor
     {
-        private const string DEFAULT_SERVER_URL = "http://downloads.example/downloads/";
+        private const string DEFAULT_SERVER_URL = "https://downloads.example/downloads/";
         private const string VERSION_FILE_NAME = "version.json";
         private const string DISABLED_UPDATES_FILE_NAME = "disabled_updates.txt";
 
