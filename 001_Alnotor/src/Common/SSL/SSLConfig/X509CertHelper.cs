@@ -258,9 +258,9 @@ namespace Alnotor.Common.SSL.SSLConfig
 		public static X509Certificate2 FindCert(string storeName, StoreLocation storeScope, X509FindType searchBy, string searchString)
 		{
 			X509Certificate2 cert;
-			// This passes false, so the store opens read/write. The store is closed before the
+			// This passes true, so the store opens read-only. The store is closed before the
 			// certificate is returned.
-			using (FindCert(storeName, storeScope, searchBy, searchString, false, out cert))
+			using (FindCert(storeName, storeScope, searchBy, searchString, true, out cert))
 			{
 				return cert;
 			}
