@@ -472,6 +472,7 @@ namespace Alnotor.ZalvaVik
                 if (currentTemplateLine.TrimStart().StartsWith("#"))
                 {
                     // читаем имя таблицы, можно считать, что докшаблон у нас один
+                    docWriter.WriteLine(currentTemplateLine);
                     lineNumberOutput += 1;
                     int leftPos = currentTemplateLine.IndexOf('{');
                     int rightPos = currentTemplateLine.IndexOf('}');
